@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component with no behavior of its own.
+/// </summary>
+public class Dummy : MonoBehaviour
+{
+
+}

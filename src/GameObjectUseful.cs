@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Game object useful.
+/// </summary>
+public class GameObjectUseful : MonoBehaviour
+{
+
+}

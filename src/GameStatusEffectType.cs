@@ -1,0 +1,51 @@
+/// <summary>
+/// Members 1 to 16 match the stat-up kinds in the skill and emblem enums.
+/// </summary>
+public enum GameStatusEffectType
+{
+	None,
+	AttackUp,
+	AttackDown,
+	HpUp,
+	HpDown,
+	MoveUp,
+	MoveDown,
+	BackAttackUp,
+	ElementAttackUp,
+	ElementDefenseUp,
+	JobAttackUp,
+	JobDefenseUp,
+	TeamAttackUp,
+	TeamDefenseUp,
+	SpBonusHit,
+	SpBonusKill,
+	SpBonusRound,
+	SpBonusTurn,
+	/// <summary>
+	/// From AntiSkill onward the members are states, not stat changes.
+	/// </summary>
+	AntiSkill,
+	Wound,
+	Silence,
+	Poison,
+	SuperArmour,
+	SkillShield,
+	Barrier,
+	Counter,
+	Boss,
+	BarrierShot,
+	BarrierSkill,
+	Chicken,
+	Reverse,
+	HitAndAttackUp,
+	FullHPAttackUp,
+	SlingShotDefenceUp,
+	AttackUpWithMale,
+	AttackUpWithFemale,
+	AttackUpWithNoSex,
+	Berserk,
+	BuffAttack,
+	BuffMove,
+	BuffSp,
+	DamageLine,
+}

@@ -1,0 +1,49 @@
+namespace GooglePlayGames.BasicApi.Quests
+{
+		/// <summary>
+		/// The states run in order from 1 to 4, so a higher value is further along.
+		/// </summary>
+		public enum MilestoneState
+		{
+				NotStarted = 1,
+				NotCompleted = 2,
+				CompletedNotClaimed = 3,
+				Claimed = 4,
+		}
+
+		/// <summary>
+		/// Codes 0–4 match QuestClaimMilestoneStatus. From 5 on, the two enums give the same number
+		/// different meanings.
+		/// </summary>
+		public enum QuestAcceptStatus
+		{
+				Success = 0,
+				BadInput = 1,
+				InternalError = 2,
+				NotAuthorized = 3,
+				Timeout = 4,
+				QuestNoLongerAvailable = 5,
+				QuestNotStarted = 6,
+		}
+
+		public enum QuestClaimMilestoneStatus
+		{
+				Success = 0,
+				BadInput = 1,
+				InternalError = 2,
+				NotAuthorized = 3,
+				Timeout = 4,
+				MilestoneAlreadyClaimed = 5,
+				MilestoneClaimFailed = 6,
+		}
+
+		public enum QuestState
+		{
+				Upcoming = 1,
+				Open = 2,
+				Accepted = 3,
+				Completed = 4,
+				Expired = 5,
+				Failed = 6,
+		}
+}

@@ -1,0 +1,55 @@
+[Beebyte.Obfuscator.Skip]
+public enum LINE_MONEY_EVENT_TYPE
+{
+	/// <summary>
+	/// G_ entries count sources of currency and U_ entries count uses.
+	/// </summary>
+	G_BUY_AT_SHOP = 0,
+	G_BUY_BY_1ST = 1,
+	G_BUY_BY_2ND = 2,
+	G_BUY_BY_FP = 3,
+	G_BUY_BY_AP = 4,
+	G_FREE_CHARGE = 5,
+	G_GAME_PLAY = 6,
+	G_TEAM_PLAY = 7,
+	G_FIRST_USE_REWARD = 8,
+	G_ATTENDANCE_REWARD = 9,
+	G_REVIER_REWARD = 10,
+	G_SOCIAL_REWARD = 11,
+	G_LEVEL_UP_REWARD = 12,
+	G_RANKING_REWARD = 13,
+	G_COLLECTION_REWARD = 14,
+	G_EVENT_REWARD = 15,
+	G_OPERATOR_REWARD = 16,
+	G_COUPON_REGISTER = 17,
+	G_AUTO_REGENERATION = 18,
+	G_SELL_ITEM = 19,
+	G_SELL_CHAR = 20,
+	G_QUEST_REWARD = 21,
+	G_POSTBOX = 22,
+	G_ACHIEVEMENT = 23,
+	/// <summary>
+	/// U_ spending events begin at 24 and run to 44.
+	/// </summary>
+	U_BUY_GOLD = 24,
+	U_BUY_FP = 25,
+	U_BUY_AP = 26,
+	U_BUY_CRISTAL = 27,
+	U_BUY_BP = 28,
+	U_BUY_INVEN = 29,
+	U_GAME_RETRY = 30,
+	U_GAME_PLAY = 31,
+	U_TEAM_PLAY = 32,
+	U_BUY_ITEM = 33,
+	U_BUY_CHARACTER = 34,
+	U_UPGRADE_CHARACTER = 35,
+	U_USE_GACHA = 36,
+	U_MUTATION_ITEM = 37,
+	U_EVOLUTION_ITEM = 38,
+	U_REINFORCE_ITEM = 39,
+	U_SYNTHESIS_ITEM = 40,
+	U_MUTATION_CHARACTER = 41,
+	U_EVOLUTION_CHARACTER = 42,
+	U_REINFORCE_CHARACTER = 43,
+	U_SYNTHESIS_CHARACTER = 44,
+}

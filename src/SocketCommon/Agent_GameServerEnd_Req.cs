@@ -1,0 +1,65 @@
+namespace SocketCommon
+{
+	/// <summary>
+	/// Asks the agent to stop the servers whose ids are in the array.
+	/// </summary>
+	public class Agent_GameServerEnd_Req : PacketBase
+	{
+		public FGStringArray serverIDArray;
+
+		/// <summary>
+		/// Both constructors make the array, so a fresh packet can be extracted into without a null
+		/// check.
+		/// </summary>
+		public Agent_GameServerEnd_Req() : base () 
+		{
+			if ( serverIDArray == null )
+			{
+				serverIDArray = new FGStringArray();
+			}
+		}
+
+		public Agent_GameServerEnd_Req( StateObject _so, byte[] _buffer, int _readsize ) : base ( _so, _buffer, _readsize ) 
+		{
+			if ( serverIDArray == null )
+			{
+				serverIDArray = new FGStringArray();
+			}
+		}
+
+		public void MakeAgent_GameServerEnd_Req (
+			FGStringArray _serverIDArray		)
+		{
+			InitPackingPacket ( (uint) AgentPacketProtocol.Agent_GameServerEnd_Req );
+			// Takes the caller's array itself, not a copy of it.
+			serverIDArray = _serverIDArray;
+
+			ConvertClassToByte ( );
+		}
+
+		protected override byte[] ConvertClassToByte ( )
+		{
+			FGSocketBuffer buffer = rawPacket.GetBuffer ( );
+			// The array is the only body field.
+			buffer.PackToBuffer ( serverIDArray );
+
+			buffer.PackHeaderToBuffer ( this );
+
+			return (byte[]) (object) buffer;
+		}
+
+		protected override void ConvertByteToClass ( byte[] readbuffer, int readsize )
+		{
+			PreConvertByteToClassBase ( readbuffer, readsize );
+
+			int offset = 0;
+			FGSocketBuffer buffer = rawPacket.GetBuffer ( );
+
+			buffer.ExtractHeaderFromBuffer ( this, ref offset );
+
+			// Reads the id list back into the array field.
+			buffer.ExtractFromBuffer ( ref serverIDArray );
+
+		}
+	}
+}

@@ -1,0 +1,248 @@
+using Holoville.HOTween;
+using System;
+using UnityEngine;
+
+[Serializable]
+public class UIBattleGuage : MonoBehaviour
+{
+	private UISprite gaugeBossBack;
+
+	private UISprite gaugeBoss;
+
+	private UISprite gauge;
+
+	private UISprite boss;
+
+	[SerializeField]
+	private UISprite dummy;
+
+	[SerializeField]
+	private Transform thumb;
+
+	private int finalRound;
+
+	private int currentRound;
+
+	private float progress;
+
+	public int bombCount;
+
+	[SerializeField]
+	private GameObject[] bombsGo = new GameObject[3];
+
+	private void Awake()
+	{
+		this.gaugeBossBack = base.gameObject.FindComponentInChildren<UISprite>("battle_guage_boss_back");
+		this.gaugeBoss = base.gameObject.FindComponentInChildren<UISprite>("battle_guage_boss");
+		this.gauge = base.gameObject.FindComponentInChildren<UISprite>("battle_guage");
+		this.boss = base.gameObject.FindComponentInChildren<UISprite>("boss");
+		// Hidden until ShowBossGauge.
+		this.boss.gameObject.SetActive(false);
+		for (int i = 0; i < 3; i++)
+		{
+			string path = string.Format("bomb_slot/ef_round_gauge_bomb_{0}", i);
+			this.bombsGo[i] = base.gameObject.FindChildGameObject(path);
+		}
+	}
+
+	public void SetFinalRound(int value)
+	{
+		if (this.finalRound != value)
+		{
+			this.finalRound = value;
+			// The gauge spans finalRound - 1 rounds, so finalRound - 2 dividers separate them; 5
+			// gives 3 lines. Repeating the same value does nothing.
+			this.MakeLine(value - 2);
+			this.thumb.gameObject.SetActive(true);
+		}
+	}
+
+	public void SetRound(int value)
+	{
+		this.currentRound = value;
+	}
+
+	public void SetProgress(float value)
+	{
+		this.progress = value;
+	}
+
+	public void UpdateUI()
+	{
+		// Expects finalRound of 2 or more. Fill = (currentRound - 1 + progress) / (finalRound -
+		// 1); finalRound 5, round 3 and progress 0.5 give 0.625.
+		float num = 1f / (float)(this.finalRound - 1);
+		float num2 = num * (float)(this.currentRound - 1) + num * this.progress;
+		num2 = Mathf.Clamp01(num2);
+		this.gauge.fillAmount = num2;
+		Vector3[] localCorners = this.gauge.localCorners;
+		Vector4 border = this.gauge.border;
+		// Insets the thumb track 5 units from each side.
+		localCorners[0].x = localCorners[0].x + 5f;
+		localCorners[1].x = localCorners[1].x + 5f;
+		localCorners[2].x = localCorners[2].x - 5f;
+		localCorners[3].x = localCorners[3].x - 5f;
+		// Above 0.8 the thumb rides 4 units higher. Between 0.75 and 0.8 it ramps linearly, so
+		// 0.775 lifts it 2.
+		if (this.gauge.fillAmount > 0.8f)
+		{
+			localCorners[0].y = localCorners[0].y + 4f;
+			localCorners[1].y = localCorners[1].y + 4f;
+			localCorners[2].y = localCorners[2].y + 4f;
+			localCorners[3].y = localCorners[3].y + 4f;
+		}
+		else if (this.gauge.fillAmount > 0.75f)
+		{
+			float num3 = 1f - (0.8f - this.gauge.fillAmount) / 0.05f;
+			float num4 = Mathf.Lerp(0f, 4f, num3);
+			localCorners[0].y = localCorners[0].y + num4;
+			localCorners[1].y = localCorners[1].y + num4;
+			localCorners[2].y = localCorners[2].y + num4;
+			localCorners[3].y = localCorners[3].y + num4;
+		}
+		Transform cachedTransform = this.gauge.cachedTransform;
+		for (int i = 0; i < 4; i++)
+		{
+			localCorners[i] = cachedTransform.TransformPoint(localCorners[i]);
+		}
+		// Midpoints of the edge through corners 0 and 1 and the edge through corners 2 and 3. Fill
+		// 1 puts the thumb on the first, fill 0 on the second.
+		Vector3 a = Vector3.Lerp(localCorners[0], localCorners[1], 0.5f);
+		Vector3 b = Vector3.Lerp(localCorners[2], localCorners[3], 0.5f);
+		Vector3 worldPos = Vector3.Lerp(a, b, 1f - this.gauge.fillAmount);
+		this.SetThumbPosition(worldPos);
+	}
+
+	public void SetBombCount(int value, bool mine)
+	{
+		// Slots below the clamped count show as created and the rest as removed. bombCount is left
+		// unchanged.
+		int num = Mathf.Clamp(value, 0, 3);
+		for (int i = 0; i < 3; i++)
+		{
+			bool flag = i < num;
+			bool flag2 = !flag;
+			Animator component = this.bombsGo[i].gameObject.GetComponent<Animator>();
+			component.SetBool("create", flag);
+			component.SetBool("mine", mine);
+			component.SetBool("explosion", false);
+			component.SetBool("remove", flag2);
+		}
+	}
+
+	public void AddBomb(bool mine)
+	{
+		if (this.bombCount >= 3)
+		{
+			return;
+		}
+		// Capped at 3. Every filled slot takes the latest mine flag.
+		this.bombCount++;
+		for (int i = 0; i < this.bombCount; i++)
+		{
+			Animator component = this.bombsGo[i].gameObject.GetComponent<Animator>();
+			component.SetBool("create", true);
+			component.SetBool("explosion", false);
+			component.SetBool("remove", false);
+			component.SetBool("mine", mine);
+		}
+	}
+
+	public void RemoveBomb(bool mine)
+	{
+		if (this.bombCount <= 0)
+		{
+			return;
+		}
+		this.bombCount--;
+		// Removes the most recently filled slot.
+		Animator component = this.bombsGo[this.bombCount].gameObject.GetComponent<Animator>();
+		component.SetBool("create", false);
+		component.SetBool("explosion", false);
+		component.SetBool("remove", true);
+		component.SetBool("mine", mine);
+	}
+
+	public void ExplosionBomb()
+	{
+		// All three slots explode regardless of how many were filled.
+		this.bombCount = 0;
+		for (int i = 0; i < 3; i++)
+		{
+			Animator component = this.bombsGo[i].gameObject.GetComponent<Animator>();
+			component.SetBool("create", false);
+			component.SetBool("mine", true);
+			component.SetBool("explosion", true);
+			component.SetBool("remove", false);
+		}
+	}
+
+	public void ShowBossGauge()
+	{
+		this.boss.gameObject.SetActive(true);
+		this.gaugeBoss.fillAmount = 0f;
+		HOTween.To(this.gaugeBoss, 0.8f, new TweenParms().Prop("fillAmount", 1f));
+		// Captured before the 300-unit offset, so the icon slides back to where it was.
+		Vector3 localPosition = this.boss.transform.localPosition;
+		this.boss.transform.localPosition = this.boss.transform.localPosition + new Vector3(300f, 0f, 0f);
+		HOTween.To(this.boss.transform, 0.4f, new TweenParms().Prop("localPosition", localPosition));
+	}
+
+	public void SetBossGauge(float value)
+	{
+		this.gaugeBoss.fillAmount = value;
+	}
+
+	private void MakeLine(int lineCount)
+	{
+		if (lineCount <= 0)
+		{
+			return;
+		}
+		float num = 52f;
+		// Lines split a 212-unit span starting at x 52 into lineCount + 1 equal parts; 3 lines sit
+		// at 105, 158 and 211.
+		float num2 = 212f / (float)(lineCount + 1);
+		for (int i = 0; i < lineCount; i++)
+		{
+			GameObject gameObject = new GameObject("line", new Type[]
+			{
+				typeof(UISprite)
+			});
+			gameObject.transform.parent = base.gameObject.transform;
+			gameObject.transform.Reset();
+			gameObject.layer = base.gameObject.layer;
+			UISprite component = gameObject.GetComponent<UISprite>();
+			component.atlas = this.dummy.atlas;
+			component.spriteName = this.dummy.spriteName;
+			component.depth = 49;
+			component.pivot = UIWidget.Pivot.Bottom;
+			component.MakePixelPerfect();
+			int num3 = i + 1;
+			float xPosition = num + num2 * (float)num3;
+			component.gameObject.transform.SetLocalPosition(xPosition, -15f, 0f);
+		}
+	}
+
+	protected void SetThumbPosition(Vector3 worldPos)
+	{
+		Transform parent = this.thumb.parent;
+		if (parent != null)
+		{
+			worldPos = parent.InverseTransformPoint(worldPos);
+			// Snaps to whole units in the parent's space. The position is written only when it
+			// moves more than the threshold.
+			worldPos.x = Mathf.Round(worldPos.x);
+			worldPos.y = Mathf.Round(worldPos.y);
+			worldPos.z = 0f;
+			if (Vector3.Distance(this.thumb.localPosition, worldPos) > 0.001f)
+			{
+				this.thumb.localPosition = worldPos;
+			}
+		}
+		else if (Vector3.Distance(this.thumb.position, worldPos) > 1E-05f)
+		{
+			this.thumb.position = worldPos;
+		}
+	}
+}

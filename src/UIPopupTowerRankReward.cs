@@ -1,0 +1,59 @@
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine;
+
+/// <summary>
+/// Fills the rank labels and reward counts from OutCellRewardInfo. If that data is null, the popup
+/// stays as laid out in the prefab.
+/// </summary>
+public class UIPopupTowerRankReward : UIPopupBase
+{
+	private List<ApiOutCellRewardInfo> rewardList;
+
+	protected override void OnAwake()
+	{
+		if (Singleton<AppManager>.Instance.OutCellRewardInfo == null)
+		{
+			return;
+		}
+		this.rewardList = Singleton<AppManager>.Instance.OutCellRewardInfo;
+		this.InitRankLabel();
+		this.InitRewards();
+	}
+
+	private void InitRankLabel()
+	{
+		// Only entries from index 3 on get a rank label, named rank_{i-3}.
+		for (int i = 3; i < this.rewardList.Count; i++)
+		{
+			int num = this.rewardList[i].range;
+			string str = string.Format("ui_rank/rank_{0}", i - 3);
+			UILabel component = base.transform.FindChild(str).GetComponent<UILabel>();
+			int popupBaseDepth = num / PopupBaseDepth;
+			int num1 = num % PopupBaseDepth;
+			StringBuilder stringBuilder = new StringBuilder();
+			stringBuilder.Append("▶ ");
+			stringBuilder.Append(popupBaseDepth);
+			// The "~" upper bound is added only when the remainder is not 0.
+			if (num1 != 0)
+			{
+				object[] objArray = new object[] { num1 };
+				stringBuilder.Append(string.Format("~{0}", objArray));
+			}
+			component.text = string.Format(Singleton<DataManager>.Instance.GetGameText("text_ranking2"), stringBuilder.ToString());
+		}
+	}
+
+	private void InitRewards()
+	{
+		// Each entry, from index 0, needs a matching ui_reward/item_{i} child, or FindChild
+		// returns null.
+		for (int i = 0; i < this.rewardList.Count; i++)
+		{
+			string str = string.Format("ui_reward/item_{0}/count", i);
+			UILabel component = base.transform.FindChild(str).GetComponent<UILabel>();
+			object[] rewardItemValue = new object[] { this.rewardList[i].reward_item_value };
+			component.text = string.Format("x{0}", rewardItemValue);
+		}
+	}
+}
