@@ -1,0 +1,164 @@
+// Stand-in for NGUI (EventDelegate), written from the project's callers.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using UnityEngine;
+
+// A callback held in a list (onClick, onFinished, onChange, ...). It is either a delegate or a
+// script and the name of one of its methods without parameters. A delegate naming a method of a
+// script also keeps the script and the method name, which are what Instantiate copies (a lambda is
+// not copied, as in Unity).
+[Serializable]
+public class EventDelegate
+{
+    public delegate void Callback();
+
+    [SerializeField] private MonoBehaviour mTarget;
+    [SerializeField] private string mMethodName;
+    [NonSerialized] private Callback mCallback;
+    [NonSerialized] private MethodInfo mMethod;
+
+    private EventDelegate()
+    {
+    }
+
+    public EventDelegate(Callback call)
+    {
+        mCallback = call;
+        if (call != null)
+        {
+            MonoBehaviour target = call.Target as MonoBehaviour;
+            if ((object)target != null && !call.Method.Name.StartsWith("<", StringComparison.Ordinal))
+            {
+                mTarget = target;
+                mMethodName = call.Method.Name;
+            }
+        }
+    }
+
+    public EventDelegate(MonoBehaviour target, string methodName)
+    {
+        mTarget = target;
+        mMethodName = methodName;
+    }
+
+    // Runs the callback. A callback on a destroyed script is skipped.
+    internal void Execute()
+    {
+        if (mCallback != null)
+        {
+            UnityEngine.Object owner = mCallback.Target as UnityEngine.Object;
+            if ((object)owner != null && owner == null)
+            {
+                return;
+            }
+            mCallback();
+            return;
+        }
+        if (mTarget == null || string.IsNullOrEmpty(mMethodName))
+        {
+            return;
+        }
+        if (mMethod == null)
+        {
+            mMethod = FindMethod(mTarget.GetType(), mMethodName);
+            if (mMethod == null)
+            {
+                Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()", mTarget);
+                return;
+            }
+        }
+        try
+        {
+            mMethod.Invoke(mTarget, null);
+        }
+        catch (TargetInvocationException e)
+        {
+            ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
+        }
+    }
+
+    private static MethodInfo FindMethod(Type type, string name)
+    {
+        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+        {
+            foreach (MethodInfo method in t.GetMethods(flags))
+            {
+                if (method.Name == name && method.GetParameters().Length == 0 && !method.IsGenericMethodDefinition)
+                {
+                    return method;
+                }
+            }
+        }
+        return null;
+    }
+
+    private bool Matches(Callback callback)
+    {
+        if (mCallback != null)
+        {
+            return mCallback.Equals(callback);
+        }
+        return (object)mTarget != null && ReferenceEquals(mTarget, callback.Target) && mMethodName == callback.Method.Name;
+    }
+
+    // Adds the callback unless the list already holds it.
+    public static void Add(List<EventDelegate> list, Callback callback)
+    {
+        if (list == null || callback == null)
+        {
+            return;
+        }
+        for (int i = 0; i < list.Count; i++)
+        {
+            if (list[i] != null && list[i].Matches(callback))
+            {
+                return;
+            }
+        }
+        list.Add(new EventDelegate(callback));
+    }
+
+    // Makes the callback the only one in the list.
+    public static void Set(List<EventDelegate> list, Callback callback)
+    {
+        if (list == null)
+        {
+            return;
+        }
+        list.Clear();
+        if (callback != null)
+        {
+            list.Add(new EventDelegate(callback));
+        }
+    }
+
+    // Runs each callback in order. A callback may change the list: one that removed or replaced the
+    // entry being run does not skip the entry that took its place.
+    public static void Execute(List<EventDelegate> list)
+    {
+        if (list == null)
+        {
+            return;
+        }
+        for (int i = 0; i < list.Count; )
+        {
+            EventDelegate del = list[i];
+            if (del != null)
+            {
+                del.Execute();
+                if (i >= list.Count)
+                {
+                    break;
+                }
+                if (list[i] != del)
+                {
+                    continue;
+                }
+            }
+            ++i;
+        }
+    }
+}
