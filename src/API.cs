@@ -31,8 +31,9 @@ public enum CharacterType
 [Beebyte.Obfuscator.Skip]
 public enum CharacterGradeEX
 {
+	NoneGrade = 0,
 	/// <summary>
-	/// Starts at 1, so a zeroed field holds no named grade and casts of 0 fall outside the set.
+	/// Starts at 1, so a zeroed field holds NoneGrade.
 	/// </summary>
 	N = 1,
 	R,

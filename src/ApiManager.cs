@@ -131,7 +131,7 @@ public partial class ApiManager : Singleton<ApiManager>
         };
     }
 
-    public void ShowApiErrorPopup(FGHttpResult httpResult, PopupMessage onPopupMessage)
+    public void ShowApiErrorPopup(FGHttpResult httpResult, PopupMessage onPopupMessage = null)
     {
         ShowApiErrorPopup(httpResult.errorCode, httpResult.errorMsg, onPopupMessage);
     }

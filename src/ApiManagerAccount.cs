@@ -121,7 +121,7 @@ public partial class ApiManager : Singleton<ApiManager>
         }));
     }
 
-    public IEnumerator ApiGetTodaySay(Action<ApiHttpResult> callback)
+    public IEnumerator ApiGetTodaySay(Action<ApiHttpResult> callback = null)
     {
         if (File.Exists(Application.dataPath))
         {

@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Security.Cryptography;
+using Newtonsoft.Json.Linq;
 
 public partial class ApiManager : Singleton<ApiManager>
 {

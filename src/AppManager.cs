@@ -2236,7 +2236,7 @@ public class AppManager : Singleton<AppManager>
 
 
 
-			if(popupBase.popupParam.msg == PopupButtonMessage.OK)
+			if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 
 			{
 
@@ -3096,7 +3096,7 @@ public class AppManager : Singleton<AppManager>
 
 			// Navigation happens only when the link gives both a known platform type and a
 			// positive uid. Otherwise the method falls through and returns false.
-			if(dataManager.multiRoomSetting.platform_type != PlatformType.NULL && dataManager.multiRoomSetting.platform_uid > 0)
+			if(dataManager.multiRoomSetting.platform_type != GamePlatform.None && dataManager.multiRoomSetting.platform_uid > 0)
 
 			{
 
@@ -3593,7 +3593,7 @@ public class AppManager : Singleton<AppManager>
 
 	/// <summary>
 
-	public static void WebViewNotice(string notice_id, Action onWebViewClose)
+	public static void WebViewNotice(string notice_id = null, Action onWebViewClose = null)
 
 	{
 

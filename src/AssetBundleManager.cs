@@ -206,7 +206,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 	/// once; onFinishDownload(true) is called only after every entry succeeds, including when
 	/// urlList is null.
 	/// </summary>
-	public IEnumerator DownloadGameResources(List<ApiResourceVersion> urlList, OnFinishDownload onFinishDownload, OnDownloadProgressCount onDownloadProgressCount)
+	public IEnumerator DownloadGameResources(List<ApiResourceVersion> urlList, OnFinishDownload onFinishDownload, OnDownloadProgressCount onDownloadProgressCount = null)
 	{
 		if(urlList != null)
 		{

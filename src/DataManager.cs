@@ -2124,7 +2124,7 @@ public class DataManager : Singleton<DataManager>
 	public string multiChannelID
 	{
 		get {
-			if (multiRoomSetting.platform_type != PLATFORM_TYPE.FILE && (multiRoomSetting.platform_uid > 0))
+			if (multiRoomSetting.platform_type != GamePlatform.None && (multiRoomSetting.platform_uid > 0))
 			{
 				return multiRoomSetting.platform_uid.ToString();
 			}

@@ -77,7 +77,7 @@ public abstract class Entity : MonoBehaviour
     public int entityId = -1;
 
     [SerializeField]
-    protected GameMeterData radiusData = null;
+    protected GameMeterData radiusData;
 
     [SerializeField]
     private float scale = 1.0f;
@@ -442,7 +442,7 @@ public abstract class Entity : MonoBehaviour
 
     }
 
-    public void Kill(float delay, System.Action<Entity> action)
+    public void Kill(float delay = 0, System.Action<Entity> action = null)
     {
         // Does nothing when the object is inactive, and the callback is never called.
         if (this.gameObject.activeSelf)

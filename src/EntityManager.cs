@@ -558,7 +558,7 @@ public static class EntityManager
         GameItem gameItem = null;
 
         // Returns null for missing data or the None type, so callers must handle null.
-        if (data == null || data.itemType == GameItemType.None)
+        if (data == null || data.itemType == GameItemType.NONE)
             return gameItem;
         
         GameObject go = new GameObject(string.Format("Item {0} {1}", data.itemType, data.value), typeof(GameItem));

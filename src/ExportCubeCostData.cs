@@ -14,6 +14,6 @@ public class ExportCubeCostData
     [Newtonsoft.Json.JsonProperty("Usedby")] public bool usedby; 
     public override string ToString()
     {
-        return Daltanor.Common.JsonHelper.SerializeObject(this);
+        return JsonHelper.SerializeObject(this);
     }
 }

@@ -18,6 +18,6 @@ public class ExportUnitAwakeStat
 
 	public override string ToString()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 }

@@ -16,7 +16,7 @@ public class ExportUnitGradeCost
 
 	public override string ToString()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 
 }

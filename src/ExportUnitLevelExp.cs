@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Daltanor.Common;
 using Newtonsoft.Json;
 
 /// <summary>
@@ -17,6 +16,6 @@ public class ExportUnitLevelExp
 
 	public override string ToString()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 }

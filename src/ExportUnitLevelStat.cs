@@ -18,7 +18,7 @@ public class ExportUnitLevelStat
 
 	public override string ToString()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 }
 

@@ -15,6 +15,6 @@ public class ExportUnitLuckSphere
 
 	public override string ToString()
 	{
-        return Daltanor.Common.JsonHelper.SerializeObject(this);
+        return JsonHelper.SerializeObject(this);
 	}
 }

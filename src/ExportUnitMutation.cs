@@ -17,6 +17,6 @@ public class ExportUnitMutation
 
 	public override string ToString()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 }

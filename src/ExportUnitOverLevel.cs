@@ -16,6 +16,6 @@ public class ExportUnitOverLevel
 
 	public override string ToString()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 }

@@ -20,6 +20,6 @@ public class ExportUnitUltimateLevelExp
 
 	public override string ToString()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 }

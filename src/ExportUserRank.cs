@@ -33,6 +33,6 @@ public class ExportUserRank
     /// </summary>
     public override string ToString()
     {
-        return Daltanor.Common.JsonHelper.SerializeObject(this);
+        return JsonHelper.SerializeObject(this);
     }
 }

@@ -392,7 +392,7 @@ public class FGSoundManager : Singleton<FGSoundManager>
 		}
     }
 
-    public void PlayLoopEFT(FGSoundDefine sound, float playTime, float volume = 1.0f)
+    public void PlayLoopEFT(FGSoundDefine sound, float playTime = 0, float volume = 1.0f)
     {
         PlayLoopEFT(sound.ToString(), playTime, volume);
     }

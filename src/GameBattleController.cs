@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using FrigLib;
 
 /// <summary>
 /// Requires GameManager on the same object; Awake also reads UIGame from this object, which every

@@ -3,6 +3,7 @@ using Utils;
 using System.Collections;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
+using FrigLib;
 
 /// <summary>
 /// Pickup that raises a battle event when an attacker touches it.

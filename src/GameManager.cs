@@ -6,6 +6,7 @@ using MultiPlayMessage;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SocketCommon;
 using Holoville.HOTween;
+using FrigLib;
 
 public class GameManager : StateMachineBase, IGameEventHandler
 {

@@ -904,7 +904,7 @@ public class IntroBase : StateMachineBase
                 {
                     GameSaveData saveData;
                     var resultLoad = GameSave.Load(out saveData);
-                    if (resultLoad != GameSave.ResultLoad.None)
+                    if (resultLoad != GameSave.ResultLoad.SUCESS)
                     {
                         var error = UIPopupBase.Push("ui_popup_common_ok");
                         error.PopupTextKey = "savedata_error";

@@ -63,7 +63,7 @@ public class JsonHelper
     /// <typeparam name="T"></typeparam>
     /// <param name="obj"></param>
     /// <returns></returns>
-    public static string SerializeObject<T>(object obj)
+    public static string SerializeObject(object obj)
     {
         string json = null;
         try {

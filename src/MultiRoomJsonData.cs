@@ -31,14 +31,14 @@ public class RoomJson
     /// </summary>
     public RoomJson(string jsonData)
     {
-        RoomJson json = Daltanor.Common.JsonHelper.DeserializeObject<RoomJson>(jsonData);
+        RoomJson json = JsonHelper.DeserializeObject<RoomJson>(jsonData);
         this.type = json.type;
         this.data = json.data;
     }
 
     public string Serialize()
 	{
-		return Daltanor.Common.JsonHelper.SerializeObject(this);
+		return JsonHelper.SerializeObject(this);
 	}
 }
 

@@ -1,5 +1,3 @@
-using Daltanor.Common;
-
 [System.Serializable]
 public class MultiRoomSetting
 {

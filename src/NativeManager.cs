@@ -310,7 +310,7 @@ public class NativeManager : Singleton<NativeManager>
         string encrypt_base64_json = null;
         if (user_authrize != null)
         {
-            string origin_json = JsonHelper.SerializeObject<AuthorizeSign>(user_authrize);
+            string origin_json = JsonHelper.SerializeObject(user_authrize);
             encrypt_base64_json = FGCrypt.AesEncryptBase64(origin_json, FGCrypt.CryptDataKey);             // 암호화
         }
         PlayerPrefs.SetString(HASH_USERAUTHORIZESIGN, encrypt_base64_json);

@@ -13,7 +13,7 @@ public static class SkillFactory
 
         // The component type is resolved by name from SkillInfo.type. It must derive from
         // ActiveSkill, or GetComponent finds nothing and null is returned.
-        if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != SkillClassType.NONE)
+        if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != ActiveSkillType.None)
         {
             string typeName = StringValue.GetString(exActiveSkillData.SkillInfo.type);
             Type type = Type.GetType(typeName);
@@ -74,7 +74,7 @@ public static class SkillFactory
         MobActiveSkill mobActiveSkill = null;
 
         // The same lookup by name applies here. The resolved type must derive from MobActiveSkill.
-        if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != SkillClassType.NONE)
+        if (exActiveSkillData != null && exActiveSkillData.SkillInfo.type != MobActiveSkillType.None)
         {
             string typeName = StringValue.GetString(exActiveSkillData.SkillInfo.type);
             Type type = Type.GetType(typeName);

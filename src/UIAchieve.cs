@@ -388,7 +388,7 @@ public class UIAchieve : UIGNBLayer
 		popupAchieve.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
 			
-			if(popupBase.popupParam.msg == UIPopupBase.PopupParam.Msg.OK)
+			if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				if(achieveData.is_achieve == true)
 				{
@@ -509,7 +509,7 @@ public class UIAchieve : UIGNBLayer
 		popupAchieve.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
 
-			if(popupBase.popupParam.msg == UIPopupBase.PopupParam.Msg.OK)
+			if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				if(achieveData.is_achieve == true)
 				{

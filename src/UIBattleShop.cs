@@ -247,7 +247,7 @@ public class UIBattleShop : UIGNBLayer
 
         popup_purchase.onPopupMessage = delegate(UIPopupBase popupBase) {
             UIPopupBase.Pop(popupBase);
-            if(popupBase.popupParam.msg == PopupResult.YES)
+            if(popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
                 ApiManager.Instance.ShowProgress = true;
                 StartCoroutine(ApiManager.Instance.ApiBattleShopPurchase(goods.no, delegate(ApiHttpResult result) {

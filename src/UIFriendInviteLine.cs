@@ -348,7 +348,7 @@ public class UIFriendInviteLine : UIGNBLayer
 			
 			MessagePopup.onPopupMessage = ( popupBase ) =>
 			{
-				if (popupBase.popupParam.msg == FGMessage.Ok)
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					LineFriendRequestGame(go);
 				}

@@ -198,7 +198,7 @@ public class UIFriendList : UIGNBLayer
 			// Only OK reloads the list, because only then is a change from the popup expected. Any
 			// other message just closes the popup.
 			popup.onPopupMessage = delegate(UIPopupBase popupBase) {
-                if (popupBase.popupParam.msg == UIPopupMsg.OK)
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     // Save the scroll progress before reloading so that LoadFriendList can restore
                     // the same position after InitGrid rebuilds the grid.
@@ -368,7 +368,7 @@ public class UIFriendList : UIGNBLayer
 	protected List<ApiUserFriend> GetSortUnitList(List<ApiUserFriend> friendList, UnitSortMode sortMode)
     {
         // Only Ascending sorts upward; any other SortBy value takes the descending branch.
-        if ((DataAscend)UIPopupUnitSort.SortBy == DataAscend.Ascending)
+        if (UIPopupUnitSort.SortBy == UnitSortBy.OrderBy)
         {
             if (sortMode == UnitSortMode.Element) return friendList.OrderBy(a => (a.userCharacter.property)).ToList();
             else if (sortMode == UnitSortMode.Grade) return friendList.OrderBy(a => (a.userCharacter.gradeEX)).ToList();

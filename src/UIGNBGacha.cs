@@ -541,7 +541,7 @@ public class UIGNBGacha : UIGNBLayer
                 UIPopupBase.Pop(popupBase);
 
                 // Only OK starts the draw. The popup is popped before the request either way.
-                if (popupBase.popupParam.msg == UIPopupMsg.OK)
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     Gacha_State = GachaType.VIP;
                     ApiVIPdGacha(1);
@@ -741,7 +741,7 @@ public class UIGNBGacha : UIGNBLayer
             {
                 // Reads the captured popup, which by this point is the instance returned by Push,
                 // rather than the popupBase argument. Both refer to the popup whose OK is checked.
-                if (popup.popupParam.msg == UIPopupMsg.OK)
+                if (popup.popupParam.msg == UIPopupMsg.Ok)
                 {
                     // 상점 이동
                     CashCharge();
@@ -758,7 +758,7 @@ public class UIGNBGacha : UIGNBLayer
             popup = UIPopupBase.Push(popup_prefab);
             popup.onPopupMessage = (popupBase) =>
             {
-                if (popup.popupParam.msg == UIPopupMsg.OK)
+                if (popup.popupParam.msg == UIPopupMsg.Ok)
                 {
                     if (gachaType == GachaType.Season)
                     {
@@ -813,7 +813,7 @@ public class UIGNBGacha : UIGNBLayer
             {
                 UIPopupBase.Pop(popupBase);
                 // OK draws one. Custom, the multi button, draws the capped count.
-                if (popupbase.popupParam.msg == UIPopupMsg.OK)
+                if (popupbase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     OnClickFriendGachaSinglePopupBtn();
                 }
@@ -858,7 +858,7 @@ public class UIGNBGacha : UIGNBLayer
             {
                 apiManager.ShowApiErrorPopup(result, (popupbase) =>
                 {
-                    if (popupbase.popupParam.msg == UIPopupMsg.OK)
+                    if (popupbase.popupParam.msg == UIPopupMsg.Ok)
                     {
                         // After an API error, resetting refresh_count allows one more event-list
                         // reload.

@@ -510,7 +510,7 @@ public class UIGNBMain : UIGNBLayer
 		Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH);
 		// Arrow clicks are ignored while the carousel is moving. The left arrow moves the widgets
 		// right, which brings the left neighbour to the centre.
-		if (widgetControl.widgetState == MainWidgetControl.WidgetState.Idle) {
+		if (widgetControl.widgetState == MainWidgetControl.MainWidgetState.None) {
 			widgetControl.MoveRight();
 		}
 	}
@@ -518,7 +518,7 @@ public class UIGNBMain : UIGNBLayer
 	public void OnClickRightWidget()
 	{
 		Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH);
-		if (widgetControl.widgetState == MainWidgetControl.WidgetState.Idle) {
+		if (widgetControl.widgetState == MainWidgetControl.MainWidgetState.None) {
 			widgetControl.MoveLeft();
 		}
 	}

@@ -186,7 +186,7 @@ public class UIGNBShop : UIGNBLayer {
 			popup_crystal_lack.PopupText = Data.GetGameText ("crystal_is_low");
 			popup_crystal_lack.onPopupMessage = (UIPopupBase popupBase) => {
 				UIPopupBase.Pop (popupBase);
-				if (popupBase.popupParam.msg == PopupMessageType.OK) {
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 					UIGlobalNavigation.Instance.GNBLayerLoad (GNBLayerMode.Shop_CrystalBuy);
 				}
 			};
@@ -207,7 +207,7 @@ public class UIGNBShop : UIGNBLayer {
 		popup_inven_expand.onPopupMessage = (UIPopupBase popupBase) => {
 			UIPopupBase.Pop (popupBase);
 
-			if (popupBase.popupParam.msg == PopupMessageType.OK) {
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 				ExecInventoryExpand ();
 			}
 		};
@@ -224,7 +224,7 @@ public class UIGNBShop : UIGNBLayer {
 			popup_crystal_lack.PopupText = Data.GetGameText ("crystal_is_low");
 			popup_crystal_lack.onPopupMessage = (UIPopupBase popupBase) => {
 				UIPopupBase.Pop (popupBase);
-				if (popupBase.popupParam.msg == PopupMessageType.OK) {
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 					UIGlobalNavigation.Instance.GNBLayerLoad (GNBLayerMode.Shop_CrystalBuy);
 				}
 			};
@@ -248,7 +248,7 @@ public class UIGNBShop : UIGNBLayer {
 		popup_expand_stamina.onPopupMessage = (UIPopupBase popupBase) => {
 			UIPopupBase.Pop (popupBase);
 
-			if (popupBase.popupParam.msg == PopupMessageType.OK) {
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 				ExecStaminaRecharge ();
 			}
 		};
@@ -266,7 +266,7 @@ public class UIGNBShop : UIGNBLayer {
 			popup_crystal_lack.PopupText = Data.GetGameText ("crystal_is_low");
 			popup_crystal_lack.onPopupMessage = (UIPopupBase popupBase) => {
 				UIPopupBase.Pop (popupBase);
-				if (popupBase.popupParam.msg == PopupMessageType.OK) {
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 					UIGlobalNavigation.Instance.GNBLayerLoad (GNBLayerMode.Shop_CrystalBuy);
 				}
 			};
@@ -290,7 +290,7 @@ public class UIGNBShop : UIGNBLayer {
 		popup_expand_stamina.onPopupMessage = (UIPopupBase popupBase) => {
 			// Unlike the other confirmations, this one starts the purchase before popping the
 			// popup.
-			if (popupBase.popupParam.msg == PopupMessageType.OK) {
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 				ExecBattlePointRecharge ();
 			}
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Holoville.HOTween;
 using UnityEngine;
-using BroadcastSystem = FrigLib.BroadcastSystem;
+using FrigLib;
 
 public class UIGame : MonoBehaviour, IUserStatusEventHandler
 {
@@ -443,7 +443,7 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
 				if(!target.IsUltimateSkillOn)
 				{
 					target.IsUltimateSkillOn = true;
-					gm.UltimateSkillOn(target, isActiveSkill: true, isShowEffect: true);
+					gm.UltimateSkillOn(target, showUI: true, callMessage: true);
 				}
 			}
 			else
@@ -453,12 +453,12 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
 				if(db.IsSinglePlay)
 				{
 					target.IsUltimateSkillOn = false;
-					gm.UltimateSkillOff(target, isShowEffect: true);
+					gm.UltimateSkillOff(target, callMessage: true);
 				}
 				else if(target.OwnerUserOid == db.MyUserOid)
 				{
 					target.IsUltimateSkillOn = false;
-					gm.UltimateSkillOff(target, isShowEffect: true);
+					gm.UltimateSkillOff(target, callMessage: true);
 				}
 			}
 		}));
@@ -484,7 +484,7 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
 	IEnumerator OnClickCancelUIUltimateSkillWindow()
 	{
 		gm.ActiveUnit.IsUltimateSkillOn = false;
-		gm.UltimateSkillOff(gm.ActiveUnit, isShowEffect: true);
+		gm.UltimateSkillOff(gm.ActiveUnit, callMessage: true);
 		yield return null;
 	}
 	
@@ -627,12 +627,12 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
 		popup.SetClearData(db.Setting.stageData.sRankClearTurn, 
 						   gm.GetCurrentStageRank());
 		
-		// Close resumes play; Cancel goes on to the exit confirm without resuming, so the game
+		// Ok resumes play; Cancel goes on to the exit confirm without resuming, so the game
 		// stays paused through that popup.
 		popup.onPopupMessage = (popupBase1) => {
 			UIPopupBase.Pop(popup);	
 		
-			if((UIPopupMsg)popupBase1.popupParam.msg == UIPopupMsg.Close) {
+			if((UIPopupMsg)popupBase1.popupParam.msg == UIPopupMsg.Ok) {
 				BroadcastSystem.Execute<IGameEventHandler>(null, (x, y) => x.OnGameResume());
 			}
 			if(popupBase1.popupParam.msg == UIPopupMsg.Cancel) {
@@ -661,7 +661,7 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
 		// change so the exit state sees Surrender.
 		popup.onPopupMessage = (popupBase) => {
 			UIPopupBase.Pop(popup);
-			if((UIPopupMsg)popupBase.popupParam.msg == UIPopupMsg.Close) {
+			if((UIPopupMsg)popupBase.popupParam.msg == UIPopupMsg.Ok) {
 				BroadcastSystem.Execute<IGameEventHandler>(null, (x, y) => x.OnGameResume());
 				gm.exitType = GameManager.GameExitType.Surrender;
 				gm.ChangeState(GameManager.GameState.ExitState);
@@ -691,7 +691,7 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
 			UIPopupBase.Pop(popup2);
 			
 			// request to the server
-			if((UIPopupMsg)popupBase.popupParam.msg == UIPopupMsg.Close) {
+			if((UIPopupMsg)popupBase.popupParam.msg == UIPopupMsg.Ok) {
 				
 				AppManager app = Singleton<AppManager>.Instance;
 				// With less cash than the revive cost the crystal shop opens instead, and the

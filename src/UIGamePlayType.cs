@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using SimpleJsonFX;
 using FGOrangeCommonData;
-using UserInfo = AppManager.UserInfo;
-using Friend = FriendManager.Friend;
 using System;
 
 /// <summary>

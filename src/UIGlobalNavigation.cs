@@ -1150,7 +1150,7 @@ public class UIGlobalNavigation : MonoBehaviour
 	/// collection. Each result, including one after an error popup closes, starts the method again
 	/// to check the next flag. onComplete runs only when none are pending.
 	/// </summary>
-	public IEnumerator LoadChangeDataList(System.Action onComplete)
+	public IEnumerator LoadChangeDataList(System.Action onComplete = null)
 	{
 		ApiManager apiManager = Singleton<ApiManager>.Instance;
 

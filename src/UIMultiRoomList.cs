@@ -57,7 +57,7 @@ public class UIMultiRoomList : UIGNBLayer
 	public override void OnGNBLayerChange(System.Action<bool> onComplete)
 	{
 		// Leaving while a platform is set asks for confirmation; NONE leaves without asking.
-		if ( currentGamePlatform != GamePlatform.NONE ) {
+		if ( currentGamePlatform != GamePlatform.None ) {
 			UIPopupBase popup = UIPopupBase.Push("ui_popup_common_OkCancel");
 			popup.PopupText = dataManager.GetGameText("multi_line_status_out");
 			popup.onPopupMessage = ( (UIPopupBase popupBase) => {

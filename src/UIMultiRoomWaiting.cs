@@ -154,14 +154,14 @@ public class UIMultiRoomWaiting : UIGNBLayer
 
 	public override void OnGNBLayerChange(System.Action<bool> onComplete)
 	{
-		// Outside the Action platform, leaving asks for confirmation first, and the socket closes
-		// only on Button1.
-		if (currentGamePlatform != GamePlatform.Action) {
+		// Outside the None platform, leaving asks for confirmation first, and the socket closes
+		// only on Ok.
+		if (currentGamePlatform != GamePlatform.None) {
 			UIPopupBase popup = UIPopupBase.Push ("ui_popup_common_OkCancel");
 			popup.PopupText = CachedDataManager.GetGameText ("multi_line_status_out");
 			popup.onPopupMessage = (popupBase) => {
 				UIPopupBase.Pop (popup);
-				if (popupBase.popupParam.msg == PopupButtonFlag.Button1) {
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 					CachedSocketManager.RemovePacketHandler (OnEventPacketHandler);
 					CachedSocketManager.SocketClose ();
 					onComplete (true);

@@ -77,8 +77,8 @@ public class UIMultiSelectTeam : UIGNBLayer
 		PasswordUsed = PasswordUsed;
 		PasswordValue = PasswordValue;
 
-		if ( currentGamePlatform != GamePlatform.Action ) {
-			// The password is available only on the Action platform; elsewhere it is forced off
+		if ( currentGamePlatform != GamePlatform.None ) {
+			// The password is available only on the None platform; elsewhere it is forced off
 			// and its widget hidden.
 			PasswordUsed = false;
 			ui_password_setting.gameObject.SetActive ( false );
@@ -117,12 +117,12 @@ public class UIMultiSelectTeam : UIGNBLayer
 
 	public override void OnGNBLayerChange (System.Action<bool> onComplete)
 	{
-		if (currentGamePlatform != GamePlatform.Action && dataManager.IsGuest) {
+		if (currentGamePlatform != GamePlatform.None && dataManager.IsGuest) {
 			UIPopupBase popup = UIPopupBase.Push ("ui_popup_common_OkCancel");
 			popup.PopupText = dataManager.GetGameText ("multi_line_status_out");
 			popup.onPopupMessage = (popupBase) => {
 				UIPopupBase.Pop (popup);
-				if (popupBase.popupParam.msg == PopupButtonFlag.Button1) {
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 					TeamDataChange (onComplete);
 				} else {
 					onComplete (false);
@@ -355,7 +355,7 @@ public class UIMultiSelectTeam : UIGNBLayer
 		UIPopupPasswordSetting popup = (UIPopupPasswordSetting)UIPopupBase.Push ("ui_popup_password_setting");
 		popup.SetPasswordNumber ( this.PasswordValue );
 		popup.onPopupMessage = (popupBase) => {
-			if (popupBase.popupParam.msg == PopupButtonFlag.Button1) {
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 				this.PasswordValue = (string)popupBase.popupParam.obj;
 				// Only an exact four-character value turns the lock on. A shorter value is stored
 				// but leaves the lock as it was.
@@ -394,15 +394,15 @@ public class UIMultiSelectTeam : UIGNBLayer
 			return;
 		}
 
-		// Outside the Action platform the host only sends a chat invite and does not proceed to
+		// Outside the None platform the host only sends a chat invite and does not proceed to
 		// the waiting room.
-		if (currentGamePlatform != GamePlatform.Action) {
+		if (currentGamePlatform != GamePlatform.None) {
 			if (dataManager.IsHost) {
 				UIPopupBase popup = UIPopupBase.Push (UIPopupPrefab.OkCancel);
 				popup.PopupText = dataManager.GetGameText ("multi_line_popup_msg");
 				popup.onPopupMessage = (popupBase) => {
 					UIPopupBase.Pop (popupBase);
-					if (popupBase.popupParam.msg == PopupButtonFlag.Button1) {
+					if (popupBase.popupParam.msg == UIPopupMsg.Ok) {
 						string areaName = null;
 						string chapterName = null;
 						string stageName = null;

@@ -167,7 +167,7 @@ public class UIOutCellList : UIGNBLayer
             UIPopupBase.Pop(popupBase);
             switch (popupBase.popupParam.msg)
             {
-                case UIMsg.ButtonOK:
+                case UIPopupMsg.Ok:
                     TowerPointGacha();
                     break;
             }
@@ -837,7 +837,7 @@ public class UIOutCellList : UIGNBLayer
                         UIPopupBase.Pop(popupBase);
                         switch (popupBase.popupParam.msg)
                         {
-                            case UIMsg.ButtonOK:
+                            case UIPopupMsg.Ok:
                                 StaminaRecharge();
                                 break;
                         }
@@ -899,7 +899,7 @@ public class UIOutCellList : UIGNBLayer
             {
                 switch (popupBase.popupParam.msg)
                 {
-                    case UIMsg.ButtonOK:
+                    case UIPopupMsg.Ok:
                         UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Shop_CrystalBuy);
                         break;
                 }

@@ -192,7 +192,7 @@ public class UIOutCellListTeamSet : UIUnitList
 			comparePopup.onPopupMessage = popupBase =>
 			{
 				// The squad changes only on OK. The popup is popped on every answer.
-				if ((int)popupBase.popupParam.msg == (int)PopupMessageParam.Message.OK)
+				if ((int)popupBase.popupParam.msg == (int)UIPopupMsg.Ok)
 				{
 					IsModifyTeam = true;
 

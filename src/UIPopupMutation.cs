@@ -173,7 +173,7 @@ public class UIPopupMutation : UIPopupBase {
 			}
 
 			popup.onPopupMessage = ((popupBase) => {
-				if(popupBase.popupParam.msg == (int)UIPopupBase.YESNOPARAM.YES) {
+				if(popupBase.popupParam.msg == UIPopupMsg.Ok) {
 					UIUpgradeUnit popupUpgradeUnit = UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Unit_Upgrade) as UIUpgradeUnit;
 					popupUpgradeUnit.SetUpgradeUnit(mutationUsercharacter);
 					// The upgrade screen is loaded before this popup is cancelled; on "no" this

@@ -68,8 +68,8 @@ public class UIPopupPause : UIPopupBase
         objectA.FindComponentInChildren<UILocaleText>( "Label" ).SetValue( ( sRank + 4 ).ToString() );
         objectB.FindComponentInChildren<UILocaleText>( "Label" ).SetValue( ( sRank + 8 ).ToString() );
 
-        objectS.FindComponentInChildren<UIToggle>( "ui_toggle_check" ).Set( rank >= StageRank.Gold, true );
-        objectA.FindComponentInChildren<UIToggle>( "ui_toggle_check" ).Set( rank >= StageRank.Silver, true );
-        objectB.FindComponentInChildren<UIToggle>( "ui_toggle_check" ).Set( rank >= StageRank.Bronze, true );
+        objectS.FindComponentInChildren<UIToggle>( "ui_toggle_check" ).Set( rank >= StageRank.S, true );
+        objectA.FindComponentInChildren<UIToggle>( "ui_toggle_check" ).Set( rank >= StageRank.A, true );
+        objectB.FindComponentInChildren<UIToggle>( "ui_toggle_check" ).Set( rank >= StageRank.B, true );
     }
 }

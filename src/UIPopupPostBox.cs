@@ -249,7 +249,7 @@ public class UIPopupPostBox : UIPopupBase
         {
             // The confirmation closes before the request is sent, whichever button was pressed.
             UIPopupBase.Pop(popupBase);
-            if (popupBase.popupParam.msg == POPUP_MSG.OK)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
                 var api = Singleton<ApiManager>.Instance;
                 api.ShowProgress = true;

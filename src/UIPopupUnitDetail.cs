@@ -718,8 +718,8 @@ public class UIPopupUnitDetail : UIPopupBase
             }
         }
 
-        // The prism effect is shown only for extended grades above SSR1.
-        if (effFrism != null && userCharacterData.gradeEX > CharacterGradeEX.SSR1)
+        // The prism effect is shown only for extended grades above SSR.
+        if (effFrism != null && userCharacterData.gradeEX > CharacterGradeEX.SSR)
         {
             effFrism.SetActive(true);
         }
@@ -1310,7 +1310,7 @@ public class UIPopupUnitDetail : UIPopupBase
 
             popup.onPopupMessage = (UIPopupBase popupBase) =>
             {
-                if (popupBase.popupParam.msg == PopupMessageType.Final_Ok)
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     ApiManager apimanager = ApiManager.Instance;
                     apimanager.ShowProgress = true;

@@ -268,7 +268,7 @@ public class UIQuestStage : UIGNBLayer {
 				{
 					UIPopupBase.Pop(popupBase);
 
-					if (popupBase.popupParam.msg == (int)PopupButtonClickType.OK)
+					if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 					{
 						StaminaRecharge();
 					}
@@ -298,7 +298,7 @@ public class UIQuestStage : UIGNBLayer {
 			purchase.PopupText = dataManager.GetGameText("crystal_is_low");
 			purchase.onPopupMessage = delegate(UIPopupBase popupBase)
 			{
-				if (popupBase.popupParam.msg == (int)PopupButtonClickType.OK)
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Shop_CrystalBuy);
 				}

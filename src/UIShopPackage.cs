@@ -368,7 +368,7 @@ public class UIShopPackage : UIGNBLayer
 			pop.onPopupMessage = (popupBase) => 
 			{
 				UIPopupBase.Pop(popupBase);
-				if (popupBase.popupParam.msg == PopupMsg.BuyOkButton)
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					if (item.CrystalPackageItem == null)
 					{
@@ -457,7 +457,7 @@ public class UIShopPackage : UIGNBLayer
 		popup.onPopupMessage = (popupBase) =>
 		{
 			UIPopupBase.Pop(popupBase);
-			if (popupBase.popupParam.msg == PopupMsg.BuyOkButton)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				if (crystal_now < crystal_cost)
                 {

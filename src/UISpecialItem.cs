@@ -65,7 +65,7 @@ public class UISpecialItem : MonoBehaviour {
 			ui_event_time.gameObject.SetActive(eventUI);
 			SetChapterData(specialData.targetChapter);
 			SetEventDateTime();
-			if(specialDungeon.icon_type == DungeonEntryIconType.NONE){
+			if(specialDungeon.icon_type == ApiSpecialDungeon.IconType.None){
 				ui_event_icon.gameObject.SetActive(false);
 			}else{
 				ui_event_icon.gameObject.SetActive(true);

@@ -69,19 +69,19 @@ public class UITeamStatInfo : MonoBehaviour {
 				ui_attak_icon[index].gameObject.SetActive(true);
 				ui_attak_value[index].text = attackArray[i].ToString();
 				
-				if(i == (int)Element.FIRE) {
+				if(i == (int)CharacterElement.FIRE - 1) {
                     ui_attak_icon[index].spriteName = "s_fire";
 				}
-				else if(i == (int)Element.WATER) {
+				else if(i == (int)CharacterElement.WATER - 1) {
                     ui_attak_icon[index].spriteName = "s_water";
 				}
-				else if(i == (int)Element.WIND) {
+				else if(i == (int)CharacterElement.TREE - 1) {
                     ui_attak_icon[index].spriteName = "s_wind";
 				}	
-				else if(i == (int)Element.LIGHT) {
+				else if(i == (int)CharacterElement.LIGHT - 1) {
                     ui_attak_icon[index].spriteName = "s_light";
 				}	
-				else if(i == (int)Element.DARK) {
+				else if(i == (int)CharacterElement.DARK - 1) {
                     ui_attak_icon[index].spriteName = "s_dark";
 				}
 				

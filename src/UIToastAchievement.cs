@@ -249,11 +249,11 @@ public class UIToastAchievement : MonoBehaviour
 
         popupAchieve.CHECK_WEEKLY = CHECK_WEEKLY;
        
-        // Runs for any popup result; only POSITIVE claims the reward. The head is claimed before
+        // Runs for any popup result; only Ok claims the reward. The head is claimed before
         // OnCompleteToast removes it.
         popupAchieve.onPopupMessage = delegate(UIPopupBase popupBase)
         {
-            if (popupBase.popupParam.msg == ParamPopupMessage.POSITIVE)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
                 Transform trans_reward = popupAchieve.transform.FindChild("reward");
                 if (toastDataList[0].data != null)

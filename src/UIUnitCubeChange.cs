@@ -7,7 +7,7 @@ using GameDataContainer;
 using GameDataContainer.Api;
 
 using LocaleHelper;
-using SpriteNameHelper;
+using static SpriteNameHelper;
 
 /// <summary>
 /// Screen for trading a character for a cube. SetBaseSphere must be called before Start, because
@@ -154,7 +154,7 @@ public class UIUnitCubeChange : UIGNBLayer
 
 		popup.onPopupMessage = delegate(UIPopupBase popupBase)
 		{
-			if(popupBase.popupParam.msg == PopupMessageParam.MSG_OK)
+			if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				ExecuteCubeChange();
 			}
@@ -194,7 +194,7 @@ public class UIUnitCubeChange : UIGNBLayer
 			popup.PopupTitleKey = "Text_Received_Lucksphere";
 			popup.SetPickUpCube(baseUnit.userCharacter, addCubeData);
 			popup.onPopupMessage = delegate(UIPopupBase popupBase) {
-				if(popupBase.popupParam.msg == PopupMessageParam.MSG_OK) {
+				if(popupBase.popupParam.msg == UIPopupMsg.Ok) {
 					OnGNBLayerBack();
 				}
 				UIPopupBase.Pop(popupBase);

@@ -3,7 +3,7 @@ using GameDataContainer;
 using GameDataContainer.Api;
 using GameDataEnum;
 
-using SpriteNameHelper;
+using static SpriteNameHelper;
 
 /// <summary>
 /// One cube slot. A null skill shows an empty material frame; otherwise the frame reflects the

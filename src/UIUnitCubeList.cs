@@ -5,7 +5,7 @@ using GameDataContainer;
 using GameDataContainer.Api;
 using GameDataEnum;
 
-using SpriteNameHelper;
+using static SpriteNameHelper;
 using LocaleHelper;
 
 /// <summary>
@@ -98,7 +98,7 @@ public class UIUnitCubeList : UIUnitList
 		UIEventListener.Get(btnsLabel[0].gameObject).onClick = OnClickListType;
 		UIEventListener.Get(btnsLabel[1].gameObject).onClick = OnClickListType;
 
-		pieceList = caj.GetCubePieceDataList ();
+		pieceList = Singleton<DataManager>.Instance.GetCubePieceDataList ();
 
 		SetEnableAmount (false);
 
@@ -281,7 +281,7 @@ public class UIUnitCubeList : UIUnitList
 		ApiCubeData cubeData = new ApiCubeData();
 		popup.SetCubeData(cubeData);
 		popup.onPopupMessage = delegate(UIPopupBase popupBase) {
-			if (popupBase.popupParam.msg == PopupMessageParam.MSG_OK)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				ApiPieceData pieceData = new ApiPieceData ();
 				DecompositionResultPopup(pieceData);
@@ -317,7 +317,7 @@ public class UIUnitCubeList : UIUnitList
 		UIPopupCubeEnchant popup = UIPopupBase.Push("ui_popup_cube_enchant") as UIPopupCubeEnchant;
 		popup.SetCubeData(SelectCubeData, 999999);
 		popup.onPopupMessage = delegate(UIPopupBase popupBase) {
-			if (popupBase.popupParam.msg == PopupMessageParam.MSG_OK)
+			if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 			{
 				EnchantResultPopup();
 			}
@@ -456,7 +456,7 @@ public class UIUnitCubeList : UIUnitList
 			UIPopupCubeMake popup = UIPopupBase.Push("ui_popup_cube_make") as UIPopupCubeMake;
 			popup.SetPieceItem(item);
 			popup.onPopupMessage = delegate(UIPopupBase popupBase) {
-				if(popupBase.popupParam.msg == PopupMessageParam.MSG_OK)
+				if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					ApiCubeData cubeData = new ApiCubeData();
 					MakeCubeResultPopup (cubeData);

@@ -437,7 +437,7 @@ public class UIUnitList : UIGNBLayer
 	{
 		List< UserCharacter > arrRetList	= new List< UserCharacter > ();
 
-		if(UIPopupUnitSort.SortBy == UnitSortBy.UnitSortBy_Asc)
+		if(UIPopupUnitSort.SortBy == UnitSortBy.OrderBy)
 		{
 			if(sortMode == UnitSortMode.HP)					arrRetList	= unitList.OrderBy(a => a.hp).ToList();
 			if(sortMode == UnitSortMode.Attack)				arrRetList	= unitList.OrderBy(a => a.attack).ToList();

@@ -174,14 +174,14 @@ public class UIUnitListCategory : UIUnitList
                 enhance_list.AddRange(enhance_material_list.Where(a => a.property == baseUnit.property).ToList());
                 enhance_list.AddRange(enhance_material_list.Where(a => a.property != baseUnit.property).ToList());
 
-                SetVisibleItem(enhance_list, Toast.GetGameText("text_exp_material"));
+                SetVisibleItem(enhance_list, Singleton<DataManager>.Instance.GetGameText("text_exp_material"));
             }
             else
             {
-                SetVisibleItem(material_list.Where(a => a.char_type == CharacterType.Exp).ToList(), Toast.GetGameText("text_exp_material"));
+                SetVisibleItem(material_list.Where(a => a.char_type == CharacterType.Exp).ToList(), Singleton<DataManager>.Instance.GetGameText("text_exp_material"));
             }
-            SetVisibleItem(material_list.Where(a => a.char_type == CharacterType.Boost).ToList(), Toast.GetGameText("text_boost_material"));
-            SetVisibleItem(material_list.Where(a => a.char_type != CharacterType.Exp && a.char_type != CharacterType.Boost).ToList(), Toast.GetGameText("text_etc_material"));
+            SetVisibleItem(material_list.Where(a => a.char_type == CharacterType.Boost).ToList(), Singleton<DataManager>.Instance.GetGameText("text_boost_material"));
+            SetVisibleItem(material_list.Where(a => a.char_type != CharacterType.Exp && a.char_type != CharacterType.Boost).ToList(), Singleton<DataManager>.Instance.GetGameText("text_etc_material"));
         }
         else
         {
@@ -200,12 +200,12 @@ public class UIUnitListCategory : UIUnitList
                         not_enhance_list.Add(unit_list[i]);
                 }
 
-                SetVisibleItem(enhance_list, Toast.GetGameText("text_base_identical_unit"));
-                SetVisibleItem(not_enhance_list, Toast.GetGameText("text_own_unit"));
+                SetVisibleItem(enhance_list, Singleton<DataManager>.Instance.GetGameText("text_base_identical_unit"));
+                SetVisibleItem(not_enhance_list, Singleton<DataManager>.Instance.GetGameText("text_own_unit"));
             }
             else
             {
-                SetVisibleItem(unit_list, Toast.GetGameText("text_own_unit"));
+                SetVisibleItem(unit_list, Singleton<DataManager>.Instance.GetGameText("text_own_unit"));
             }
         }
 

@@ -257,7 +257,7 @@ public class UIUnitListTeamSet : UIUnitList
             msgBox.SetUnitInfo(selectUnit, item.userCharacter);
             msgBox.onPopupMessage = (popupBase) =>
             {
-                if (popupBase.popupParam.msg == UIPopupBase.ButtonType.BT_OK)
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     IsModifyTeam = true;
 

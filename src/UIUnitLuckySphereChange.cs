@@ -154,7 +154,7 @@ public class UIUnitLuckySphereChange : UIGNBLayer
 
         msgBox.onPopupMessage = (popupBase) =>
         {
-            if (popupBase.popupParam.msg == UIPopupBase.ButtonType.BT_OK)
+            if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
                 ExecuteLuckSphere();
             }
@@ -197,7 +197,7 @@ public class UIUnitLuckySphereChange : UIGNBLayer
             msgBox.SetSphereUnit(baseUnit.userCharacter, afterUnit.userCharacter);
             msgBox.onPopupMessage = (popupBase) =>
             {
-                if (popupBase.popupParam.msg == UIPopupBase.ButtonType.BT_OK)
+                if (popupBase.popupParam.msg == UIPopupMsg.Ok)
                 {
                     OnGNBLayerBack();
                 }

@@ -64,7 +64,7 @@ public class UIUnitSelectAttachCube : UIUnitList
 		popupCube.SetCubeSlot(item.userCharacter.CubeSkillData, selectCubeData.CubeSkill);
 		popupCube.onPopupMessage = (popupBase) => 
 		{
-			if(popupCube.popupParam.msg == POPUP_MSG.OK)
+			if(popupCube.popupParam.msg == UIPopupMsg.Ok)
 			{
 				CheckChangeCube(item);
 			}
@@ -95,7 +95,7 @@ public class UIUnitSelectAttachCube : UIUnitList
 
 			popupCation.onPopupMessage = (popupBase) => 
 			{
-				if(popupCation.popupParam.msg == POPUP_MSG.OK)
+				if(popupCation.popupParam.msg == UIPopupMsg.Ok)
 				{
 					ExcuteCubeEquip(item);
 				}
@@ -138,8 +138,8 @@ public class UIUnitSelectAttachCube : UIUnitList
 		{
 			Singleton<ApiManager>.Instance.ShowApiErrorPopup(result, (popupBase) =>
                                                              {
-				                                                                    this.UnitListRefresh(()=> {
-					                                                                                                   this.CubeListRefresh(()=>{
+				                                                                    Singleton<DataManager>.Instance.UnitListRefresh(()=> {
+					                                                                                                   Singleton<DataManager>.Instance.CubeListRefresh(()=>{
 						                                                                                                                                UIUnitCubeList cubeListScene = (UIUnitCubeList)UIGlobalNavigation.Instance.GNBLayerBack(GNBLayerMode.Unit_CubeList);
                                                                          });
                                                                 });
@@ -158,7 +158,7 @@ public class UIUnitSelectAttachCube : UIUnitList
 			equip.PopupTitleKey = "Text_Received_Lucksphere";
 			equip.onPopupMessage = (popupBase) =>
             {
-				if (popupBase.popupParam.msg == POPUP_MSG.OK)
+				if (popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					UIUnitCubeList cubeListScene = (UIUnitCubeList)UIGlobalNavigation.Instance.GNBLayerBack(GNBLayerMode.Unit_CubeList);
 				}

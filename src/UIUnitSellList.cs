@@ -59,7 +59,7 @@ public class UIUnitSellList : UIUnitList
 			popup.onPopupMessage = (popupBase) =>
 			{
 				UIPopupBase.Pop(popupBase);
-				if(popupBase.popupParam.msg == POPUP_MSG.OK)
+				if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					savePosition = GetScrollPosition();
 					LoadSortUnitListData();
@@ -222,7 +222,7 @@ public class UIUnitSellList : UIUnitList
 			popup.onPopupMessage = (popupBase) =>
 			{
 				UIPopupBase.Pop(popupBase);
-				if(popupBase.popupParam.msg == POPUP_MSG.OK)
+				if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 				{
 					savePosition = GetScrollPosition();
 					LoadSortUnitListData();

@@ -24,9 +24,9 @@ public class UIUpgradeList : UIUnitList
     unit_slot.SetUserCharacter(UnitListData[index], true);
     unit_slot.showBanIcon = false;
 
-    // Units flagged NO_LEVEL_UP are shown selected and inactive with a ban icon, and
+    // Units flagged NO_UPGRADE are shown selected and inactive with a ban icon, and
     // OnClickUnitSlot ignores selected slots.
-    if ((unit_slot.userCharacter.Origin.limitType & CharacterLimitType.NO_LEVEL_UP) > 0)
+    if ((unit_slot.userCharacter.Origin.limitType & CharacterLimitType.NO_UPGRADE) > 0)
     {
       unit_slot.isSelected = true;
       unit_slot.isActived = false;
@@ -73,16 +73,16 @@ public class UIUpgradeList : UIUnitList
     {
       if(item.userCharacter.IsMaxLuckyPoint())
       {
-        popup_text = curLanguage.GetGameText("select_max_lv_luck_unit");
+        popup_text = Singleton<DataManager>.Instance.GetGameText("select_max_lv_luck_unit");
       }
       else
       {
-        popup_text = curLanguage.GetGameText("select_maxlv_unit");
+        popup_text = Singleton<DataManager>.Instance.GetGameText("select_maxlv_unit");
       }
     }
     else if(item.userCharacter.IsMaxLuckyPoint())
     {
-      popup_text = curLanguage.GetGameText("select_maxluck_unit");
+      popup_text = Singleton<DataManager>.Instance.GetGameText("select_maxluck_unit");
     }
 
     if(popup_text != string.Empty)
@@ -91,7 +91,7 @@ public class UIUpgradeList : UIUnitList
       pop.PopupText = popup_text;
       pop.onPopupMessage = (popupBase) =>
       {
-        if (popupBase.popupParam.msg == PopupMessageType.Ok)
+        if (popupBase.popupParam.msg == UIPopupMsg.Ok)
         {
           UIUpgradeUnit layer = (UIUpgradeUnit)UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Unit_Upgrade);
           // The stored material list is passed on unchanged, and the scroll position is reset to

@@ -368,7 +368,7 @@ public class UIUpgradeMatList : UIUnitListCategory
         pop.matUnitList = matUnitList.Where(a => (int)a.grade >= 2).ToList();
         pop.onPopupMessage = (popupbase) =>
         {
-          if (popupbase.popupParam.msg == PopupMessageType.Ok)
+          if (popupbase.popupParam.msg == UIPopupMsg.Ok)
           {
             UIUpgradeUnit layer = (UIUpgradeUnit)OnGNBLayerBack();
             // On the material category the return position is 0; otherwise the current scroll

@@ -394,7 +394,7 @@ public class UIUpgradeUnit : UIGNBLayer
 		ui_exp.text = string.Format("+{0:N0}", unit_upgrade_add_exp);
 	}
 
-	public void SetUpgradeUnit(UserCharacter baseUnit, UserCharacter[] matUnitList, float returnPosition)
+	public void SetUpgradeUnit(UserCharacter baseUnit, UserCharacter[] matUnitList = null, float returnPosition = 0)
 	{
 		this.baseUnit.SetUserCharacter(baseUnit, true);
 
@@ -599,7 +599,7 @@ public class UIUpgradeUnit : UIGNBLayer
 				popup.PopupText = msg.ToString();
 				popup.onPopupMessage = delegate(UIPopupBase popupBase) {
 
-					if(popupBase.popupParam.msg == UIPopupMessage.Ok)
+					if(popupBase.popupParam.msg == UIPopupMsg.Ok)
 					{
 						ExecuteUpgrade();
 					}
@@ -814,7 +814,7 @@ public class UIUpgradeUnit : UIGNBLayer
 		no.ApplyLableValue();
 
 		evolve.onPopupMessage = delegate(UIPopupBase popupEvolve) {
-			if(popupEvolve.popupParam.msg == UIPopupMessage.Ok)
+			if(popupEvolve.popupParam.msg == UIPopupMsg.Ok)
 			{
 				// evolution
 				UIMutationUpgrade gnbLayer = (UIMutationUpgrade)UIGlobalNavigation.Instance.GNBLayerLoad(GNBLayerMode.Unit_MutationUpgrade);

@@ -3,6 +3,7 @@ using System;
 using Holoville.HOTween;
 using Holoville.HOTween.Plugins;
 using Holoville.HOTween.Core;
+using FrigLib;
 
 [Serializable]
 public class UIUserHp :  MonoBehaviour {

@@ -202,7 +202,7 @@ public class UIUserUnit : MonoBehaviour
 		if (unit != gm.ActiveUnit ||
 			!UIGame.IsTouchUI ||
 			unit.User.SP < 100 ||
-			gm.CurrentState != GameManager.GameState.UserTurnState ||
+			(GameManager.GameState)gm.CurrentState != GameManager.GameState.UserTurnState ||
 			unit.state3.GetCondition(UnitState.Condition.Slience) ||
 			unit.state3.GetCondition(UnitState.Condition.Chicken)) {
 

@@ -28,6 +28,8 @@ public class UnitSound : MonoBehaviour
 		SkillExplosion = 10,
 		SlingshotBound = 11,
 		NormalParticipation = 12,
+		Attacked = 13,
+		BackAttacked = 14,
 	}
 
 	/// <summary>

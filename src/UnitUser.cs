@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
+using FrigLib;
 
 /// <summary>
 /// Requires a Unit on the same object; Awake caches it as Owner and every skill is created against
@@ -202,7 +203,7 @@ public class UnitUser : MonoBehaviour
         if (exSatkStat != null)
             this.satk = (ObscuredInt)exSatkStat.satk;
         else if (Application.isEditor)
-            Log.Warning(string.Format("SATK Stat을 찾을 수 없습니다 : GroupId = {0}", satkGroupId));
+            Debug.LogWarning(string.Format("SATK Stat을 찾을 수 없습니다 : GroupId = {0}", satkGroupId));
 
         for (int i = 0; i < userCharacter.timing_good.Length; i++)
         {

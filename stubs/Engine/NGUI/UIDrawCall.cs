@@ -8,4 +8,6 @@ public class UIDrawCall : MonoBehaviour
     {
         None,
     }
+
+    public int renderQueue;
 }

@@ -17,6 +17,9 @@ public class UIWidget : UIRect
     [SerializeField] private int mHeight = 100;
     [SerializeField] private int mDepth;
 
+    // Nothing is drawn, so a widget never has a draw call.
+    [System.NonSerialized] public UIDrawCall drawCall;
+
     public Color color
     {
         get { return mColor; }

@@ -9,6 +9,7 @@ namespace UnityEngine
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
         public Shader shader;
+        public int renderQueue;
 
         public Material(Shader shader)
         {

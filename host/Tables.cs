@@ -1,0 +1,73 @@
+// The start: the tables that stand for the scene and prefab data the Unity editor would hold: which root
+// objects and components each scene has, and the root component of the prefabs whose name does not give it.
+using System;
+using UnityEngine;
+
+namespace Host
+{
+    public static class Tables
+    {
+        public static void Register()
+        {
+            Scene(SceneMode.Logo, () => Root<LogoScene>("LogoScene"));
+            Scene(SceneMode.Intro, () =>
+            {
+                UIRootObject();
+                Root<IntroScene>("IntroScene");
+            });
+            Scene(SceneMode.MainGNB, () => Root<MainGNBScene>("MainGNBScene"));
+            Scene(SceneMode.LoadingUI, () =>
+            {
+                UIRootObject();
+                Root<LoadingManager>("LoadingManager");
+            });
+            Scene(SceneMode.Game, () =>
+            {
+                UIRootObject();
+                new GameObject("Entities");
+                var walls = new GameObject("Walls");
+                for (int i = 0; i < 4; i++)
+                    new GameObject("Wall" + i, typeof(Wall)).transform.parent = walls.transform;
+                Root<GameManager>("GameManager");
+            });
+            Scene(SceneMode.GameResult, () => UIRootObject().AddComponent<MVPUIManager>());
+            Scene(SceneMode.Prologue, () =>
+            {
+                UIRootObject();
+                Root<PrologueScene>("PrologueScene");
+            });
+            foreach (var prefab in Prefabs)
+                EngineHost.RegisterPrefab(prefab.Item1, prefab.Item2);
+        }
+
+        /// <summary>Prefabs whose root class is not the prefab name without underscores.</summary>
+        public static readonly Tuple<string, Type>[] Prefabs =
+        {
+        };
+
+        private static void Scene(SceneMode mode, Action build)
+        {
+            EngineHost.RegisterScene((int)mode, mode.ToString(), build);
+        }
+
+        private static T Root<T>(string name) where T : Component
+        {
+            return new GameObject(name).AddComponent<T>();
+        }
+
+        /// <summary>The NGUI root of a scene: layer 8, a UI camera and the panel the UI is made under.</summary>
+        private static GameObject UIRootObject()
+        {
+            var root = new GameObject("UI Root");
+            root.layer = 8;
+            root.AddComponent<UIRoot>();
+            root.AddComponent<UIPanel>();
+            var camera = new GameObject("Camera");
+            camera.layer = 8;
+            camera.transform.parent = root.transform;
+            camera.AddComponent<Camera>();
+            camera.AddComponent<UICamera>();
+            return root;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// How the attacker's element stands against the defender's, from GameUtil.GetElementRelation.
+/// </summary>
+public enum CharacterElementRelation
+{
+	PropertyRelationWin,
+	PropertyRelationLose,
+	PropertyRelationDraw,
+}

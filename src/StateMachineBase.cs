@@ -1,0 +1,147 @@
+using UnityEngine;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+
+/// <summary>
+/// A state machine driven by method names. Setting CurrentState to a value of the subclass's State
+/// enum stops the old state's Enter coroutine, runs "&lt;old state&gt;Exit" when the subclass declares
+/// it, calls OnChangeState and starts "&lt;new state&gt;Enter". While a state is current, its
+/// "&lt;state&gt;UpdateCoroutine" is started every Update and its "&lt;state&gt;FixedUpdateCoroutine" every
+/// FixedUpdate, where declared. The methods are found by name, which is why they carry
+/// [SkipRename] and the State enums [Skip].
+/// </summary>
+public class StateMachineBase : MonoBehaviour
+{
+	private const BindingFlags StateMethodFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+	// key: type full name + "." + method name; a null value means the type has no such method.
+	private static Dictionary<string, MethodInfo> stateMethodCache = new Dictionary<string, MethodInfo>();
+
+	private object currentState;
+	protected object lastState;
+
+	public object CurrentState
+	{
+		get
+		{
+			return currentState;
+		}
+		set
+		{
+			ChangeState(value);
+		}
+	}
+
+	void Awake()
+	{
+		OnAwake();
+	}
+
+	void Update()
+	{
+		StartStateCoroutine("UpdateCoroutine");
+	}
+
+	void FixedUpdate()
+	{
+		StartStateCoroutine("FixedUpdateCoroutine");
+	}
+
+	protected virtual void OnAwake()
+	{
+	}
+
+	/// <summary>
+	/// Called on every state change, after the old state's Exit has started and before the new
+	/// state's Enter.
+	/// </summary>
+	protected virtual void OnChangeState()
+	{
+	}
+
+	/// <summary>
+	/// The state coroutines are started by name, so StopCoroutine by name ends the old state's Enter
+	/// even when it is the coroutine that set the new state.
+	/// </summary>
+	private void ChangeState(object state)
+	{
+		object oldState = currentState;
+
+		lastState = oldState;
+		currentState = state;
+
+		if (oldState != null)
+		{
+			StopCoroutine(oldState.ToString() + "Enter");
+
+			string exitName = oldState.ToString() + "Exit";
+			if (HasStateMethod(exitName))
+			{
+				StartCoroutine(exitName);
+			}
+		}
+
+		OnChangeState();
+
+		if (state != null)
+		{
+			string enterName = state.ToString() + "Enter";
+			if (HasStateMethod(enterName))
+			{
+				StartCoroutine(enterName);
+			}
+		}
+	}
+
+	/// <summary>
+	/// The per-frame coroutines do one step's work: each is started anew every frame.
+	/// </summary>
+	private void StartStateCoroutine(string suffix)
+	{
+		if (currentState == null)
+		{
+			return;
+		}
+
+		string methodName = currentState.ToString() + suffix;
+		if (HasStateMethod(methodName))
+		{
+			StartCoroutine(methodName);
+		}
+	}
+
+	private bool HasStateMethod(string methodName)
+	{
+		return FindStateMethod(GetType(), methodName) != null;
+	}
+
+	/// <summary>
+	/// Looks from the subclass up to StateMachineBase, so private methods of a base (IntroBase) are
+	/// found as well as overrides in the subclass (IntroBaseKorea).
+	/// </summary>
+	private static MethodInfo FindStateMethod(Type type, string methodName)
+	{
+		string key = type.FullName + "." + methodName;
+		MethodInfo method;
+		if (stateMethodCache.TryGetValue(key, out method))
+		{
+			return method;
+		}
+
+		method = null;
+		for (Type t = type; t != null && t != typeof(StateMachineBase); t = t.BaseType)
+		{
+			MethodInfo found = t.GetMethod(methodName, StateMethodFlags, null, Type.EmptyTypes, null);
+			if (found != null && typeof(IEnumerator).IsAssignableFrom(found.ReturnType))
+			{
+				method = found;
+				break;
+			}
+		}
+
+		stateMethodCache[key] = method;
+		return method;
+	}
+}

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Starts the game as the host does, with a fresh player folder, and drives it with the host's commands.</summary>
+    public sealed class Game : IDisposable
+    {
+        public readonly GameHost Host;
+        public readonly string DataDir;
+
+        public Game(string dataDir = null)
+        {
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            Host = new GameHost(null, DataDir);
+            Host.Start();
+        }
+
+        public string Run(params string[] commands)
+        {
+            string output = null;
+            foreach (var command in commands)
+                output = Host.Execute(command);
+            return output;
+        }
+
+        /// <summary>Runs frames until the object at the path is active, at most the given game time.</summary>
+        public void WaitFor(string path, float seconds = 60f)
+        {
+            for (float t = 0; t < seconds; t += 0.1f)
+            {
+                var go = Host.Find(path);
+                if (go != null && go.activeInHierarchy)
+                    return;
+                Host.Wait(0.1f);
+            }
+            throw new TimeoutException("never showed " + path + "\n" + Host.Show(""));
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+        }
+    }
+}
