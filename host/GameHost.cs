@@ -39,6 +39,7 @@ namespace Host
             EngineHost.Reset();
             EngineHost.ResourcesPath = Path.Combine(root, "src", "Resources");
             EngineHost.DataPath = DataDir;
+            EngineHost.Log = new StreamWriter(Path.Combine(DataDir, "player.log"), true) { AutoFlush = true };
             foreach (string name in new[] { "game.example", "help.example", "cs.game.example" })
                 EngineHost.HostMap[name] = address;
             Tables.Register();
@@ -48,8 +49,11 @@ namespace Host
 
         public void Stop()
         {
+            PlayerPrefs.Save();
             if (Server != null)
                 Server.Stop();
+            EngineHost.Log.Dispose();
+            EngineHost.Log = null;
         }
 
         /// <summary>Runs frames for this much game time.</summary>
@@ -77,13 +81,26 @@ namespace Host
                     Wait(0);
                     return null;
                 case "send":
-                    Need(words[1]).SendMessage(words[2]);
+                {
+                    // send PATH METHOD [NUMBER]: SendMessage, as a button wired in a prefab does
+                    var go = SplitPath(rest, out string tail);
+                    string[] call = tail.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                    if (call.Length > 1)
+                        go.SendMessage(call[0], int.Parse(call[1]));
+                    else
+                        go.SendMessage(call[0]);
                     Wait(0);
                     return null;
+                }
                 case "type":
-                    Existing<UIInput>(Need(words[1]).transform).value = rest.Substring(words[1].Length).Trim();
+                {
+                    var go = SplitPath(rest, out string text);
+                    var input = go.GetComponent<UIInput>();  // on content, the field a prefab would hold
+                    input.value = text;
+                    input.Submit();
                     Wait(0);
                     return null;
+                }
                 case "drag":
                     Drag(words.Skip(1).Select(w => float.Parse(w, CultureInfo.InvariantCulture)).ToArray());
                     return null;
@@ -143,6 +160,22 @@ namespace Host
                     return t.gameObject;
             }
             return null;
+        }
+
+        /// <summary>The object named by the longest leading words of a line that form a path, and the words after it.</summary>
+        private GameObject SplitPath(string line, out string tail)
+        {
+            string[] words = line.Split(' ');
+            for (int n = words.Length; n > 0; n--)
+            {
+                var go = Find(string.Join(" ", words.Take(n)));
+                if (go != null)
+                {
+                    tail = string.Join(" ", words.Skip(n));
+                    return go;
+                }
+            }
+            throw new ArgumentException("no object at " + line);
         }
 
         private GameObject Need(string path)

@@ -43,6 +43,17 @@ namespace Host
         /// <summary>Prefabs whose root class is not the prefab name without underscores.</summary>
         public static readonly Tuple<string, Type>[] Prefabs =
         {
+            Tuple.Create("ui_popup_common_ok", typeof(UIPopupOk)),
+            Tuple.Create("ui_popup_loading", typeof(UIPopupGameLoad)),
+            Tuple.Create("ui_popup_game_revive", typeof(UIPopupExitGameConfirm)),
+            Tuple.Create("ui_popup_game_revive_waiting", typeof(UIPopupExitGameConfirm)),
+            Tuple.Create("ui_popup_next_outcell", typeof(UIPopupNextTowerInfo)),
+            Tuple.Create("ui_popup_restore_id", typeof(UIPopupCommonTitle)),
+            Tuple.Create("ui_popup_episode_point", typeof(UIPopupEpisodeClearPoint)),
+            Tuple.Create("ui_popup_unit_book_sort", typeof(UIPopupUnitSort)),
+            Tuple.Create("ui_popup_unit_friend_sort", typeof(UIPopupUnitSort)),
+            Tuple.Create("ui_popup_unit_detail_small", typeof(UIPopupUnitDetail)),
+            Tuple.Create("ui_popup_unit_detail_friend", typeof(UIPopupUnitDetail)),
         };
 
         private static void Scene(SceneMode mode, Action build)

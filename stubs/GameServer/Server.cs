@@ -144,7 +144,7 @@ namespace GameServer
             try
             {
                 request = new Request(this, json);
-                if (!commands.TryGetValue(request.Cmd, out command))
+                if (!commands.TryGetValue(CommandName(request.Cmd), out command))
                     throw new ApiError(600, "unknown command " + request.Cmd);
                 answer = command(request) ?? new JObject();
             }
@@ -156,6 +156,19 @@ namespace GameServer
             if (request.Account != null)
                 answer["sync_result"] = request.Account.TakeSync();
             return answer;
+        }
+
+        /// <summary>The command a CMD names: the longest registered name it is, or ends with after a '_'.
+        /// The code puts the game's prefix before most names, spelt in more than one way.</summary>
+        private string CommandName(string cmd)
+        {
+            string best = null;
+            foreach (var name in commands.Keys)
+            {
+                if ((cmd == name || cmd.EndsWith("_" + name)) && (best == null || name.Length > best.Length))
+                    best = name;
+            }
+            return best ?? cmd;
         }
 
         private void On(string cmd, Func<Request, JObject> handler)
