@@ -69,16 +69,7 @@ namespace Host
         /// <summary>The NGUI root of a scene: layer 8, a UI camera and the panel the UI is made under.</summary>
         private static GameObject UIRootObject()
         {
-            var root = new GameObject("UI Root");
-            root.layer = 8;
-            root.AddComponent<UIRoot>();
-            root.AddComponent<UIPanel>();
-            var camera = new GameObject("Camera");
-            camera.layer = 8;
-            camera.transform.parent = root.transform;
-            camera.AddComponent<Camera>();
-            camera.AddComponent<UICamera>();
-            return root;
+            return NGUITools.CreateUI(false, 8).gameObject;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Host;
 using Xunit;
 
@@ -18,6 +19,21 @@ namespace Tests
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
             Host = new GameHost(null, DataDir);
             Host.Start();
+        }
+
+        /// <summary>The commands a new guest types from the logo to the main screen (tests/NewGuest.txt), with this nickname.</summary>
+        public static string[] NewGuest(string nickname)
+        {
+            return File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "NewGuest.txt")).Select(l => l.Replace("NICKNAME", nickname)).ToArray();
+        }
+
+        /// <summary>A new guest account on the main screen.</summary>
+        public static Game AtMain(string nickname = "tester")
+        {
+            var game = new Game();
+            game.Run(NewGuest(nickname));
+            game.WaitFor("UI Root/ui_gnb_main");
+            return game;
         }
 
         public string Run(params string[] commands)

@@ -96,7 +96,27 @@ namespace GameServer
                 ["banner_tbl"] = new JObject { ["main_area"] = new JArray(), ["shop_area"] = new JArray(), ["friend_area"] = new JArray() },
             });
             On("TOWER_BANNER", r => new JObject { ["banner_tbl"] = new JArray() });
+            RegisterMain();
+            RegisterQuest();
+            RegisterTower();
+            RegisterMulti();
+            RegisterShop();
+            RegisterGacha();
+            RegisterUnit();
+            RegisterFriend();
+            RegisterMenu();
         }
+
+        // The commands of each part of the game, one file each.
+        partial void RegisterMain();
+        partial void RegisterQuest();
+        partial void RegisterTower();
+        partial void RegisterMulti();
+        partial void RegisterShop();
+        partial void RegisterGacha();
+        partial void RegisterUnit();
+        partial void RegisterFriend();
+        partial void RegisterMenu();
 
         private void ListCommand(string cmd, string list, string flag)
         {

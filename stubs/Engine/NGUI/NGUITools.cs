@@ -7,6 +7,11 @@ public static class NGUITools
     // parent's layer.
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
+        // A blank prefab stands for one made on the layer of the UI it is added to, as its Awake expects.
+        if (parent != null && prefab != null && prefab.isAsset && prefab.isContent && prefab.layer == 0)
+        {
+            prefab.layer = parent.layer;
+        }
         GameObject go = (GameObject)Object.Instantiate(prefab);
         if (go != null && parent != null)
         {
