@@ -12,8 +12,14 @@ public static class TutorialManager
 		{
 		case TutorialEvent.Prologue:
 			// The intro moves a new account from -1 to 0; the prologue belongs to that first
-			// step, so only level 0 plays it.
-			return Singleton<AppManager>.Instance.userInfo.tutorial_level == 0;
+			// step, so only level 0 plays it, and playing it completes the step.
+			if (Singleton<AppManager>.Instance.userInfo.tutorial_level != 0)
+			{
+				return false;
+			}
+			ApiManager apiManager = Singleton<ApiManager>.Instance;
+			apiManager.StartCoroutine(apiManager.ApiTutorialLevel(1, null));
+			return true;
 
 		case TutorialEvent.GNBSceneLoad:
 		case TutorialEvent.GameSceneLoad:

@@ -29,13 +29,19 @@ namespace GameServer
             RegisterCommands();
         }
 
-        /// <summary>The repository root: the first folder up from here that holds src/Bundles.</summary>
+        /// <summary>The repository root: the first folder up from here that holds src/Bundles, else the one this was built from.</summary>
         public static string FindRoot(string from)
         {
             for (var dir = new DirectoryInfo(from); dir != null; dir = dir.Parent)
             {
                 if (Directory.Exists(Path.Combine(dir.FullName, "src", "Bundles")))
                     return dir.FullName;
+            }
+            foreach (var a in typeof(Server).Assembly.GetCustomAttributes(typeof(System.Reflection.AssemblyMetadataAttribute), false))
+            {
+                var meta = (System.Reflection.AssemblyMetadataAttribute)a;
+                if (meta.Key == "RepoRoot")
+                    return Path.GetFullPath(meta.Value);
             }
             throw new DirectoryNotFoundException("src/Bundles not found above " + from);
         }

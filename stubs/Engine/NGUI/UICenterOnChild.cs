@@ -19,6 +19,12 @@ public class UICenterOnChild : MonoBehaviour
         get { return mCenteredObject; }
     }
 
+    // As NGUI's: the child nearest the centre is centred when the component starts.
+    private void Start()
+    {
+        Recenter();
+    }
+
     public void CenterOn(Transform target)
     {
         if (target == null)

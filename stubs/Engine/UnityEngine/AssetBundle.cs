@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -11,8 +12,8 @@ namespace UnityEngine
     //  - .png .jpg .jpeg .tga .psd .gif .bmp: a blank Texture2D of the image's size (as a Sprite when
     //    a Sprite is asked for);
     //  - .wav .ogg .mp3 .aif .aiff: a silent AudioClip of the sound's length;
-    //  - .prefab: a blank content prefab (see ContentRules.MakePrefab), or its component when a
-    //    component type is asked for;
+    //  - .prefab: a content prefab built from the file (see PrefabFile; blank when the file is
+    //    empty), or its component when a component type is asked for;
     //  - .mat: a blank Material;
     //  - anything else (.json, .txt, .bytes, ...): a TextAsset with the file's text and bytes.
     // Asking for a type the asset is not gives null. The same file gives the same object until Unload.
@@ -193,7 +194,7 @@ namespace UnityEngine
             }
             else if (extension == ".prefab")
             {
-                return ContentRules.MakePrefab(name);
+                return ContentRules.MakePrefab(name, Encoding.UTF8.GetString(data), "\"" + path + "\" (in an asset bundle)");
             }
             else if (extension == ".mat")
             {

@@ -20,6 +20,8 @@ namespace UnityEngine
     {
         private const int MaxFillDepth = 4;
         private static readonly List<Type> fillChain = new List<Type>();
+        // Set while a prefab file is built: its fields are filled once the file's own are set.
+        internal static bool fillHeld;
 
         internal static Component NewComponent(Type type)
         {
@@ -63,7 +65,7 @@ namespace UnityEngine
         internal static void FillFields(Component component)
         {
             Type type = component.GetType();
-            if (fillChain.Count >= MaxFillDepth || fillChain.Contains(type))
+            if (fillHeld || fillChain.Count >= MaxFillDepth || fillChain.Contains(type))
             {
                 return;
             }
@@ -202,14 +204,19 @@ namespace UnityEngine
 
         // ---- prefabs
 
-        // A blank content prefab named after the path's last part. Its root component is the one the
-        // host's prefab table names (by path or name, ignoring case), else the component class whose
-        // name equals the prefab name without underscores, ignoring case, else none.
-        internal static GameObject MakePrefab(string path)
+        // A content prefab named after the path's last part: built from the .prefab file's text (see
+        // PrefabFile; file names it in errors), or blank when there is no text or it is empty. Its root
+        // component is the one the host's prefab table names (by path or name, ignoring case), else the
+        // component class whose name equals the prefab name without underscores, ignoring case, else none.
+        internal static GameObject MakePrefab(string path, string text, string file)
         {
             string name = LastPart(path);
-            GameObject prefab = GameObject.Create(name, true, true, null);
             Type rootType = PrefabRootType(path, name);
+            if (!PrefabFile.IsBlank(text))
+            {
+                return PrefabFile.Build(name, rootType, text, file);
+            }
+            GameObject prefab = GameObject.Create(name, true, true, null);
             if (rootType != null)
             {
                 prefab.AddComponent(rootType);
@@ -240,13 +247,20 @@ namespace UnityEngine
             {
                 return type;
             }
+            return ComponentType(name.Replace("_", ""));
+        }
+
+        // The concrete component class of that name (ignoring case) in the assemblies that use the engine.
+        internal static Type ComponentType(string name)
+        {
             Assembly[] assemblies = AppDomain.CurrentDomain.GetAssemblies();
             if (componentsByName == null || scannedAssemblies != assemblies.Length)
             {
                 componentsByName = ScanComponents(assemblies);
                 scannedAssemblies = assemblies.Length;
             }
-            componentsByName.TryGetValue(name.Replace("_", ""), out type);
+            Type type;
+            componentsByName.TryGetValue(name, out type);
             return type;
         }
 

@@ -62,7 +62,7 @@ namespace UnityEngine
             return false;
         }
 
-        private static bool TryConvert(JsonElement element, Type type, object existing, int depth, out object result)
+        internal static bool TryConvert(JsonElement element, Type type, object existing, int depth, out object result)
         {
             result = null;
             if (typeof(Object).IsAssignableFrom(type))

@@ -54,6 +54,10 @@ namespace UnityEngine
                     ((Behaviour)copy).m_enabled = behaviour.m_enabled;
                 }
             }
+            foreach (Component component in sources)
+            {
+                PrefabFile.CopyUnserialized(component, (Component)map[component], map);
+            }
             if (clone.activeInHierarchy)
             {
                 PlayerLoop.ActivateTree(clone);

@@ -9,10 +9,11 @@ namespace UnityEngine
     // folders and names matched ignoring case):
     //  - TextAsset: the file's text and bytes; null without a file;
     //  - a ScriptableObject type: a new instance filled from the file as JSON; null without a file;
-    //  - GameObject or a component type: a blank content prefab (see ContentRules.MakePrefab), or
-    //    its component of that type;
+    //  - GameObject or a component type: the content prefab built from a .prefab file (see
+    //    PrefabFile), a blank one without a file or for an empty file, or its component of that type;
     //  - other asset types (Texture2D, Sprite, AudioClip, Material, ...): a blank placeholder;
-    //  - no type: a TextAsset for a text file, a placeholder for an image or a sound, else the prefab.
+    //  - no type: a TextAsset for a text file, a placeholder for an image or a sound, else (a .prefab
+    //    file or none) the prefab.
     // The same path and type give the same object until UnloadAsset or EngineHost.Reset.
     public static class Resources
     {
@@ -83,7 +84,7 @@ namespace UnityEngine
             if (type == typeof(Object))
             {
                 string extension = file == null ? null : Path.GetExtension(file).ToLowerInvariant();
-                if (extension == null)
+                if (extension == null || extension == ".prefab")
                 {
                     return Prefab(path);
                 }
@@ -109,7 +110,13 @@ namespace UnityEngine
             {
                 return (GameObject)cached;
             }
-            GameObject prefab = ContentRules.MakePrefab(path);
+            string file = FindFile(path);
+            if (file != null && !file.EndsWith(".prefab", StringComparison.OrdinalIgnoreCase))
+            {
+                file = Path.ChangeExtension(file, ".prefab");
+                file = File.Exists(file) ? file : null;
+            }
+            GameObject prefab = ContentRules.MakePrefab(path, file == null ? null : File.ReadAllText(file), file == null ? null : "\"" + file + "\"");
             cache[key] = prefab;
             return prefab;
         }

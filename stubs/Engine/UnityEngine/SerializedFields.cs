@@ -166,7 +166,7 @@ namespace UnityEngine
             }
         }
 
-        private static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
+        internal static object CopyValue(object value, Dictionary<Object, Object> map, int depth)
         {
             if (value == null)
             {
