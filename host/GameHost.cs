@@ -61,8 +61,30 @@ namespace Host
         {
             int frames = Math.Max(1, (int)Math.Ceiling(seconds * 30f));
             for (int i = 0; i < frames && !Application.QuitRequested; i++)
+            {
+                Pace();
                 EngineHost.Frame();
+            }
             Quit |= Application.QuitRequested;
+        }
+
+        private readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        private double frameDue;
+
+        /// <summary>While a multiplayer socket is connected, frames keep pace with real time (1/30 s each): the
+        /// socket servers and the other player's process run in real time, not in game time.</summary>
+        private void Pace()
+        {
+            var socket = (GameSocketManager)Object.FindObjectOfType(typeof(GameSocketManager));
+            double now = clock.Elapsed.TotalSeconds;
+            if (socket == null || !socket.IsConnected)
+            {
+                frameDue = now;
+                return;
+            }
+            frameDue += 1.0 / 30;
+            if (frameDue > now)
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(frameDue - now));
         }
 
         public string Execute(string line)
@@ -82,11 +104,13 @@ namespace Host
                     return null;
                 case "send":
                 {
-                    // send PATH METHOD [NUMBER]: SendMessage, as a button wired in a prefab does
+                    // send PATH METHOD [NUMBER|TEXT]: SendMessage, as a button (or an input's submit) wired in a prefab does
                     var go = SplitPath(rest, out string tail);
                     string[] call = tail.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-                    if (call.Length > 1)
-                        go.SendMessage(call[0], int.Parse(call[1]));
+                    if (call.Length > 1 && int.TryParse(call[1], out int number) && call.Length == 2)
+                        go.SendMessage(call[0], number);
+                    else if (call.Length > 1)
+                        go.SendMessage(call[0], tail.Substring(tail.IndexOf(' ') + 1));
                     else
                         go.SendMessage(call[0]);
                     Wait(0);
@@ -147,11 +171,26 @@ namespace Host
                 Transform t = r.transform;
                 for (int i = 1; t != null && i < names.Length; i++)
                 {
+                    // NAME#N: the N-th (from 0) active child of that name, for rows of like-named items
+                    string name = names[i];
+                    int hash = name.LastIndexOf('#'), nth = -1;
+                    if (hash > 0 && int.TryParse(name.Substring(hash + 1), out nth))
+                        name = name.Substring(0, hash);
+                    else
+                        nth = -1;
                     Transform next = null;
                     for (int c = 0; c < t.childCount; c++)
                     {
                         var child = t.GetChild(c);
-                        if (child.name == names[i] && (next == null || child.gameObject.activeInHierarchy && !next.gameObject.activeInHierarchy))
+                        if (nth >= 0)
+                        {
+                            if (child.name == name && child.gameObject.activeInHierarchy && nth-- == 0)
+                            {
+                                next = child;
+                                break;
+                            }
+                        }
+                        else if (child.name == name && (next == null || child.gameObject.activeInHierarchy && !next.gameObject.activeInHierarchy))
                             next = child;
                     }
                     t = next;
@@ -186,7 +225,7 @@ namespace Host
             return go;
         }
 
-        /// <summary>The active objects under a path (all roots when empty), with label texts, sprite names and values.</summary>
+        /// <summary>The active objects under a path (all roots when empty), with label texts, sprite names, values and web view urls.</summary>
         public string Show(string path)
         {
             var text = new StringBuilder();
@@ -222,6 +261,9 @@ namespace Host
             var input = Existing<UIInput>(t);
             if (input != null)
                 text.Append(" <").Append(input.value).Append('>');
+            var web = Existing<WebViewObject>(t);
+            if (web != null && web.Visible)
+                text.Append(" {").Append(web.Url).Append('}');
             text.Append('\n');
             for (int i = 0; i < t.childCount; i++)
                 Show(t.GetChild(i), depth + 1, text);

@@ -19,7 +19,15 @@ namespace Host
             string line;
             while (!game.Quit && (line = System.Console.ReadLine()) != null)
             {
-                string output = game.Execute(line);
+                string output;
+                try
+                {
+                    output = game.Execute(line);
+                }
+                catch (ArgumentException e)
+                {
+                    output = e.Message;
+                }
                 if (!string.IsNullOrEmpty(output))
                     System.Console.WriteLine(output);
             }

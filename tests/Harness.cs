@@ -54,7 +54,8 @@ namespace Tests
                     return;
                 Host.Wait(0.1f);
             }
-            throw new TimeoutException("never showed " + path + "\n" + Host.Show(""));
+            string log = File.ReadAllText(Path.Combine(DataDir, "player.log"));
+            throw new TimeoutException("never showed " + path + "\n" + Host.Show("") + "\n" + log.Substring(Math.Max(0, log.Length - 3000)));
         }
 
         public void Dispose()

@@ -35,65 +35,34 @@ namespace GameServer
                 return new JObject { ["account_tbl"] = NewSession(account) };
             });
             On("ACCOUNT_CREATE", r => new JObject { ["account_tbl"] = NewSession(CreateAccount(r)) });
-            On("USER_INFO", r => UserTbl(r.User));
+            On("USER_INFO", r =>
+            {
+                RenewFreeGacha(r.User);
+                return UserTbl(r.User);
+            });
             On("UPDATE_TUTORIAL_LEVEL", r =>
             {
                 r.User.User["tutorial_level"] = r.Get<int>("tutorial_level");
                 return null;
             });
-            On("GAME_CRYSTAL_INFO", r => new JObject
-            {
-                ["crystal_tbl"] = new JObject
-                {
-                    ["is_event"] = false,
-                    ["close_date"] = DateTime.Now.AddYears(1),
-                    ["minors16"] = 0,
-                    ["minors19"] = 0,
-                    ["server_url"] = Url,
-                    ["crystal_info"] = new JArray(Table("ExportCrystalShop")),
-                    ["package_info"] = new JArray(),
-                },
-            });
-            On("PURCHASE_MONTHLY_AMOUNT", r => new JObject { ["purchase_amount"] = (int?)r.User.Data["purchase_amount"] ?? 0 });
             ListCommand("GET_UNIT_LIST", "unit_tbl", null);
             ListCommand("GET_DECK_LIST", "deck_tbl", null);
             ListCommand("GET_CLEAR_STAGE", "clearstage_tbl", null);
             ListCommand("GET_TOWER_DECK_LIST", "tower_deck_tbl", null);
             ListCommand("GET_TOWER_CLEAR_LIST", "tower_dungeon_tbl", null);
             ListCommand("GET_POSTBOX_LIST", "postbox_tbl", "is_sync_postbox");
-            ListCommand("GET_FRIEND_LIST", "friend_tbl", "is_sync_friend");
             ListCommand("GET_COLLECTION", "collection_tbl", "is_sync_collection");
             ListCommand("GET_CUBE_LIST", "cube_tbl", null);
             ListCommand("EPISODE_MODE_LIST", "episode_dungeon_tbl", null);
-            On("GET_EVENT_ATTENDANCE", r =>
-            {
-                r.User.Clear("is_sync_attendance");
-                return new JObject { ["attendance_event_tbl"] = r.User.Data["attendance_event_tbl"] ?? new JObject() };
-            });
-            On("GAME_GET_ACHIEVEMENT", r =>
-            {
-                r.User.Clear("is_sync_achieve");
-                return new JObject
-                {
-                    ["achieve_tbl"] = r.User.List("achieve_tbl"),
-                    ["achieve_complete_tbl"] = r.User.List("achieve_complete_tbl"),
-                    ["achieve_weekly_tbl"] = r.User.List("achieve_weekly_tbl"),
-                    ["achieve_weekly_complete_tbl"] = r.User.List("achieve_weekly_complete_tbl"),
-                };
-            });
             On("GET_EVENT_INFORMATION2", r => new JObject
             {
-                ["gacha_event_new_tbl"] = new JArray(),
+                ["gacha_event_new_tbl"] = GachaEvents(r.User),
                 ["special_dungeon_tbl"] = new JArray(),
                 ["event_standard_dungeon_tbl"] = new JArray(),
                 ["enchant_event_tbl"] = new JObject(),
                 ["today_share_count"] = 0,
                 ["share_reward_count"] = 0,
-                ["battlemode_info_tbl"] = new JObject(),
-            });
-            On("GET_BANNER_LIST", r => new JObject
-            {
-                ["banner_tbl"] = new JObject { ["main_area"] = new JArray(), ["shop_area"] = new JArray(), ["friend_area"] = new JArray() },
+                ["battlemode_info_tbl"] = BattleModeInfo(),
             });
             On("TOWER_BANNER", r => new JObject { ["banner_tbl"] = new JArray() });
             RegisterMain();
@@ -117,6 +86,7 @@ namespace GameServer
         partial void RegisterUnit();
         partial void RegisterFriend();
         partial void RegisterMenu();
+        partial void NewAccountMain(Account account);
 
         private void ListCommand(string cmd, string list, string flag)
         {
@@ -187,19 +157,21 @@ namespace GameServer
                     ["last_freegacha_checktime"] = now,
                     ["rankPkg_rank"] = 0,
                 },
-                ["attendance_event_tbl"] = new JObject(),
             };
             var result = Store.Add(account);
             var units = Table("ExportCharacter").Take(3).Select(c => AddUnit(result, (int)c["char_id"])).ToList();
-            result.List("deck_tbl").Add(new JObject
-            {
-                ["deck_oid"] = Store.NextOid(),
-                ["slotnum"] = 0,
-                ["leader"] = units.Count > 0 ? units[0]["unit_oid"] : 0,
-                ["unit1"] = units.Count > 1 ? units[1]["unit_oid"] : 0,
-                ["unit2"] = units.Count > 2 ? units[2]["unit_oid"] : 0,
-                ["is_use"] = true,
-            });
+            // Seven teams, slots numbered from 1 as the client reads them; the first holds the units and is in use.
+            for (int slot = 1; slot <= 7; slot++)
+                result.List("deck_tbl").Add(new JObject
+                {
+                    ["deck_oid"] = Store.NextOid(),
+                    ["slotnum"] = slot,
+                    ["leader"] = slot == 1 && units.Count > 0 ? units[0]["unit_oid"] : 0,
+                    ["unit1"] = slot == 1 && units.Count > 1 ? units[1]["unit_oid"] : 0,
+                    ["unit2"] = slot == 1 && units.Count > 2 ? units[2]["unit_oid"] : 0,
+                    ["is_use"] = slot == 1,
+                });
+            NewAccountMain(result);
             return result;
         }
 
@@ -228,6 +200,7 @@ namespace GameServer
                 ["take_time"] = DateTime.Now,
             };
             account.List("unit_tbl").Add(unit);
+            Collect(account, charId);
             return unit;
         }
     }

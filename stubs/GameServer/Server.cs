@@ -60,6 +60,7 @@ namespace GameServer
             listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             listener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
+            StartSockets();
         }
 
         public void Stop()
@@ -68,6 +69,7 @@ namespace GameServer
             listener = null;
             if (l != null)
                 l.Close();
+            StopSockets();
         }
 
         private void Listen()
@@ -160,7 +162,10 @@ namespace GameServer
             }
             answer["res_result"] = new JObject { ["result"] = true, ["err_code"] = 0, ["err_msg"] = "" };
             if (request.Account != null)
+            {
+                AfterCommand(request.Account);
                 answer["sync_result"] = request.Account.TakeSync();
+            }
             return answer;
         }
 
@@ -176,6 +181,9 @@ namespace GameServer
             }
             return best ?? cmd;
         }
+
+        /// <summary>What follows every command of a session (ApiMain.cs: the achievements it made achieved).</summary>
+        partial void AfterCommand(Account account);
 
         private void On(string cmd, Func<Request, JObject> handler)
         {

@@ -94,8 +94,20 @@ namespace GameServer
             var answer = new JObject();
             foreach (var flag in new[] { "is_sync_achieve", "is_sync_postbox", "is_sync_friend", "is_sync_collection", "is_sync_emblem", "is_sync_attendance", "is_sync_achievement_fixed_unit" })
                 answer[flag] = sync[flag] != null;
-            answer["li_complete_achievement"] = new JArray();
+            answer["li_complete_achievement"] = sync["li_complete_achievement"] ?? new JArray();
+            sync.Remove("li_complete_achievement");
             return answer;
+        }
+
+        /// <summary>An achievement newly achieved: told once in sync_result.li_complete_achievement.</summary>
+        public void Completed(long achievementOid)
+        {
+            Changed("is_sync_achieve");
+            var sync = (JObject)Data["sync"];
+            var list = sync["li_complete_achievement"] as JArray;
+            if (list == null)
+                sync["li_complete_achievement"] = list = new JArray();
+            list.Add(achievementOid);
         }
     }
 }

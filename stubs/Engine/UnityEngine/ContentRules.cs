@@ -62,7 +62,8 @@ namespace UnityEngine
             return MakeBlankChild(parent, name);
         }
 
-        internal static void FillFields(Component component)
+        // keep: fields a prefab file set, to null too, which stay as the file set them.
+        internal static void FillFields(Component component, ICollection<FieldInfo> keep = null)
         {
             Type type = component.GetType();
             if (fillHeld || fillChain.Count >= MaxFillDepth || fillChain.Contains(type))
@@ -74,7 +75,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in SerializedFields.Get(type))
                 {
-                    if (field.GetValue(component) != null)
+                    if (field.GetValue(component) != null || keep != null && keep.Contains(field))
                     {
                         continue;
                     }

@@ -517,9 +517,22 @@ namespace UnityEngine
 
         // ---- reset
 
-        // Everything made so far counts as destroyed (no callbacks run) and the loop starts afresh.
+        // The player quits: every object is destroyed with its OnDisable and OnDestroy (so the code's
+        // static listener lists are left as a fresh start finds them); whatever those make counts as
+        // destroyed with no callbacks, and the loop starts afresh.
         internal static void Reset()
         {
+            foreach (GameObject root in roots.ToArray())
+            {
+                try
+                {
+                    DestroyGameObject(root);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             foreach (GameObject root in roots)
             {
                 MarkDestroyed(root);

@@ -19,7 +19,8 @@ namespace UnityEngine
     // file set. "fields" names serialized fields, other public fields or settable properties; the
     // last two are not copied by Instantiate, so they are set again on each clone. Values: numbers,
     // strings, bools, enums (name or number), UnityEngine structs ({ "x": 1, ... }), [Serializable]
-    // classes (without references), arrays and lists; "@a/b" for a GameObject, Transform or
+    // classes (their fields read the same way), arrays and lists; null (a serialized field set to
+    // null stays null, as an empty reference in a prefab does); "@a/b" for a GameObject, Transform or
     // component (the component of that type at the path below the root, added when missing; "@" is
     // the root); { "target": "@path", "method": "Name" } for an EventDelegate (the first
     // MonoBehaviour at path with an instance method Name()). Mistakes throw, naming file and key.
@@ -68,7 +69,9 @@ namespace UnityEngine
                 {
                     if (!component.m_destroyed && !(component is Transform))
                     {
-                        ContentRules.FillFields(component);
+                        HashSet<FieldInfo> keep;
+                        builder.setFields.TryGetValue(component, out keep);
+                        ContentRules.FillFields(component, keep);
                     }
                 }
                 return builder.root;
@@ -140,6 +143,8 @@ namespace UnityEngine
             internal string file;
             internal GameObject root;
             internal readonly List<Pending> pending = new List<Pending>();
+            // The serialized fields the file set (null included), which the placeholder rules leave as set.
+            internal readonly Dictionary<Component, HashSet<FieldInfo>> setFields = new Dictionary<Component, HashSet<FieldInfo>>();
 
             internal Exception Error(string where, string message)
             {
@@ -313,6 +318,15 @@ namespace UnityEngine
                     {
                         unserialized.GetOrCreateValue(component).Add(new KeyValuePair<MemberInfo, object>(member, value));
                     }
+                    else
+                    {
+                        HashSet<FieldInfo> set;
+                        if (!setFields.TryGetValue(component, out set))
+                        {
+                            setFields[component] = set = new HashSet<FieldInfo>();
+                        }
+                        set.Add(field);
+                    }
                 }
             }
 
@@ -392,6 +406,10 @@ namespace UnityEngine
                     }
                     return result;
                 }
+                if (!type.IsValueType && SerializedFields.IsSerializableClass(type) && element.ValueKind == JsonValueKind.Object)
+                {
+                    return ReadSerializable(element, type, key);
+                }
                 object converted;
                 bool done;
                 try
@@ -407,6 +425,25 @@ namespace UnityEngine
                     throw Error(key, "can't read " + element.GetRawText() + " as " + type.Name);
                 }
                 return converted;
+            }
+
+            // A [Serializable] class: its serialized fields by name, read as a component's are
+            // (references "@path" included).
+            private object ReadSerializable(JsonElement element, Type type, string key)
+            {
+                object instance = SerializedFields.NewInstance(type);
+                FieldInfo[] fields = SerializedFields.Get(type);
+                foreach (JsonProperty property in element.EnumerateObject())
+                {
+                    FieldInfo field = Array.Find(fields, f => f.Name == property.Name)
+                        ?? Array.Find(fields, f => string.Equals(f.Name, property.Name, StringComparison.OrdinalIgnoreCase));
+                    if (field == null)
+                    {
+                        throw Error(key, type.Name + " has no serialized field \"" + property.Name + "\"");
+                    }
+                    field.SetValue(instance, Read(property.Value, field.FieldType, key + "." + property.Name));
+                }
+                return instance;
             }
 
             private object ReadReference(JsonElement element, Type type, string key)

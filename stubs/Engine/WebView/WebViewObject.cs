@@ -90,9 +90,23 @@ public class WebViewObject : MonoBehaviour
         Visible = v;
     }
 
-    /// <summary>The close button is not drawn; a page's "close" message comes through SendFromPage.</summary>
+    /// <summary>
+    /// The close button: a child object of that name; a click on it sends "close" to the callback, as the
+    /// plugin's own button does. A page's messages come through SendFromPage.
+    /// </summary>
     public void ShowCloseButton(string buttonName)
     {
+        GameObject button = new GameObject(buttonName);
+        button.transform.SetParent(transform, false);
+        button.AddComponent<WebViewCloseButton>().view = this;
+    }
+
+    internal void Send(string msg)
+    {
+        if (callback != null)
+        {
+            callback(msg);
+        }
     }
 
     void OnDestroy()
@@ -102,6 +116,20 @@ public class WebViewObject : MonoBehaviour
         if (onDestroy != null)
         {
             onDestroy();
+        }
+    }
+}
+
+/// <summary>The web view's close button (see WebViewObject.ShowCloseButton).</summary>
+public class WebViewCloseButton : MonoBehaviour
+{
+    internal WebViewObject view;
+
+    void OnClick()
+    {
+        if (view != null)
+        {
+            view.Send("close");
         }
     }
 }

@@ -1,0 +1,470 @@
+// Stand-in for the game's server: the multiplayer commands (co-op rooms and their games, 1v1 matchmaking and its
+// games, the battle pass and the battle shop). The rooms and matches themselves live in Rooms.cs, on the sockets.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+
+namespace GameServer
+{
+    public partial class Server
+    {
+        // Error codes of the multiplayer commands (texts in ExportServerText_<lang>).
+        public const int ErrorNoRoom = 3201;
+        public const int ErrorPassword = 3202;
+        public const int ErrorRoomClosed = 3203;
+        public const int ErrorNotMatched = 3204;
+        public const int ErrorBattleMoney = 3205;
+        public const int ErrorCrystal = 3206;
+        public const int ErrorBattlePass = 3207;
+        public const int ErrorStamina = 3208;
+
+        /// <summary>
+        /// The 1v1 tier rule, which the real server keeps to itself and the client reads in battlemode_info_tbl:
+        /// a win adds battle_win_point to the score and battle_reward_ap battle money, a loss takes battle_lose_point
+        /// (not below 0); the tier is how many of the thresholds ovso_battle_rank1..4 the score has reached.
+        /// </summary>
+        public static JObject BattleModeInfo()
+        {
+            return new JObject
+            {
+                ["battle_reward_ap"] = 100,
+                ["ovso_battle_rank1"] = 100,
+                ["ovso_battle_rank2"] = 300,
+                ["ovso_battle_rank3"] = 600,
+                ["ovso_battle_rank4"] = 1000,
+                ["battle_win_point"] = 100,
+                ["battle_lose_point"] = 50,
+            };
+        }
+
+        partial void RegisterMulti()
+        {
+            // Co-op rooms. A new room of an owner ends the owner's earlier one; the owner opens it on the room server.
+            On("ROOM_CREATE", r =>
+            {
+                var user = r.User;
+                long deckOid = r.Get<long>("deck_oid");
+                NeedDeck(user, deckOid);
+                foreach (var old in coopRooms.Values.Where(x => x.Owner == user.Oid).ToList())
+                    BreakRoom(old, null);
+                var room = new CoopRoom
+                {
+                    Key = NewKey("room"),
+                    Owner = user.Oid,
+                    StageId = r.Get<int>("stage_id"),
+                    Channel = r.Get<string>("channel_id"),
+                    Password = r.Get<int>("roompasswd"),
+                };
+                room.Decks[user.Oid] = deckOid;
+                coopRooms[room.Key] = room;
+                return RoomAddress(room);
+            });
+
+            // The list: open rooms waiting for players in the asked channel whose password is the one asked
+            // (99999, the client's "no password", lists the rooms without one).
+            On("ROOMLIST", r =>
+            {
+                string channel = r.Get<string>("channel_id");
+                int password = r.Get<int>("roompasswd");
+                var rooms = coopRooms.Values.Where(x => x.Open && !x.Playing && x.Peers.Count < 4 && x.Channel == channel && x.Password == password).ToList();
+                return new JObject { ["room_count"] = rooms.Count, ["room_tbl"] = new JArray(rooms.Select(RoomListInfo)) };
+            });
+
+            On("ROOMJOIN", r =>
+            {
+                var user = r.User;
+                long deckOid = r.Get<long>("deck_oid");
+                NeedDeck(user, deckOid);
+                CoopRoom room;
+                if (!coopRooms.TryGetValue(r.Get<string>("roomkey"), out room))
+                    throw new ApiError(ErrorNoRoom, "no such room");
+                if (!room.Open || room.Playing || room.Peers.Count >= 4)
+                    throw new ApiError(ErrorRoomClosed, "the room is closed");
+                if (room.Password != r.Get<int>("roompasswd"))
+                    throw new ApiError(ErrorPassword, "wrong password");
+                room.Decks[user.Oid] = deckOid;
+                return RoomAddress(room);
+            });
+
+            // Every player of the room starts the same game: the room's rounds are made once, and the room
+            // is no longer listed or joinable. Each pays the stage's stamina.
+            On("MULTI_GAME_START", r =>
+            {
+                var user = r.User;
+                CoopRoom room;
+                if (!coopRooms.TryGetValue(r.Get<string>("roomkey"), out room) || !room.Peers.Any(p => p.Oid == user.Oid))
+                    throw new ApiError(ErrorNoRoom, "not in this room");
+                var stage = Stage(room.StageId);
+                SpendStamina(user, (int)stage["bc_cost"]);
+                room.Playing = true;
+                if (room.Game == null)
+                    room.Game = GameData(room.StageId);
+                user.Data["multi_game"] = new JObject
+                {
+                    ["stage_id"] = room.StageId,
+                    ["units"] = new JArray(r.Get<long>("unit_oid1"), r.Get<long>("unit_oid2")),
+                };
+                var answer = UserTbl(user);
+                answer.Merge(room.Game);
+                answer["bonus_gameloot_tbl"] = new JArray();
+                return answer;
+            });
+
+            On("MULTI_GAME_END", r =>
+            {
+                var user = r.User;
+                var game = user.Data["multi_game"] as JObject;
+                if (game == null)
+                    throw new ApiError(ErrorNoRoom, "no game started");
+                user.Data.Remove("multi_game");
+                var units = game["units"].Select(u => FindUnit(user, (long)u)).Where(u => u != null).ToList();
+                var answer = StageClear(user, (int)game["stage_id"], r.Get<int>("clear_turn_count"), r.Get<long>("mvp_unitoid"), units);
+                answer["relationship_tbl"] = new JObject { ["li_relationship"] = new JArray(), ["li_unit"] = null };
+                return answer;
+            });
+
+            // A failed, given-up or disconnected co-op game ends the player's game; nothing is paid back.
+            On("SET_FAILED_STAGE_MULTI", r =>
+            {
+                r.User.Data.Remove("multi_game");
+                return null;
+            });
+
+            // A revive costs appConfig.game_revive_crystal crystals.
+            On("MULTI_GAME_RESURRECTION", r =>
+            {
+                Pay(r.User, "cash", AppConfig("game_revive_crystal"), ErrorCrystal);
+                return UserTbl(r.User);
+            });
+
+            // 1v1: the battle's chapter is the first chapter of ExportChapter, open from today for a week; the
+            // battle is played on that chapter's first stage.
+            On("GET_OVOBATTLESTAGE_BANNER", r => new JObject
+            {
+                ["chapter_id"] = (int)Table("ExportChapter").First()["id"],
+                ["start_date"] = DateTime.Today,
+                ["close_date"] = DateTime.Today.AddDays(7),
+                ["ovobattlestage_banner_url"] = "",
+            });
+
+            // Entering matchmaking: the team is kept under a new ante room key until the player is paired.
+            On("OVSO_ANTEROOM_JOIN", r =>
+            {
+                var user = r.User;
+                long deckOid = r.Get<long>("deck_oid");
+                NeedDeck(user, deckOid);
+                var entry = new AnteEntry
+                {
+                    Key = NewKey("ante"),
+                    Oid = user.Oid,
+                    DeckOid = deckOid,
+                    AssistantOid = r.Get<long>("assistant_oid"),
+                    AssistUnitOid = r.Get<long>("assistunit_oid"),
+                };
+                anteEntries[entry.Key] = entry;
+                return new JObject { ["anteroomkey"] = entry.Key, ["corserveraddr"] = SocketAddress, ["corserverport"] = AnteServer.Port };
+            });
+
+            On("OVSO_GAME_JOIN", r =>
+            {
+                var entry = NeedAnte(r);
+                if (entry.BattleKey == null)
+                    throw new ApiError(ErrorNotMatched, "not matched yet");
+                return new JObject { ["ovsobattleroomkey"] = entry.BattleKey, ["ovsobattleserveraddr"] = SocketAddress, ["ovsobattleserverport"] = BattleServer.Port };
+            });
+
+            // Both players race the same rounds; each start takes one battle pass.
+            On("OVSO_GAME_START", r =>
+            {
+                var user = r.User;
+                var room = NeedBattle(r, NeedAnte(r));
+                TakeBattlePass(user);
+                if (room.Game == null)
+                    room.Game = GameData(room.StageId);
+                var answer = UserTbl(user);
+                answer["gamedata_index"] = 0L;
+                answer.Merge(room.Game);
+                answer["bonus_gameloot_tbl"] = new JObject { ["item1"] = 0, ["item2"] = 0 };
+                return answer;
+            });
+
+            // Each player reports the winner once; the tier rule (BattleModeInfo) settles the reporter's own score.
+            On("OVSO_GAME_END", r =>
+            {
+                var user = r.User;
+                var room = NeedBattle(r, NeedAnte(r));
+                if (room.Ended.Contains(user.Oid))
+                    throw new ApiError(ErrorNotMatched, "already ended");
+                room.Ended.Add(user.Oid);
+                var rule = BattleModeInfo();
+                var record = OvsoRecord(user);
+                var info = user.User;
+                int score = (int)info["ovsobattlescore"];
+                if (r.Get<long>("winner_user_oid") == user.Oid)
+                {
+                    score += (int)rule["battle_win_point"];
+                    info["battle_money"] = (int)info["battle_money"] + (int)rule["battle_reward_ap"];
+                    record["win"] = (int)record["win"] + 1;
+                }
+                else
+                {
+                    score = Math.Max(0, score - (int)rule["battle_lose_point"]);
+                    record["lose"] = (int)record["lose"] + 1;
+                }
+                record["total"] = (int)record["total"] + 1;
+                info["ovsobattlescore"] = score;
+                info["ovsobattlescoregrade"] = Enumerable.Range(1, 4).Count(i => score >= (int)rule["ovso_battle_rank" + i]);
+                var answer = UserTbl(user);
+                answer["clear_result_tbl"] = ClearResult(room.StageId, r.Get<int>("clear_turn_count"), 0);
+                return answer;
+            });
+
+            // Refills the battle pass to appConfig.battle_pass_max for appConfig.battle_pass_buy_crystal crystals.
+            On("GAME_BATTLEPASS_PURCHASE", r =>
+            {
+                var user = r.User;
+                Pay(user, "cash", AppConfig("battle_pass_buy_crystal"), ErrorCrystal);
+                user.User["battle_pass"] = AppConfig("battle_pass_max");
+                user.User["last_battlepass_check_time"] = DateTime.Now;
+                return UserTbl(user);
+            });
+
+            On("GAME_BATTLESHOP_GOODS", r => new JObject { ["battle_shop_tbl"] = new JArray(BattleShopGoods()) });
+
+            // A purchase pays the goods' price in battle money and gives item_value units of the character.
+            On("GAME_BATTLESHOP_PURCHASE", r =>
+            {
+                var user = r.User;
+                var goods = BattleShopGoods().FirstOrDefault(g => (int)g["no"] == r.Get<int>("goods_no"));
+                if (goods == null)
+                    throw new ApiError(ErrorNoRoom, "no such goods");
+                Pay(user, "battle_money", (int)goods["item_price"], ErrorBattleMoney);
+                var units = new JArray();
+                for (int i = 0; i < (int)goods["item_value"]; i++)
+                    units.Add(AddUnit(user, (int)goods["item_kind"]));
+                Collect(user, (int)goods["item_kind"]);
+                var answer = UserTbl(user);
+                answer["unit_tbl"] = units;
+                return answer;
+            });
+        }
+
+        /// <summary>
+        /// The battle shop's goods: every player character of ExportCharacter (char_type 1), one unit each, for its
+        /// sell_price in battle money; none is an event goods.
+        /// </summary>
+        private IEnumerable<JObject> BattleShopGoods()
+        {
+            return Table("ExportCharacter").Where(c => (int)c["char_type"] == 1).Select(c => new JObject
+            {
+                ["no"] = (int)c["idx"],
+                ["item_kind"] = (int)c["char_id"],
+                ["item_value"] = 1,
+                ["item_price"] = (int)c["sell_price"],
+                ["is_event"] = false,
+            });
+        }
+
+        /// <summary>The 1v1 stage: the first stage (by its number) of the battle chapter GET_OVOBATTLESTAGE_BANNER names.</summary>
+        private int BattleStageId()
+        {
+            int chapter = (int)Table("ExportChapter").First()["id"];
+            return (int)Table("ExportStage").Where(s => (int)s["chapter_id"] == chapter).OrderBy(s => (int)s["no"]).First()["id"];
+        }
+
+        private JObject RoomAddress(CoopRoom room)
+        {
+            return new JObject { ["roomkey"] = room.Key, ["gameserveraddr"] = SocketAddress, ["gameserverport"] = RoomServer.Port };
+        }
+
+        private JObject RoomListInfo(CoopRoom room)
+        {
+            var s = RoomStruct(room);
+            return new JObject
+            {
+                ["roomowner_oid"] = s.RoomOwner_oid,
+                ["owner_nickname"] = s.RoomOwner_Nickname,
+                ["owner_unit_table_index"] = s.RoomOwner_UnittableIndex,
+                ["owner_teamemblem"] = s.RoomOwner_TeamEmblem,
+                ["channel_info"] = s.Channel_ID,
+                ["roompasswd"] = s.Roompasswd_Num,
+                ["room_keyid"] = s.RoomKey,
+                ["stage_id"] = s.GameStageId,
+                ["player_list"] = new JArray(s.PlayerList.Select(p => new JObject
+                {
+                    ["player_oid"] = p.RoomPlayer_oid,
+                    ["player_nickname"] = p.RoomPlayer_Nickname,
+                    ["unit_table_index1"] = p.RoomPlayer_Unit1.unit_table_index,
+                    ["unit_table_index2"] = p.RoomPlayer_Unit2.unit_table_index,
+                    ["teamemblem"] = p.RoomPlayer_TeamEmblem,
+                })),
+            };
+        }
+
+        private static JObject NeedDeck(Account account, long deckOid)
+        {
+            var deck = Deck(account, deckOid);
+            if (deck == null)
+                throw new ApiError(ErrorNoUnit, "no team " + deckOid);
+            return deck;
+        }
+
+        private AnteEntry NeedAnte(Request r)
+        {
+            AnteEntry entry;
+            if (!anteEntries.TryGetValue(r.Get<string>("anteroomkey"), out entry) || entry.Oid != r.User.Oid)
+                throw new ApiError(ErrorNotMatched, "no such matchmaking entry");
+            return entry;
+        }
+
+        private BattleRoom NeedBattle(Request r, AnteEntry entry)
+        {
+            BattleRoom room;
+            if (entry.BattleKey == null || entry.BattleKey != r.Get<string>("ovsobattleroomkey") || !battleRooms.TryGetValue(entry.BattleKey, out room))
+                throw new ApiError(ErrorNotMatched, "not in this battle");
+            return room;
+        }
+
+        /// <summary>A player's 1v1 record (total, win, lose, draw), kept with the account.</summary>
+        private static JObject OvsoRecord(Account account)
+        {
+            var record = account.Data["ovso_record"] as JObject;
+            if (record == null)
+                account.Data["ovso_record"] = record = new JObject { ["total"] = 0, ["win"] = 0, ["lose"] = 0, ["draw"] = 0 };
+            return record;
+        }
+
+        private JObject appConfigs;
+
+        /// <summary>A value of ExportAppConfigs.json's appConfig (one object, not a table of rows).</summary>
+        private int AppConfig(string name)
+        {
+            if (appConfigs == null)
+                appConfigs = JObject.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Root, "src", "Bundles", "AssetDirJson", "ExportAppConfigs.json")));
+            return (int)appConfigs["appConfig"][name];
+        }
+
+        private JToken Stage(int stageId)
+        {
+            var stage = Table("ExportStage").FirstOrDefault(s => (int)s["id"] == stageId);
+            if (stage == null)
+                throw new ApiError(ErrorNoRoom, "no stage " + stageId);
+            return stage;
+        }
+
+        private static void Pay(Account account, string field, int price, int error)
+        {
+            int have = (int)account.User[field];
+            if (have < price)
+                throw new ApiError(error, "not enough " + field);
+            account.User[field] = have - price;
+        }
+
+        /// <summary>
+        /// Stamina as the client counts it (ApiUserInfo.ApPointTimeCommit): last_energy_check_time is when the next point
+        /// falls due, one point each appConfig.ap_recharge_time seconds up to the rank's max_bc; a start pays the stage's bc_cost.
+        /// </summary>
+        private void SpendStamina(Account account, int cost)
+        {
+            var info = account.User;
+            var rank = Table("ExportUserRank").FirstOrDefault(x => (int)x["level"] == (int)info["user_level"]);
+            int max = rank == null ? (int)info["last_energy"] : (int)rank["max_bc"];
+            Spend(info, "last_energy", "last_energy_check_time", max, AppConfig("ap_recharge_time"), cost, ErrorStamina);
+        }
+
+        /// <summary>The battle pass the same way (BattlePassTimeCommit): one back each battle_pass_recharge_time seconds.</summary>
+        private void TakeBattlePass(Account account)
+        {
+            Spend(account.User, "battle_pass", "last_battlepass_check_time", AppConfig("battle_pass_max"), AppConfig("battle_pass_recharge_time"), 1, ErrorBattlePass);
+        }
+
+        private static void Spend(JObject info, string field, string dueField, int max, int interval, int cost, int error)
+        {
+            int have = (int)info[field];
+            var due = (DateTime)info[dueField];
+            var now = DateTime.Now;
+            if (have < max && now > due)
+            {
+                int add = Math.Min((int)((now - due).TotalSeconds / interval) + 1, max - have);
+                have += add;
+                due = due.AddSeconds(interval * add);
+            }
+            if (have < cost)
+                throw new ApiError(error, "not enough " + field);
+            if (have >= max)
+                due = now.AddSeconds(interval);
+            info[field] = have - cost;
+            info[dueField] = due;
+        }
+
+        /// <summary>
+        /// A stage's game: each round of ExportRound (in round order) with its first position and first mob entry,
+        /// no loot dropped.
+        /// </summary>
+        private JObject GameData(int stageId)
+        {
+            var rounds = Table("ExportRound").Where(x => (int)x["stage_id"] == stageId).OrderBy(x => (int)x["round"]).ToList();
+            return new JObject
+            {
+                ["gamedata_tbl"] = new JArray(rounds.Select(x => new JObject
+                {
+                    ["round_id"] = x["id"],
+                    ["position_id"] = x["position_id"][0],
+                    ["mob_entry_id"] = x["mob_entry_id"][0],
+                })),
+                ["gameloot_tbl"] = new JArray(rounds.Select(x => new JArray())),
+                ["clear_gameloot_tbl"] = new JObject { ["general_loot"] = 0, ["rank_loot"] = 0, ["event_loot"] = 0 },
+            };
+        }
+
+        /// <summary>The clear rank: S at or under the stage's s_rank_clear_turn turns, else A.</summary>
+        private JObject ClearResult(int stageId, int turns, long mvp)
+        {
+            bool s = turns <= (int)Stage(stageId)["s_rank_clear_turn"];
+            return new JObject { ["stage_id"] = stageId, ["stage_clear_rank"] = s ? "S" : "A", ["mvp_unit"] = mvp };
+        }
+
+        /// <summary>
+        /// A cleared co-op stage: the stage's user_exp to the player (ranks by ExportUserRank.next_exp), its unit_exp to
+        /// the player's own units in the game (levels by ExportUnitLevelExp, capped at the grade's top), the clear and
+        /// its best rank in clearstage_tbl; no chapter reward.
+        /// </summary>
+        private JObject StageClear(Account account, int stageId, int turns, long mvp, List<JObject> units)
+        {
+            var stage = Stage(stageId);
+            var info = account.User;
+            long total = (long)info["total_exp"] + (int)stage["user_exp"];
+            info["total_exp"] = total;
+            int level = (int)info["user_level"];
+            foreach (var rank in Table("ExportUserRank").OrderBy(x => (int)x["level"]))
+            {
+                if ((int)rank["level"] == level && total >= (int)rank["next_exp"] && Table("ExportUserRank").Any(x => (int)x["level"] == level + 1))
+                    level++;
+            }
+            info["user_level"] = level;
+            foreach (var unit in units)
+            {
+                int grade = (int)Character(unit)["grade"];
+                var top = LevelExp(grade, MaxLevel(grade));
+                int exp = (int)unit["unit_total_exp"] + (int)stage["unit_exp"];
+                if (top != null && exp >= (int)top["next_exp"])
+                    exp = (int)top["next_exp"] - 1;
+                unit["unit_total_exp"] = exp;
+                unit["unit_level"] = LevelOf(grade, exp);
+            }
+            var result = ClearResult(stageId, turns, mvp);
+            var clears = account.List("clearstage_tbl");
+            var clear = clears.OfType<JObject>().FirstOrDefault(x => (int)x["stage_id"] == stageId);
+            if (clear == null)
+                clears.Add(new JObject { ["stage_id"] = stageId, ["cleargrade"] = result["stage_clear_rank"] });
+            else if ((string)result["stage_clear_rank"] == "S")
+                clear["cleargrade"] = "S";
+            var answer = UserTbl(account);
+            answer["clear_result_tbl"] = result;
+            answer["chapt_reward_tbl"] = new JObject { ["reward_oid"] = 0, ["reward_value"] = 0, ["is_achieve"] = false, ["li_unit"] = new JArray() };
+            answer["unit_tbl"] = new JArray(units);
+            return answer;
+        }
+    }
+}
