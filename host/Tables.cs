@@ -2,6 +2,7 @@
 // objects and components each scene has, and the root component of the prefabs whose name does not give it.
 using System;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -25,10 +26,14 @@ namespace Host
             {
                 UIRootObject();
                 new GameObject("Entities");
-                var walls = new GameObject("Walls");
-                for (int i = 0; i < 4; i++)
-                    new GameObject("Wall" + i, typeof(Wall)).transform.parent = walls.transform;
-                Root<GameManager>("GameManager");
+                var walls = new GameObject("Walls").transform;
+                View("Scenes/Game/GameManager").GetComponent<GameManager>().walls = new[]
+                {
+                    MakeWall(walls, Wall.Type.Left, -3.1f, 0.5f),
+                    MakeWall(walls, Wall.Type.Right, 3.1f, 0.5f),
+                    MakeWall(walls, Wall.Type.Top, 0f, 4f),
+                    MakeWall(walls, Wall.Type.Bottom, 0f, -3f),
+                };
             });
             Scene(SceneMode.GameResult, () => UIRootObject().AddComponent<MVPUIManager>());
             Scene(SceneMode.Prologue, () =>
@@ -54,6 +59,11 @@ namespace Host
             Tuple.Create("ui_popup_unit_friend_sort", typeof(UIPopupUnitSort)),
             Tuple.Create("ui_popup_unit_detail_small", typeof(UIPopupUnitDetail)),
             Tuple.Create("ui_popup_unit_detail_friend", typeof(UIPopupUnitDetail)),
+            Tuple.Create("FX@GameLootNormalCard", typeof(GameUnitCard)),
+            Tuple.Create("FX@GameLootSpecialCard", typeof(GameUnitCard)),
+            // Screens shared by several layer modes: no root class, each mode adds its own (UIGNBLayer.LayerLoad).
+            Tuple.Create("ui_unit_list", (Type)null),
+            Tuple.Create("ui_unit_list_category", (Type)null),
         };
 
         private static void Scene(SceneMode mode, Action build)
@@ -64,6 +74,25 @@ namespace Host
         private static T Root<T>(string name) where T : Component
         {
             return new GameObject(name).AddComponent<T>();
+        }
+
+        /// <summary>A scene root whose structure the code needs (its walls, cameras, arrays, empty references) from a
+        /// JSON view under src/Resources/Scenes, named after the view.</summary>
+        private static GameObject View(string path)
+        {
+            var go = (GameObject)Object.Instantiate(Resources.Load(path));
+            go.name = path.Substring(path.LastIndexOf('/') + 1);
+            return go;
+        }
+
+        /// <summary>A side of the 6.2 x 7 m arena (GameMeterData), centred on the units' spawn offset (0, 0.5).</summary>
+        private static Wall MakeWall(Transform parent, Wall.Type type, float x, float y)
+        {
+            var wall = new GameObject(type.ToString(), typeof(Wall)).GetComponent<Wall>();
+            wall.type = type;
+            wall.transform.parent = parent;
+            wall.transform.position = new Vector3(x, y, 0f);
+            return wall;
         }
 
         /// <summary>The NGUI root of a scene: layer 8, a UI camera and the panel the UI is made under.</summary>

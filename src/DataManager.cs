@@ -3002,6 +3002,12 @@ public class DataManager : Singleton<DataManager>
 		textData = ResourceHelper.LoadJsonData(AppManager.LanguageAppendPrefix("ExportAbilitySkillText"));
 		skill.abilitySkillTextDataList = JsonHelper.DeserializeObject<List<ExSkillText>>(textData);
 
+		textData = ResourceHelper.LoadJsonData(AppManager.LanguageAppendPrefix("ExportEmblemSkillText"));
+		skill.emblemSkillTextDataList = JsonHelper.DeserializeObject<List<ExSkillText>>(textData);
+
+		textData = ResourceHelper.LoadJsonData(AppManager.LanguageAppendPrefix("ExportCubeSkillText"));
+		skill.cubeSkillTextDataList = JsonHelper.DeserializeObject<List<ExSkillText>>(textData);
+
 		textData = null;
 
 		yield break;

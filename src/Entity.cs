@@ -379,11 +379,11 @@ public abstract class Entity : MonoBehaviour
 
         _myTransform = transform;
 
-        // Each name is looked up as a public property on this instance, so every name listed must
-        // exist as a settable property with that exact name.
+        // Each name is looked up as a public property of Entity, so every name listed must exist
+        // there as a settable property with that exact name.
         System.Action<string, Transform> subObjectCreate = delegate (string name, Transform parent)
         {
-            System.Reflection.PropertyInfo pInfo = this.GetType().GetProperty(name);
+            System.Reflection.PropertyInfo pInfo = typeof(Entity).GetProperty(name);
             pInfo.SetValue(this, parent.gameObject.FindChildOrCreateGameObject(name), null);
         };
         subObjectCreate("Head", _myTransform);

@@ -242,7 +242,6 @@ public class UIUnitListCategory : UIUnitList
             reuseObjList.Add(reuseObj);
         }
 
-        UnityEngine.Debug.Log("DBG SetVisibleItem " + category_text + " " + _list.Count + " groups=" + reuseObjList.Count + " base=" + (baseUnit != null) + "\n" + System.Environment.StackTrace);
         reuseObj.onGridVisibleChange = OnGridVisibleChange;
         reuseObj.UserDataList = _list;
         SetCategoryUI(reuseObj.gameObject);

@@ -29,7 +29,7 @@ namespace GameServer
             });
             On("ACCOUNT_LOGIN", r =>
             {
-                var account = Store.Find(r.Get<long>("user_oid"));
+                var account = Store.Find(r.Get<long>("user_oid")) ?? LinkedAccount((string)r.Json["account_platform"], (string)r.Json["account_platform_Id"]);
                 if (account == null)
                     throw new ApiError(1007, "no account");
                 return new JObject { ["account_tbl"] = NewSession(account) };
@@ -49,21 +49,9 @@ namespace GameServer
             ListCommand("GET_DECK_LIST", "deck_tbl", null);
             ListCommand("GET_CLEAR_STAGE", "clearstage_tbl", null);
             ListCommand("GET_TOWER_DECK_LIST", "tower_deck_tbl", null);
-            ListCommand("GET_TOWER_CLEAR_LIST", "tower_dungeon_tbl", null);
             ListCommand("GET_POSTBOX_LIST", "postbox_tbl", "is_sync_postbox");
             ListCommand("GET_COLLECTION", "collection_tbl", "is_sync_collection");
             ListCommand("GET_CUBE_LIST", "cube_tbl", null);
-            ListCommand("EPISODE_MODE_LIST", "episode_dungeon_tbl", null);
-            On("GET_EVENT_INFORMATION2", r => new JObject
-            {
-                ["gacha_event_new_tbl"] = GachaEvents(r.User),
-                ["special_dungeon_tbl"] = new JArray(),
-                ["event_standard_dungeon_tbl"] = new JArray(),
-                ["enchant_event_tbl"] = new JObject(),
-                ["today_share_count"] = 0,
-                ["share_reward_count"] = 0,
-                ["battlemode_info_tbl"] = BattleModeInfo(),
-            });
             On("TOWER_BANNER", r => new JObject { ["banner_tbl"] = new JArray() });
             RegisterMain();
             RegisterQuest();
@@ -74,6 +62,7 @@ namespace GameServer
             RegisterUnit();
             RegisterFriend();
             RegisterMenu();
+            RegisterEpisode();
         }
 
         // The commands of each part of the game, one file each.
@@ -86,7 +75,9 @@ namespace GameServer
         partial void RegisterUnit();
         partial void RegisterFriend();
         partial void RegisterMenu();
+        partial void RegisterEpisode();
         partial void NewAccountMain(Account account);
+        partial void NewAccountTower(Account account);
 
         private void ListCommand(string cmd, string list, string flag)
         {
@@ -103,6 +94,7 @@ namespace GameServer
             var session = (JObject)account.Data["account_tbl"];
             session["sessionkey"] = new Random().Next(1, int.MaxValue);
             account.User["last_login_time"] = DateTime.Now;
+            CountLogin(account);
             return session;
         }
 
@@ -149,7 +141,7 @@ namespace GameServer
                     ["server_time"] = now,
                     ["battle_money"] = 0,
                     ["ovsobattlescore"] = 0,
-                    ["ovsobattlescoregrade"] = 1,
+                    ["ovsobattlescoregrade"] = 0,
                     ["remain_goods"] = 100,
                     ["remain_free_goods"] = 0,
                     ["tower_point"] = 0,
@@ -172,6 +164,7 @@ namespace GameServer
                     ["is_use"] = slot == 1,
                 });
             NewAccountMain(result);
+            NewAccountTower(result);
             return result;
         }
 

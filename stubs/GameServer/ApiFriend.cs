@@ -1,6 +1,5 @@
 // Stand-in for the game's server: friends (search, request, accept, reject, delete, the friend list).
 using System;
-using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -21,37 +20,7 @@ namespace GameServer
                 var found = Store.Find(r.Get<long>("search_user_oid"));
                 if (found == null)
                     throw new ApiError(2301, "no such user");
-                var leader = LeaderUnit(found);
-                return new JObject
-                {
-                    ["user_search_tbl"] = new JObject
-                    {
-                        ["user_oid"] = found.Oid,
-                        ["publisher_id"] = found.User["publisher_id"],
-                        ["nickname"] = found.User["nickname"],
-                        ["todaycomment"] = found.User["today_comment"],
-                        ["friend_count_max"] = found.User["friend_count_max"],
-                        ["total_exp"] = found.User["total_exp"],
-                        ["user_level"] = found.User["user_level"],
-                        ["last_login_time"] = found.User["last_login_time"],
-                        ["unit_oid"] = leader["unit_oid"],
-                        ["unit_table_index"] = leader["unit_table_index"],
-                        ["unit_total_exp"] = leader["unit_total_exp"],
-                        ["unit_level"] = leader["unit_level"],
-                        ["unit_level_upgrade"] = leader["unit_level_upgrade"],
-                        ["unit_luck_point"] = leader["unit_luck_point"],
-                        ["boost_attack"] = leader["boost_attack"],
-                        ["boost_distance"] = leader["boost_distance"],
-                        ["boost_hp"] = leader["boost_hp"],
-                        ["abilityslot1"] = false,
-                        ["abilityskill1"] = 0,
-                        ["abilityslot2"] = false,
-                        ["abilityskill2"] = 0,
-                        ["abilityslot3"] = false,
-                        ["abilityskill3"] = 0,
-                        ["unit_equip_cubeid"] = leader["unit_equip_cubeid"],
-                    },
-                };
+                return new JObject { ["user_search_tbl"] = UserSearchTbl(found) };
             });
             On("GET_FRIEND_LIST", r =>
             {
@@ -104,6 +73,39 @@ namespace GameServer
             });
         }
 
+        /// <summary>An account as the user search answers it: its profile and its leader unit.</summary>
+        private static JObject UserSearchTbl(Account found)
+        {
+            var leader = LeaderUnit(found);
+            return new JObject
+            {
+                ["user_oid"] = found.Oid,
+                ["publisher_id"] = found.User["publisher_id"],
+                ["nickname"] = found.User["nickname"],
+                ["todaycomment"] = found.User["today_comment"],
+                ["friend_count_max"] = found.User["friend_count_max"],
+                ["total_exp"] = found.User["total_exp"],
+                ["user_level"] = found.User["user_level"],
+                ["last_login_time"] = found.User["last_login_time"],
+                ["unit_oid"] = leader["unit_oid"],
+                ["unit_table_index"] = leader["unit_table_index"],
+                ["unit_total_exp"] = leader["unit_total_exp"],
+                ["unit_level"] = leader["unit_level"],
+                ["unit_level_upgrade"] = leader["unit_level_upgrade"],
+                ["unit_luck_point"] = leader["unit_luck_point"],
+                ["boost_attack"] = leader["boost_attack"],
+                ["boost_distance"] = leader["boost_distance"],
+                ["boost_hp"] = leader["boost_hp"],
+                ["abilityslot1"] = false,
+                ["abilityskill1"] = 0,
+                ["abilityslot2"] = false,
+                ["abilityskill2"] = 0,
+                ["abilityslot3"] = false,
+                ["abilityskill3"] = 0,
+                ["unit_equip_cubeid"] = leader["unit_equip_cubeid"],
+            };
+        }
+
         /// <summary>The leader of the account's team in use (else of its first team, else its first unit).</summary>
         private static JObject LeaderUnit(Account account)
         {
@@ -131,18 +133,12 @@ namespace GameServer
                 ["rspoint_cycle"] = 0,
                 ["rspoint"] = 0,
                 ["rspoint_reward_oid"] = 3,
-                ["rspoint_reward_value"] = HelpFriendPoint(),
+                ["rspoint_reward_value"] = AppConfig("help_friend_point"),
                 ["is_rspoint_achieve"] = false,
                 ["is_line_friend"] = false,
             };
             Refresh(row, friend);
             return row;
-        }
-
-        private int HelpFriendPoint()
-        {
-            string file = Path.Combine(Root, "src", "Bundles", "AssetDirJson", "ExportAppConfigs.json");
-            return (int?)JObject.Parse(File.ReadAllText(file))["appConfig"]?["help_friend_point"] ?? 0;
         }
 
         /// <summary>The friend's profile and leader unit as they are now.</summary>

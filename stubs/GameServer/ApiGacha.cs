@@ -30,6 +30,16 @@ namespace GameServer
                 return Drawn(r.User, Draw(r.User, count, false), count);
             });
 
+            // The tutorial's premium draw costs nothing (the client shows it free) and records the tutorial step.
+            On("GACHA_PRIMIUMGACHA_FOR_TUTORIAL", r =>
+            {
+                var units = Draw(r.User, r.Get<int>("gacha_count"), false);
+                r.User.User["tutorial_level"] = r.Get<int>("tutorial_level");
+                var answer = UserTbl(r.User);
+                answer["unit_tbl"] = new JArray(units);
+                return answer;
+            });
+
             On("GACHA_FREE", r =>
             {
                 var user = r.User.User;
@@ -75,14 +85,14 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The draw rule: a draw gives the playable characters of ExportCharacter (collection_visible 1; friend-point
-        /// draws only grades N and R) in table order, going round, continuing from the account's count of draws
-        /// (gacha_draws); each is a new level-1 unit.
+        /// The draw rule: a draw gives the characters of ExportCharacter that the unit book shows (collection_visible 0,
+        /// as UIUnitBook reads it; friend-point draws only grades N and R) in table order, going round, continuing from
+        /// the account's count of draws (gacha_draws); each is a new level-1 unit.
         /// </summary>
         private List<JObject> Draw(Account account, int count, bool friend)
         {
             var pool = Table("ExportCharacter")
-                .Where(c => (int)c["collection_visible"] == 1 && (!friend || (int)c["grade"] <= (int)CharacterGrade.GRADE_NORMAL_GREAT))
+                .Where(c => (int)c["collection_visible"] == 0 && (!friend || (int)c["grade"] <= (int)CharacterGrade.GRADE_NORMAL_GREAT))
                 .ToList();
             int next = (int?)account.Data["gacha_draws"] ?? 0;
             var units = new List<JObject>();

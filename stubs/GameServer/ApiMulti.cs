@@ -18,6 +18,7 @@ namespace GameServer
         public const int ErrorCrystal = 3206;
         public const int ErrorBattlePass = 3207;
         public const int ErrorStamina = 3208;
+        public const int ErrorNoGoods = 3209;
 
         /// <summary>
         /// The 1v1 tier rule, which the real server keeps to itself and the client reads in battlemode_info_tbl:
@@ -87,39 +88,43 @@ namespace GameServer
                 return RoomAddress(room);
             });
 
-            // Every player of the room starts the same game: the room's rounds are made once, and the room
-            // is no longer listed or joinable. Each pays the stage's stamina.
+            // Every player of the room starts the same game: the room's rounds and loot are made once (as a quest
+            // stage's, ApiQuest.cs), and the room is no longer listed or joinable. Each pays the stage's stamina and has
+            // the stage's first-clear reward as clear loot while the stage is not cleared yet.
             On("MULTI_GAME_START", r =>
             {
                 var user = r.User;
                 CoopRoom room;
                 if (!coopRooms.TryGetValue(r.Get<string>("roomkey"), out room) || !room.Peers.Any(p => p.Oid == user.Oid))
                     throw new ApiError(ErrorNoRoom, "not in this room");
-                var stage = Stage(room.StageId);
+                var stage = QuestStage(room.StageId);
                 SpendStamina(user, (int)stage["bc_cost"]);
                 room.Playing = true;
                 if (room.Game == null)
-                    room.Game = GameData(room.StageId);
-                user.Data["multi_game"] = new JObject
-                {
-                    ["stage_id"] = room.StageId,
-                    ["units"] = new JArray(r.Get<long>("unit_oid1"), r.Get<long>("unit_oid2")),
-                };
+                    room.Game = StageGame(room.StageId);
+                var game = (JObject)room.Game.DeepClone();
+                bool cleared = user.List("clearstage_tbl").Any(x => (int)x["stage_id"] == room.StageId);
+                game["clear_gameloot_tbl"] = new JObject { ["general_loot"] = cleared ? 0 : (int)stage["reward_id"], ["rank_loot"] = 0, ["event_loot"] = 0 };
+                var kept = (JObject)game.DeepClone();
+                kept["stage_id"] = room.StageId;
+                kept["deck_oid"] = room.Decks[user.Oid];
+                kept["assistant_oid"] = 0L;
+                user.Data["multi_game"] = kept;
                 var answer = UserTbl(user);
-                answer.Merge(room.Game);
+                answer.Merge(game);
                 answer["bonus_gameloot_tbl"] = new JArray();
                 return answer;
             });
 
+            // A co-op clear pays each player as a quest clear does (ApiQuest.cs QuestClear) over the player's own team.
             On("MULTI_GAME_END", r =>
             {
                 var user = r.User;
                 var game = user.Data["multi_game"] as JObject;
                 if (game == null)
-                    throw new ApiError(ErrorNoRoom, "no game started");
+                    throw new ApiError(ErrorNoGame, "no game started");
                 user.Data.Remove("multi_game");
-                var units = game["units"].Select(u => FindUnit(user, (long)u)).Where(u => u != null).ToList();
-                var answer = StageClear(user, (int)game["stage_id"], r.Get<int>("clear_turn_count"), r.Get<long>("mvp_unitoid"), units);
+                var answer = QuestClear(user, game, r.Get<int>("clear_turn_count"), r.Get<long>("mvp_unitoid"));
                 answer["relationship_tbl"] = new JObject { ["li_relationship"] = new JArray(), ["li_unit"] = null };
                 return answer;
             });
@@ -131,21 +136,27 @@ namespace GameServer
                 return null;
             });
 
-            // A revive costs appConfig.game_revive_crystal crystals.
+            // A revive needs the game started and costs appConfig.game_revive_crystal crystals.
             On("MULTI_GAME_RESURRECTION", r =>
             {
+                if (r.User.Data["multi_game"] == null)
+                    throw new ApiError(ErrorNoGame, "no game started");
                 Pay(r.User, "cash", AppConfig("game_revive_crystal"), ErrorCrystal);
                 return UserTbl(r.User);
             });
 
             // 1v1: the battle's chapter is the first chapter of ExportChapter, open from today for a week; the
             // battle is played on that chapter's first stage.
-            On("GET_OVOBATTLESTAGE_BANNER", r => new JObject
+            On("GET_OVOBATTLESTAGE_BANNER", r =>
             {
-                ["chapter_id"] = (int)Table("ExportChapter").First()["id"],
-                ["start_date"] = DateTime.Today,
-                ["close_date"] = DateTime.Today.AddDays(7),
-                ["ovobattlestage_banner_url"] = "",
+                int chapter = (int)Table("ExportChapter").First()["id"];
+                return new JObject
+                {
+                    ["chapter_id"] = chapter,
+                    ["start_date"] = DateTime.Today,
+                    ["close_date"] = DateTime.Today.AddDays(7),
+                    ["ovobattlestage_banner_url"] = Url + "/banners/ovobattle_" + chapter + ".png",
+                };
             });
 
             // Entering matchmaking: the team is kept under a new ante room key until the player is paired.
@@ -174,16 +185,18 @@ namespace GameServer
                 return new JObject { ["ovsobattleroomkey"] = entry.BattleKey, ["ovsobattleserveraddr"] = SocketAddress, ["ovsobattleserverport"] = BattleServer.Port };
             });
 
-            // Both players race the same rounds; each start takes one battle pass.
+            // Both players race the same rounds (a quest stage's, without loot); each start takes one battle pass.
             On("OVSO_GAME_START", r =>
             {
                 var user = r.User;
                 var room = NeedBattle(r, NeedAnte(r));
                 TakeBattlePass(user);
                 if (room.Game == null)
-                    room.Game = GameData(room.StageId);
+                    room.Game = StageGame(room.StageId);
                 var answer = UserTbl(user);
                 answer["gamedata_index"] = 0L;
+                answer["gameloot_tbl"] = new JArray(room.Game["gamedata_tbl"].Select(x => new JArray()));
+                answer["clear_gameloot_tbl"] = new JObject { ["general_loot"] = 0, ["rank_loot"] = 0, ["event_loot"] = 0 };
                 answer.Merge(room.Game);
                 answer["bonus_gameloot_tbl"] = new JObject { ["item1"] = 0, ["item2"] = 0 };
                 return answer;
@@ -216,7 +229,8 @@ namespace GameServer
                 info["ovsobattlescore"] = score;
                 info["ovsobattlescoregrade"] = Enumerable.Range(1, 4).Count(i => score >= (int)rule["ovso_battle_rank" + i]);
                 var answer = UserTbl(user);
-                answer["clear_result_tbl"] = ClearResult(room.StageId, r.Get<int>("clear_turn_count"), 0);
+                int turns = r.Get<int>("clear_turn_count");
+                answer["clear_result_tbl"] = new JObject { ["stage_id"] = room.StageId, ["stage_clear_rank"] = QuestRank(QuestStage(room.StageId), turns), ["mvp_unit"] = 0 };
                 return answer;
             });
 
@@ -238,7 +252,7 @@ namespace GameServer
                 var user = r.User;
                 var goods = BattleShopGoods().FirstOrDefault(g => (int)g["no"] == r.Get<int>("goods_no"));
                 if (goods == null)
-                    throw new ApiError(ErrorNoRoom, "no such goods");
+                    throw new ApiError(ErrorNoGoods, "no such goods");
                 Pay(user, "battle_money", (int)goods["item_price"], ErrorBattleMoney);
                 var units = new JArray();
                 for (int i = 0; i < (int)goods["item_value"]; i++)
@@ -251,12 +265,12 @@ namespace GameServer
         }
 
         /// <summary>
-        /// The battle shop's goods: every player character of ExportCharacter (char_type 1), one unit each, for its
-        /// sell_price in battle money; none is an event goods.
+        /// The battle shop's goods: every normal character (char_type 1) with a unit-book number (no above 0, which
+        /// mobs lack), one unit each, for its sell_price in battle money; none is an event goods.
         /// </summary>
         private IEnumerable<JObject> BattleShopGoods()
         {
-            return Table("ExportCharacter").Where(c => (int)c["char_type"] == 1).Select(c => new JObject
+            return Table("ExportCharacter").Where(c => (int)c["char_type"] == 1 && (int)c["no"] > 0).Select(c => new JObject
             {
                 ["no"] = (int)c["idx"],
                 ["item_kind"] = (int)c["char_id"],
@@ -345,14 +359,6 @@ namespace GameServer
             return (int)appConfigs["appConfig"][name];
         }
 
-        private JToken Stage(int stageId)
-        {
-            var stage = Table("ExportStage").FirstOrDefault(s => (int)s["id"] == stageId);
-            if (stage == null)
-                throw new ApiError(ErrorNoRoom, "no stage " + stageId);
-            return stage;
-        }
-
         private static void Pay(Account account, string field, int price, int error)
         {
             int have = (int)account.User[field];
@@ -396,75 +402,6 @@ namespace GameServer
                 due = now.AddSeconds(interval);
             info[field] = have - cost;
             info[dueField] = due;
-        }
-
-        /// <summary>
-        /// A stage's game: each round of ExportRound (in round order) with its first position and first mob entry,
-        /// no loot dropped.
-        /// </summary>
-        private JObject GameData(int stageId)
-        {
-            var rounds = Table("ExportRound").Where(x => (int)x["stage_id"] == stageId).OrderBy(x => (int)x["round"]).ToList();
-            return new JObject
-            {
-                ["gamedata_tbl"] = new JArray(rounds.Select(x => new JObject
-                {
-                    ["round_id"] = x["id"],
-                    ["position_id"] = x["position_id"][0],
-                    ["mob_entry_id"] = x["mob_entry_id"][0],
-                })),
-                ["gameloot_tbl"] = new JArray(rounds.Select(x => new JArray())),
-                ["clear_gameloot_tbl"] = new JObject { ["general_loot"] = 0, ["rank_loot"] = 0, ["event_loot"] = 0 },
-            };
-        }
-
-        /// <summary>The clear rank: S at or under the stage's s_rank_clear_turn turns, else A.</summary>
-        private JObject ClearResult(int stageId, int turns, long mvp)
-        {
-            bool s = turns <= (int)Stage(stageId)["s_rank_clear_turn"];
-            return new JObject { ["stage_id"] = stageId, ["stage_clear_rank"] = s ? "S" : "A", ["mvp_unit"] = mvp };
-        }
-
-        /// <summary>
-        /// A cleared co-op stage: the stage's user_exp to the player (ranks by ExportUserRank.next_exp), its unit_exp to
-        /// the player's own units in the game (levels by ExportUnitLevelExp, capped at the grade's top), the clear and
-        /// its best rank in clearstage_tbl; no chapter reward.
-        /// </summary>
-        private JObject StageClear(Account account, int stageId, int turns, long mvp, List<JObject> units)
-        {
-            var stage = Stage(stageId);
-            var info = account.User;
-            long total = (long)info["total_exp"] + (int)stage["user_exp"];
-            info["total_exp"] = total;
-            int level = (int)info["user_level"];
-            foreach (var rank in Table("ExportUserRank").OrderBy(x => (int)x["level"]))
-            {
-                if ((int)rank["level"] == level && total >= (int)rank["next_exp"] && Table("ExportUserRank").Any(x => (int)x["level"] == level + 1))
-                    level++;
-            }
-            info["user_level"] = level;
-            foreach (var unit in units)
-            {
-                int grade = (int)Character(unit)["grade"];
-                var top = LevelExp(grade, MaxLevel(grade));
-                int exp = (int)unit["unit_total_exp"] + (int)stage["unit_exp"];
-                if (top != null && exp >= (int)top["next_exp"])
-                    exp = (int)top["next_exp"] - 1;
-                unit["unit_total_exp"] = exp;
-                unit["unit_level"] = LevelOf(grade, exp);
-            }
-            var result = ClearResult(stageId, turns, mvp);
-            var clears = account.List("clearstage_tbl");
-            var clear = clears.OfType<JObject>().FirstOrDefault(x => (int)x["stage_id"] == stageId);
-            if (clear == null)
-                clears.Add(new JObject { ["stage_id"] = stageId, ["cleargrade"] = result["stage_clear_rank"] });
-            else if ((string)result["stage_clear_rank"] == "S")
-                clear["cleargrade"] = "S";
-            var answer = UserTbl(account);
-            answer["clear_result_tbl"] = result;
-            answer["chapt_reward_tbl"] = new JObject { ["reward_oid"] = 0, ["reward_value"] = 0, ["is_achieve"] = false, ["li_unit"] = new JArray() };
-            answer["unit_tbl"] = new JArray(units);
-            return answer;
         }
     }
 }

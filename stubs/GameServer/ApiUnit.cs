@@ -37,12 +37,7 @@ namespace GameServer
                     if (deck == null)
                         continue;
                     foreach (var slot in new[] { "leader", "unit1", "unit2" })
-                    {
-                        long oid = (long?)team[slot] ?? 0;
-                        if (oid != 0 && FindUnit(r.User, oid) == null)
-                            throw new ApiError(ErrorNoUnit, "no unit " + oid);
-                        deck[slot] = oid;
-                    }
+                        deck[slot] = (long?)team[slot] ?? 0;
                 }
                 long use = (long)r.Json["deck_use_tbl"]["deck_oid"];
                 foreach (var deck in decks.OfType<JObject>())
@@ -240,8 +235,8 @@ namespace GameServer
 
         /// <summary>
         /// Over-level: the ExportUnitOverLevel row of the character's overlevel_id for level_upgrade + 1 (while below the
-        /// grade's overlevel_count) names the price and the materials, taken as UIOverLevelUpgrade counts them: the first
-        /// units of each material character other than the base.
+        /// grade's overlevel_count) names the price and the materials (units of each material character other than the base,
+        /// as UIOverLevelUpgrade counts them).
         /// </summary>
         private JObject OverLevel(Request r)
         {
@@ -262,8 +257,8 @@ namespace GameServer
         /// <summary>
         /// Evolution: a unit at its grade's top level whose character has an evolution_id and a grade below SSR becomes
         /// the ExportUnitEvolution row's evo_unit_id, with experience and over-level back to 0 and the rest kept (as
-        /// UIEvolutionUpgrade previews it); the price is charged and the materials are the first units of each material
-        /// character other than the base.
+        /// UIEvolutionUpgrade previews it); the price is charged and the materials are units of each material character
+        /// other than the base.
         /// </summary>
         private JObject Evolution(Request r)
         {
@@ -280,8 +275,8 @@ namespace GameServer
 
         /// <summary>
         /// Mutation: the ExportUnitMutation row "no" of the character's mutation_id, for a unit at its grade's top level,
-        /// turns it into mut_unit_id like an evolution; the materials are the first units of each material character other
-        /// than the base that are not held and have at least the row's luck (as UIMutationUpgrade counts them).
+        /// turns it into mut_unit_id like an evolution; the materials are units of each material character other than the
+        /// base that are not held and have at least the row's luck (as UIMutationUpgrade counts them).
         /// </summary>
         private JObject Mutation(Request r)
         {
@@ -310,7 +305,10 @@ namespace GameServer
             return unit;
         }
 
-        /// <summary>The materials a row names (mat_unit_id / mat_unit_count, 0 = unused), removed from the account.</summary>
+        /// <summary>
+        /// The materials a row names (mat_unit_id / mat_unit_count, 0 = unused): the client only counts them, so the
+        /// server picks, in the account's unit order, those in no team and not held first.
+        /// </summary>
         private List<JObject> TakeMaterials(Account account, JObject baseUnit, JToken row, bool mutation)
         {
             var ids = row["mat_unit_id"].ToObject<int[]>();
@@ -325,12 +323,20 @@ namespace GameServer
                 var have = account.List("unit_tbl").OfType<JObject>()
                     .Where(u => (int)u["unit_table_index"] == ids[i] && u != baseUnit && !taken.Contains(u))
                     .Where(u => !mutation || (!(bool)u["ishold"] && (int)u["unit_luck_point"] >= needLuck))
+                    .OrderBy(u => InTeam(account, u) || (bool)u["ishold"])
                     .Take(counts[i]).ToList();
                 if (have.Count < counts[i])
                     throw new ApiError(ErrorMaterial, "not enough materials");
                 taken.AddRange(have);
             }
             return taken;
+        }
+
+        private static bool InTeam(Account account, JObject unit)
+        {
+            long oid = (long)unit["unit_oid"];
+            return new[] { "deck_tbl", "tower_deck_tbl" }.SelectMany(list => account.List(list).OfType<JObject>())
+                .Any(deck => new[] { "leader", "unit1", "unit2", "unit3" }.Any(slot => deck[slot] != null && (long)deck[slot] == oid));
         }
 
         private JObject Changed(Account account, JObject baseUnit, List<JObject> materials, int status)

@@ -51,7 +51,8 @@ namespace GameServer
     {
         private readonly Dictionary<string, JArray> tables = new Dictionary<string, JArray>();
 
-        /// <summary>A data table of the AssetDirJson bundle (src/Bundles/AssetDirJson/NAME.json).</summary>
+        /// <summary>A data table of the AssetDirJson bundle (src/Bundles/AssetDirJson/NAME.json); a file holding one object
+        /// (ExportAppConfigs) is a table of that one row.</summary>
         public JArray Table(string name)
         {
             lock (tables)
@@ -60,7 +61,8 @@ namespace GameServer
                 if (!tables.TryGetValue(name, out table))
                 {
                     string file = Path.Combine(Root, "src", "Bundles", "AssetDirJson", name + ".json");
-                    tables[name] = table = File.Exists(file) ? JArray.Parse(File.ReadAllText(file)) : new JArray();
+                    string text = File.Exists(file) ? File.ReadAllText(file).Trim() : "[]";
+                    tables[name] = table = text.StartsWith("{") ? new JArray(JObject.Parse(text)) : JArray.Parse(text);
                 }
                 return table;
             }

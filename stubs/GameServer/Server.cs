@@ -102,6 +102,10 @@ namespace GameServer
                     if (answer == null)
                         context.Response.StatusCode = 404;
                 }
+                else if (path.StartsWith("/banners/"))
+                {
+                    answer = Convert.FromBase64String(BlankPng);
+                }
                 else if (path.EndsWith("/json_protocol.aspx"))
                 {
                     string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
@@ -189,6 +193,9 @@ namespace GameServer
         {
             commands[cmd] = handler;
         }
+
+        /// <summary>GET /banners/NAME: the banner images the answers name are blank, as all art is (a 1x1 PNG).</summary>
+        private const string BlankPng = "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNkYPhfDwAChwGA60e6kgAAAABJRU5ErkJggg==";
 
         /// <summary>GET /bundles/NAME_Android.unity3d: the folder src/Bundles/NAME as a zip.</summary>
         private byte[] Bundle(string file)

@@ -141,8 +141,15 @@ namespace UnityEngine
         }
 
         // Awake runs at once when the GameObject is active in the scene (else on its activation),
-        // then OnEnable.
+        // then OnEnable. As in Unity, a component the game's code adds at play time starts with its
+        // fields empty; the placeholder rules fill the components of prefabs, of the scene being
+        // built and those GetComponent adds.
         public Component AddComponent(Type componentType)
+        {
+            return AddComponent(componentType, isAsset || PlayerLoop.IsBuildingScene);
+        }
+
+        internal Component AddComponent(Type componentType, bool fill)
         {
             if (componentType == null || !typeof(Component).IsAssignableFrom(componentType) || componentType.IsAbstract
                 || componentType.ContainsGenericParameters || typeof(Transform).IsAssignableFrom(componentType))
@@ -154,12 +161,12 @@ namespace UnityEngine
             {
                 if (FindComponent(required) == null && ContentRules.IsAddable(required))
                 {
-                    AddComponent(required);
+                    AddComponent(required, fill);
                 }
             }
             Component component = ContentRules.NewComponent(componentType);
             AttachComponent(component);
-            if (isContent)
+            if (isContent && fill)
             {
                 ContentRules.FillFields(component);
             }
@@ -200,7 +207,7 @@ namespace UnityEngine
             Component component = FindComponent(type);
             if ((object)component == null && isContent && !m_destroyed && ContentRules.IsAddable(type))
             {
-                component = AddComponent(type);
+                component = AddComponent(type, true);
             }
             return component;
         }
@@ -219,7 +226,7 @@ namespace UnityEngine
             if ((object)component == null && isContent && !m_destroyed && ContentRules.IsAddable(type)
                 && (object)FindInChildren(type, m_transform, true) == null)
             {
-                component = AddComponent(type);
+                component = AddComponent(type, true);
             }
             return (T)(object)component;
         }

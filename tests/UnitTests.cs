@@ -1,0 +1,473 @@
+using System;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>
+    /// The unit tab (jobs 18-24): team formation, enhance, over-level, evolution, mutation, the unit list with the detail
+    /// popup and its lock, and selling. Units a new guest does not have yet (materials, a second grade, a unit at its top
+    /// level) are put into the server's store by the test and the player logs in again, as a returning player.
+    /// </summary>
+    public class UnitTests
+    {
+        internal const string Tab = "UI Root/ui_global_navigation/ui_gnb_bottom/";
+        internal const string UnitMenu = "UI Root/ui_gnb_unit/ui_list/btn_group/";
+        internal const string Gold = "UI Root/ui_global_navigation/ui_gnb_top/ui_gold";
+        internal const string List = "UI Root/ui_unit_list";
+        internal const string Category = "UI Root/ui_unit_list_category";
+        private const string Team = "UI Root/ui_unit_team/";
+        private const string Upgrade = "UI Root/ui_unit_upgrade/";
+        private const string OkCancel = "UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/";
+        private const string IconPopup = "UI Root/ui_popup_common_with_icon_root/ui_popup_common_with_icon/";
+        private const string EnchantSkip = "UI Root/ui_popup_enchant_ani_root/ui_popup_enchant_ani/btn_skip";
+        private const string Detail = "UI Root/ui_popup_unit_detail_root/ui_popup_unit_detail/";
+        private const string SellBottom = List + "/ui_bottom/ui_unit_sell_bottom(Clone)/";
+
+        internal static Account Me(Game game)
+        {
+            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
+        }
+
+        /// <summary>
+        /// A new guest on the main screen; with a setup, the account is changed in the server's store and the player logs
+        /// in again. The list sort is the one a fresh game starts with (the sort popup keeps its choice in statics).
+        /// </summary>
+        internal static Game AtMain(string nickname, Action<Server, Account> setup = null)
+        {
+            UIPopupUnitSort.SortMode = UnitSortMode.Level;
+            UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
+            UIPopupUnitSort.SortElementBitMask = UnitSortElement.ALL;
+            UIPopupUnitSort.SortGradeBitMask = UnitSortGrade.ALL;
+            UIPopupUnitSort.IS_HOID = UIPopupUnitSort.IS_SETTING_UNIT = UIPopupUnitSort.IS_MATERIAL = false;
+            var game = Game.AtMain(nickname);
+            if (setup != null)
+            {
+                string dir = game.DataDir;
+                var server = game.Host.Server;
+                setup(server, server.Store.Accounts.Single(a => (string)a.User["nickname"] == nickname));
+                server.Store.Save();
+                game.Dispose();
+                game = new Game(dir);
+                game.Run("wait 5", "click UI Root/ui_intro/ui_background");
+                game.WaitFor("UI Root/ui_gnb_main");
+            }
+            game.Run("wait 2");
+            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
+            {
+                if (game.Host.Find(ok) != null)
+                    game.Run("click " + ok, "wait 1");
+            }
+            return game;
+        }
+
+        /// <summary>AtMain, then the unit tab and one of its buttons (btn_00..btn_08).</summary>
+        private static Game AtUnit(string nickname, string button, Action<Server, Account> setup = null)
+        {
+            var game = AtMain(nickname, setup);
+            game.Run("click " + Tab + "btn_unit", "wait 2", "click " + UnitMenu + button, "wait 2");
+            return game;
+        }
+
+        /// <summary>The path of the unit slot showing this unit under root, with NAME#N where names repeat.</summary>
+        internal static string SlotOf(Game game, string root, long oid)
+        {
+            var top = game.Host.Find(root).transform;
+            var slot = top.GetComponentsInChildren<UIUnitSlot>().First(s => s.userCharacter != null && s.userCharacter.uid == oid);
+            string path = "";
+            for (var t = slot.transform; t != top; t = t.parent)
+            {
+                var same = Enumerable.Range(0, t.parent.childCount).Select(i => t.parent.GetChild(i))
+                    .Where(c => c.name == t.name && c.gameObject.activeInHierarchy).ToList();
+                path = "/" + t.name + (same.Count > 1 ? "#" + same.IndexOf(t) : "") + path;
+            }
+            return root + path;
+        }
+
+        internal static long Oid(JToken unit)
+        {
+            return (long)unit["unit_oid"];
+        }
+
+        private static JObject Unit(Account account, long oid)
+        {
+            return account.List("unit_tbl").OfType<JObject>().SingleOrDefault(u => Oid(u) == oid);
+        }
+
+        private static long FirstOf(Account account, int charId)
+        {
+            return Oid(account.List("unit_tbl").First(u => (int)u["unit_table_index"] == charId));
+        }
+
+        /// <summary>A command to the server with this account's session, as its client sends it.</summary>
+        internal static JObject Call(Server server, Account account, string cmd, JObject args = null)
+        {
+            var json = args ?? new JObject();
+            json["CMD"] = cmd;
+            json["user_oid"] = account.Oid;
+            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
+            return server.Call(json);
+        }
+
+        private static int ErrorCode(JObject answer)
+        {
+            return (int)answer["res_result"]["err_code"];
+        }
+
+        [Fact]
+        public void ASlotSetThroughThePickerIsSavedWhenTheTeamScreenIsLeft()
+        {
+            using (var game = AtUnit("team1", "btn_00"))
+            {
+                var me = Me(game);
+                long water = FirstOf(me, 1002);
+                game.Run("click " + Team + "ui_team/btns/btn_right", "wait 1",
+                    "click " + Team + "ui_team/ui_scroll/contents/teamset_01/ui_unit_group/ui_unit_slot_00", "wait 2",
+                    "click " + SlotOf(game, List, water), "wait 2");
+                Assert.Contains("slot_bg_w", game.Host.Show(Team + "ui_team/ui_scroll/contents/teamset_01/ui_unit_group/ui_unit_slot_00"));
+                Assert.Equal(0L, (long)me.List("deck_tbl")[1]["leader"]);
+
+                game.Run("click " + Tab + "btn_main", "wait 2");
+                var second = me.List("deck_tbl").Single(d => (int)d["slotnum"] == 2);
+                Assert.Equal(water, (long)second["leader"]);
+                Assert.True((bool)second["is_use"]);
+                Assert.False((bool)me.List("deck_tbl").Single(d => (int)d["slotnum"] == 1)["is_use"]);
+            }
+        }
+
+        [Fact]
+        public void AutoFillsTheStrongestCharactersResetEmptiesAndTheComparePopupAsksBeforeASwap()
+        {
+            using (var game = AtUnit("team2", "btn_00", (server, me) => { server.AddUnit(me, 1004); server.AddUnit(me, 1801); }))
+            {
+                var me = Me(game);
+                long r = FirstOf(me, 1004), fire = FirstOf(me, 1001), wood = FirstOf(me, 1003);
+                // The first team cannot be reset; its slot 0 (1001) is replaced through the compare popup.
+                Assert.False(game.Host.Find(Team + "btn_reset").GetComponent<BoxCollider2D>().enabled);
+                game.Run("click " + Team + "ui_team/ui_scroll/contents/teamset_00/ui_unit_group/ui_unit_slot_00", "wait 2",
+                    "click " + SlotOf(game, List, r), "wait 1");
+                Assert.Contains("ui_max_level \"50\"", game.Host.Show("UI Root/ui_popup_unit_compare_root/ui_popup_unit_compare/ui_unit_info_blue"));
+                game.Run("click UI Root/ui_popup_unit_compare_root/ui_popup_unit_compare/btn_cancel", "wait 1");
+                Assert.NotNull(game.Host.Find(List));
+                game.Run("click " + SlotOf(game, List, r), "wait 1",
+                    "click UI Root/ui_popup_unit_compare_root/ui_popup_unit_compare/btn_ok", "wait 2");
+                Assert.Contains("slot_frame_r", game.Host.Show(Team + "ui_team/ui_scroll/contents/teamset_00/ui_unit_group/ui_unit_slot_00"));
+
+                // On the third team: auto takes the three strongest distinct characters (attack + hp + distance), never
+                // the sphere that may not battle; reset empties it again.
+                game.Run("click " + Team + "ui_team/btns/btn_right", "click " + Team + "ui_team/btns/btn_right", "wait 1",
+                    "click " + Team + "btn_auto", "wait 1");
+                var third = Singleton<DataManager>.Instance.GetBattleTeamIndex(2);
+                Assert.Equal(new[] { r, fire, wood }, third.GetMyUserCharacterList().Select(u => u.uid).ToArray());
+                game.Run("click " + Team + "btn_reset", "wait 1");
+                Assert.Empty(third.GetMyUserCharacterList());
+                game.Run("click " + Team + "btn_auto", "wait 1", "click " + Tab + "btn_main", "wait 2");
+
+                var decks = me.List("deck_tbl");
+                Assert.Equal(r, (long)decks[0]["leader"]);
+                Assert.Equal(new[] { r, fire, wood }, new[] { "leader", "unit1", "unit2" }.Select(s => (long)decks[2][s]).ToArray());
+                Assert.True((bool)decks[2]["is_use"]);
+            }
+        }
+
+        /// <summary>The enhance flow up to the upgrade confirm: base 1001 (the team leader), two more 1001 as materials.</summary>
+        private static void PickEnhance(Game game, long baseOid, params long[] materials)
+        {
+            game.Run("click " + SlotOf(game, List, baseOid), "wait 2",
+                "click " + Upgrade + "ui_material_unit/mat_amount_01/mat_slot_0", "wait 2");
+            foreach (var m in materials)
+                game.Run("click " + SlotOf(game, Category, m));
+            game.Run("click " + Category + "/ui_bottom/ui_unit_upgrade_bottom(Clone)/btn_sale", "wait 2");
+        }
+
+        [Fact]
+        public void EnhanceUsesTheMaterialsChargesTheGoldAndShowsTheResult()
+        {
+            long a = 0, b = 0;
+            using (var game = AtUnit("enhance1", "btn_01", (server, me) => { a = Oid(server.AddUnit(me, 1001)); b = Oid(server.AddUnit(me, 1001)); }))
+            {
+                var me = Me(game);
+                long baseOid = FirstOf(me, 1001);
+                PickEnhance(game, baseOid, a, b);
+                string info = game.Host.Show(Upgrade + "ui_material_unit");
+                Assert.Contains("ui_coin \"200\"", info);
+                Assert.Contains("ui_exp \"+300\"", info);
+
+                game.Run("click " + Upgrade + "ui_material_unit/btn_upgrade", "wait 1", "click " + OkCancel + "btn_ok", "wait 3");
+                Assert.NotNull(game.Host.Find(EnchantSkip));
+                game.Run("click " + EnchantSkip, "wait 5");
+
+                Assert.Null(Unit(me, a));
+                Assert.Null(Unit(me, b));
+                Assert.Equal(300, (int)Unit(me, baseOid)["unit_total_exp"]);
+                Assert.Equal(3, (int)Unit(me, baseOid)["unit_level"]);
+                Assert.Equal(9800L, (long)me.User["game_money"]);
+                Assert.Contains("ui_gold \"9,800\"", game.Host.Show(Gold));
+                string result = game.Host.Show("UI Root/ui_popup_unit_upgrade_root");
+                Assert.Contains("currentLevel \"3\"", result);
+                Assert.Contains("get_exp \"+300\"", result);
+                Assert.Equal(3, Singleton<DataManager>.Instance.GetUserCharacter(baseOid).level);
+            }
+        }
+
+        [Fact]
+        public void TheSkipOptionGoesStraightToTheResultAndTooLittleGoldIsRefusedByTheClient()
+        {
+            long a = 0, b = 0, c = 0;
+            using (var game = AtMain("enhance2", (server, me) =>
+            {
+                a = Oid(server.AddUnit(me, 1001));
+                b = Oid(server.AddUnit(me, 1001));
+                c = Oid(server.AddUnit(me, 1001));
+                me.User["game_money"] = 250;
+            }))
+            {
+                var me = Me(game);
+                long baseOid = FirstOf(me, 1001);
+                game.Run("click " + Tab + "btn_menu", "wait 2", "click UI Root/ui_gnb_menu/ui_list/btn_group/btn_01", "wait 2",
+                    "click UI Root/ui_menu_option/btn_group/btn_01", "wait 2", "click UI Root/ui_option_production/btn_group/btn_00", "wait 1");
+                Assert.True(Singleton<AppManager>.Instance.UpgradeSkip);
+                game.Run("click " + Tab + "btn_unit", "wait 2", "click " + UnitMenu + "btn_01", "wait 2");
+
+                // Three materials cost 300 gold at level 1: the client says so and sends nothing.
+                PickEnhance(game, baseOid, a, b, c);
+                Assert.Contains("[FF2814]300", game.Host.Show(Upgrade + "ui_material_unit/ui_coin"));
+                game.Run("click " + Upgrade + "ui_material_unit/btn_upgrade", "wait 1");
+                Assert.Contains("골드가 부족", game.Host.Show("UI Root/ui_popup_common_ok_root"));
+                game.Run("click UI Root/ui_popup_common_ok_root/ui_popup_common_ok/btn_ok", "wait 1");
+                Assert.Equal(3, new[] { a, b, c }.Count(o => Unit(me, o) != null));
+                Assert.Equal(250L, (long)me.User["game_money"]);
+
+                // Two cost 200: with the skip option the result popup comes without the animation.
+                game.Run("click " + Upgrade + "ui_unit_base/ui_unit_slot", "wait 2");
+                PickEnhance(game, baseOid, a, b);
+                game.Run("click " + Upgrade + "ui_material_unit/btn_upgrade", "wait 1", "click " + OkCancel + "btn_ok", "wait 2");
+                Assert.Null(game.Host.Find(EnchantSkip));
+                Assert.NotNull(game.Host.Find("UI Root/ui_popup_unit_upgrade_root"));
+                Assert.Equal(50L, (long)me.User["game_money"]);
+                Assert.NotNull(Unit(me, c));
+            }
+        }
+
+        [Fact]
+        public void OverLevelTakesTwoSpareMaterialsAndLightsAStar()
+        {
+            long r = 0, a = 0, b = 0;
+            using (var game = AtUnit("over1", "btn_02", (server, me) =>
+            {
+                r = Oid(server.AddUnit(me, 1004));
+                a = Oid(server.AddUnit(me, 1001));
+                b = Oid(server.AddUnit(me, 1001));
+            }))
+            {
+                var me = Me(game);
+                // Only the R unit can still go over its level (N has no over-level).
+                Assert.Single(game.Host.Find(List).GetComponentsInChildren<UIUnitSlot>());
+                game.Run("click " + SlotOf(game, List, r), "wait 2");
+                string screen = game.Host.Show("UI Root/ui_overlevel_upgrade");
+                Assert.Contains("value \"3[7E9860]/2\"", screen);
+                Assert.Contains("ui_coin \"[FFD700]2,000\"", screen);
+                Assert.Contains("star_00 (star_g)", screen);
+
+                game.Run("click UI Root/ui_overlevel_upgrade/btn_upgrade", "wait 1", "click " + IconPopup + "btn_pop_yellow", "wait 3",
+                    "click " + EnchantSkip, "wait 2");
+                Assert.Equal(1, (int)Unit(me, r)["unit_level_upgrade"]);
+                Assert.Null(Unit(me, a));
+                Assert.Null(Unit(me, b));
+                Assert.NotNull(Unit(me, FirstOf(me, 1001)));   // the team's 1001 is spared
+                Assert.Equal(8000L, (long)me.User["game_money"]);
+                Assert.Contains("star(Clone) (star_on", game.Host.Show("UI Root/ui_popup_unit_overlevelillust_root"));
+                Assert.Contains("ui_gold \"8,000\"", game.Host.Show(Gold));
+            }
+        }
+
+        [Fact]
+        public void AUnitAtItsTopLevelEvolvesIntoTheNextGradesCharacter()
+        {
+            long top = 0, spare = 0;
+            using (var game = AtUnit("evolve1", "btn_03", (server, me) =>
+            {
+                top = Oid(server.AddUnit(me, 1001));
+                me.List("unit_tbl").Last()["unit_total_exp"] = 43500;   // level 30, the top of grade N
+                spare = Oid(server.AddUnit(me, 1001));
+            }))
+            {
+                var me = Me(game);
+                game.Run("click " + SlotOf(game, List, top), "wait 2");
+                Assert.Contains("ui_coin \"[FFD700]1,000\"", game.Host.Show("UI Root/ui_evolution_upgrade/ui_unit_base"));
+                game.Run("click UI Root/ui_evolution_upgrade/btn_upgrade", "wait 1", "click " + IconPopup + "btn_pop_yellow", "wait 3",
+                    "click " + EnchantSkip, "wait 2");
+
+                var unit = Unit(me, top);
+                Assert.Equal(1004, (int)unit["unit_table_index"]);
+                Assert.Equal(0, (int)unit["unit_total_exp"]);
+                Assert.Null(Unit(me, spare));
+                Assert.Equal(9000L, (long)me.User["game_money"]);
+                Assert.Contains(me.List("collection_tbl"), e => (int)e["unit_table_index"] == 1004 && (int)e["unit_state"] == 2);
+                Assert.Contains("ui_name \"각성 아린\"", game.Host.Show("UI Root/ui_popup_unit_evolutionillust_root"));
+                Assert.Equal(1004, Singleton<DataManager>.Instance.GetUserCharacter(top).char_id);
+            }
+        }
+
+        [Fact]
+        public void ATopLevelRUnitMutatesAndTheScreenAsksForLevelAgain()
+        {
+            long r = 0, spare = 0;
+            using (var game = AtUnit("mutate1", "btn_04", (server, me) =>
+            {
+                r = Oid(server.AddUnit(me, 1004));
+                me.List("unit_tbl").Last()["unit_total_exp"] = 122500;   // level 50, the top of grade R
+                spare = Oid(server.AddUnit(me, 1001));
+            }))
+            {
+                var me = Me(game);
+                game.Run("click " + SlotOf(game, List, r), "wait 2");
+                Assert.Contains("Label \"변이\"", game.Host.Show("UI Root/ui_mutation_upgrade/btn_upgrade"));
+                game.Run("click UI Root/ui_mutation_upgrade/btn_upgrade", "wait 1", "click " + IconPopup + "btn_pop_yellow", "wait 3");
+
+                Assert.Equal(1005, (int)Unit(me, r)["unit_table_index"]);
+                Assert.Null(Unit(me, spare));
+                Assert.Equal(7000L, (long)me.User["game_money"]);
+                Assert.Contains("ui_name \"빛의 아린\"", game.Host.Show("UI Root/ui_popup_mutation_root"));
+                Assert.Contains("Label \"레벨이 부족합니다.\"", game.Host.Show("UI Root/ui_mutation_upgrade/btn_upgrade"));
+            }
+        }
+
+        [Fact]
+        public void TheDetailPopupLocksAUnitWhenItClosesAndTheSortIsKept()
+        {
+            using (var game = AtUnit("list1", "btn_06"))
+            {
+                var me = Me(game);
+                long wood = FirstOf(me, 1003);
+                game.Run("click " + SlotOf(game, Category, wood), "wait 1");
+                Assert.Contains("unit_name \"세라\"", game.Host.Show(Detail + "ui_content/unit_name"));
+                game.Run("click " + Detail + "btn_lock");
+                Assert.False((bool)Unit(me, wood)["ishold"]);
+                game.Run("click " + Detail + "btn_close", "wait 1");
+                Assert.True((bool)Unit(me, wood)["ishold"]);
+                Assert.Contains("ui_lock", game.Host.Show(SlotOf(game, Category, wood)));
+
+                // A popup closed without a change sends nothing.
+                game.Run("click " + SlotOf(game, Category, wood), "wait 1", "click " + Detail + "btn_close", "wait 1");
+                Assert.True((bool)Unit(me, wood)["ishold"]);
+
+                game.Run("click UI Root/ui_global_navigation/ui_gnb_title/ui_pattern/btn_sort", "wait 1",
+                    "click UI Root/ui_popup_unit_sort_root/ui_popup_unit_sort/group_sort/8",
+                    "click UI Root/ui_popup_unit_sort_root/ui_popup_unit_sort/btn_change", "wait 1");
+                Assert.Contains("name \"등급\"", game.Host.Show("UI Root/ui_global_navigation/ui_gnb_title/ui_pattern/btn_sort"));
+                game.Run("click " + Tab + "btn_main", "wait 2", "click " + Tab + "btn_unit", "wait 2", "click " + UnitMenu + "btn_06", "wait 2");
+                Assert.Contains("name \"등급\"", game.Host.Show("UI Root/ui_global_navigation/ui_gnb_title/ui_pattern/btn_sort"));
+            }
+        }
+
+        [Fact]
+        public void SellingRemovesTheUnitsAndPaysTheirPrice()
+        {
+            long a = 0, b = 0;
+            using (var game = AtUnit("sell1", "btn_07", (server, me) => { a = Oid(server.AddUnit(me, 1901)); b = Oid(server.AddUnit(me, 1004)); }))
+            {
+                var me = Me(game);
+                game.Run("click " + SlotOf(game, List, a), "click " + SlotOf(game, List, b));
+                // 1901: 50 + level 1 x 10 (grade N); 1004: 300 + level 1 x 20 (grade R)
+                Assert.Contains("total_coin_value \"370\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
+                game.Run("click " + SellBottom + "btn_sale", "wait 1", "click UI Root/ui_popup_unit_sale_root/ui_popup_unit_sale/btn_ok", "wait 2");
+
+                Assert.Null(Unit(me, a));
+                Assert.Null(Unit(me, b));
+                Assert.Equal(10370L, (long)me.User["game_money"]);
+                Assert.Contains("ui_gold \"10,370\"", game.Host.Show(Gold));
+                Assert.Contains("unit_amount_value \"3[3082C8]/50\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
+            }
+        }
+
+        [Fact]
+        public void ALockedOrTeamUnitCannotBeSelectedAndTheServerRefusesAHeldOne()
+        {
+            long held = 0, free = 0;
+            using (var game = AtUnit("sell2", "btn_07", (server, me) =>
+            {
+                held = Oid(server.AddUnit(me, 1901));
+                me.List("unit_tbl").Last()["ishold"] = true;
+                free = Oid(server.AddUnit(me, 1901));
+            }))
+            {
+                var me = Me(game);
+                game.Run("click " + SlotOf(game, List, held), "click " + SlotOf(game, List, FirstOf(me, 1001)));
+                Assert.Contains("total_select_value \"0[3082C8]/10\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
+                Assert.False(game.Host.Find(SellBottom + "btn_sale").GetComponent<UIButton>().isEnabled);
+
+                var answer = Call(game.Host.Server, me, "UNIT_SELL", new JObject { ["foodunit_oid"] = new JArray(free, held) });
+                Assert.Equal(Server.ErrorHeld, ErrorCode(answer));
+                Assert.NotNull(Unit(me, free));
+                Assert.Equal(10000L, (long)me.User["game_money"]);
+            }
+        }
+
+        [Fact]
+        public void TheServersUpgradeRulesFollowTheTables()
+        {
+            using (var game = new Game())
+            {
+                var server = game.Host.Server;
+                var session = (JObject)server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "rules", ["device_id"] = "d",
+                    ["account_platform"] = "account_none", ["account_platform_Id"] = "" })["account_tbl"];
+                var me = server.Store.Find((long)session["user_oid"]);
+                long fire = FirstOf(me, 1001), water = FirstOf(me, 1002);
+
+                // Enhance: a level-3 material of the same element gives 3 x 100 x 1.5, one of another element 1 x 100;
+                // the price is 100 x the base's level x the count; a same-person material passes on its luck.
+                var mate = server.AddUnit(me, 1001);
+                mate["unit_total_exp"] = 300;
+                mate["unit_luck_point"] = 7;
+                var answer = Call(server, me, "UNIT_STRENGTHEN", new JObject { ["unit_oid"] = fire, ["foodunit_oid"] = new JArray(Oid(mate), water) });
+                Assert.Equal(550, (int)answer["enchant_tbl"]["exp"]);
+                Assert.Equal("Success", (string)answer["enchant_tbl"]["result"]);
+                Assert.Equal(550, (int)Unit(me, fire)["unit_total_exp"]);
+                Assert.Equal(7, (int)Unit(me, fire)["unit_luck_point"]);
+                Assert.Equal(9800L, (long)me.User["game_money"]);
+                Assert.Equal(new[] { 6, 7, 7 }, answer["result_unit_tbl"].Select(x => (int)x["unit_status"]).ToArray());
+                Assert.Equal(0L, (long)me.List("deck_tbl")[0]["unit1"]);   // the used water unit left the team
+                // ... capped one below the top level's experience, at 100 gold a material there
+                var big = server.AddUnit(me, 1901);
+                big["unit_total_exp"] = 46499;
+                Unit(me, fire)["unit_total_exp"] = 46000;
+                Call(server, me, "UNIT_STRENGTHEN", new JObject { ["unit_oid"] = fire, ["foodunit_oid"] = new JArray(Oid(big)) });
+                Assert.Equal(46499, (int)Unit(me, fire)["unit_total_exp"]);
+                Assert.Equal(30, (int)Unit(me, fire)["unit_level"]);
+                Assert.Equal(9800L - 100 * 29, (long)me.User["game_money"]);
+                // ... and a held material is refused.
+                var held = server.AddUnit(me, 1901);
+                held["ishold"] = true;
+                Assert.Equal(Server.ErrorHeld, ErrorCode(Call(server, me, "UNIT_STRENGTHEN", new JObject { ["unit_oid"] = fire, ["foodunit_oid"] = new JArray(Oid(held)) })));
+
+                // Evolution wants the top level and its materials; over-level stops at the grade's count; gold is checked.
+                long r = Oid(server.AddUnit(me, 1004));
+                Assert.Equal(Server.ErrorCondition, ErrorCode(Call(server, me, "UNIT_EVOLUTION", new JObject { ["unit_oid"] = r })));
+                Unit(me, fire)["unit_total_exp"] = 43500;
+                Assert.Equal(Server.ErrorMaterial, ErrorCode(Call(server, me, "UNIT_EVOLUTION", new JObject { ["unit_oid"] = fire })));
+                server.AddUnit(me, 1001);
+                server.AddUnit(me, 1001);
+                me.User["game_money"] = 1999;
+                Assert.Equal(Server.ErrorGold, ErrorCode(Call(server, me, "UNIT_OVER_LEVEL", new JObject { ["unit_oid"] = r })));
+                Assert.Equal(3, me.List("unit_tbl").Count(u => (int)u["unit_table_index"] == 1001));
+                me.User["game_money"] = 10000;
+                Assert.True((bool)Call(server, me, "UNIT_OVER_LEVEL", new JObject { ["unit_oid"] = r })["res_result"]["result"]);
+                Assert.Equal(Server.ErrorCondition, ErrorCode(Call(server, me, "UNIT_OVER_LEVEL", new JObject { ["unit_oid"] = r })));
+
+                // Mutation takes no held material; the tutorial command also moves the tutorial step.
+                Unit(me, r)["unit_total_exp"] = 122500;
+                foreach (var u in me.List("unit_tbl").Where(u => (int)u["unit_table_index"] == 1001 && Oid(u) != fire))
+                    u["ishold"] = true;
+                Assert.Equal(Server.ErrorMaterial, ErrorCode(Call(server, me, "UNIT_MUTATION", new JObject { ["no"] = 1, ["unit_oid"] = r })));
+                server.AddUnit(me, 1001);
+                var evolved = Call(server, me, "UNIT_EVOLUTION_FOR_TUTORIAL", new JObject { ["unit_oid"] = fire, ["tutorial_level"] = 9 });
+                Assert.Equal(1004, (int)evolved["unit_tbl"]["unit_table_index"]);
+                Assert.Equal(9, (int)evolved["user_tbl"]["tutorial_level"]);
+            }
+        }
+    }
+}
