@@ -1,6 +1,7 @@
 // The start: the tables that stand for the scene and prefab data the Unity editor would hold: which root
 // objects and components each scene has, and the root component of the prefabs whose name does not give it.
 using System;
+using System.Linq;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -35,7 +36,13 @@ namespace Host
                     MakeWall(walls, Wall.Type.Bottom, 0f, -3f),
                 };
             });
-            Scene(SceneMode.GameResult, () => UIRootObject().AddComponent<MVPUIManager>());
+            Scene(SceneMode.GameResult, () =>
+            {
+                var root = UIRootObject();
+                // The party's four slots on the result's title screen.
+                root.AddComponent<MVPUIManager>().playUnitSlots = new[] { 0, 1, 2, 3 }
+                    .Select(i => root.transform.Find("ui_game_result/ui_unit_group/ui_unit_slot_0" + i).GetComponent<UIUnitSlot>()).ToArray();
+            });
             Scene(SceneMode.Prologue, () =>
             {
                 UIRootObject();

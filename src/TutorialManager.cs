@@ -3,31 +3,31 @@
 /// taken the event over and the caller skips its normal handling (the prologue instead of the
 /// main screen, no event view on the main screen, the tutorial exit question before a saved game
 /// is dropped).
+/// The tutorial runs from tutorial_level 0 (the intro starts it) until TutorialLevel.MAX. While it
+/// runs every event belongs to it and DataManager.IsTutorialMode is on, so the screens take their
+/// tutorial branches, each of which moves tutorial_level on by one step; the next event after MAX
+/// turns the mode off. The prologue is the step of level 0.
 /// </summary>
 public static class TutorialManager
 {
 	public static bool SetEventMessage(TutorialEvent tutorialEvent)
 	{
-		switch (tutorialEvent)
+		int level = Singleton<AppManager>.Instance.userInfo.tutorial_level;
+		bool inTutorial = 0 <= level && level < TutorialLevel.MAX;
+		Singleton<DataManager>.Instance.IsTutorialMode = inTutorial;
+
+		if (tutorialEvent == TutorialEvent.Prologue)
 		{
-		case TutorialEvent.Prologue:
-			// The intro moves a new account from -1 to 0; the prologue belongs to that first
-			// step, so only level 0 plays it, and playing it completes the step.
-			if (Singleton<AppManager>.Instance.userInfo.tutorial_level != 0)
+			// Only level 0 plays the prologue, and playing it completes that step.
+			if (level != 0)
 			{
 				return false;
 			}
 			ApiManager apiManager = Singleton<ApiManager>.Instance;
 			apiManager.StartCoroutine(apiManager.ApiTutorialLevel(1, null));
 			return true;
-
-		case TutorialEvent.GNBSceneLoad:
-		case TutorialEvent.GameSceneLoad:
-		case TutorialEvent.TutorialSave:
-			// These belong to a tutorial step that is running.
-			return Singleton<DataManager>.Instance.IsTutorialMode;
 		}
 
-		return false;
+		return inTutorial;
 	}
 }

@@ -27,13 +27,35 @@ namespace Tests
             return File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "NewGuest.txt")).Select(l => l.Replace("NICKNAME", nickname)).ToArray();
         }
 
-        /// <summary>A new guest account on the main screen.</summary>
+        /// <summary>A new guest account on the main screen, its tutorial over (EndTutorial).</summary>
         public static Game AtMain(string nickname = "tester")
+        {
+            var game = AtTutorial(nickname);
+            game.EndTutorial();
+            return game;
+        }
+
+        /// <summary>A new guest account on the main screen as the prologue leaves it: in the tutorial.</summary>
+        public static Game AtTutorial(string nickname = "tester")
         {
             var game = new Game();
             game.Run(NewGuest(nickname));
             game.WaitFor("UI Root/ui_gnb_main");
             return game;
+        }
+
+        /// <summary>Ends the account's tutorial as its last step does (UPDATE_TUTORIAL_LEVEL to TutorialLevel.MAX) and
+        /// enters the main screen again, now out of the tutorial.</summary>
+        public void EndTutorial()
+        {
+            var api = Singleton<ApiManager>.Instance;
+            bool done = false;
+            api.StartCoroutine(api.ApiTutorialLevel(TutorialLevel.MAX, result => done = result.isSuccess));
+            for (int i = 0; i < 100 && !done; i++)
+                Host.Wait(0.1f);
+            UnityEngine.SceneManagement.SceneManager.LoadScene((int)SceneMode.MainGNB);
+            Host.Wait(0.1f);
+            WaitFor("UI Root/ui_gnb_main");
         }
 
         public string Run(params string[] commands)

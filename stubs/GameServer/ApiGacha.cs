@@ -30,16 +30,6 @@ namespace GameServer
                 return Drawn(r.User, Draw(r.User, count, false), count);
             });
 
-            // The tutorial's premium draw costs nothing (the client shows it free) and records the tutorial step.
-            On("GACHA_PRIMIUMGACHA_FOR_TUTORIAL", r =>
-            {
-                var units = Draw(r.User, r.Get<int>("gacha_count"), false);
-                r.User.User["tutorial_level"] = r.Get<int>("tutorial_level");
-                var answer = UserTbl(r.User);
-                answer["unit_tbl"] = new JArray(units);
-                return answer;
-            });
-
             On("GACHA_FREE", r =>
             {
                 var user = r.User.User;

@@ -1,6 +1,5 @@
 // Stand-in for the game's server: the main screen's commands (banners, attendance, achievements, post box).
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 
@@ -13,8 +12,9 @@ namespace GameServer
     //    (complete_count runs 1..N over the N rows of ExportAttendanceReward, then starts again at 1) and
     //    mails that day's reward to the post box; the event's title is ExportAttendance's first row.
     //  - Achievements (ExportAchievement; achv_weekly_idx 0 = normal, else weekly): the progress of a row is
-    //    its goal_type counted over the account: unit_count (units owned), mail_received (mails received),
-    //    clear_count (cleared stages), login (1), etc (its goal once GAME_ACHIEVEMENT_ETC named it).
+    //    its goal_type counted over the account: unit_count (units owned), unit_level (the highest unit level),
+    //    mail_received (mails received), clear_count (cleared stages), login (1), etc (its goal once
+    //    GAME_ACHIEVEMENT_ETC named it).
     //    A row is achieved when its progress reaches achieve_goal; its reward (reward: 1 crystals, 2 gold,
     //    3 friend points, 4 AP, else a character id; reward_value of it) is paid into user_tbl or unit_tbl
     //    once, and the row moves to the completed list. Weekly rows run Monday 00:00 to the next Monday
@@ -267,6 +267,7 @@ namespace GameServer
             switch ((string)row["goal_type"])
             {
                 case "unit_count": return account.List("unit_tbl").Count;
+                case "unit_level": return account.List("unit_tbl").Select(u => (int)u["unit_level"]).DefaultIfEmpty(0).Max();
                 case "mail_received": return (int?)State(account, "counts")["mail_received"] ?? 0;
                 case "clear_count": return account.List("clearstage_tbl").Count;
                 case "login": return 1;

@@ -204,12 +204,12 @@ namespace GameServer
             return team;
         }
 
-        /// <summary>The units of a draw level: the playable characters (collection_visible 1) of grade 1 for level 1,
-        /// of grades 1-2 for level 2, of grade 2 and up for level 3.</summary>
+        /// <summary>The units of a draw level: the characters the unit book shows (collection_visible 0) of grade 1 for
+        /// level 1, of grades 1-2 for level 2, of grade 2 and up for level 3.</summary>
         private List<int> TowerGachaList(int level)
         {
             return Table("ExportCharacter")
-                .Where(c => (int)c["collection_visible"] == 1)
+                .Where(c => (int)c["collection_visible"] == 0)
                 .Where(c => level == 1 ? (int)c["grade"] == 1 : level == 2 ? (int)c["grade"] <= 2 : (int)c["grade"] >= 2)
                 .Select(c => (int)c["char_id"]).ToList();
         }

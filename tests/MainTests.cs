@@ -1,0 +1,429 @@
+using System;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The main screen (jobs 1-6 and 38): home, notices, attendance, achievements, post box, coupon, exit.</summary>
+    public class MainTests
+    {
+        private const string Main = "UI Root/ui_gnb_main/";
+        private const string Top = "UI Root/ui_global_navigation/ui_gnb_top/";
+        private const string Bottom = "UI Root/ui_global_navigation/ui_gnb_bottom/";
+        private const string Notice = "UI Root/ui_popup_notice_root/ui_popup_notice/";
+        private const string Attendance = "UI Root/ui_popup_attendance_root/ui_popup_attendance/";
+        private const string Achievements = "UI Root/ui_gnb_achievement/";
+        private const string AchieveItem = Achievements + "ui_list/ui_scroll/contents/achieveItem(Clone)";
+        private const string AchievePopup = "UI Root/ui_popup_achievement_root/ui_popup_achievement/";
+        private const string PostList = "UI Root/ui_gnb_postbox/";
+        private const string PostItems = PostList + "ui_list/ui_scroll/contents";
+        private const string PostPopup = "UI Root/ui_popup_postbox_root/ui_popup_postbox/";
+        private const string Confirm = "UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/";
+
+        /// <summary>A new guest on the main screen, past the notice and attendance popups of the entry.</summary>
+        private static Game AtHome(string nickname)
+        {
+            var game = NewStart(nickname);
+            game.WaitFor(Notice + "btn_ok");
+            game.Run("click " + Notice + "btn_ok", "wait 1", "click " + Attendance + "btn_ok", "wait 1");
+            return game;
+        }
+
+        /// <summary>A new start of the app up to the main screen; the notice shows once per start of the app.</summary>
+        private static Game NewStart(string nickname)
+        {
+            MainGNBScene.is_notice_once = false;
+            return Game.AtMain(nickname);
+        }
+
+        private static Account Me(Game game)
+        {
+            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
+        }
+
+        /// <summary>A command to the server with this player's session, as the client sends it.</summary>
+        private static JObject Call(Game game, string cmd, JObject args = null)
+        {
+            var me = Me(game);
+            var json = args ?? new JObject();
+            json["CMD"] = cmd;
+            json["user_oid"] = me.Oid;
+            json["sessionkey"] = me.Data["account_tbl"]["sessionkey"];
+            return game.Host.Server.Call(json);
+        }
+
+        private static int ErrorCode(JObject answer)
+        {
+            return (int)answer["res_result"]["err_code"];
+        }
+
+        private static GNBLayerMode Layer
+        {
+            get { return UIGlobalNavigation.Instance.currentLayer.gnbLayerMode; }
+        }
+
+        private static JObject Mail(Game game, string subject)
+        {
+            return Me(game).List("postbox_tbl").OfType<JObject>().Single(m => (string)m["subject"] == subject);
+        }
+
+        private static void ClickMail(Game game, string subject)
+        {
+            ClickCell(game, PostItems, subject);
+        }
+
+        /// <summary>The list's cell whose title is this (cells are named alike, so not by path).</summary>
+        private static void ClickCell(Game game, string list, string subject)
+        {
+            var contents = game.Host.Find(list).transform;
+            for (int i = 0; i < contents.childCount; i++)
+            {
+                var cell = contents.GetChild(i).gameObject;
+                if (cell.transform.FindChild("title").GetComponent<UILabel>().text == subject)
+                {
+                    UICamera.Click(cell);
+                    game.Run("wait 1");
+                    return;
+                }
+            }
+            throw new InvalidOperationException("no cell " + subject);
+        }
+
+        // ---- job 1: home
+
+        [Fact]
+        public void HomeTurnsTheTeamOpensTheBannersAndTheCrystalShop()
+        {
+            using (var game = AtHome("home"))
+            {
+                Assert.Contains("ui_leader \"LEADER\"", game.Host.Show(Main + "ui_unit_info"));
+                game.Run("click " + Main + "ui_group/ui_team/btn_right", "wait 2");
+                Assert.DoesNotContain("\"LEADER\"", game.Host.Show(Main + "ui_unit_info"));
+                game.Run("drag 360 640 460 640", "wait 2");
+                Assert.Contains("ui_leader \"LEADER\"", game.Host.Show(Main + "ui_unit_info"));
+
+                // A long press on the team opens the unit's detail.
+                EngineHost.SetMouse(new Vector3(360, 640, 0), true);
+                game.Host.Wait(1f);
+                EngineHost.SetMouse(new Vector3(360, 640, 0), false);
+                game.Run("wait 1");
+                Assert.Contains("unit_name \"아린\"", game.Host.Show("UI Root/ui_popup_unit_detail_root"));
+                game.Run("key escape", "wait 1");
+
+                // GET_BANNER_LIST's main banners: the first tap centres a banner, the next runs it.
+                string banners = Main + "ui_group/ui_banner/ui_scroll/ui_wrap/";
+                game.Run("click " + banners + "banner_item0", "wait 1", "click " + banners + "banner_item0", "wait 2");
+                Assert.Equal(GNBLayerMode.Achievement, Layer);
+                game.Run("key escape", "wait 2");
+                Assert.Equal(GNBLayerMode.GNB_Main, Layer);
+
+                game.Run("click " + Top + "btn_cash_plus", "wait 2");
+                Assert.Equal(GNBLayerMode.Shop_CrystalBuy, Layer);
+            }
+        }
+
+        [Fact]
+        public void StaminaTimerCountsDownAndRereadsUserInfoWhenThePointIsDue()
+        {
+            using (var game = AtHome("stamina"))
+            {
+                var user = Me(game).User;
+                user["last_energy"] = 19;
+                user["last_energy_check_time"] = DateTime.Now.AddSeconds(30);  // the server's clock, which the client takes up
+                game.Run("click " + Main + "ui_group/ui_menu/btn_3", "wait 2");
+                ClickMail(game, "환영합니다");
+                game.Run("click " + PostPopup + "btn_ok", "wait 3");  // the answer's user_tbl brings the spent stamina
+
+                Assert.Contains("[A8FF00]19[-]", game.Host.Show(Top + "ui_act_gauge"));
+                Assert.Matches("ui_time_text \"00:[0-2][0-9]\"", game.Host.Show(Top + "ui_act_gauge"));
+                var asked = (DateTime)user["server_time"];
+
+                // The server's clock stands still while the game's runs, so the server is given the point itself.
+                user["last_energy"] = 20;
+                game.Run("wait 30");
+                Assert.True((DateTime)user["server_time"] > asked);  // USER_INFO read again
+                Assert.Contains("ui_time_text \"Max\"", game.Host.Show(Top + "ui_act_gauge"));
+                Assert.Contains("[A8FF00]20[-]", game.Host.Show(Top + "ui_act_gauge"));
+            }
+        }
+
+        // ---- job 2: notices
+
+        [Fact]
+        public void NoticeOpensOnEntryThenAttendanceAndAgainFromTheMenuButton()
+        {
+            using (var game = NewStart("notice"))
+            {
+                game.WaitFor(Notice + "btn_ok");
+                Assert.Equal("http://help.example/Notice/KR/?p=3&n=", WebViewObject.LastUrl);
+                Assert.Null(game.Host.Find(Attendance + "btn_ok"));
+
+                game.Run("click " + Notice + "btn_ok", "wait 1");
+                Assert.Empty(WebViewObject.LiveViews);
+                Assert.NotNull(game.Host.Find(Attendance + "btn_ok"));
+                game.Run("click " + Attendance + "btn_ok", "wait 1");
+
+                game.Run("click " + Main + "ui_group/ui_menu/btn_0", "wait 1");
+                Assert.NotNull(game.Host.Find(Notice + "btn_ok"));
+                Assert.Equal(2, WebViewObject.LoadedUrls.Count(u => u.Contains("/Notice/")));
+            }
+        }
+
+        [Fact]
+        public void EnteringTheMainScreenAgainShowsTheNoticeNoMoreAndAttendanceOnlyWhenDue()
+        {
+            using (var game = AtHome("again"))
+            {
+                UnityEngine.SceneManagement.SceneManager.LoadScene((int)SceneMode.MainGNB);
+                game.WaitFor("UI Root/ui_gnb_main");
+                game.Run("wait 3");
+                Assert.Null(game.Host.Find(Notice + "btn_ok"));
+                Assert.Null(game.Host.Find(Attendance + "btn_ok"));
+
+                // A day not yet shown (as after midnight): attendance again, still no notice.
+                UIPopupAttendance.LastAttendanceDay = 0;
+                UnityEngine.SceneManagement.SceneManager.LoadScene((int)SceneMode.MainGNB);
+                game.WaitFor("UI Root/ui_gnb_main");
+                game.Run("wait 3");
+                Assert.Null(game.Host.Find(Notice + "btn_ok"));
+                Assert.NotNull(game.Host.Find(Attendance + "btn_ok"));
+            }
+        }
+
+        // ---- job 3: attendance
+
+        [Fact]
+        public void AttendanceCountsTheFirstDayMailsItsRewardAndShowsFromTheMenu()
+        {
+            using (var game = NewStart("attend"))
+            {
+                game.WaitFor(Notice + "btn_ok");
+                game.Run("click " + Notice + "btn_ok", "wait 1");
+                string popup = game.Host.Show(Attendance.TrimEnd('/'));
+                Assert.Contains("title \"출석 체크\"", popup);
+                Assert.Contains("day \"1\"", popup);
+                Assert.True(game.Host.Find(Attendance + "rewards/item0/attendance_check").activeSelf);
+                Assert.True(game.Host.Find(Attendance + "rewards/item1/tomorrow").activeSelf);
+                var mail = Mail(game, "출석 보상 1일차");
+                Assert.Equal(1, (int)mail["attach_oid"]);
+                Assert.Equal(10, (int)mail["attach_value"]);
+
+                game.Run("click " + Attendance + "btn_ok", "wait 1", "click " + Bottom + "btn_menu", "wait 2",
+                    "click UI Root/ui_gnb_menu/ui_list/btn_group/btn_02", "wait 1");
+                Assert.Contains("day \"1\"", game.Host.Show(Attendance.TrimEnd('/')));
+            }
+        }
+
+        [Fact]
+        public void AttendanceCountsOncePerDayAndStartsAgainAfterTheLastReward()
+        {
+            using (var game = AtHome("days"))
+            {
+                var state = (JObject)Me(game).Data["attendance"];
+                Assert.Equal(1, (int)Call(game, "GET_EVENT_ATTENDANCE")["attendance_event_tbl"]["complete_count"]);
+                Assert.Single(Me(game).List("postbox_tbl"), m => ((string)m["subject"]).StartsWith("출석"));
+
+                state["last_day"] = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
+                state["complete_count"] = 6;
+                Assert.Equal(7, (int)Call(game, "GET_EVENT_ATTENDANCE")["attendance_event_tbl"]["complete_count"]);
+                var unit = Mail(game, "출석 보상 7일차");
+                Assert.Equal(2, (int)unit["attach_type"]);
+                Assert.Equal(1002, (int)unit["attach_oid"]);
+
+                state["last_day"] = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
+                state["complete_count"] = 10;
+                Assert.Equal(1, (int)Call(game, "GET_EVENT_ATTENDANCE")["attendance_event_tbl"]["complete_count"]);
+                Assert.Equal(2, Me(game).List("postbox_tbl").Count(m => (string)m["subject"] == "출석 보상 1일차"));
+            }
+        }
+
+        // ---- job 4: achievements
+
+        [Fact]
+        public void AchievementsPayTheWeeklyUnitAndTheCrystalsAndListTheCompleted()
+        {
+            using (var game = AtHome("mission"))
+            {
+                int units = Me(game).List("unit_tbl").Count;
+                game.Run("click " + Main + "ui_group/ui_menu/btn_2", "wait 2");
+                Assert.Contains("title \"이번 주 접속\"", game.Host.Show(AchieveItem));
+                game.Run("click " + AchieveItem, "wait 1", "click " + AchievePopup + "btn_ok", "wait 3");
+                Assert.Equal(units + 1, Me(game).List("unit_tbl").Count);
+                Assert.Equal(1002, (int)Me(game).List("unit_tbl").Last()["unit_table_index"]);
+
+                game.Run("click " + Achievements + "ui_btn/finished", "wait 1");
+                Assert.Contains("title \"유닛 3체 보유\"", game.Host.Show(AchieveItem));
+                game.Run("click " + AchieveItem, "wait 1", "click " + AchievePopup + "btn_ok", "wait 3");
+                Assert.Equal(110, (int)Me(game).User["cash"]);
+                Assert.Contains("ui_cash \"110\"", game.Host.Show(Top.TrimEnd('/')));
+
+                game.Run("click UI Root/ui_global_navigation/ui_gnb_title/ui_pattern/btn_change", "wait 2");
+                Assert.Equal(GNBLayerMode.AchievementComplete, Layer);
+                Assert.Contains("title \"이번 주 접속\"", game.Host.Show(Achievements.TrimEnd('/')));
+                game.Run("click " + Achievements + "ui_btn/finished", "wait 1");
+                Assert.Contains("title \"유닛 3체 보유\"", game.Host.Show(Achievements.TrimEnd('/')));
+            }
+        }
+
+        [Fact]
+        public void AnAchievementNotYetMadeGoesWhereItIsMadeAndIsPaidOnlyOnceMade()
+        {
+            using (var game = AtHome("goal"))
+            {
+                Assert.Equal(2202, ErrorCode(Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 })));
+                Assert.Equal(2201, ErrorCode(Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 99 })));
+
+                game.Run("click " + Main + "ui_group/ui_menu/btn_2", "wait 2", "click " + Achievements + "ui_btn/finished", "wait 1");
+                ClickCell(game, Achievements + "ui_list/ui_scroll/contents", "우편 받기");
+                Assert.Contains("Label \"도전 중\"", game.Host.Show(AchievePopup + "btn_ok"));
+                game.Run("click " + AchievePopup + "btn_ok", "wait 2");
+                Assert.Equal(GNBLayerMode.PostBoxList, Layer);
+
+                // Receiving a mail makes it: reported once in the sync result, then paid once.
+                ClickMail(game, "시작 지원 골드");
+                game.Run("click " + PostPopup + "btn_ok", "wait 3");
+                Assert.True(Singleton<ApiManager>.Instance.SyncResult.is_sync_achieve);
+                Assert.Contains(2L, Singleton<ApiManager>.Instance.SyncResult.li_complete_achievement);
+                var paid = Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 });
+                Assert.Equal(16000L, (long)paid["user_tbl"]["game_money"]);
+                Assert.Equal(2203, ErrorCode(Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 })));
+
+                // A unit raised to level 2 (as an upgrade does) is told after the next command, once.
+                Me(game).List("unit_tbl")[0]["unit_level"] = 2;
+                Assert.Equal(new JArray(4L).ToString(), Call(game, "USER_INFO")["sync_result"]["li_complete_achievement"].ToString());
+                Assert.Empty(Call(game, "USER_INFO")["sync_result"]["li_complete_achievement"]);
+            }
+        }
+
+        [Fact]
+        public void HelpMakesTheEtcAchievementAndShowsItsToast()
+        {
+            using (var game = AtHome("toast"))
+            {
+                game.Run("click " + Bottom + "btn_menu", "wait 2", "click UI Root/ui_gnb_menu/ui_list/btn_group/btn_03", "wait 2");
+                Assert.Contains(Me(game).List("achieve_etc"), x => (int)x == 3);
+                Assert.Contains("ui_message \"도움말 보기\"", game.Host.Show(""));
+            }
+        }
+
+        // ---- job 5: post box
+
+        [Fact]
+        public void PostBoxReceivesCrystalsAndAUnitHoldsAndRemovesARead()
+        {
+            using (var game = AtHome("post"))
+            {
+                int units = Me(game).List("unit_tbl").Count;
+                game.Run("click " + Main + "ui_group/ui_menu/btn_3", "wait 2");
+                Assert.Equal(4, game.Host.Find(PostItems).transform.childCount);
+
+                ClickMail(game, "환영합니다");
+                Assert.Contains("ui_msg_title \"[환영합니다]\"", game.Host.Show(PostPopup.TrimEnd('/')));
+                game.Run("click " + PostPopup + "btn_ok", "wait 3");
+                Assert.Equal(150, (int)Me(game).User["cash"]);
+                Assert.True((bool)Mail(game, "환영합니다")["is_read"]);
+                Assert.Contains("ui_cash \"150\"", game.Host.Show(Top.TrimEnd('/')));
+
+                ClickMail(game, "시작 지원 유닛");
+                game.Run("click " + PostPopup + "btn_ok", "wait 3");
+                Assert.Equal(units + 1, Me(game).List("unit_tbl").Count);
+
+                // Held mail is not removed; once free again it is.
+                ClickMail(game, "환영합니다");
+                game.Run("click " + PostPopup + "btn_lock", "wait 1");
+                Assert.True((bool)Mail(game, "환영합니다")["is_hold"]);
+                ClickMail(game, "환영합니다");
+                game.Run("click " + PostPopup + "btn_delete", "wait 1");
+                Assert.Null(game.Host.Find(Confirm + "btn_ok"));
+                game.Run("click " + PostPopup + "btn_lock", "wait 1");
+                ClickMail(game, "환영합니다");
+                game.Run("click " + PostPopup + "btn_delete", "wait 1", "click " + Confirm + "btn_ok", "wait 2");
+                Assert.DoesNotContain(Me(game).List("postbox_tbl"), m => (string)m["subject"] == "환영합니다");
+                Assert.Equal(3, game.Host.Find(PostItems).transform.childCount);
+            }
+        }
+
+        [Fact]
+        public void PostBoxServerRefusesUnknownTwiceReceivedAndUnreadOrHeldRemovals()
+        {
+            using (var game = AtHome("refuse"))
+            {
+                long gold = (long)Mail(game, "시작 지원 골드")["postbox_oid"];
+                Assert.Equal(2101, ErrorCode(Call(game, "GET_POSTBOX_REWARD", new JObject { ["postbox_oid"] = 1L })));
+                Assert.Equal(2103, ErrorCode(Call(game, "GET_POSTBOX_REMOVE", new JObject { ["postbox_oid"] = gold })));
+                Assert.Equal(15000L, (long)Call(game, "GET_POSTBOX_REWARD", new JObject { ["postbox_oid"] = gold })["user_tbl"]["game_money"]);
+                Assert.Equal(2102, ErrorCode(Call(game, "GET_POSTBOX_REWARD", new JObject { ["postbox_oid"] = gold })));
+                Call(game, "GET_POSTBOX_HOLD", new JObject { ["postbox_oid"] = gold, ["ishold"] = true });
+                Assert.Equal(2103, ErrorCode(Call(game, "GET_POSTBOX_REMOVE", new JObject { ["postbox_oid"] = gold })));
+            }
+        }
+
+        [Fact]
+        public void PostBoxBulkLockAndDeleteAllKeepUnreadAndHeldMail()
+        {
+            using (var game = AtHome("bulk"))
+            {
+                game.Run("click " + Main + "ui_group/ui_menu/btn_3", "wait 2");
+                string first = game.Host.Find(PostItems + "/postBoxItem(Clone)/title").GetComponent<UILabel>().text;
+                Assert.NotEqual("시작 지원 골드", first);
+                foreach (var subject in new[] { first, "시작 지원 골드" })
+                {
+                    ClickMail(game, subject);
+                    game.Run("click " + PostPopup + "btn_ok", "wait 3");
+                }
+
+                // The first cell is checked and locked in one request; delete all then takes only the read mail that is free.
+                game.Run("click " + PostItems + "/postBoxItem(Clone)/btn_check", "click " + PostList + "btn_lock", "wait 2");
+                Assert.True((bool)Mail(game, first)["is_hold"]);
+                game.Run("click " + PostList + "btn_delete_all", "wait 1", "click " + Confirm + "btn_ok", "wait 2");
+                var left = Me(game).List("postbox_tbl").Select(m => (string)m["subject"]).ToList();
+                Assert.Equal(3, left.Count);
+                Assert.DoesNotContain("시작 지원 골드", left);
+                Assert.Contains(first, left);
+                Assert.Equal(3, game.Host.Find(PostItems).transform.childCount);
+            }
+        }
+
+        // ---- job 6: coupon
+
+        [Fact]
+        public void CouponPageClosesAndThePostBoxIsReadAgain()
+        {
+            using (var game = AtHome("coupon"))
+            {
+                game.Run("click " + Bottom + "btn_menu", "wait 2", "click UI Root/ui_global_navigation/ui_gnb_title/ui_pattern/btn_coupon", "wait 1");
+                Assert.Equal("http://help.example/Coupon/?u=" + Me(game).Oid, WebViewObject.LastUrl);
+
+                // The coupon page gives its reward by mail on the server.
+                Me(game).List("postbox_tbl").Add(new JObject((JObject)Mail(game, "환영합니다")) { ["postbox_oid"] = 42L, ["subject"] = "쿠폰 보상" });
+                game.Run("click UI Root/WebViewObject_root/WebViewObject/btn_close", "wait 2");
+                Assert.Empty(WebViewObject.LiveViews);
+                Assert.Contains(Singleton<AppManager>.Instance.postBoxDataList, p => p.subject == "쿠폰 보상");
+            }
+        }
+
+        // ---- job 38: exit
+
+        [Fact]
+        public void BackOnHomeAsksAndQuitsWhileBackElsewhereGoesHome()
+        {
+            using (var game = AtHome("exit"))
+            {
+                game.Run("click " + Main + "ui_group/ui_menu/btn_2", "wait 2", "key escape", "wait 2");
+                Assert.Equal(GNBLayerMode.GNB_Main, Layer);
+                Assert.Null(game.Host.Find(Confirm + "btn_ok"));
+
+                game.Run("key escape", "wait 1");
+                Assert.Contains("popupText \"게임을 종료하시겠습니까?\"", game.Host.Show(Confirm.TrimEnd('/')));
+                game.Run("click " + Confirm + "btn_cancel", "wait 1");
+                Assert.False(game.Host.Quit);
+
+                game.Run("key escape", "wait 1", "click " + Confirm + "btn_ok");
+                Assert.True(game.Host.Quit);
+            }
+        }
+    }
+}
