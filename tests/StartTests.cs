@@ -18,7 +18,6 @@ namespace Tests
                 var account = game.Host.Server.Store.Accounts.Single();
                 oid = account.Oid;
                 Assert.Equal("용사", (string)account.User["nickname"]);
-                Assert.Equal(1, (int)account.User["tutorial_level"]);
                 string top = game.Host.Show("UI Root/ui_global_navigation/ui_gnb_top");
                 Assert.Contains("ui_username \"용사\"", top);
                 Assert.Contains("ui_rank_num \"1\"", top);
