@@ -4487,6 +4487,7 @@ public class DataManager : Singleton<DataManager>
 		textData = ResourceHelper.LoadJsonData("ExportCube");
 		cubeCostDataList = JsonHelper.DeserializeObject<List<ExportCubeCostData>>(textData);
 
+		StartCoroutine(LoadCubeData());
 		yield break;
 	}
 

@@ -43,8 +43,18 @@ namespace Tests
                     game.Run(line);
                     output.WriteLine(line + "\n" + State());
                 }
+                foreach (var line in File.ReadAllLines("/tmp/h10-result.txt"))
+                {
+                    var o = game.Run(line);
+                    output.WriteLine(line + "\n" + o);
+                }
+                foreach (var line in File.ReadAllLines("/tmp/h10-play2.txt"))
+                {
+                    var o = game.Run(line);
+                    output.WriteLine(line + "\n" + o + "\n" + State());
+                }
                 var log = File.ReadAllText(Path.Combine(game.DataDir, "player.log"));
-                output.WriteLine(log.Substring(0, Math.Min(3000, log.Length)));
+                output.WriteLine(log.Substring(0, Math.Min(6000, log.Length)));
             }
         }
     }

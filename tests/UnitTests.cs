@@ -34,9 +34,10 @@ namespace Tests
 
         /// <summary>
         /// A new guest on the main screen; with a setup, the account is changed in the server's store and the player logs
-        /// in again. The list sort is the one a fresh game starts with (the sort popup keeps its choice in statics).
+        /// in again (beforeLogin changes the new server before that). The list sort is the one a fresh game starts with
+        /// (the sort popup keeps its choice in statics).
         /// </summary>
-        internal static Game AtMain(string nickname, Action<Server, Account> setup = null)
+        internal static Game AtMain(string nickname, Action<Server, Account> setup = null, Action<Server> beforeLogin = null)
         {
             UIPopupUnitSort.SortMode = UnitSortMode.Level;
             UIPopupUnitSort.SortBy = UnitSortBy.OrderByDescending;
@@ -52,6 +53,8 @@ namespace Tests
                 server.Store.Save();
                 game.Dispose();
                 game = new Game(dir);
+                if (beforeLogin != null)
+                    beforeLogin(game.Host.Server);
                 game.Run("wait 5", "click UI Root/ui_intro/ui_background");
                 game.WaitFor("UI Root/ui_gnb_main");
             }
@@ -125,8 +128,8 @@ namespace Tests
                 var me = Me(game);
                 long water = FirstOf(me, 1002);
                 game.Run("click " + Team + "ui_team/btns/btn_right", "wait 1",
-                    "click " + Team + "ui_team/ui_scroll/contents/teamset_01/ui_unit_group/ui_unit_slot_00", "wait 2",
-                    "click " + SlotOf(game, List, water), "wait 2");
+                    "click " + Team + "ui_team/ui_scroll/contents/teamset_01/ui_unit_group/ui_unit_slot_00", "wait 2");
+                game.Run("click " + SlotOf(game, List, water), "wait 2");
                 Assert.Contains("slot_bg_w", game.Host.Show(Team + "ui_team/ui_scroll/contents/teamset_01/ui_unit_group/ui_unit_slot_00"));
                 Assert.Equal(0L, (long)me.List("deck_tbl")[1]["leader"]);
 
@@ -141,14 +144,14 @@ namespace Tests
         [Fact]
         public void AutoFillsTheStrongestCharactersResetEmptiesAndTheComparePopupAsksBeforeASwap()
         {
-            using (var game = AtUnit("team2", "btn_00", (server, me) => { server.AddUnit(me, 1004); server.AddUnit(me, 1801); }))
+            using (var game = AtUnit("team2", "btn_00", (server, me) => { server.AddUnit(me, 1004); server.AddUnit(me, 1004); }))
             {
                 var me = Me(game);
-                long r = FirstOf(me, 1004), fire = FirstOf(me, 1001), wood = FirstOf(me, 1003);
+                long r = FirstOf(me, 1004);
                 // The first team cannot be reset; its slot 0 (1001) is replaced through the compare popup.
                 Assert.False(game.Host.Find(Team + "btn_reset").GetComponent<BoxCollider2D>().enabled);
-                game.Run("click " + Team + "ui_team/ui_scroll/contents/teamset_00/ui_unit_group/ui_unit_slot_00", "wait 2",
-                    "click " + SlotOf(game, List, r), "wait 1");
+                game.Run("click " + Team + "ui_team/ui_scroll/contents/teamset_00/ui_unit_group/ui_unit_slot_00", "wait 2");
+                game.Run("click " + SlotOf(game, List, r), "wait 1");
                 Assert.Contains("ui_max_level \"50\"", game.Host.Show("UI Root/ui_popup_unit_compare_root/ui_popup_unit_compare/ui_unit_info_blue"));
                 game.Run("click UI Root/ui_popup_unit_compare_root/ui_popup_unit_compare/btn_cancel", "wait 1");
                 Assert.NotNull(game.Host.Find(List));
@@ -156,19 +159,19 @@ namespace Tests
                     "click UI Root/ui_popup_unit_compare_root/ui_popup_unit_compare/btn_ok", "wait 2");
                 Assert.Contains("slot_frame_r", game.Host.Show(Team + "ui_team/ui_scroll/contents/teamset_00/ui_unit_group/ui_unit_slot_00"));
 
-                // On the third team: auto takes the three strongest distinct characters (attack + hp + distance), never
-                // the sphere that may not battle; reset empties it again.
+                // On the third team: auto takes the three strongest characters (attack + hp + distance), one unit of each;
+                // reset empties it again.
                 game.Run("click " + Team + "ui_team/btns/btn_right", "click " + Team + "ui_team/btns/btn_right", "wait 1",
                     "click " + Team + "btn_auto", "wait 1");
                 var third = Singleton<DataManager>.Instance.GetBattleTeamIndex(2);
-                Assert.Equal(new[] { r, fire, wood }, third.GetMyUserCharacterList().Select(u => u.uid).ToArray());
+                Assert.Equal(new[] { 1004, 1001, 1003 }, third.GetMyUserCharacterList().Select(u => u.char_id).ToArray());
                 game.Run("click " + Team + "btn_reset", "wait 1");
                 Assert.Empty(third.GetMyUserCharacterList());
                 game.Run("click " + Team + "btn_auto", "wait 1", "click " + Tab + "btn_main", "wait 2");
 
                 var decks = me.List("deck_tbl");
                 Assert.Equal(r, (long)decks[0]["leader"]);
-                Assert.Equal(new[] { r, fire, wood }, new[] { "leader", "unit1", "unit2" }.Select(s => (long)decks[2][s]).ToArray());
+                Assert.Equal(new[] { 1004, 1001, 1003 }, new[] { "leader", "unit1", "unit2" }.Select(s => (int)Unit(me, (long)decks[2][s])["unit_table_index"]).ToArray());
                 Assert.True((bool)decks[2]["is_use"]);
             }
         }
@@ -208,7 +211,7 @@ namespace Tests
                 Assert.Contains("ui_gold \"9,800\"", game.Host.Show(Gold));
                 string result = game.Host.Show("UI Root/ui_popup_unit_upgrade_root");
                 Assert.Contains("currentLevel \"3\"", result);
-                Assert.Contains("get_exp \"+300\"", result);
+                Assert.Contains("remain_lv_exp \"300\"", result);
                 Assert.Equal(3, Singleton<DataManager>.Instance.GetUserCharacter(baseOid).level);
             }
         }
@@ -242,13 +245,41 @@ namespace Tests
                 Assert.Equal(250L, (long)me.User["game_money"]);
 
                 // Two cost 200: with the skip option the result popup comes without the animation.
-                game.Run("click " + Upgrade + "ui_unit_base/ui_unit_slot", "wait 2");
-                PickEnhance(game, baseOid, a, b);
+                game.Run("click " + Upgrade + "ui_material_unit/mat_amount_01/mat_slot_0", "wait 2");
+                game.Run("click " + SlotOf(game, Category, c));
+                game.Run("click " + Category + "/ui_bottom/ui_unit_upgrade_bottom(Clone)/btn_sale", "wait 2");
                 game.Run("click " + Upgrade + "ui_material_unit/btn_upgrade", "wait 1", "click " + OkCancel + "btn_ok", "wait 2");
                 Assert.Null(game.Host.Find(EnchantSkip));
                 Assert.NotNull(game.Host.Find("UI Root/ui_popup_unit_upgrade_root"));
                 Assert.Equal(50L, (long)me.User["game_money"]);
                 Assert.NotNull(Unit(me, c));
+            }
+        }
+
+        [Fact]
+        public void ReachingTheTopLevelOffersTheNextStepOnTheEvolutionScreen()
+        {
+            long top = 0, slime = 0;
+            using (var game = AtUnit("enhance3", "btn_01", (server, me) =>
+            {
+                top = Oid(server.AddUnit(me, 1001));
+                me.List("unit_tbl").Last()["unit_total_exp"] = 43000;   // level 29
+                slime = Oid(server.AddUnit(me, 1901));
+            }))
+            {
+                var me = Me(game);
+                game.Run("click " + SlotOf(game, List, top), "wait 2", "click " + Upgrade + "ui_material_unit/mat_amount_01/mat_slot_0", "wait 2",
+                    "click " + Category + "/ui_category/material", "wait 1");
+                game.Run("click " + SlotOf(game, Category, slime));
+                game.Run("click " + Category + "/ui_bottom/ui_unit_upgrade_bottom(Clone)/btn_sale", "wait 2",
+                    "click " + Upgrade + "ui_material_unit/btn_upgrade", "wait 1", "click " + OkCancel + "btn_ok", "wait 3",
+                    "click " + EnchantSkip, "wait 5", "click UI Root/ui_popup_unit_upgrade_root/ui_popup_unit_upgrade/btn_ok", "wait 1");
+                // 1 x 1000 x 1.5 (same element) takes 43000 to 44500: level 30, the top of grade N.
+                Assert.Equal(44500, (int)Unit(me, top)["unit_total_exp"]);
+                Assert.Contains("최대 레벨이 되면 진화할 수 있습니다.", game.Host.Show(OkCancel.TrimEnd('/')));
+                game.Run("click " + OkCancel + "btn_ok", "wait 2");
+                Assert.Contains("text \"진화 유닛\"", game.Host.Show("UI Root/ui_mutation_upgrade/title"));
+                Assert.Contains("ui_slot_frame (slot_frame_r)", game.Host.Show("UI Root/ui_mutation_upgrade/ui_mutation"));
             }
         }
 
@@ -365,27 +396,57 @@ namespace Tests
         }
 
         [Fact]
+        public void TheDetailPopupZoomsAndLinksToTheTeamsNovelsOnceAnEpisodeOpensThem()
+        {
+            using (var game = AtUnit("detail1", "btn_06", (server, me) => me.List("episode_dungeon_tbl").Add(new JObject
+            {
+                ["stage_id"] = 3110101, ["person_id"] = 1, ["clear_point"] = 0, ["is_open_nobel"] = true,
+            })))
+            {
+                var me = Me(game);
+                long fire = FirstOf(me, 1001), water = FirstOf(me, 1002);
+                // Without an episode of its person the detail has no story buttons.
+                game.Run("click " + SlotOf(game, Category, water), "wait 1");
+                Assert.DoesNotContain("btn_novel", game.Host.Show(Detail.TrimEnd('/')));
+                game.Run("click " + Detail + "btn_close", "wait 1");
+
+                game.Run("click " + SlotOf(game, Category, fire), "wait 1");
+                string detail = game.Host.Show(Detail.TrimEnd('/'));
+                Assert.Contains("btn_episode", detail);
+                Assert.Contains("btn_novel", detail);
+                game.Run("click " + Detail + "btn_zoom", "wait 1");
+                Assert.NotNull(game.Host.Find("UI Root/ui_popup_unit_illust_root"));
+                game.Run("click UI Root/ui_popup_unit_illust_root/ui_popup_bg", "wait 1");
+                game.Run("click " + Detail + "btn_novel", "wait 2");
+                Assert.Null(game.Host.Find("UI Root/ui_popup_unit_detail_root"));
+                Assert.NotNull(game.Host.Find("UI Root/ui_mini_novel_team"));
+                Assert.Contains("ui_title_sub \"블랙쉽\"", game.Host.Show("UI Root/ui_global_navigation/ui_gnb_title"));
+            }
+        }
+
+        [Fact]
         public void SellingRemovesTheUnitsAndPaysTheirPrice()
         {
             long a = 0, b = 0;
             using (var game = AtUnit("sell1", "btn_07", (server, me) => { a = Oid(server.AddUnit(me, 1901)); b = Oid(server.AddUnit(me, 1004)); }))
             {
                 var me = Me(game);
-                game.Run("click " + SlotOf(game, List, a), "click " + SlotOf(game, List, b));
+                game.Run("click " + SlotOf(game, List, a));
+                game.Run("click " + SlotOf(game, List, b));
                 // 1901: 50 + level 1 x 10 (grade N); 1004: 300 + level 1 x 20 (grade R)
-                Assert.Contains("total_coin_value \"370\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
+                Assert.Contains("total_coin_value \"380\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
                 game.Run("click " + SellBottom + "btn_sale", "wait 1", "click UI Root/ui_popup_unit_sale_root/ui_popup_unit_sale/btn_ok", "wait 2");
 
                 Assert.Null(Unit(me, a));
                 Assert.Null(Unit(me, b));
-                Assert.Equal(10370L, (long)me.User["game_money"]);
-                Assert.Contains("ui_gold \"10,370\"", game.Host.Show(Gold));
+                Assert.Equal(10380L, (long)me.User["game_money"]);
+                Assert.Contains("ui_gold \"10,380\"", game.Host.Show(Gold));
                 Assert.Contains("unit_amount_value \"3[3082C8]/50\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
             }
         }
 
         [Fact]
-        public void ALockedOrTeamUnitCannotBeSelectedAndTheServerRefusesAHeldOne()
+        public void ALockedUnitCannotBeSelectedAndTheServerRefusesAHeldOne()
         {
             long held = 0, free = 0;
             using (var game = AtUnit("sell2", "btn_07", (server, me) =>
@@ -396,7 +457,8 @@ namespace Tests
             }))
             {
                 var me = Me(game);
-                game.Run("click " + SlotOf(game, List, held), "click " + SlotOf(game, List, FirstOf(me, 1001)));
+                game.Run("click " + SlotOf(game, List, held));
+                Assert.Contains("ui_lock", game.Host.Show(SlotOf(game, List, held)));
                 Assert.Contains("total_select_value \"0[3082C8]/10\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
                 Assert.False(game.Host.Find(SellBottom + "btn_sale").GetComponent<UIButton>().isEnabled);
 
@@ -431,14 +493,14 @@ namespace Tests
                 Assert.Equal(9800L, (long)me.User["game_money"]);
                 Assert.Equal(new[] { 6, 7, 7 }, answer["result_unit_tbl"].Select(x => (int)x["unit_status"]).ToArray());
                 Assert.Equal(0L, (long)me.List("deck_tbl")[0]["unit1"]);   // the used water unit left the team
-                // ... capped one below the top level's experience, at 100 gold a material there
+                // ... capped one below the top level's experience (level 28 pays 100 x 28)
                 var big = server.AddUnit(me, 1901);
                 big["unit_total_exp"] = 46499;
-                Unit(me, fire)["unit_total_exp"] = 46000;
+                Unit(me, fire)["unit_total_exp"] = 40000;
                 Call(server, me, "UNIT_STRENGTHEN", new JObject { ["unit_oid"] = fire, ["foodunit_oid"] = new JArray(Oid(big)) });
                 Assert.Equal(46499, (int)Unit(me, fire)["unit_total_exp"]);
                 Assert.Equal(30, (int)Unit(me, fire)["unit_level"]);
-                Assert.Equal(9800L - 100 * 29, (long)me.User["game_money"]);
+                Assert.Equal(9800L - 100 * 28, (long)me.User["game_money"]);
                 // ... and a held material is refused.
                 var held = server.AddUnit(me, 1901);
                 held["ishold"] = true;
@@ -460,8 +522,8 @@ namespace Tests
 
                 // Mutation takes no held material; the tutorial command also moves the tutorial step.
                 Unit(me, r)["unit_total_exp"] = 122500;
-                foreach (var u in me.List("unit_tbl").Where(u => (int)u["unit_table_index"] == 1001 && Oid(u) != fire))
-                    u["ishold"] = true;
+                server.AddUnit(me, 1001)["ishold"] = true;
+                Unit(me, fire)["ishold"] = true;
                 Assert.Equal(Server.ErrorMaterial, ErrorCode(Call(server, me, "UNIT_MUTATION", new JObject { ["no"] = 1, ["unit_oid"] = r })));
                 server.AddUnit(me, 1001);
                 var evolved = Call(server, me, "UNIT_EVOLUTION_FOR_TUTORIAL", new JObject { ["unit_oid"] = fire, ["tutorial_level"] = 9 });

@@ -15,11 +15,6 @@ namespace SocketCommon
 
 		public RawPacket rawPacket;
 
-		/// <summary>
-		/// Connection a received packet came in on; null for a packet made here.
-		/// </summary>
-		public StateObject stateObject;
-
 		byte[] receivedBuffer;
 		int receivedSize;
 
@@ -31,7 +26,6 @@ namespace SocketCommon
 		public PacketBase(StateObject _so, byte[] _buffer, int _readsize)
 		{
 			rawPacket = new RawPacket();
-			stateObject = _so;
 			receivedBuffer = _buffer;
 			receivedSize = _readsize;
 		}

@@ -3,8 +3,8 @@ using System.Net.Sockets;
 namespace SocketCommon
 {
 	/// <summary>
-	/// State of one socket connection; a received packet keeps the one it came in on, so whoever
-	/// reads it knows which connection to answer.
+	/// State of one socket connection; GameSocketManager tells the connection in use from older ones
+	/// by it.
 	/// </summary>
 	public class StateObject
 	{

@@ -13,12 +13,12 @@ namespace GameServer
     //    time and the others are listed before their turn. special_dungeon_tbl holds the Special ones (a banner image
     //    each, the event icon), event_standard_dungeon_tbl the Standard ones; none halves the stamina or names an
     //    event kind (is_event 0). stage_loot_list: the characters the chapter's mobs drop (GAME_START's loot rule).
-    //    A stage of a Special chapter is played only inside its window (NeedOpenDungeon, for GAME_START).
+    //    A stage of a Special chapter is played only inside its window (GAME_START refuses it outside).
     //  - Episodes: a clear of an episode stage (ExportEpisodeStage) adds its stage_clear_point to the stage's
     //    clear_point, up to 100; the first time it reaches 100 the stage's reward_once is paid (1 crystals, 2 gold,
     //    3 friend points, 4 AP, each reward_count; 5 opens the novel (is_open_nobel); else reward_count units of that
     //    character) and is_achieve is set. A story-only stage (SUBSCENARIO_GAME_END) costs its bc_cost in stamina and
-    //    clears by the client's rank rule over 0 turns; a battle stage gets its points in GAME_END (EpisodeClear).
+    //    clears by the client's rank rule over 0 turns; a battle stage gets its points in GAME_END.
     //  - Resume: GET_GAME_START_DATA gives back the game GAME_START keeps for that gamedata_index and stage, as it was.
     //  - Tutorial draw: GACHA_PRIMIUMGACHA_FOR_TUTORIAL is a premium draw (the gacha rule), free while the tutorial is
     //    not done (tutorial_level below TutorialLevel.MAX), else at the premium price; it moves tutorial_level to the
@@ -46,6 +46,23 @@ namespace GameServer
             });
 
             ListCommand("EPISODE_MODE_LIST", "episode_dungeon_tbl", null);
+
+            // The story battle's start and end (ApiQuest.cs) with this file's parts: the special dungeon's window
+            // and the episode points of an episode stage.
+            var gameStart = commands["GAME_START"];
+            On("GAME_START", r =>
+            {
+                NeedOpenDungeon(r.Get<int>("stage_id"));
+                return gameStart(r);
+            });
+            var gameEnd = commands["GAME_END"];
+            On("GAME_END", r =>
+            {
+                int stageId = (int)QuestGame(r.User, r.Get<long>("gamedata_index"))["stage_id"];
+                var answer = gameEnd(r);
+                EpisodeClear(r.User, stageId, answer);
+                return answer;
+            });
 
             On("SUBSCENARIO_GAME_END", r =>
             {
@@ -135,7 +152,7 @@ namespace GameServer
                 .Select(x => (int)x["loot_unit_id"]).Distinct();
         }
 
-        /// <summary>For GAME_START: a stage of a Special chapter is refused outside the chapter's window.</summary>
+        /// <summary>A stage of a Special chapter is refused outside the chapter's window.</summary>
         private void NeedOpenDungeon(int stageId)
         {
             var stage = QuestStage(stageId);

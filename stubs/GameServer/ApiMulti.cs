@@ -185,7 +185,8 @@ namespace GameServer
                 return new JObject { ["ovsobattleroomkey"] = entry.BattleKey, ["ovsobattleserveraddr"] = SocketAddress, ["ovsobattleserverport"] = BattleServer.Port };
             });
 
-            // Both players race the same rounds (a quest stage's, without loot); each start takes one battle pass.
+            // Both players race the same rounds (a quest stage's; no mob drops a card, loot_unit_id 0); each start
+            // takes one battle pass.
             On("OVSO_GAME_START", r =>
             {
                 var user = r.User;
@@ -195,7 +196,7 @@ namespace GameServer
                     room.Game = StageGame(room.StageId);
                 var answer = UserTbl(user);
                 answer["gamedata_index"] = 0L;
-                answer["gameloot_tbl"] = new JArray(room.Game["gamedata_tbl"].Select(x => new JArray()));
+                answer["gameloot_tbl"] = new JArray(room.Game["gameloot_tbl"].Select(round => new JArray(round.Select(mob => new JObject { ["mob_id"] = mob["mob_id"], ["loot_unit_id"] = 0 }))));
                 answer["clear_gameloot_tbl"] = new JObject { ["general_loot"] = 0, ["rank_loot"] = 0, ["event_loot"] = 0 };
                 answer.Merge(room.Game);
                 answer["bonus_gameloot_tbl"] = new JObject { ["item1"] = 0, ["item2"] = 0 };

@@ -31,8 +31,9 @@ namespace GameServer
     //    none). The friends ranking (_FOR_LINE) is the same order over the account and its friends (status Complete),
     //    ranked among themselves. Rank rewards (tower_calc_reward_tbl) are shown, not paid.
     //  - Point draw: levels 1-3 open at TowerPointMax points (cumulative, as the client counts them); a draw of level L
-    //    needs that many tower points and spends them; it gives one unit of the level's list (TowerGachaList), going
-    //    round the list from the account's count of point draws.
+    //    needs that many tower points and spends them; it gives one unit of the level's list (the characters the unit
+    //    book shows, collection_visible 0: grade 1 for level 1, grades 1-2 for level 2, grade 2 and up for level 3):
+    //    the account's n-th point draw takes place n of the list, going round.
     public partial class Server
     {
         // Error codes of the tower commands (texts in ExportServerText_<lang>).

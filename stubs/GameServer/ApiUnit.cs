@@ -1,6 +1,14 @@
 // Stand-in for the game's server: the unit commands (teams, enhance, over-level, evolution, mutation, lock, sell,
 // luck sphere, cubes). Each outcome follows the plainest rule over the data tables the client ships, the same
 // rules the client uses for its previews (UserCharacter, UIUpgradeUnit, UIEvolutionUpgrade, UIMutationUpgrade).
+// Rules in short (details at each command):
+//  - Enhance: exp = sum of material level x mat_exp (x1.5 same element), capped one below the grade's top level;
+//    gold = upgrade_price x base level (1 at the top) x materials; result always "Success".
+//  - Over-level: the ExportUnitOverLevel row for level_upgrade + 1 (up to the grade's overlevel_count).
+//  - Evolution / mutation: the unit becomes evo_unit_id / mut_unit_id at level 1; ExportUnitEvolution / Mutation
+//    give price and materials; materials the client only counts are taken spare ones first (no team, not held).
+//  - Sell: character sell_price + level x grade sell_price each; held units refused.
+//  - A character got (new unit, evolution, mutation) is marked Get in collection_tbl (is_sync_collection).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,7 +26,6 @@ namespace GameServer
         public const int ErrorCondition = 3105;
 
         // Character types and limits as ExportCharacter numbers them (CharacterType, CharacterLimitType).
-        private const int TypeNormal = 1;
         private const int TypeBoost = 3;
         private const int TypeGold = 6;
         private const int TypeLuckyGem = 8;
@@ -58,7 +65,7 @@ namespace GameServer
                 var units = r.Get<long[]>("foodunit_oid").Select(oid => NeedUnit(r.User, oid)).ToList();
                 if (units.Any(u => (bool)u["ishold"]))
                     throw new ApiError(ErrorHeld, "held unit");
-                if (units.Any(u => ((int?)Character(u)["limit_type"] ?? 0) % (LimitNoSell * 2) >= LimitNoSell))
+                if (units.Any(u => (((int?)Character(u)["limit_type"] ?? 0) & LimitNoSell) != 0))
                     throw new ApiError(ErrorCondition, "unit not for sale");
                 long gold = units.Sum(u => (long)(int)Character(u)["sell_price"] + UnitLevel(u) * (int)GradeCost(u)["sell_price"]);
                 foreach (var u in units)
@@ -162,7 +169,7 @@ namespace GameServer
             var account = r.User;
             var baseUnit = NeedUnit(account, r.Get<long>("unit_oid"));
             var baseChar = Character(baseUnit);
-            if (((int?)baseChar["limit_type"] ?? 0) % (LimitNoUpgrade * 2) >= LimitNoUpgrade)
+            if ((((int?)baseChar["limit_type"] ?? 0) & LimitNoUpgrade) != 0)
                 throw new ApiError(ErrorCondition, "unit cannot be enhanced");
             long[] oids = r.Get<long[]>("foodunit_oid");
             if (oids.Length == 0 || oids.Contains((long)baseUnit["unit_oid"]) || oids.Distinct().Count() != oids.Length)

@@ -41,11 +41,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
             return new ObscuredInt(input.value + 1);
         }
 
-        public static ObscuredInt operator --(ObscuredInt input)
-        {
-            return new ObscuredInt(input.value - 1);
-        }
-
         public override string ToString()
         {
             return value.ToString();

@@ -116,9 +116,4 @@ public class UIPanel : UIRect
             return RectCorners(region.x, region.y, region.z, region.w, new Vector2(0.5f, 0.5f));
         }
     }
-
-    public override Vector3[] worldCorners
-    {
-        get { return ToWorld(transform, localCorners); }
-    }
 }

@@ -19,7 +19,10 @@ public abstract class UIRect : MonoBehaviour
     // Corners in the order bottom-left, top-left, top-right, bottom-right.
     public abstract Vector3[] localCorners { get; }
 
-    public abstract Vector3[] worldCorners { get; }
+    public Vector3[] worldCorners
+    {
+        get { return ToWorld(transform, localCorners); }
+    }
 
     // No anchor targets are kept (no caller sets any), so a rect's size only changes when it is
     // set; there is nothing to recompute here.

@@ -22,7 +22,6 @@ public class UIScrollView : MonoBehaviour
     private UIPanel mPanel;
     private bool mStartKept;
     private Vector3 mStartPosition;
-    private Vector2 mStartOffset;
     private bool mDragged;
 
     public UIProgressBar verticalScrollBar
@@ -82,7 +81,6 @@ public class UIScrollView : MonoBehaviour
         {
             mStartKept = true;
             mStartPosition = transform.localPosition;
-            mStartOffset = panel.clipOffset;
         }
     }
 

@@ -78,11 +78,6 @@ public class UIWidget : UIRect
         get { return RectCorners(0f, 0f, mWidth, mHeight, NGUIMath.GetPivotOffset(mPivot)); }
     }
 
-    public override Vector3[] worldCorners
-    {
-        get { return ToWorld(transform, localCorners); }
-    }
-
     // The box around the widget's corners, in the space of relativeParent (the widget's own space
     // when null).
     public Bounds CalculateBounds(Transform relativeParent)

@@ -90,11 +90,8 @@ namespace UnityEngine
     // A C# object that implements a Java interface; Java never calls it here.
     public class AndroidJavaProxy
     {
-        public readonly string javaInterface;
-
         public AndroidJavaProxy(string javaInterface)
         {
-            this.javaInterface = javaInterface;
         }
     }
 

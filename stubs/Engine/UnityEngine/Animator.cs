@@ -6,11 +6,15 @@ namespace UnityEngine
 {
     // There is no controller data: the animator keeps its parameters and the state it was last told to
     // play. Every state lasts DefaultStateLength seconds and its time runs with scaled game time
-    // (Time.time) plus whatever Update(deltaTime) adds. Parameters never move the state by themselves.
+    // (Time.time) plus whatever Update(deltaTime) adds. Parameters move the state only through the
+    // transitions a view gives (the controller's conditions that the code waits on).
     public class Animator : Behaviour
     {
         internal const float DefaultStateLength = 1f;
         private const string BaseLayer = "Base Layer.";
+
+        // "parameter=true>state": setting that bool parameter to that value makes the state current.
+        [SerializeField] private List<string> transitions = new List<string>();
 
         private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         private string stateName = "";
@@ -30,8 +34,22 @@ namespace UnityEngine
             return unchecked((int)Crc32.Compute(bytes, 0, bytes.Length));
         }
 
-        public void SetBool(string name, bool value) { parameters[StringToHash(name)] = value; }
-        public void SetBool(int id, bool value) { parameters[id] = value; }
+        public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
+
+        public void SetBool(int id, bool value)
+        {
+            parameters[id] = value;
+            foreach (string transition in transitions)
+            {
+                int eq = transition.IndexOf('=');
+                int to = transition.IndexOf('>');
+                if (eq > 0 && to > eq && StringToHash(transition.Substring(0, eq)) == id
+                    && transition.Substring(eq + 1, to - eq - 1) == (value ? "true" : "false"))
+                {
+                    EnterState(transition.Substring(to + 1), 0f);
+                }
+            }
+        }
         public void SetFloat(string name, float value) { parameters[StringToHash(name)] = value; }
         public void SetFloat(int id, float value) { parameters[id] = value; }
         public void SetInteger(string name, int value) { parameters[StringToHash(name)] = value; }

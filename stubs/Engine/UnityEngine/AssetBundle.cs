@@ -15,7 +15,7 @@ namespace UnityEngine
     //  - .prefab: a content prefab built from the file (see PrefabFile; blank when the file is
     //    empty), or its component when a component type is asked for;
     //  - .mat: a blank Material;
-    //  - anything else (.json, .txt, .bytes, ...): a TextAsset with the file's text and bytes.
+    //  - anything else (.json, .txt, .bytes, ...): a TextAsset with the file's text.
     // Asking for a type the asset is not gives null. The same file gives the same object until Unload.
     public sealed class AssetBundle : Object
     {

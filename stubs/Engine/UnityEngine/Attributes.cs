@@ -11,24 +11,17 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0;
-
+        // The engine reads the type from the attribute's constructor argument (ScriptMethods).
         public RequireComponent(Type requiredComponent)
         {
-            m_Type0 = requiredComponent;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
     public sealed class RangeAttribute : Attribute
     {
-        public readonly float min;
-        public readonly float max;
-
         public RangeAttribute(float min, float max)
         {
-            this.min = min;
-            this.max = max;
         }
     }
 
@@ -40,16 +33,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, Inherited = true, AllowMultiple = false)]
     public sealed class AddComponentMenu : Attribute
     {
-        private string m_AddComponentMenu;
-
         public AddComponentMenu(string menuName)
         {
-            m_AddComponentMenu = menuName;
-        }
-
-        public string componentMenu
-        {
-            get { return m_AddComponentMenu; }
         }
     }
 

@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine.Component), written from the project's callers.
-using System;
 
 namespace UnityEngine
 {
@@ -21,11 +20,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject.GetComponent(type);
         }
 
         public T GetComponentInChildren<T>()

@@ -62,7 +62,7 @@ namespace UnityEngine
             Input.QueueMouse(screenPos, buttonDown);
         }
 
-        // The key goes down and up within the next frame (GetKeyDown, GetKey and GetKeyUp all true).
+        // The key goes down and up within the next frame (GetKeyUp true).
         public static void PressKey(KeyCode key)
         {
             Input.QueueKey(key);

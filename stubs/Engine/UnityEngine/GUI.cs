@@ -31,10 +31,7 @@ namespace UnityEngine
 
     public enum FontStyle
     {
-        Normal = 0,
         Bold = 1,
-        Italic = 2,
-        BoldAndItalic = 3,
     }
 
     // The camera component that draws GUI elements; only added by type.

@@ -41,16 +41,6 @@ namespace UnityEngine
             return button == 0 && !buttonDown && buttonWasDown;
         }
 
-        public static bool GetKeyDown(KeyCode key)
-        {
-            return frameKeys.Contains(key);
-        }
-
-        public static bool GetKey(KeyCode key)
-        {
-            return frameKeys.Contains(key);
-        }
-
         public static bool GetKeyUp(KeyCode key)
         {
             return frameKeys.Contains(key);

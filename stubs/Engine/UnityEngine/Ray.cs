@@ -5,14 +5,6 @@ namespace UnityEngine
     // Only passed through to Gizmos.
     public struct Ray
     {
-        public Vector3 origin;
-        public Vector3 direction;
-
-        public Ray(Vector3 origin, Vector3 direction)
-        {
-            this.origin = origin;
-            this.direction = direction.normalized;
-        }
     }
 
     // Only passed through to Gizmos.matrix.

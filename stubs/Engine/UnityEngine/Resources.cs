@@ -7,7 +7,7 @@ namespace UnityEngine
 {
     // Reads EngineHost.ResourcesPath. A path names a file without its extension (any extension,
     // folders and names matched ignoring case):
-    //  - TextAsset: the file's text and bytes; null without a file;
+    //  - TextAsset: the file's text; null without a file;
     //  - a ScriptableObject type: a new instance filled from the file as JSON; null without a file;
     //  - GameObject or a component type: the content prefab built from a .prefab file (see
     //    PrefabFile), a blank one without a file or for an empty file, or its component of that type;
@@ -18,7 +18,6 @@ namespace UnityEngine
     public static class Resources
     {
         private static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-        private static readonly string[] TextExtensions = { ".json", ".txt", ".bytes", ".csv", ".xml", ".html", ".htm", ".yaml" };
         private static readonly string[] ImageExtensions = { ".png", ".jpg", ".jpeg", ".tga", ".psd", ".gif", ".bmp" };
         private static readonly string[] SoundExtensions = { ".wav", ".ogg", ".mp3", ".aif", ".aiff" };
 

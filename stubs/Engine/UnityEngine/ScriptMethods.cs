@@ -88,7 +88,7 @@ namespace UnityEngine
             {
                 foreach (CustomAttributeData data in t.GetCustomAttributesData())
                 {
-                    if (data.AttributeType.Name != "RequireComponent" && data.AttributeType.Name != "RequireComponentAttribute")
+                    if (data.AttributeType != typeof(RequireComponent))
                     {
                         continue;
                     }

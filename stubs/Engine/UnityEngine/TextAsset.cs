@@ -3,7 +3,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    // A file under the Resources folder: its text (UTF-8, byte order mark dropped) and its bytes.
+    // A file under the Resources folder: its text (UTF-8, byte order mark dropped).
     public class TextAsset : Object
     {
         private readonly byte[] m_bytes;
@@ -25,11 +25,6 @@ namespace UnityEngine
                 int start = m_bytes.Length >= 3 && m_bytes[0] == 0xEF && m_bytes[1] == 0xBB && m_bytes[2] == 0xBF ? 3 : 0;
                 return Encoding.UTF8.GetString(m_bytes, start, m_bytes.Length - start);
             }
-        }
-
-        public byte[] bytes
-        {
-            get { return m_bytes; }
         }
 
         public override string ToString()

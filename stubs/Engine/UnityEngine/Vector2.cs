@@ -46,11 +46,6 @@ namespace UnityEngine
             return new Vector2(a.x * d, a.y * d);
         }
 
-        public static Vector2 operator /(Vector2 a, float d)
-        {
-            return new Vector2(a.x / d, a.y / d);
-        }
-
         public static bool operator ==(Vector2 lhs, Vector2 rhs)
         {
             return (lhs - rhs).sqrMagnitude < 9.99999944E-11f;

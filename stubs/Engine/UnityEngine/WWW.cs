@@ -26,7 +26,6 @@ namespace UnityEngine
             Timeout = TimeSpan.FromSeconds(TimeoutSeconds),
         };
 
-        private readonly string m_Url;
         private readonly int m_StartFrame;
         private readonly string m_CacheFile;          // LoadFromCacheOrDownload keeps the bundle here
         private readonly CancellationTokenSource m_Cancel = new CancellationTokenSource();
@@ -59,7 +58,6 @@ namespace UnityEngine
             {
                 throw new ArgumentNullException("url");
             }
-            m_Url = url;
             m_StartFrame = Time.frameCount;
             m_CacheFile = cacheFile;
             CancellationToken token = m_Cancel.Token;
@@ -83,11 +81,6 @@ namespace UnityEngine
                 return;
             }
             m_Task = Task.Run(() => Fetch(target, postData, token));
-        }
-
-        public string url
-        {
-            get { return m_Url; }
         }
 
         public override bool keepWaiting
@@ -114,16 +107,6 @@ namespace UnityEngine
         public byte[] bytes
         {
             get { return Ready().bytes; }
-        }
-
-        public string text
-        {
-            get
-            {
-                byte[] data = Ready().bytes;
-                int start = data.Length >= 3 && data[0] == 0xEF && data[1] == 0xBB && data[2] == 0xBF ? 3 : 0;
-                return Encoding.UTF8.GetString(data, start, data.Length - start);
-            }
         }
 
         // A new blank texture of the image's size (PNG or JPEG), or null when the data is no image.

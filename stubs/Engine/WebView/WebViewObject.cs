@@ -5,8 +5,7 @@ using UnityEngine;
 
 /// <summary>
 /// A web view that fetches nothing: it records the urls it is given, shows or hides as told, and passes
-/// the messages a page sends (see SendFromPage) to its callback. Destroying its GameObject closes it and
-/// calls onDestroy.
+/// its close button's "close" to its callback. Destroying its GameObject closes it and calls onDestroy.
 /// </summary>
 public class WebViewObject : MonoBehaviour
 {
@@ -44,20 +43,6 @@ public class WebViewObject : MonoBehaviour
         get { return liveViews.AsReadOnly(); }
     }
 
-    /// <summary>
-    /// Host-facing: a page sends msg (e.g. "close", "back") from every live view that has a callback.
-    /// </summary>
-    public static void SendFromPage(string msg)
-    {
-        foreach (WebViewObject view in liveViews.ToArray())
-        {
-            if (view.callback != null)
-            {
-                view.callback(msg);
-            }
-        }
-    }
-
     void Awake()
     {
         liveViews.Add(this);
@@ -92,7 +77,7 @@ public class WebViewObject : MonoBehaviour
 
     /// <summary>
     /// The close button: a child object of that name; a click on it sends "close" to the callback, as the
-    /// plugin's own button does. A page's messages come through SendFromPage.
+    /// plugin's own button does.
     /// </summary>
     public void ShowCloseButton(string buttonName)
     {

@@ -10,13 +10,11 @@ namespace Holoville.HOTween.Plugins
     {
         internal readonly Vector3[] points;
         internal readonly EaseType easeType;
-        internal readonly PathType pathType;
 
         public PlugVector3Path(Vector3[] p_path, EaseType p_easeType, PathType p_pathType)
         {
             points = p_path ?? new Vector3[0];
             easeType = p_easeType;
-            pathType = p_pathType;
         }
 
         // The point at share t (0..1) of a path that starts at start.

@@ -1,0 +1,525 @@
+using System;
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The tower (job 10): the floors, the tower team, a floor's run, the point draw, the rankings and the
+    /// stamina recharge. Account state a new guest cannot reach at once (a fourth character, tower points, little
+    /// stamina) is put into the server's store and the player logs in again, as a returning player.</summary>
+    public class TowerTests
+    {
+        private const string List = "UI Root/ui_outcell_list";
+        private const string Floor = List + "/ui_list/ui_scroll/contents/ui_outcell_item(Clone)#";
+        private const string Team = "UI Root/ui_outcell_team/";
+        private const string TeamItem = Team + "ui_team/ui_scroll/ui_contents/item_0";
+        private const string Picker = "UI Root/ui_unit_list/ui_list/ui_scroll/contents/ui_unit_slot#";
+        private const string Ranking = "UI Root/ui_tower_rankinglist/";
+        private const string RankingButton = "UI Root/ui_global_navigation/ui_gnb_title/ui_pattern/btn_ranking";
+        private const string Confirm = "UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/";
+        private const int Floor1 = 4110101, Floor2 = 4110102;
+
+        private static Account Me(Game game)
+        {
+            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
+        }
+
+        /// <summary>A new guest's account, changed by setup in the server's store, logged in again and on the tower list.</summary>
+        private static Game AtTower(string nickname, Action<Server, Account> setup = null)
+        {
+            var game = Game.AtMain(nickname);
+            if (setup != null)
+            {
+                string dir = game.DataDir;
+                var server = game.Host.Server;
+                setup(server, server.Store.Accounts.Single(a => (string)a.User["nickname"] == nickname));
+                server.Store.Save();
+                game.Dispose();
+                game = new Game(dir);
+                game.Run("wait 5", "click UI Root/ui_intro/ui_background");
+                game.WaitFor("UI Root/ui_gnb_main");
+            }
+            game.Run("wait 2");
+            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
+            {
+                if (game.Host.Find(ok) != null)
+                    game.Run("click " + ok, "wait 1");
+            }
+            game.Run("click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2",
+                "click UI Root/ui_game_play_mode/ui_mode/btn_single", "wait 2",
+                "click UI Root/ui_game_play_mode/ui_type/btn_outcell", "wait 3");
+            game.WaitFor(Floor + "0");
+            return game;
+        }
+
+        /// <summary>A command to the server with this account's session, as its client sends it.</summary>
+        private static JObject Call(Server server, Account account, string cmd, JObject args = null)
+        {
+            var json = args ?? new JObject();
+            json["CMD"] = cmd;
+            json["user_oid"] = account.Oid;
+            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
+            return server.Call(json);
+        }
+
+        private static int ErrorCode(JObject answer)
+        {
+            return (int)answer["res_result"]["err_code"];
+        }
+
+        /// <summary>Another player: a new account through the API, with a fourth character in its first tower team.</summary>
+        private static Account OtherPlayer(Server server, string nickname)
+        {
+            var session = (JObject)server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = nickname, ["device_id"] = nickname,
+                ["account_platform"] = "account_none", ["account_platform_Id"] = "" })["account_tbl"];
+            var account = server.Store.Find((long)session["user_oid"]);
+            FullTeam(server, account);
+            return account;
+        }
+
+        /// <summary>A unit of character 1004 for the account, put in the fourth slot of its first tower team.</summary>
+        private static void FullTeam(Server server, Account account)
+        {
+            var unit = server.AddUnit(account, 1004);
+            account.List("tower_deck_tbl")[0]["unit3"] = unit["unit_oid"];
+        }
+
+        /// <summary>One run of a floor through the API: start and clear it in so many turns and seconds.</summary>
+        private static JObject PlayFloor(Server server, Account account, int stageId, int turns, int seconds)
+        {
+            var start = Call(server, account, "TOWER_GAME_START", new JObject { ["stage_id"] = stageId, ["tower_deck_oid"] = account.List("tower_deck_tbl")[0]["deck_oid"] });
+            Assert.True((bool)start["res_result"]["result"], (string)start["res_result"]["err_msg"]);
+            return Call(server, account, "TOWER_GAME_END", new JObject
+            {
+                ["mvp_unitoid"] = account.List("tower_deck_tbl")[0]["leader"],
+                ["clear_turn_count"] = turns,
+                ["clear_time"] = seconds,
+                ["feedback"] = "{}",
+                ["gamedata_index"] = start["gamedata_index"],
+            });
+        }
+
+        /// <summary>This week's tower: weeks from Monday 2000-01-03, the first being 1.</summary>
+        private static int TowerWeek()
+        {
+            var today = DateTime.Today;
+            var monday = today.AddDays(-(((int)today.DayOfWeek + 6) % 7));
+            return (int)((monday - new DateTime(2000, 1, 3)).TotalDays / 7) + 1;
+        }
+
+        private static void BeFriends(Server server, Account a, Account b)
+        {
+            Assert.True((bool)Call(server, a, "SET_FRIEND_REQUEST", new JObject { ["friend_oid"] = b.Oid })["res_result"]["result"]);
+            Assert.True((bool)Call(server, b, "SET_FRIEND_AGREE", new JObject { ["friend_oid"] = a.Oid })["res_result"]["result"]);
+        }
+
+        [Fact]
+        public void TheTowerListShowsTheWeeksFloorsWithOnlyTheFirstOpen()
+        {
+            using (var game = AtTower("tower1"))
+            {
+                string list = game.Host.Show(List);
+                Assert.Contains("label_blue \"1f\"", list);
+                Assert.Contains("label_red \"5f\"", list);
+                Assert.Contains("reward_name \"골드\"", list);
+                Assert.Contains("ui_lv \"Lv.0\"", list);
+                Assert.Contains("ui_max_point \"/100\"", list);
+                Assert.Contains("quest_icon_new", game.Host.Show(Floor + "0"));
+                Assert.Contains("ui_lock", game.Host.Show(Floor + "1"));
+                Assert.Equal(0, Singleton<DataManager>.Instance.OutCellClearList.Count);
+                Assert.Equal(TowerWeek(), Singleton<AppManager>.Instance.OutCellTowerInfo.Single().tower_id);
+
+                // A locked floor takes no tap; the open one leads to its team.
+                game.Run("click " + Floor + "1", "wait 2");
+                Assert.Null(game.Host.Find("UI Root/ui_outcell_team"));
+                game.Run("click " + Floor + "0", "wait 2");
+                Assert.NotNull(game.Host.Find("UI Root/ui_outcell_team"));
+                Assert.Equal(Floor1, Singleton<DataManager>.Instance.SelectedStageId);
+            }
+        }
+
+        [Fact]
+        public void TheUnitPickerFillsTheFourthSlotAndStartSavesTheTeamAndStartsTheFloor()
+        {
+            long fourth = 0;
+            using (var game = AtTower("tower2", (server, me) => fourth = (long)server.AddUnit(me, 1004)["unit_oid"]))
+            {
+                game.Run("click " + Floor + "0", "wait 2");
+                var start = game.Host.Find(Team + "btn_start");
+                Assert.False(start.GetComponent<BoxCollider2D>().enabled);
+                game.Run("click " + TeamItem + "0/ui_unit_group/ui_unit_slot_03", "wait 2");
+                Assert.Equal(4, game.Host.Show("UI Root/ui_unit_list/ui_list/ui_scroll/contents").Split("ui_unit_slot\n").Length - 1);
+                // The picker lists the four units; the new one goes into the empty fourth slot.
+                var slot = Enumerable.Range(0, 4).Select(i => game.Host.Find(Picker + i).GetComponent<UIUnitSlot>())
+                    .Single(s => s.userCharacter.uid == fourth);
+                UICamera.Click(slot.gameObject);
+                game.Run("wait 2");
+                Assert.True(game.Host.Find(Team + "btn_start").GetComponent<BoxCollider2D>().enabled);
+
+                var account = Me(game);
+                int energy = (int)account.User["last_energy"];
+                game.Run("click " + Team + "btn_start", "wait 3");
+                var team = account.List("tower_deck_tbl")[0];
+                Assert.Equal(fourth, (long)team["unit3"]);
+                Assert.True((bool)team["is_use"]);
+                var run = (JObject)account.Data["tower_game"];
+                Assert.Equal(Floor1, (int)run["stage_id"]);
+                Assert.Equal((long)team["deck_oid"], (long)run["tower_deck_oid"]);
+                Assert.Equal(energy - 5, (int)account.User["last_energy"]);
+                Assert.Equal((long)run["gamedata_index"], (long)Singleton<DataManager>.Instance.GameDataIndex);
+            }
+        }
+
+        /// <summary>Plays the battle as the other battle tests do (a flick up the screen each turn) until the result scene.</summary>
+        private static void PlayToResult(Game game)
+        {
+            for (int turn = 0; turn < 30 && UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) == null; turn++)
+                game.Run("drag 300 700 320 450", "wait 8");
+            Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)));
+        }
+
+        /// <summary>Taps through the result's screens up to the floor-reward popup, then through that popup.</summary>
+        private static string TapThroughResult(Game game)
+        {
+            const string reward = "UI Root/ui_popup_relationship_root/ui_popup_relationship";
+            for (int i = 0; i < 20 && game.Host.Find(reward) == null; i++)
+            {
+                var screen = new[] { "ui_game_result", "ui_mission_rank", "ui_quest_bonus", "ui_rank_up" }
+                    .Select(n => game.Host.Find("UI Root/" + n)).FirstOrDefault(g => g != null && g.activeInHierarchy);
+                if (screen != null)
+                    UICamera.Click(screen);
+                game.Run("wait 2");
+            }
+            string shown = game.Host.Show(reward);
+            for (int i = 0; i < 10 && game.Host.Find(reward) != null; i++)
+                game.Run("click " + reward, "wait 2");
+            return shown;
+        }
+
+        [Fact]
+        public void AFloorsRunClearsItPaysItsRewardRanksTheWeekAndOffersTheNextFloor()
+        {
+            using (var game = AtTower("tower8", (server, me) => FullTeam(server, me)))
+            {
+                var account = Me(game);
+                long gold = (long)account.User["game_money"];
+                game.Run("click " + Floor + "0", "wait 2", "click " + Team + "btn_start", "wait 8");
+                Assert.NotNull(GameManager.Instance);
+                PlayToResult(game);
+
+                var clear = account.List("tower_dungeon_tbl").Single();
+                Assert.Equal(Floor1, (int)clear["stage_id"]);
+                Assert.Equal(TowerWeek(), (int)clear["tower_id"]);
+                Assert.Equal(50, (int)account.User["tower_point"]);
+                Assert.Equal(gold + 1000 + 50, (long)account.User["game_money"]);
+                Assert.Equal(1, (int)account.List("tower_ranking_tbl").Single()["high_stage_no"]);
+                Assert.Null(account.Data["tower_game"]);
+                Assert.Equal(1, Singleton<DataManager>.Instance.MyOutCellLineRank.rank);
+
+                Assert.Contains("count \"1000\"", TapThroughResult(game));
+                game.Run("wait 3");
+                Assert.Contains("label_blue \"2f\"", game.Host.Show("UI Root/ui_popup_next_outcell_root"));
+                game.Run("click UI Root/ui_popup_next_outcell_root/ui_popup_next_outcell/btn_cancel", "wait 8");
+                game.WaitFor(Floor + "0");
+                Assert.Contains("quest_icon_clear", game.Host.Show(Floor + "0"));
+                Assert.Contains("quest_icon_new", game.Host.Show(Floor + "1"));
+                Assert.Contains("ui_get_point \"50\"", game.Host.Show(List));
+            }
+        }
+
+        [Fact]
+        public void PagesMoveRoundTheSevenTeamsAndResetEmptiesAnyTeamButTheFirst()
+        {
+            using (var game = AtTower("tower3"))
+            {
+                game.Run("click " + Floor + "0", "wait 2");
+                var data = Singleton<DataManager>.Instance;
+                var reset = game.Host.Find(Team + "btn_reset").GetComponent<BoxCollider2D>();
+                Assert.Equal(0, data.currentOutCellTeam);
+                Assert.False(reset.enabled);
+                game.Run("click " + Team + "ui_team/btns/btn_left", "wait 1");
+                Assert.Equal(6, data.currentOutCellTeam);
+                game.Run("click " + Team + "ui_team/btns/btn_right", "wait 1", "click " + Team + "ui_team/btns/btn_right", "wait 1");
+                Assert.Equal(1, data.currentOutCellTeam);
+                Assert.True(reset.enabled);
+
+                // Team 2 gets a unit through the picker, then reset empties it; leaving saves it and the team in use.
+                game.Run("click " + TeamItem + "1/ui_unit_group/ui_unit_slot_00", "wait 2", "click " + Picker + "0", "wait 2");
+                Assert.NotNull(data.GetOutCellTeamIndex(1).GetUserCharacter(0));
+                game.Run("click " + Team + "btn_reset", "wait 1");
+                Assert.Null(data.GetOutCellTeamIndex(1).GetUserCharacter(0));
+                game.Run("click UI Root/ui_global_navigation/ui_gnb_title/ui_title_sub/btn_back", "wait 2");
+                Assert.NotNull(game.Host.Find(List));
+                var decks = Me(game).List("tower_deck_tbl");
+                Assert.Equal(0L, (long)decks[1]["leader"]);
+                Assert.True((bool)decks[1]["is_use"]);
+                Assert.False((bool)decks[0]["is_use"]);
+                Assert.NotEqual(0L, (long)decks[0]["leader"]);
+            }
+        }
+
+        [Fact]
+        public void APickedCharacterAlreadyInTheTeamIsRefused()
+        {
+            using (var game = AtTower("tower4", (server, me) => server.AddUnit(me, 1001)))
+            {
+                game.Run("click " + Floor + "0", "wait 2", "click " + TeamItem + "0/ui_unit_group/ui_unit_slot_03", "wait 2");
+                var team = Singleton<DataManager>.Instance.GetOutCellTeamIndex(0);
+                var twin = Enumerable.Range(0, 4).Select(i => game.Host.Find(Picker + i).GetComponent<UIUnitSlot>())
+                    .Single(s => s.userCharacter.char_id == 1001 && s.userCharacter != team.GetUserCharacter(0));
+                UICamera.Click(twin.gameObject);
+                game.Run("wait 1");
+                Assert.Contains("같은 유닛", game.Host.Show("UI Root/ui_popup_common_ok_root"));
+                Assert.Null(team.GetUserCharacter(3));
+            }
+        }
+
+        [Fact]
+        public void ThePointDrawSpendsTheLevelsPointsAndShowsTheUnit()
+        {
+            using (var game = AtTower("tower5", (server, me) => me.User["tower_point"] = 120))
+            {
+                Assert.Contains("ui_lv \"Lv.1\"", game.Host.Show(List));
+                game.Run("click " + List + "/btn_detail", "wait 1");
+                string detail = game.Host.Show("UI Root/ui_popup_tower_point_reward_root");
+                Assert.Contains("ui_point \"100pt\"", detail);
+                Assert.Contains("item_2", detail);
+                game.Run("click UI Root/ui_popup_tower_point_reward_root/ui_popup_tower_point_reward/btn_right", "wait 1");
+                Assert.Contains("ui_lv \"Lv.2\"", game.Host.Show("UI Root/ui_popup_tower_point_reward_root"));
+                game.Run("key escape", "wait 1");
+                Assert.Null(game.Host.Find("UI Root/ui_popup_tower_point_reward_root"));
+
+                int units = Me(game).List("unit_tbl").Count;
+                game.Run("click " + List + "/btn_outcell_gacha", "wait 1", "click " + Confirm + "btn_ok", "wait 3");
+                var account = Me(game);
+                Assert.Equal(20, (int)account.User["tower_point"]);
+                Assert.Equal(units + 1, account.List("unit_tbl").Count);
+                Assert.Equal(1001, (int)account.List("unit_tbl").Last()["unit_table_index"]);
+                Assert.NotNull(game.Host.Find("UI Root/ui_popup_gacha_root"));
+                Assert.Equal(20, (int)Singleton<AppManager>.Instance.userInfo.tower_point);
+            }
+        }
+
+        [Fact]
+        public void RankingsOrderThisAndLastWeekAndTheFriendsRankingHoldsOnlyFriends()
+        {
+            Account rival = null, friend = null;
+            using (var game = AtTower("tower6", (server, me) =>
+            {
+                rival = OtherPlayer(server, "rival");
+                friend = OtherPlayer(server, "friend");
+                PlayFloor(server, rival, Floor1, 5, 100);
+                PlayFloor(server, rival, Floor2, 5, 100);
+                PlayFloor(server, friend, Floor1, 4, 90);
+                BeFriends(server, me, friend);
+            }))
+            {
+                game.Run("click " + RankingButton, "wait 3");
+                string week = game.Host.Show(Ranking + "ui_list");
+                // Seha 5f, Yuri 3f, rival 2f, friend 1f in 4 turns, Mirae 1f in 6 turns.
+                var names = new[] { "Seha", "Yuri", "rival", "friend", "Mirae" }.Select(n => week.IndexOf("\"" + n + "\"")).ToArray();
+                Assert.DoesNotContain(-1, names);
+                Assert.Equal(names.OrderBy(i => i), names);
+                Assert.Contains("ui_myranking \"---\"", game.Host.Show(Ranking + "ui_top/ui_my_rank"));
+
+                game.Run("click " + Ranking + "ui_top/ui_buttons/btn_rank_type/last", "wait 2");
+                string last = game.Host.Show(Ranking + "ui_list");
+                Assert.True(last.IndexOf("\"Yuri\"") < last.IndexOf("\"Seha\""));
+                Assert.DoesNotContain("\"rival\"", last);
+
+                game.Run("click " + Ranking + "ui_top/ui_buttons/btn_rank_type/now", "wait 2");
+                game.Run("click " + Ranking + "ui_top/ui_buttons/btn_reward", "wait 1");
+                string reward = game.Host.Show("UI Root/ui_popup_tower_rank_reward_root");
+                Assert.Contains("rank_0 \"▶ 4~10위\"", reward);
+                Assert.Contains("count \"x100\"", reward);
+                game.Run("key escape", "wait 1");
+
+                // The friends button is hidden in this version; its handler is reached as a wired button would call it.
+                game.Run("send UI Root/ui_tower_rankinglist OnClickButtonLine", "wait 2");
+                var lines = Singleton<DataManager>.Instance.OutCellRankingLineList;
+                Assert.Equal(new[] { friend.Oid }, lines.Select(l => (long)l.user_id));
+                Assert.Equal(1, lines[0].rank);
+                Assert.Contains("nickname \"friend\"", game.Host.Show(Ranking + "ui_list"));
+                Assert.DoesNotContain("\"rival\"", game.Host.Show(Ranking + "ui_list"));
+            }
+        }
+
+        [Fact]
+        public void AFloorShortOfStaminaOffersTheRechargeWhichBuysAFullBar()
+        {
+            using (var game = AtTower("tower7", (server, me) =>
+            {
+                me.User["last_energy"] = 3;
+                me.User["last_energy_check_time"] = DateTime.Now.AddSeconds(300);
+            }))
+            {
+                int cash = (int)Me(game).User["cash"];
+                game.Run("click " + Floor + "0", "wait 1");
+                Assert.Null(game.Host.Find("UI Root/ui_outcell_team"));
+                game.Run("click UI Root/ui_popup_stamina_lack_root/ui_popup_stamina_lack/btn_ok", "wait 2");
+                var account = Me(game);
+                Assert.Equal(20, (int)account.User["last_energy"]);
+                Assert.Equal(cash - 10, (int)account.User["cash"]);
+                Assert.Contains("AP를 회복했습니다.", game.Host.Show("UI Root/ui_popup_simplemessage_root"));
+                Assert.Equal(20, (int)Singleton<AppManager>.Instance.userInfo.last_energy);
+            }
+        }
+    
+
+        [Fact]
+        public void AFloorShortOfStaminaWithTooFewCrystalsOffersTheCrystalShopInstead()
+        {
+            using (var game = AtTower("tower9", (server, me) =>
+            {
+                me.User["last_energy"] = 3;
+                me.User["last_energy_check_time"] = DateTime.Now.AddSeconds(300);
+                me.User["cash"] = 9;
+            }))
+            {
+                game.Run("click " + Floor + "0", "wait 1", "click UI Root/ui_popup_stamina_lack_root/ui_popup_stamina_lack/btn_ok", "wait 1");
+                Assert.Contains("크리스탈이 부족합니다.", game.Host.Show("UI Root/ui_popup_common_OkCancel_root"));
+                game.Run("click " + Confirm + "btn_ok", "wait 3");
+                Assert.Equal(GNBLayerMode.Shop_CrystalBuy, UIGlobalNavigation.Instance.currentLayer.gnbLayerMode);
+                Assert.Equal(3, (int)Me(game).User["last_energy"]);
+                Assert.Equal(9, (int)Me(game).User["cash"]);
+            }
+        }
+
+        // ---- the server's rules, through its API as a client calls it
+
+        private static Server NewServer()
+        {
+            return new Server(Server.FindRoot(AppContext.BaseDirectory), null);
+        }
+
+        [Fact]
+        public void StartRefusesALockedFloorAStoryStageATeamShortOfFourAndTooLittleStamina()
+        {
+            var server = NewServer();
+            var me = OtherPlayer(server, "me");
+            var deck = me.List("tower_deck_tbl")[0]["deck_oid"];
+            Func<int, JObject> start = stage => Call(server, me, "TOWER_GAME_START", new JObject { ["stage_id"] = stage, ["tower_deck_oid"] = deck });
+            Assert.Equal(Server.ErrorTowerFloor, ErrorCode(start(Floor2)));
+            Assert.Equal(Server.ErrorTowerFloor, ErrorCode(start(1110101)));
+            me.List("tower_deck_tbl")[0]["unit3"] = 0;
+            Assert.Equal(Server.ErrorTowerTeam, ErrorCode(start(Floor1)));
+            Assert.Equal(Server.ErrorTowerTeam, ErrorCode(Call(server, me, "TOWER_GAME_START", new JObject { ["stage_id"] = Floor1 })));
+            FullTeam(server, me);
+            me.User["last_energy"] = 4;
+            me.User["last_energy_check_time"] = DateTime.Now.AddSeconds(300);
+            Assert.Equal(Server.ErrorStamina, ErrorCode(start(Floor1)));
+            Assert.Null(me.Data["tower_game"]);
+            me.User["last_energy"] = 5;
+            Assert.True((bool)start(Floor1)["res_result"]["result"]);
+            Assert.Equal(0, (int)me.User["last_energy"]);
+        }
+
+        [Fact]
+        public void EndPaysTheFloorOnceKeepsTheBetterRunAndAddsUpTheWeeksRankingRow()
+        {
+            var server = NewServer();
+            var me = OtherPlayer(server, "me");
+            Assert.Equal(Server.ErrorTowerGame, ErrorCode(Call(server, me, "TOWER_GAME_END", new JObject { ["mvp_unitoid"] = 0, ["clear_turn_count"] = 1,
+                ["clear_time"] = 1, ["feedback"] = "{}", ["gamedata_index"] = 1 })));
+            me.User["last_energy"] = 100;
+            long gold = (long)me.User["game_money"];
+            var first = PlayFloor(server, me, Floor1, 8, 200);
+            Assert.True((bool)first["tower_reward_tbl"]["is_achieve"]);
+            Assert.Equal(gold + 1000 + 50, (long)me.User["game_money"]);
+            Assert.Equal(50, (int)me.User["tower_point"]);
+            Assert.Equal(Floor1, (int)first["tower_dungeon_tbl"]["stage_id"]);
+            Assert.Equal("S", (string)first["clear_result_tbl"]["stage_clear_rank"]);
+            Assert.Equal(1, (int)first["tower_ranking_tbl"]["rank"]);
+
+            // A slower second run pays the points but not the reward, and the better run stays.
+            var again = PlayFloor(server, me, Floor1, 9, 100);
+            Assert.False((bool)again["tower_reward_tbl"]["is_achieve"]);
+            Assert.Equal(gold + 1000 + 50 + 50, (long)me.User["game_money"]);
+            Assert.Equal(100, (int)me.User["tower_point"]);
+            Assert.Equal(8, (int)again["tower_dungeon_tbl"]["clear_turn"]);
+            Assert.Equal(200, (int)again["tower_dungeon_tbl"]["clear_time"]);
+            PlayFloor(server, me, Floor1, 8, 150);
+            Assert.Equal(150, (int)me.List("tower_dungeon_tbl").Single()["clear_time"]);
+
+            // Floor 5 pays its character; the row is the highest floor and the best runs added up.
+            foreach (var stage in new[] { Floor2, 4110103, 4110104 })
+                PlayFloor(server, me, stage, 10, 100);
+            int units = me.List("unit_tbl").Count;
+            var top = PlayFloor(server, me, 4110105, 12, 300);
+            Assert.Equal(1004, (int)top["tower_reward_tbl"]["li_unit"].Single()["unit_table_index"]);
+            Assert.Equal(units + 1 + top["unit_tbl"].Count() - 4, me.List("unit_tbl").Count);
+            var row = me.List("tower_ranking_tbl").Single();
+            Assert.Equal(5, (int)row["high_stage_no"]);
+            Assert.Equal(8 + 10 * 3 + 12, (int)row["total_turn"]);
+            Assert.Equal(150 + 100 * 3 + 300, (int)row["total_time"]);
+            Assert.Equal((int)me.List("unit_tbl").First(u => (long)u["unit_oid"] == (long)me.List("tower_deck_tbl")[0]["leader"])["unit_table_index"],
+                (int)row["leader_table_index"]);
+        }
+
+        [Fact]
+        public void ThePointDrawNeedsTheLevelsPointsAndGoesRoundTheLevelsList()
+        {
+            var server = NewServer();
+            var me = OtherPlayer(server, "me");
+            Func<int, JObject> draw = level => Call(server, me, "TOWER_REWARD_GACHA", new JObject { ["tower_gacha_level"] = level });
+            me.User["tower_point"] = 299;
+            Assert.Equal(Server.ErrorTowerPoints, ErrorCode(draw(2)));
+            Assert.Equal(Server.ErrorTowerPoints, ErrorCode(draw(0)));
+            Assert.Equal(Server.ErrorTowerPoints, ErrorCode(draw(4)));
+            Assert.Equal(299, (int)me.User["tower_point"]);
+            var drawn = Enumerable.Range(0, 2).Select(i => (int)draw(1)["unit_tbl"].Single()["unit_table_index"]).ToList();
+            Assert.Equal(99, (int)me.User["tower_point"]);
+            me.User["tower_point"] = 600;
+            drawn.Add((int)draw(3)["unit_tbl"].Single()["unit_table_index"]);
+            drawn.Add((int)draw(1)["unit_tbl"].Single()["unit_table_index"]);
+            // Level 1 lists the book's grade-1 characters (1001-1003), level 3 those of grade 2 and up (1004, 1005);
+            // the n-th point draw takes place n of its level's list, going round.
+            Assert.Equal(new[] { 1001, 1002, 1004, 1001 }, drawn);
+            Assert.Equal(0, (int)me.User["tower_point"]);
+        }
+
+        [Fact]
+        public void TheClearListAndTheRankingsKeepToTheirWeek()
+        {
+            var server = NewServer();
+            var me = OtherPlayer(server, "me");
+            var friend = OtherPlayer(server, "friend");
+            var stranger = OtherPlayer(server, "stranger");
+            BeFriends(server, me, friend);
+            int week = TowerWeek();
+            // Last week: a clear of floor 3 and its ranking row (first among the players, before the seeded ones' 5f).
+            me.List("tower_dungeon_tbl").Add(new JObject { ["tower_id"] = week - 1, ["user_id"] = me.Oid, ["stage_id"] = 4110103, ["stage_no"] = 3,
+                ["score"] = 0, ["clear_turn"] = 3, ["clear_time"] = 30, ["edit_date"] = DateTime.Now, ["reg_date"] = DateTime.Now });
+            me.List("tower_ranking_tbl").Add(new JObject { ["tower_id"] = week - 1, ["high_stage_no"] = 3, ["total_turn"] = 3, ["total_time"] = 30, ["leader_table_index"] = 1001 });
+            Assert.Empty(Call(server, me, "GET_TOWER_CLEAR_LIST")["tower_dungeon_tbl"]);
+            Assert.Equal(Server.ErrorTowerFloor, ErrorCode(Call(server, me, "TOWER_GAME_START", new JObject { ["stage_id"] = 4110104,
+                ["tower_deck_oid"] = me.List("tower_deck_tbl")[0]["deck_oid"] })));
+
+            PlayFloor(server, me, Floor1, 5, 50);
+            PlayFloor(server, friend, Floor1, 5, 40);
+            PlayFloor(server, stranger, Floor1, 4, 60);
+            Assert.Equal(new[] { Floor1 }, Call(server, me, "GET_TOWER_CLEAR_LIST")["tower_dungeon_tbl"].Select(c => (int)c["stage_id"]));
+
+            // This week: Seha 5f, Yuri 3f, then the three 1f runs by turns and time, then Mirae 1f in 6 turns.
+            var now = Call(server, me, "TOWER_RANKING");
+            Assert.Equal(new[] { "Seha", "Yuri", "stranger", "friend", "me", "Mirae" }, now["tower_user_ranking_tbl"].Select(x => (string)x["nickname"]));
+            Assert.Equal(5, (int)now["tower_ranking_tbl"]["rank"]);
+            Assert.Equal(3, (int)now["tower_ranking_tbl"]["prev_rank"]);
+            var last = Call(server, me, "TOWER_RANKING_LASTWEEK");
+            Assert.Equal(new[] { "Yuri", "Seha", "me", "Mirae" }, last["tower_user_ranking_tbl"].Select(x => (string)x["nickname"]));
+            Assert.Equal(3, (int)last["tower_ranking_tbl"]["rank"]);
+            Assert.Equal(0, (int)Call(server, stranger, "TOWER_RANKING_LASTWEEK")["tower_ranking_tbl"]["rank"]);
+
+            var friends = Call(server, me, "TOWER_RANKING_FOR_LINE")["tower_ranking_tbl"];
+            Assert.Equal(new[] { friend.Oid, me.Oid }, friends.Select(x => (long)x["user_id"]));
+            Assert.Equal(new[] { 1, 2 }, friends.Select(x => (int)x["rank"]));
+            Assert.Equal(new[] { 0, 1 }, friends.Select(x => (int)x["prev_rank"]));
+            Assert.Equal("friend", (string)friends[0]["displayName"]);
+            var lastFriends = Call(server, me, "TOWER_RANKING_FOR_LINE_LASTWEEK")["tower_ranking_tbl"];
+            Assert.Equal(new[] { me.Oid }, lastFriends.Select(x => (long)x["user_id"]));
+        }
+    }
+}

@@ -1,0 +1,81 @@
+using System.Linq;
+using GameServer;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The prologue and the tutorial: a new account is in the tutorial from the prologue (tutorial_level 0)
+    /// until its tutorial steps bring tutorial_level to TutorialLevel.MAX.</summary>
+    public class TutorialTests
+    {
+        private const string List = "UI Root/ui_gnb_gacha/ui_list/";
+        private const string Primium = "UI Root/ui_popup_primium(Clone)_root/ui_popup_primium(Clone)/";
+        private const string Notice = "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok";
+
+        private static Account Me(Game game)
+        {
+            return game.Host.Server.Store.Accounts.Single(a => (string)a.User["nickname"] == "튜토");
+        }
+
+        [Fact]
+        public void TheTutorialDrawsAreFreeStepByStepUntilMaxAndThenTheMainScreenIsTheUsualOne()
+        {
+            using (var game = Game.AtTutorial("튜토"))
+            {
+                game.Run("wait 3");
+                Assert.True(Singleton<DataManager>.Instance.IsTutorialMode);
+                Assert.Equal(1, (int)Me(game).User["tutorial_level"]);
+                Assert.Null(game.Host.Find(Notice));
+
+                game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_gacha", "wait 2");
+                Assert.False(game.Host.Find(List + "ui_table/ui_vip_gacha").activeSelf);
+                Assert.False(game.Host.Find(List + "ui_table/ui_friend_gacha").activeSelf);
+                int units = Me(game).List("unit_tbl").Count;
+                for (int level = 2; level <= TutorialLevel.MAX; level++)
+                {
+                    game.Run("click " + List + "ui_premium_gacha/btn_single", "wait 1");
+                    Assert.Contains("[A9FE02]0[-]", game.Host.Show(Primium + "count"));
+                    game.Run("click " + Primium + "btn_ok", "wait 2");
+                    GachaTests.SkipToList(game);
+                    Assert.Equal(level, (int)Me(game).User["tutorial_level"]);
+                }
+                Assert.Equal(units + TutorialLevel.MAX - 1, Me(game).List("unit_tbl").Count);
+                Assert.Equal(100, (int)Me(game).User["cash"]);
+
+                // Past MAX the tutorial draw is the premium one, priced, and the level stays.
+                var again = game.Host.Server.Call(new JObject
+                {
+                    ["CMD"] = "GACHA_PRIMIUMGACHA_FOR_TUTORIAL", ["user_oid"] = Me(game).Oid, ["sessionkey"] = Me(game).Data["account_tbl"]["sessionkey"],
+                    ["gacha_count"] = 1, ["tutorial_level"] = TutorialLevel.MAX + 1,
+                });
+                Assert.Equal(70, (int)again["user_tbl"]["cash"]);
+                Assert.Equal(TutorialLevel.MAX, (int)Me(game).User["tutorial_level"]);
+
+                // The next event (the main screen entered again) ends the tutorial mode: the notice comes as usual.
+                UnityEngine.SceneManagement.SceneManager.LoadScene((int)SceneMode.MainGNB);
+                game.Run("wait 1");
+                game.WaitFor(Notice);
+                Assert.False(Singleton<DataManager>.Instance.IsTutorialMode);
+            }
+        }
+
+        [Fact]
+        public void AReturningTutorialPlayerLogsInStraightToTheMainScreenStillInTheTutorial()
+        {
+            string dataDir;
+            using (var game = Game.AtTutorial("튜토"))
+                dataDir = game.DataDir;
+            using (var game = new Game(dataDir))
+            {
+                game.Run("wait 5", "click UI Root/ui_intro/ui_background");
+                game.WaitFor("UI Root/ui_gnb_main");
+                Assert.Null(game.Host.Find("PrologueScene"));
+                Assert.True(Singleton<DataManager>.Instance.IsTutorialMode);
+                Assert.Equal(1, (int)Me(game).User["tutorial_level"]);
+                game.Run("wait 3");
+                Assert.Null(game.Host.Find(Notice));
+            }
+        }
+    }
+}
