@@ -389,6 +389,14 @@ public class GameSocketManager : Singleton<GameSocketManager>
 	}
 
 	/// <summary>
+	/// A room message for everyone else in the room, its data the object as compressed JSON.
+	/// </summary>
+	void SendRoomJsonObject(RoomJsonDataType type, object data)
+	{
+		SendRoomJson(type, JsonHelper.SerializeObjectWithCompression<object>(data));
+	}
+
+	/// <summary>
 	/// A room message for the room's host only.
 	/// </summary>
 	void SendRoomJsonToHost(RoomJsonDataType type, string data)
@@ -402,14 +410,19 @@ public class GameSocketManager : Singleton<GameSocketManager>
 
 	#region Login and rooms
 
+	void SendLogin()
+	{
+		AnteServerLogin_Req packet = new AnteServerLogin_Req();
+		packet.MakeLogin_Req(REASON_NORMAL, MyUserOid);
+		SendPacket(packet);
+	}
+
 	/// <summary>
 	/// Login to the co-op room server or the battle server; answered with 1001015.
 	/// </summary>
 	public IEnumerator CallGameLogin()
 	{
-		AnteServerLogin_Req packet = new AnteServerLogin_Req();
-		packet.MakeLogin_Req(REASON_NORMAL, MyUserOid);
-		SendPacket(packet);
+		SendLogin();
 		yield break;
 	}
 
@@ -420,9 +433,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 	{
 		yield return new WaitForSeconds(waitTime);
 
-		AnteServerLogin_Req packet = new AnteServerLogin_Req();
-		packet.MakeLogin_Req(REASON_NORMAL, MyUserOid);
-		SendPacket(packet);
+		SendLogin();
 	}
 
 	public IEnumerator CallRoomCreateOwner()
@@ -460,10 +471,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 
 	public IEnumerator CallForceLogout(long userOid)
 	{
-		AnteServerForceLogout_Req packet = new AnteServerForceLogout_Req();
-		packet.MakeForceLogout_Req(REASON_NORMAL, userOid);
-		SendPacket(packet);
-		yield break;
+		return CallForceLogout(new long[] { userOid });
 	}
 
 	public IEnumerator CallForceLogout(long[] userOids)
@@ -496,7 +504,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		RoomJsonInitGameData initGameData = new RoomJsonInitGameData();
 		initGameData.gameDataList = dataManager.GameDataList;
 		initGameData.lootDataList = dataManager.LootDataList;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_LoadGameScene, JsonHelper.SerializeObjectWithCompression<RoomJsonInitGameData>(initGameData));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_LoadGameScene, initGameData);
 		yield break;
 	}
 
@@ -547,7 +555,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 	{
 		RoomJsonDataGameEnd data = new RoomJsonDataGameEnd();
 		data.exitType = gameEndType;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameEnd, JsonHelper.SerializeObjectWithCompression<RoomJsonDataGameEnd>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameEnd, data);
 		yield break;
 	}
 
@@ -556,7 +564,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		RoomJsonDataSkip data = new RoomJsonDataSkip();
 		data.userOid = userOid;
 		data.unitUid = unitUid;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameSkipTurn, JsonHelper.SerializeObjectWithCompression<RoomJsonDataSkip>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameSkipTurn, data);
 		yield break;
 	}
 
@@ -569,7 +577,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		RoomJsonDataSkip data = new RoomJsonDataSkip();
 		data.userOid = MyUserOid;
 		data.unitUid = unitUid;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameNoAction, JsonHelper.SerializeObjectWithCompression<RoomJsonDataSkip>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameNoAction, data);
 		yield break;
 	}
 
@@ -599,7 +607,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 			data.skill.Add(useSkill);
 		}
 
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameShootingMobUnit, JsonHelper.SerializeObjectWithCompression<RoomJsonGameShootingMobUnit>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameShootingMobUnit, data);
 		yield break;
 	}
 
@@ -609,7 +617,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		data.userOid = MyUserOid;
 		data.unitOid = unit.Uid;
 		data.enable = enable;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameUnitUltimate, JsonHelper.SerializeObjectWithCompression<RoomJsonUnitUltimate>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameUnitUltimate, data);
 		yield break;
 	}
 
@@ -623,19 +631,19 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		data.enable = enable;
 		data.shoot = shoot;
 		data.direction = new Vector2Serialize(direction);
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameUnitToucheArrow, JsonHelper.SerializeObjectWithCompression<RoomJsonUnitToucheArrowData>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameUnitToucheArrow, data);
 		yield break;
 	}
 
 	public IEnumerator CallGameAttackEndData(RoomJsonAttackEndData attackEndData)
 	{
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameAttackEndData, JsonHelper.SerializeObjectWithCompression<RoomJsonAttackEndData>(attackEndData));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameAttackEndData, attackEndData);
 		yield break;
 	}
 
 	public IEnumerator CallGameCheckCompleteTurn(RoomJsonCheckTurnData checkTurnData)
 	{
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameCheckCompleteTurn, JsonHelper.SerializeObjectWithCompression<RoomJsonCheckTurnData>(checkTurnData));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameCheckCompleteTurn, checkTurnData);
 		yield break;
 	}
 
@@ -651,7 +659,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 
 	public IEnumerator CallGameReplayDataToGuest(RoomJsonReplay replay)
 	{
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameReplay, JsonHelper.SerializeObjectWithCompression<RoomJsonReplay>(replay));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameReplay, replay);
 		yield break;
 	}
 
@@ -660,7 +668,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		RoomJsonEmojiMessage data = new RoomJsonEmojiMessage();
 		data.userOid = MyUserOid;
 		data.emojiId = emojiId;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_EmojiMessage, JsonHelper.SerializeObjectWithCompression<RoomJsonEmojiMessage>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_EmojiMessage, data);
 		yield break;
 	}
 
@@ -669,7 +677,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		RoomJsonDataReady data = new RoomJsonDataReady();
 		data.userOid = MyUserOid;
 		data.code = code;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_GameNetworkUserStatus, JsonHelper.SerializeObjectWithCompression<RoomJsonDataReady>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_GameNetworkUserStatus, data);
 		yield break;
 	}
 
@@ -685,7 +693,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		data.maxMobCount = maxMobCount;
 		data.deadMobCount = deadMobCount;
 		data.progress = progress;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_BattleIndicator, JsonHelper.SerializeObjectWithCompression<RoomJsonBattleIndicator>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_BattleIndicator, data);
 		yield break;
 	}
 
@@ -703,7 +711,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 		RoomJsonBattleIndicator data = new RoomJsonBattleIndicator();
 		data.bombCount = bombCount;
 		data.bombExplosion = bombExplosion;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_BattleBombCount, JsonHelper.SerializeObjectWithCompression<RoomJsonBattleIndicator>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_BattleBombCount, data);
 		yield break;
 	}
 
@@ -711,7 +719,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 	{
 		RoomJsonBattleIndicator data = new RoomJsonBattleIndicator();
 		data.bossHP = bossHP;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_BattleEnterFinalRound, JsonHelper.SerializeObjectWithCompression<RoomJsonBattleIndicator>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_BattleEnterFinalRound, data);
 		yield break;
 	}
 
@@ -719,7 +727,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 	{
 		RoomJsonBattleIndicator data = new RoomJsonBattleIndicator();
 		data.bossHP = bossHP;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_BattleBossHP, JsonHelper.SerializeObjectWithCompression<RoomJsonBattleIndicator>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_BattleBossHP, data);
 		yield break;
 	}
 
@@ -727,7 +735,7 @@ public class GameSocketManager : Singleton<GameSocketManager>
 	{
 		RoomJsonBattleGameClear data = new RoomJsonBattleGameClear();
 		data.clearTime = clearTime;
-		SendRoomJson(RoomJsonDataType.RoomJsonData_BattleGameClear, JsonHelper.SerializeObjectWithCompression<RoomJsonBattleGameClear>(data));
+		SendRoomJsonObject(RoomJsonDataType.RoomJsonData_BattleGameClear, data);
 		yield break;
 	}
 

@@ -74,12 +74,7 @@ public class ResourceHelper
 	/// </summary>
 	public static string LoadJsonData(string name)
 	{
-		TextAsset textAsset = LoadBundleAsset(AssetBundleManager.BundleNameJson, name) as TextAsset;
-		if (textAsset == null)
-		{
-			return null;
-		}
-		return textAsset.text;
+		return LoadBundleText(AssetBundleManager.BundleNameJson, name);
 	}
 
 	public static GameObject LoadGame(string name)
@@ -112,12 +107,7 @@ public class ResourceHelper
 	/// </summary>
 	public static string LoadNovelText(string name)
 	{
-		TextAsset textAsset = LoadBundleAsset(AssetBundleManager.BundleNameNovel, name) as TextAsset;
-		if (textAsset == null)
-		{
-			return null;
-		}
-		return textAsset.text;
+		return LoadBundleText(AssetBundleManager.BundleNameNovel, name);
 	}
 
 	public static GameObject LoadCharacterUnit(string name)
@@ -176,37 +166,46 @@ public class ResourceHelper
 		cacheDic.Clear();
 	}
 
-	private static T LoadResource<T>(string path) where T : UnityEngine.Object
+	/// <summary>
+	/// The asset cached under key, or else the one load gives, cached when there is one.
+	/// </summary>
+	private static UnityEngine.Object LoadCached(string key, Func<UnityEngine.Object> load)
 	{
-		UnityEngine.Object asset;
-		if (cacheDic.TryGetValue(path, out asset) && asset != null)
-		{
-			return asset as T;
-		}
-
-		T loaded = Resources.Load<T>(path);
-		if (loaded != null)
-		{
-			cacheDic[path] = loaded;
-		}
-		return loaded;
-	}
-
-	private static UnityEngine.Object LoadBundleAsset(string bundleName, string assetName)
-	{
-		string key = bundleName + ":" + assetName;
 		UnityEngine.Object asset;
 		if (cacheDic.TryGetValue(key, out asset) && asset != null)
 		{
 			return asset;
 		}
 
-		asset = AssetBundleManager.Instance.Load(bundleName, assetName);
+		asset = load();
 		if (asset != null)
 		{
 			cacheDic[key] = asset;
 		}
 		return asset;
+	}
+
+	private static T LoadResource<T>(string path) where T : UnityEngine.Object
+	{
+		return LoadCached(path, () => Resources.Load<T>(path)) as T;
+	}
+
+	private static UnityEngine.Object LoadBundleAsset(string bundleName, string assetName)
+	{
+		return LoadCached(bundleName + ":" + assetName, () => AssetBundleManager.Instance.Load(bundleName, assetName));
+	}
+
+	/// <summary>
+	/// The text of a TextAsset in the bundle; null when the bundle does not hold it.
+	/// </summary>
+	private static string LoadBundleText(string bundleName, string assetName)
+	{
+		TextAsset textAsset = LoadBundleAsset(bundleName, assetName) as TextAsset;
+		if (textAsset == null)
+		{
+			return null;
+		}
+		return textAsset.text;
 	}
 
 	private static UnityEngine.Object LoadNumberedBundleAsset(string bundleNameFormat, string assetName)

@@ -34,7 +34,6 @@ public class UIOverLevelUpgrade : UIGNBLayer
 	private UIUnitInfo 		afterUnitInfo;
 	private int				unit_upgrade_price = 0;
 	private ErrorType		error_type = ErrorType.None;
-	private ExportUnitOverLevel exportOverLevel;
 	private UserCharacter	prevUserCharacter;
 	private DataManager		dataManager;
 	private Transform		trans;
@@ -95,11 +94,7 @@ public class UIOverLevelUpgrade : UIGNBLayer
 		baseUnit.SetUserCharacter(baseUserCharacter, true);
 		baseUnit.CheckMaxLevel();
 
-		if (baseUserCharacter == null)
-		{
-			exportOverLevel = null;
-		}
-		else
+		if (baseUserCharacter != null)
 		{
 			ui_atk_type.spriteName = baseUserCharacter.GetAttackTypeImgName();
 			ui_atk_type.MakePixelPerfect();
@@ -115,7 +110,7 @@ public class UIOverLevelUpgrade : UIGNBLayer
 		// successful over-level to show the next one.
 		error_type = ErrorType.None;
 		unit_upgrade_price = 0;
-		exportOverLevel = null;
+		ExportUnitOverLevel exportOverLevel = null;
 
 		for( int i=0; i<matUnit.Length; i++ )
 		{
@@ -337,23 +332,17 @@ public class UIOverLevelUpgrade : UIGNBLayer
 		if (dataManager.IsTutorialMode)
 		{
 			// Tutorial mode uses its own endpoint and sends the next tutorial step.
-			StartCoroutine(ApiManager.Instance.ApiUnitOverLevelTutorial(baseUnit.userCharacter.UserUnit.unit_oid, (int)AppManager.Instance.userInfo.tutorial_level + 1,
-				delegate(ApiHttpResult result, ApiUserUnit unit) {
-				ApiManager.Instance.ShowProgress = false;
-				ExecuteUpgradeSuccess(result, unit);
-			}));
+			StartCoroutine(ApiManager.Instance.ApiUnitOverLevelTutorial(baseUnit.userCharacter.UserUnit.unit_oid, (int)AppManager.Instance.userInfo.tutorial_level + 1, ExecuteUpgradeSuccess));
 		}
 		else
 		{
-			StartCoroutine(ApiManager.Instance.ApiUnitOverLevel(baseUnit.userCharacter.UserUnit.unit_oid, delegate(ApiHttpResult result, ApiUserUnit unit) {
-				ApiManager.Instance.ShowProgress = false;
-				ExecuteUpgradeSuccess(result, unit);
-			}));
+			StartCoroutine(ApiManager.Instance.ApiUnitOverLevel(baseUnit.userCharacter.UserUnit.unit_oid, ExecuteUpgradeSuccess));
 		}
 	}
 
 	private void ExecuteUpgradeSuccess(ApiHttpResult result, ApiUserUnit unit)
 	{
+		ApiManager.Instance.ShowProgress = false;
 		// On an HTTP failure, tutorial mode retries at once; otherwise nothing is shown here.
 		if (result.isHttpStatusError)
 		{

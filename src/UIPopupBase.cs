@@ -40,7 +40,14 @@ public class UIPopupBase : MonoBehaviour
 	/// The root made by Push: it holds the popup panel, the background and the popup itself.
 	/// </summary>
 	protected GameObject popupRoot;
-	private UIPanel popupPanel;
+
+	/// <summary>
+	/// The root, or the popup itself for one not opened by Push.
+	/// </summary>
+	private GameObject RootObject
+	{
+		get { return (popupRoot != null) ? popupRoot : gameObject; }
+	}
 	private UITexture popupBG;
 
 	public int popupDepthBase;
@@ -116,13 +123,7 @@ public class UIPopupBase : MonoBehaviour
 	public static UIPopupBase Push(GameObject go)
 	{
 		GameObject root = CreatePopupRoot(go.name);
-
-		Transform t = go.transform;
-		t.parent = root.transform;
-		t.localPosition = Vector3.zero;
-		t.localRotation = Quaternion.identity;
-		t.localScale = Vector3.one;
-		go.layer = root.layer;
+		PlaceUnder(go, root.transform);
 
 		return AttachPopup(root, go, go.name);
 	}
@@ -147,7 +148,7 @@ public class UIPopupBase : MonoBehaviour
 
 		popup.OnDestoryPopup();
 
-		GameObject root = (popup.popupRoot != null) ? popup.popupRoot : popup.gameObject;
+		GameObject root = popup.RootObject;
 		if (popup.popupTween == UIPopupTween.Tween)
 		{
 			popup.OnPopupTweenClose(() =>
@@ -228,23 +229,13 @@ public class UIPopupBase : MonoBehaviour
 		UIPanel uiPanel = NGUITools.CreateUI(false, 8);
 
 		GameObject root = new GameObject(popupName + "_root");
-		root.layer = uiPanel.gameObject.layer;
-		Transform trans = root.transform;
-		trans.parent = uiPanel.transform;
-		trans.localPosition = Vector3.zero;
-		trans.localRotation = Quaternion.identity;
-		trans.localScale = Vector3.one;
+		PlaceUnder(root, uiPanel.transform);
 
 		UIPanel panel = root.AddComponent<UIPanel>();
 		panel.depth = depth;
 
 		GameObject bg = new GameObject("ui_popup_bg");
-		bg.layer = root.layer;
-		Transform bgTrans = bg.transform;
-		bgTrans.parent = trans;
-		bgTrans.localPosition = Vector3.zero;
-		bgTrans.localRotation = Quaternion.identity;
-		bgTrans.localScale = Vector3.one;
+		PlaceUnder(bg, root.transform);
 
 		UITexture texture = bg.AddComponent<UITexture>();
 		texture.depth = -1;
@@ -252,6 +243,19 @@ public class UIPopupBase : MonoBehaviour
 		texture.color = new Color(0f, 0f, 0f, 0.7f);
 
 		return root;
+	}
+
+	/// <summary>
+	/// Puts go on parent's layer under parent, with no position, rotation or scale of its own.
+	/// </summary>
+	private static void PlaceUnder(GameObject go, Transform parent)
+	{
+		go.layer = parent.gameObject.layer;
+		Transform t = go.transform;
+		t.parent = parent;
+		t.localPosition = Vector3.zero;
+		t.localRotation = Quaternion.identity;
+		t.localScale = Vector3.one;
 	}
 
 	private static UIPopupBase AttachPopup(GameObject root, GameObject go, string tagName)
@@ -263,9 +267,8 @@ public class UIPopupBase : MonoBehaviour
 		}
 
 		popup.popupRoot = root;
-		popup.popupPanel = root.GetComponent<UIPanel>();
 		popup.popupBG = root.transform.FindChild("ui_popup_bg").GetComponent<UITexture>();
-		popup.popupDepthBase = popup.popupPanel.depth;
+		popup.popupDepthBase = root.GetComponent<UIPanel>().depth;
 		popup.PopupTag = tagName;
 
 		// The panels inside the popup keep their depth order above the popup's own panel.
@@ -577,8 +580,7 @@ public class UIPopupBase : MonoBehaviour
 	{
 		popupDepthBase += offset;
 
-		GameObject root = (popupRoot != null) ? popupRoot : gameObject;
-		UIPanel[] panels = root.GetComponentsInChildren<UIPanel>(true);
+		UIPanel[] panels = RootObject.GetComponentsInChildren<UIPanel>(true);
 		for (int i = 0; i < panels.Length; ++i)
 		{
 			panels[i].depth += offset;
@@ -590,16 +592,8 @@ public class UIPopupBase : MonoBehaviour
 	/// </summary>
 	public bool PopupEnable
 	{
-		get
-		{
-			GameObject root = (popupRoot != null) ? popupRoot : gameObject;
-			return root.activeSelf;
-		}
-		set
-		{
-			GameObject root = (popupRoot != null) ? popupRoot : gameObject;
-			root.SetActive(value);
-		}
+		get { return RootObject.activeSelf; }
+		set { RootObject.SetActive(value); }
 	}
 
 	#endregion

@@ -222,10 +222,7 @@ public class UIPostBoxList : UIGNBLayer
 		long[] open_postbox_oid = checkedPosts.Where(a => a.is_hold).Select(a => a.postbox_oid).ToArray();
 
 		apiManager.ShowProgress = true;
-		StartCoroutine(apiManager.ApiPostBoxHoldList(hold_postbox_oid, open_postbox_oid, appManager.postBoxDataList, delegate(ApiHttpResult result) {
-			apiManager.ShowProgress = false;
-			OnBulkResult(result);
-		}));
+		StartCoroutine(apiManager.ApiPostBoxHoldList(hold_postbox_oid, open_postbox_oid, appManager.postBoxDataList, OnBulkResult));
 	}
 
 	/// <summary>
@@ -244,10 +241,7 @@ public class UIPostBoxList : UIGNBLayer
 
 		ConfirmDelete("postbox_delete_msg", delegate() {
 			apiManager.ShowProgress = true;
-			StartCoroutine(apiManager.ApiPostBoxRemoveList(arr_postbox_oid, delegate(ApiHttpResult result) {
-				apiManager.ShowProgress = false;
-				OnBulkResult(result);
-			}));
+			StartCoroutine(apiManager.ApiPostBoxRemoveList(arr_postbox_oid, OnBulkResult));
 		});
 	}
 
@@ -260,10 +254,7 @@ public class UIPostBoxList : UIGNBLayer
 
 		ConfirmDelete("postbox_delete_all_msg", delegate() {
 			apiManager.ShowProgress = true;
-			StartCoroutine(apiManager.ApiPostBoxRemoveAll(delegate(ApiHttpResult result) {
-				apiManager.ShowProgress = false;
-				OnBulkResult(result);
-			}));
+			StartCoroutine(apiManager.ApiPostBoxRemoveAll(OnBulkResult));
 		});
 	}
 
@@ -295,6 +286,7 @@ public class UIPostBoxList : UIGNBLayer
 	/// </summary>
 	void OnBulkResult(ApiHttpResult result)
 	{
+		apiManager.ShowProgress = false;
 		if (result.isApiError)
 		{
 			apiManager.ShowApiErrorPopup(result);

@@ -66,46 +66,56 @@ namespace SocketCommon
 
 		#region short, int, long, string
 
-		public static void PackToBuffer(this FGSocketBuffer buffer, short value)
+		/// <summary>
+		/// The next size bytes to pack into; the pack position moves past them.
+		/// </summary>
+		static Span<byte> PackSpan(FGSocketBuffer buffer, int size)
 		{
 			RawPacket rawPacket = RawPacket.Find(buffer);
-			BinaryPrimitives.WriteInt16LittleEndian(new Span<byte>(buffer, rawPacket.packedSize, 2), value);
-			rawPacket.packedSize += 2;
+			Span<byte> span = new Span<byte>(buffer, rawPacket.packedSize, size);
+			rawPacket.packedSize += size;
+			return span;
+		}
+
+		/// <summary>
+		/// The next size bytes to extract; the extract position moves past them.
+		/// </summary>
+		static ReadOnlySpan<byte> ExtractSpan(FGSocketBuffer buffer, int size)
+		{
+			RawPacket rawPacket = RawPacket.Find(buffer);
+			ReadOnlySpan<byte> span = new ReadOnlySpan<byte>(buffer, rawPacket.readOffset, size);
+			rawPacket.readOffset += size;
+			return span;
+		}
+
+		public static void PackToBuffer(this FGSocketBuffer buffer, short value)
+		{
+			BinaryPrimitives.WriteInt16LittleEndian(PackSpan(buffer, 2), value);
 		}
 
 		public static void ExtractFromBuffer(this FGSocketBuffer buffer, ref short value)
 		{
-			RawPacket rawPacket = RawPacket.Find(buffer);
-			value = BinaryPrimitives.ReadInt16LittleEndian(new ReadOnlySpan<byte>(buffer, rawPacket.readOffset, 2));
-			rawPacket.readOffset += 2;
+			value = BinaryPrimitives.ReadInt16LittleEndian(ExtractSpan(buffer, 2));
 		}
 
 		public static void PackToBuffer(this FGSocketBuffer buffer, int value)
 		{
-			RawPacket rawPacket = RawPacket.Find(buffer);
-			BinaryPrimitives.WriteInt32LittleEndian(new Span<byte>(buffer, rawPacket.packedSize, 4), value);
-			rawPacket.packedSize += 4;
+			BinaryPrimitives.WriteInt32LittleEndian(PackSpan(buffer, 4), value);
 		}
 
 		public static void ExtractFromBuffer(this FGSocketBuffer buffer, ref int value)
 		{
-			RawPacket rawPacket = RawPacket.Find(buffer);
-			value = BinaryPrimitives.ReadInt32LittleEndian(new ReadOnlySpan<byte>(buffer, rawPacket.readOffset, 4));
-			rawPacket.readOffset += 4;
+			value = BinaryPrimitives.ReadInt32LittleEndian(ExtractSpan(buffer, 4));
 		}
 
 		public static void PackToBuffer(this FGSocketBuffer buffer, long value)
 		{
-			RawPacket rawPacket = RawPacket.Find(buffer);
-			BinaryPrimitives.WriteInt64LittleEndian(new Span<byte>(buffer, rawPacket.packedSize, 8), value);
-			rawPacket.packedSize += 8;
+			BinaryPrimitives.WriteInt64LittleEndian(PackSpan(buffer, 8), value);
 		}
 
 		public static void ExtractFromBuffer(this FGSocketBuffer buffer, ref long value)
 		{
-			RawPacket rawPacket = RawPacket.Find(buffer);
-			value = BinaryPrimitives.ReadInt64LittleEndian(new ReadOnlySpan<byte>(buffer, rawPacket.readOffset, 8));
-			rawPacket.readOffset += 8;
+			value = BinaryPrimitives.ReadInt64LittleEndian(ExtractSpan(buffer, 8));
 		}
 
 		public static void PackToBuffer(this FGSocketBuffer buffer, string value)
@@ -118,10 +128,7 @@ namespace SocketCommon
 
 			byte[] bytes = Encoding.UTF8.GetBytes(value);
 			buffer.PackToBuffer(bytes.Length);
-
-			RawPacket rawPacket = RawPacket.Find(buffer);
-			Buffer.BlockCopy(bytes, 0, buffer, rawPacket.packedSize, bytes.Length);
-			rawPacket.packedSize += bytes.Length;
+			bytes.CopyTo(PackSpan(buffer, bytes.Length));
 		}
 
 		public static void ExtractFromBuffer(this FGSocketBuffer buffer, ref string value)
@@ -134,9 +141,7 @@ namespace SocketCommon
 				return;
 			}
 
-			RawPacket rawPacket = RawPacket.Find(buffer);
-			value = Encoding.UTF8.GetString(buffer, rawPacket.readOffset, length);
-			rawPacket.readOffset += length;
+			value = Encoding.UTF8.GetString(ExtractSpan(buffer, length));
 		}
 
 		#endregion
@@ -430,23 +435,14 @@ namespace SocketCommon
 		}
 
 		/// <summary>
-		/// The same thirteen fields, in the same order, as MultiGameRoomPlayerUnitInfoStruct.
+		/// The same thirteen fields as MultiGameRoomPlayerUnitInfoStruct, so it goes on the wire as
+		/// one.
 		/// </summary>
 		static void PackToBuffer(this FGSocketBuffer buffer, OVsOGameRoomPlayerUnitInfoStruct value)
 		{
-			buffer.PackToBuffer(value.unit_oid);
-			buffer.PackToBuffer(value.unit_table_index);
-			buffer.PackToBuffer(value.unit_total_exp);
-			buffer.PackToBuffer(value.unit_level);
-			buffer.PackToBuffer(value.unit_awake_level);
-			buffer.PackToBuffer(value.unit_level_upgrade);
-			buffer.PackToBuffer(value.unit_luck_point);
-			buffer.PackToBuffer(value.boost_attack);
-			buffer.PackToBuffer(value.boost_distance);
-			buffer.PackToBuffer(value.boost_hp);
-			buffer.PackToBuffer(value.ultimateskill);
-			buffer.PackToBuffer(value.ultimateskill_exp);
-			buffer.PackToBuffer(value.unit_equip_cubeid);
+			MultiGameRoomPlayerUnitInfoStruct unit = new MultiGameRoomPlayerUnitInfoStruct();
+			unit.SetUnitInfo(value.unit_oid, value.unit_table_index, value.unit_total_exp, value.unit_level, value.unit_awake_level, value.unit_level_upgrade, value.unit_luck_point, value.boost_attack, value.boost_distance, value.boost_hp, value.ultimateskill, value.ultimateskill_exp, value.unit_equip_cubeid);
+			buffer.PackToBuffer(unit);
 		}
 
 		static void ExtractFromBuffer(this FGSocketBuffer buffer, ref OVsOGameRoomPlayerUnitInfoStruct value)
@@ -456,19 +452,9 @@ namespace SocketCommon
 				value = new OVsOGameRoomPlayerUnitInfoStruct();
 			}
 
-			buffer.ExtractFromBuffer(ref value.unit_oid);
-			buffer.ExtractFromBuffer(ref value.unit_table_index);
-			buffer.ExtractFromBuffer(ref value.unit_total_exp);
-			buffer.ExtractFromBuffer(ref value.unit_level);
-			buffer.ExtractFromBuffer(ref value.unit_awake_level);
-			buffer.ExtractFromBuffer(ref value.unit_level_upgrade);
-			buffer.ExtractFromBuffer(ref value.unit_luck_point);
-			buffer.ExtractFromBuffer(ref value.boost_attack);
-			buffer.ExtractFromBuffer(ref value.boost_distance);
-			buffer.ExtractFromBuffer(ref value.boost_hp);
-			buffer.ExtractFromBuffer(ref value.ultimateskill);
-			buffer.ExtractFromBuffer(ref value.ultimateskill_exp);
-			buffer.ExtractFromBuffer(ref value.unit_equip_cubeid);
+			MultiGameRoomPlayerUnitInfoStruct unit = null;
+			buffer.ExtractFromBuffer(ref unit);
+			value.SetUnitInfo(unit.unit_oid, unit.unit_table_index, unit.unit_total_exp, unit.unit_level, unit.unit_awake_level, unit.unit_level_upgrade, unit.unit_luck_point, unit.boost_attack, unit.boost_distance, unit.boost_hp, unit.ultimateskill, unit.ultimateskill_exp, unit.unit_equip_cubeid);
 		}
 
 		#endregion

@@ -105,9 +105,8 @@ namespace GameServer
                     Pay(account, "cash", CrystalDrawPrice(count), ErrorCrystal);
                     vipPoints = count;
                 }
-                var answer = Drawn(account, Draw(account, count, false), vipPoints);
                 account.User["tutorial_level"] = Math.Max(level, Math.Min(r.Get<int>("tutorial_level"), TutorialLevel.MAX));
-                return answer;
+                return Drawn(account, Draw(account, count, false), vipPoints);
             });
         }
 

@@ -17,14 +17,6 @@ public class BetterList<T>
             }
             return buffer[i];
         }
-        set
-        {
-            if (i < 0 || i >= size)
-            {
-                throw new IndexOutOfRangeException();
-            }
-            buffer[i] = value;
-        }
     }
 
     public void Add(T item)

@@ -81,7 +81,6 @@ public class UIPanel : UIRect
     public Vector2 clipSoftness
     {
         get { return mClipSoftness; }
-        set { mClipSoftness = value; }
     }
 
     // The region actually viewed: the base region moved by the offset, with the view size.

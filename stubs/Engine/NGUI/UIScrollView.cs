@@ -17,17 +17,15 @@ public class UIScrollView : MonoBehaviour
 
     public Movement movement = Movement.Horizontal;
 
-    // Not serialized: no scroll bar is wired to a scroll view here unless the code sets one.
-    private UIProgressBar mVerticalScrollBar;
     private UIPanel mPanel;
     private bool mStartKept;
     private Vector3 mStartPosition;
     private bool mDragged;
 
+    // No scroll bar is wired to a scroll view here: none is serialized and the code sets none.
     public UIProgressBar verticalScrollBar
     {
-        get { return mVerticalScrollBar; }
-        set { mVerticalScrollBar = value; }
+        get { return null; }
     }
 
     public UIPanel panel
@@ -100,29 +98,10 @@ public class UIScrollView : MonoBehaviour
         panel.clipOffset = new Vector2(offset.x - relative.x, offset.y - relative.y);
     }
 
-    // Moves the view to match the vertical scroll bar's value (0 shows the top of the content, 1
-    // its bottom); nothing without a scroll bar or when the content fits.
+    // Moves the view to match the vertical scroll bar's value; without a scroll bar (see
+    // verticalScrollBar) nothing moves.
     public void UpdatePosition()
     {
-        if (mVerticalScrollBar == null || !canMoveVertically)
-        {
-            return;
-        }
-        Vector3 min;
-        Vector3 max;
-        if (!ContentExtent(out min, out max))
-        {
-            return;
-        }
-        float view = ViewSize().y;
-        float range = max.y - min.y - view;
-        if (range <= 0f)
-        {
-            return;
-        }
-        Vector4 region = panel.finalClipRegion;
-        float wanted = max.y - view * 0.5f - mVerticalScrollBar.value * range;
-        MoveRelative(new Vector3(0f, region.y - wanted, 0f));
     }
 
     // ---- dragging (from UIDragScrollView)

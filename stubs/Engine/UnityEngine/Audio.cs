@@ -81,10 +81,6 @@ namespace UnityEngine
                 }
                 return elapsed < length ? elapsed : length;
             }
-            set
-            {
-                m_StartTime = (m_Paused ? m_PausedAt : Now) - value;
-            }
         }
 
         public void Play()

@@ -295,21 +295,19 @@ namespace UnityEngine
         // After each fixed step's FixedUpdate calls.
         internal static void RunFixedWaits()
         {
-            List<Coroutine> list = fixedWaits;
-            fixedWaits = new List<Coroutine>();
-            foreach (Coroutine coroutine in list)
-            {
-                if (!coroutine.done)
-                {
-                    Step(coroutine);
-                }
-            }
+            StepAll(ref fixedWaits);
         }
 
         internal static void RunEndOfFrameWaits()
         {
-            List<Coroutine> list = endOfFrameWaits;
-            endOfFrameWaits = new List<Coroutine>();
+            StepAll(ref endOfFrameWaits);
+        }
+
+        // Steps every coroutine in the wait list; those that wait again go into a new list.
+        private static void StepAll(ref List<Coroutine> waits)
+        {
+            List<Coroutine> list = waits;
+            waits = new List<Coroutine>();
             foreach (Coroutine coroutine in list)
             {
                 if (!coroutine.done)

@@ -26,7 +26,6 @@ namespace UnityEngine
         public static Dictionary<string, string> HostMap
         {
             get { return s_hostMap; }
-            set { s_hostMap = value ?? new Dictionary<string, string>(); }
         }
 
         // Android billing answers paid only when a test sets this.

@@ -12,7 +12,7 @@ namespace UnityEngine
 
     public class GUIStyle
     {
-        private GUIStyleState m_Normal = new GUIStyleState();
+        private readonly GUIStyleState m_Normal = new GUIStyleState();
 
         public int fontSize;
         public FontStyle fontStyle;
@@ -20,7 +20,6 @@ namespace UnityEngine
         public GUIStyleState normal
         {
             get { return m_Normal; }
-            set { m_Normal = value; }
         }
     }
 

@@ -250,14 +250,9 @@ namespace UnityEngine
             // Pads the last byte with 1 bits.
             internal void Flush()
             {
-                while (count != 0)
+                if (count != 0)
                 {
-                    buffer = (buffer << 1) | 1;
-                    count++;
-                    if (count == 8)
-                    {
-                        EmitByte();
-                    }
+                    Write(0xFF, 8 - count);
                 }
             }
 
@@ -273,12 +268,13 @@ namespace UnityEngine
             }
         }
 
-        internal static byte[] EncodeJpeg(Color32[] pixels, int width, int height, int quality)
+        // Quality 75, Unity's default: the standard tables scaled by 200 - 2 * 75 percent.
+        private const int QuantScale = 50;
+
+        internal static byte[] EncodeJpeg(Color32[] pixels, int width, int height)
         {
-            quality = Mathf.Clamp(quality, 1, 100);
-            int scale = quality < 50 ? 5000 / quality : 200 - quality * 2;
-            int[] lumaQ = ScaleQuant(LumaQuant, scale);
-            int[] chromaQ = ScaleQuant(ChromaQuant, scale);
+            int[] lumaQ = ScaleQuant(LumaQuant, QuantScale);
+            int[] chromaQ = ScaleQuant(ChromaQuant, QuantScale);
 
             MemoryStream jpg = new MemoryStream();
             jpg.WriteByte(0xFF);

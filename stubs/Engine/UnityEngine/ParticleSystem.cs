@@ -31,13 +31,11 @@ namespace UnityEngine
         public float startDelay
         {
             get { return m_StartDelay; }
-            set { m_StartDelay = value; }
         }
 
         public int maxParticles
         {
             get { return m_MaxParticles; }
-            set { m_MaxParticles = value; }
         }
 
         // Copies the live particles into the array; returns how many.

@@ -19,8 +19,8 @@ namespace UnityEngine
 
         public float x { get { return m_XMin; } set { m_XMin = value; } }
         public float y { get { return m_YMin; } set { m_YMin = value; } }
-        public float width { get { return m_Width; } set { m_Width = value; } }
-        public float height { get { return m_Height; } set { m_Height = value; } }
+        public float width { get { return m_Width; } }
+        public float height { get { return m_Height; } }
         public float xMin { get { return m_XMin; } }
         public float xMax { get { return m_XMin + m_Width; } }
 

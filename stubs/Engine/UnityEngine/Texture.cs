@@ -170,7 +170,7 @@ namespace UnityEngine
         // Baseline JPEG at quality 75; alpha is dropped.
         public byte[] EncodeToJPG()
         {
-            return ImageCodec.EncodeJpeg(m_Pixels, m_Width, m_Height, 75);
+            return ImageCodec.EncodeJpeg(m_Pixels, m_Width, m_Height);
         }
 
         private Color32 ToStored(Color color)

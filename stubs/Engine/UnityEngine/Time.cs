@@ -7,6 +7,7 @@ namespace UnityEngine
     {
         internal const double FrameStep = 1.0 / 30.0;
         internal const double Epsilon = 1e-6;
+        private const float FixedStep = 0.02f;
 
         internal static double timeExact;
         internal static double unscaledTimeExact;
@@ -15,12 +16,11 @@ namespace UnityEngine
         internal static bool inFixedStep;
         private static int s_frameCount;
         private static float s_timeScale = 1f;
-        private static float s_fixedDeltaTime = 0.02f;
 
         // Inside FixedUpdate the fixed step, as in Unity.
         public static float deltaTime
         {
-            get { return inFixedStep ? s_fixedDeltaTime : (float)(FrameStep * s_timeScale); }
+            get { return inFixedStep ? FixedStep : (float)(FrameStep * s_timeScale); }
         }
 
         public static float unscaledDeltaTime
@@ -30,8 +30,7 @@ namespace UnityEngine
 
         public static float fixedDeltaTime
         {
-            get { return s_fixedDeltaTime; }
-            set { s_fixedDeltaTime = value; }
+            get { return FixedStep; }
         }
 
         public static float time
@@ -75,11 +74,11 @@ namespace UnityEngine
         // Advances the fixed clock by one step when it is behind the game clock.
         internal static bool NextFixedStep()
         {
-            if (s_fixedDeltaTime <= 0f || fixedTimeExact + s_fixedDeltaTime > timeExact + Epsilon)
+            if (fixedTimeExact + FixedStep > timeExact + Epsilon)
             {
                 return false;
             }
-            fixedTimeExact += s_fixedDeltaTime;
+            fixedTimeExact += FixedStep;
             return true;
         }
 
@@ -97,7 +96,6 @@ namespace UnityEngine
             inFixedStep = false;
             s_frameCount = 0;
             s_timeScale = 1f;
-            s_fixedDeltaTime = 0.02f;
         }
     }
 }
