@@ -71,18 +71,20 @@ namespace Host
         private readonly System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
         private double frameDue;
 
-        /// <summary>While a multiplayer socket is connected, frames keep pace with real time (1/30 s each): the
-        /// socket servers and the other player's process run in real time, not in game time.</summary>
+        /// <summary>Once the game has its multiplayer socket manager (from the first room or match on), frames keep pace
+        /// with real time (1/30 s each): the socket servers and the other player's process run in real time, not in
+        /// game time.</summary>
         private void Pace()
         {
-            var socket = (GameSocketManager)Object.FindObjectOfType(typeof(GameSocketManager));
+            var socket = Object.FindObjectOfType(typeof(GameSocketManager));
             double now = clock.Elapsed.TotalSeconds;
-            if (socket == null || !socket.IsConnected)
+            if (socket == null)
             {
                 frameDue = now;
                 return;
             }
-            frameDue += 1.0 / 30;
+            // No catching up on time spent waiting for commands: the next frame is due a frame from now at the latest.
+            frameDue = Math.Max(frameDue, now - 1.0 / 30) + 1.0 / 30;
             if (frameDue > now)
                 System.Threading.Thread.Sleep(TimeSpan.FromSeconds(frameDue - now));
         }

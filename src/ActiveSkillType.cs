@@ -1,6 +1,3 @@
-using System;
-
-
 /// <summary>
 /// Player active skill types (ExActiveSkillInfo "type"). Each member's StringValue names the
 /// ActiveSkill subclass SkillFactory creates for it. As in MobActiveSkillType (6001 on), the last

@@ -1,5 +1,4 @@
 using System;
-using CodeStage.AntiCheat.ObscuredTypes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

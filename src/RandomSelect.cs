@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// Weighted random pick: an item added with weight 60 comes up twice as often as one with 30.
@@ -17,10 +16,6 @@ public class RandomSelect<T>
 
 	private List<Entry> entryList = new List<Entry>();
 	private float totalWeight;
-
-	public RandomSelect()
-	{
-	}
 
 	/// <summary>
 	/// Items with a weight of zero or less are never picked.

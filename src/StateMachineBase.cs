@@ -75,23 +75,14 @@ public class StateMachineBase : MonoBehaviour
 		if (oldState != null)
 		{
 			StopCoroutine(oldState.ToString() + "Enter");
-
-			string exitName = oldState.ToString() + "Exit";
-			if (HasStateMethod(exitName))
-			{
-				StartCoroutine(exitName);
-			}
+			StartStateMethod(oldState.ToString() + "Exit");
 		}
 
 		OnChangeState();
 
 		if (state != null)
 		{
-			string enterName = state.ToString() + "Enter";
-			if (HasStateMethod(enterName))
-			{
-				StartCoroutine(enterName);
-			}
+			StartStateMethod(state.ToString() + "Enter");
 		}
 	}
 
@@ -105,16 +96,18 @@ public class StateMachineBase : MonoBehaviour
 			return;
 		}
 
-		string methodName = currentState.ToString() + suffix;
-		if (HasStateMethod(methodName))
+		StartStateMethod(currentState.ToString() + suffix);
+	}
+
+	/// <summary>
+	/// Starts the coroutine of that name where the subclass declares it.
+	/// </summary>
+	private void StartStateMethod(string methodName)
+	{
+		if (FindStateMethod(GetType(), methodName) != null)
 		{
 			StartCoroutine(methodName);
 		}
-	}
-
-	private bool HasStateMethod(string methodName)
-	{
-		return FindStateMethod(GetType(), methodName) != null;
 	}
 
 	/// <summary>

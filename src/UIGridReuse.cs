@@ -209,15 +209,11 @@ public class UIGridReuse : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The cell used when onMakeReuseCell gives none: an empty object.
+	/// The cell used when onMakeReuseCell gives none (go, which is then null): an empty object.
 	/// </summary>
 	protected GameObject MakeCellEmpty(GameObject go, int index)
 	{
-		if (go == null)
-		{
-			go = new GameObject(string.Format("empty_cell_{0}", index));
-		}
-		return go;
+		return new GameObject(string.Format("empty_cell_{0}", index));
 	}
 
 	protected void AddChildObject(GameObject go)

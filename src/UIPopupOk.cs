@@ -1,5 +1,3 @@
-using UnityEngine;
-
 /// <summary>
 /// The common popup with a single OK button ("ui_popup_common_ok", UIPopupPrefab.Ok).
 /// </summary>

@@ -22,14 +22,16 @@ namespace Tests
         private const int FirstStage = 1110101;
         private const int SecondStage = 1110102;
 
-        /// <summary>Main screen -> quest -> single -> standard -> the first act's first chapter.</summary>
-        private static readonly string[] ToChapter =
+        /// <summary>Main screen -> quest -> single -> standard: the act carousel.</summary>
+        private static readonly string[] ToActs =
         {
             "click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2",
             "click UI Root/ui_game_play_mode/ui_mode/btn_single", "wait 1",
             "click UI Root/ui_game_play_mode/ui_type/btn_standard", "wait 2",
-            "click " + Act + "ui_chapter/ui_scroll/ui_grid/item_00", "wait 2",
         };
+
+        /// <summary>ToActs, then the first act's first chapter: its stage list.</summary>
+        private static readonly string[] ToChapter = ToActs.Concat(new[] { "click " + Act + "ui_chapter/ui_scroll/ui_grid/item_00", "wait 2" }).ToArray();
 
         /// <summary>
         /// A new guest on the main screen with another player on the server (the helper list lists other accounts);
@@ -97,8 +99,10 @@ namespace Tests
             using (var game = AtMain("hero", (server, me) => extra = (long)server.AddUnit(me, 1002)["unit_oid"]))
             {
                 var me = Me(game);
-                game.Run(ToChapter);
+                game.Run(ToActs);
                 Assert.Contains("ui_act_name \"시작의 숲\"", game.Host.Show(Act + "ui_act"));
+                Assert.Contains("ui_name \"슬라임 소동\"", game.Host.Show(Act + "ui_chapter"));
+                game.Run("click " + Act + "ui_chapter/ui_scroll/ui_grid/item_00", "wait 2");
                 // The second stage stays locked (not listed) until the first is cleared.
                 Assert.Contains("ui_stage_name \"숲의 입구\"", game.Host.Show(Stages + "item_01"));
                 Assert.Null(game.Host.Find(Stages + "item_00"));
@@ -108,7 +112,8 @@ namespace Tests
 
                 // The team's second slot through the unit picker; the start saves the team (MAKE_TEAM).
                 game.Run("click " + Team + "ui_team/ui_scroll/ui_contents/item_00/ui_unit_group/ui_unit_slot_01", "wait 2");
-                game.Run("click " + UnitTests.SlotOf(game, UnitTests.List, extra), "wait 2");
+                game.Run("click " + UnitTests.SlotOf(game, UnitTests.List, extra), "wait 1",
+                    "click UI Root/ui_popup_unit_compare_root/ui_popup_unit_compare/btn_ok", "wait 2");
                 game.Run("click " + Team + "btn_start", "wait 8");
                 Assert.Equal(extra, (long)me.List("deck_tbl").Single(d => (bool)d["is_use"])["unit1"]);
                 Assert.NotNull(GameManager.Instance);
@@ -126,7 +131,7 @@ namespace Tests
                 game.Run("click UI Root/ui_quest_bonus", "wait 1", "click UI Root/ui_quest_bonus", "wait 3");
                 Assert.Contains("friend_name \"helper\"", game.Host.Show("UI Root/ui_friend"));
                 game.Run("click UI Root/ui_friend/window/btn_red", "wait 4");
-                Assert.Contains("다음 스테이지로", game.Host.Show(OkCancel));
+                Assert.Contains("다음 스테이지로", game.Host.Show(OkCancel + "popupText"));
                 game.Run("click " + OkCancel + "btn_cancel", "wait 4");
                 game.WaitFor("UI Root/ui_gnb_main");
 
@@ -145,6 +150,213 @@ namespace Tests
                 Assert.False(File.Exists(Path.Combine(game.DataDir, GameSave.SaveFileName)));
                 Assert.Contains("ui_gold \"10,050\"", game.Host.Show("UI Root/ui_global_navigation/ui_gnb_top"));
             }
+        }
+
+        [Fact]
+        public void TooLittleStaminaOffersARechargeBoughtWithCrystals()
+        {
+            using (var game = AtMain("tired", (server, me) =>
+            {
+                me.User["last_energy"] = 2;
+                me.User["last_energy_check_time"] = DateTime.Now.AddHours(1);
+            }))
+            {
+                var me = Me(game);
+                game.Run(ToChapter);
+                game.Run("click " + Stages + "item_01", "wait 2");
+                Assert.Null(game.Host.Find(Helper));
+                game.Run("click UI Root/ui_popup_stamina_lack_root/ui_popup_stamina_lack/btn_ok", "wait 2");
+                Assert.Contains("AP를 회복했습니다.", game.Host.Show("UI Root/ui_popup_simplemessage_root"));
+                Assert.Equal(20, (int)me.User["last_energy"]);
+                Assert.Equal(90, (int)me.User["cash"]);
+                game.Run("click UI Root/ui_popup_simplemessage_root/ui_popup_simplemessage/btn_ok", "wait 1",
+                    "click " + Stages + "item_01", "wait 2");
+                Assert.Contains("ui_nickname \"helper\"", game.Host.Show(Helper));
+            }
+        }
+
+        [Fact]
+        public void PauseAndSurrenderEndTheStageWithNoClear()
+        {
+            using (var game = AtMain("quitter"))
+            {
+                var me = Me(game);
+                game.Run(ToChapter);
+                StartStage(game, "item_01");
+                game.Run(Shot, "wait 6", "key escape", "wait 1");
+                // The pause popup's exit asks again; its yes surrenders (SET_FAILED_STAGE) and goes back to the main screen.
+                game.Run("click UI Root/ui_popup_pause_root/ui_popup_pause/btn_cancel", "wait 1",
+                    "click UI Root/ui_popup_exit_game_confirm_root/ui_popup_exit_game_confirm/btn_pop_yellow", "wait 5");
+                game.WaitFor("UI Root/ui_gnb_main");
+                Assert.False(Cleared(me, FirstStage));
+                Assert.Null(me.Data["quest_game"]);
+                Assert.Equal(15, (int)me.User["last_energy"]);
+                Assert.Equal(10000L, (long)me.User["game_money"]);
+                Assert.Equal(3, me.List("unit_tbl").Count);
+            }
+        }
+
+        [Fact]
+        public void ALossOffersARevivePaidInCrystalsAndGivingUpFailsTheStage()
+        {
+            using (var game = AtMain("fallen", (server, me) => me.List("clearstage_tbl").Add(new JObject { ["stage_id"] = FirstStage, ["cleargrade"] = "S" })))
+            {
+                var me = Me(game);
+                game.Run(ToChapter);
+                Assert.Contains("ui_stage_name \"숲의 주인\"", game.Host.Show(Stages + "item_00"));
+                StartStage(game, "item_00");
+                // The second stage's boss hits hard: the team falls and the revive popup asks.
+                ShootUntil(game, () => Shows(game, Revive + "btn_pop_yellow"), 12);
+                Assert.Equal(0, Unit.UserHP);
+                game.Run("click " + Revive + "btn_pop_yellow", "wait 3");
+                Assert.Equal(95, (int)me.User["cash"]);
+                Assert.Equal(Unit.UserMaxHP, Unit.UserHP);
+                Assert.NotNull(me.Data["quest_game"]);
+
+                ShootUntil(game, () => Shows(game, Revive + "btn_pop_red"), 12);
+                game.Run("click " + Revive + "btn_pop_red", "wait 5");
+                game.WaitFor("UI Root/ui_gnb_main");
+                Assert.False(Cleared(me, SecondStage));
+                Assert.Null(me.Data["quest_game"]);
+                Assert.Equal(95, (int)me.User["cash"]);
+            }
+        }
+
+        /// <summary>The damage of a unit's slingshot hit on this mob, through the game's rule (GameUtil).</summary>
+        private static int SlingShotDamage(Unit attacker, Unit defender, bool backAttack)
+        {
+            int damage = 0;
+            IEnumerator run = GameUtil.CalculateSlingShotAttackDamage(attacker, defender, backAttack, (total, luck) => damage = total);
+            while (run.MoveNext())
+            {
+            }
+            return damage;
+        }
+
+        [Fact]
+        public void SlingShotDamageWeighsTheElementsTheBackAndTheCorners()
+        {
+            using (var game = AtMain("gunner"))
+            {
+                game.Run(ToChapter);
+                StartStage(game, "item_01");
+                var user = EntityManager.UserUnitList[0];
+                var mob = EntityManager.MobUnitList[0];
+                user.Element = CharacterElement.FIRE;
+                mob.Element = CharacterElement.FIRE;
+                int even = SlingShotDamage(user, mob, false);
+                Assert.True(even > 10);
+                // Fire beats tree (+50 %), loses to water (-50 %); light and dark beat each other.
+                mob.Element = CharacterElement.TREE;
+                Assert.InRange(SlingShotDamage(user, mob, false), even * 3 / 2 - 1, even * 3 / 2 + 1);
+                mob.Element = CharacterElement.WATER;
+                Assert.InRange(SlingShotDamage(user, mob, false), even / 2 - 1, even / 2 + 1);
+                user.Element = CharacterElement.LIGHT;
+                mob.Element = CharacterElement.DARK;
+                Assert.InRange(SlingShotDamage(user, mob, false), even * 3 / 2 - 1, even * 3 / 2 + 1);
+                user.Element = CharacterElement.FIRE;
+                mob.Element = CharacterElement.FIRE;
+                // A hit on the back adds the unit's back-attack bonus (50 %); each corner hit halves the damage.
+                Assert.InRange(SlingShotDamage(user, mob, true), even * 3 / 2 - 1, even * 3 / 2 + 1);
+                mob.beShotCountCorner = 1;
+                Assert.InRange(SlingShotDamage(user, mob, false), even / 2 - 1, even / 2 + 1);
+                mob.beShotCountCorner = 2;
+                Assert.InRange(SlingShotDamage(user, mob, false), even / 4 - 1, even / 4 + 1);
+                mob.beShotCountCorner = 20;
+                Assert.Equal(1, SlingShotDamage(user, mob, false));
+            }
+        }
+
+        [Fact]
+        public void AMobPatternMergesItsWaitsKeepsAnOpeningActionAndLoops()
+        {
+            using (var game = AtMain("watcher"))
+            {
+                game.Run(ToChapter);
+                StartStage(game, "item_01");
+                var mob = EntityManager.MobUnitList[0].Mob;
+                // Digits are turns to wait (the first one is left out), letters actions: A-D active skills, S the slingshot.
+                mob.SetPattern("112S");
+                Assert.Equal(new[] { 3, 1083 }, mob.CurrentPaturnList);
+                Assert.Equal(MobPattern.StandBy, mob.CurrentMobPattern);
+                Assert.False(mob.enableAttack);
+                mob.UpdateTurn();
+                mob.UpdateTurn();
+                Assert.Equal(new[] { 1, 1083 }, mob.CurrentPaturnList);
+                mob.UpdateTurn();
+                // The last wait is done: the slingshot is up, and the pattern is appended again behind it.
+                Assert.Equal(new[] { 1083, 3, 1083 }, mob.CurrentPaturnList);
+                Assert.Equal(MobPattern.SlingShot, mob.CurrentMobPattern);
+                Assert.True(mob.enableAttack);
+
+                // An opening action runs once in front of the loop.
+                mob.SetPattern("A12B");
+                Assert.Equal(new[] { 1065, 3, 1066 }, mob.CurrentPaturnList);
+                Assert.Equal(MobPattern.Active_01, mob.CurrentMobPattern);
+                mob.ResetTurn();
+                Assert.Equal(new[] { 3, 1066 }, mob.CurrentPaturnList);
+            }
+        }
+
+        /// <summary>A command of an account's session, sent to the server stand-in as the client sends it.</summary>
+        private static JObject Call(Server server, Account account, string cmd, JObject fields = null)
+        {
+            var json = fields ?? new JObject();
+            json["CMD"] = cmd;
+            json["user_oid"] = account.Oid;
+            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
+            return server.Call(json);
+        }
+
+        private static int ErrorCode(JObject answer)
+        {
+            return (int)answer["res_result"]["err_code"];
+        }
+
+        [Fact]
+        public void TheServerRanksAClearByItsTurnsAndRefusesWhatCannotBePaid()
+        {
+            var server = new Server(Server.FindRoot(AppContext.BaseDirectory), null);
+            server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "ranked", ["device_id"] = "x" });
+            var me = server.Store.Accounts.Single();
+            long deck = (long)me.List("deck_tbl").Single(d => (bool)d["is_use"])["deck_oid"];
+            Func<JObject> start = () => Call(server, me, "GAME_START", new JObject { ["stage_id"] = FirstStage, ["deck_oid"] = deck });
+            Func<int, JObject> end = turns => Call(server, me, "GAME_END", new JObject
+            {
+                ["mvp_unitoid"] = 0, ["clear_turn_count"] = turns, ["feedback"] = "{}", ["gamedata_index"] = (long)me.Data["quest_game"]["gamedata_index"],
+            });
+
+            // No game: nothing to end or revive.
+            Assert.Equal(Server.ErrorNoGame, ErrorCode(Call(server, me, "GAME_END", new JObject { ["gamedata_index"] = 1L })));
+            Assert.Equal(Server.ErrorNoGame, ErrorCode(Call(server, me, "GAME_RESURRECTION")));
+
+            // The game: the stage's rounds, a loot card for each mob of each round, the first-clear reward.
+            var game = start();
+            Assert.Equal(new[] { 111010101, 111010102 }, game["gamedata_tbl"].Select(r => (int)r["round_id"]).ToArray());
+            Assert.Equal(new[] { 3, 3 }, game["gameloot_tbl"].Select(r => r.Count()).ToArray());
+            Assert.Equal(9002, (int)game["gameloot_tbl"][1][1]["loot_unit_id"]);
+            Assert.Equal(1002, (int)game["clear_gameloot_tbl"]["general_loot"]);
+            Assert.Equal("S", (string)end(9)["clear_result_tbl"]["stage_clear_rank"]);
+            Assert.Equal(0, (int)start()["clear_gameloot_tbl"]["general_loot"]);
+            Assert.Equal("A", (string)end(10)["clear_result_tbl"]["stage_clear_rank"]);
+            me.User["last_energy"] = 20;
+            start();
+            Assert.Equal("B", (string)end(14)["clear_result_tbl"]["stage_clear_rank"]);
+            start();
+            Assert.Equal("C", (string)end(18)["clear_result_tbl"]["stage_clear_rank"]);
+            // The record keeps the best rank.
+            Assert.Equal("S", (string)me.List("clearstage_tbl").Single()["cleargrade"]);
+
+            // A start pays the stage's stamina; a revive its crystals.
+            me.User["last_energy"] = 4;
+            me.User["last_energy_check_time"] = DateTime.Now.AddHours(1);
+            Assert.Equal(Server.ErrorStamina, ErrorCode(start()));
+            me.User["last_energy"] = 5;
+            start();
+            me.User["cash"] = 4;
+            Assert.Equal(Server.ErrorCrystal, ErrorCode(Call(server, me, "GAME_RESURRECTION")));
+            me.User["cash"] = 5;
+            Assert.Equal(0, (int)Call(server, me, "GAME_RESURRECTION")["user_tbl"]["cash"]);
         }
     }
 }

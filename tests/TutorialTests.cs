@@ -18,10 +18,17 @@ namespace Tests
             return game.Host.Server.Store.Accounts.Single(a => (string)a.User["nickname"] == "튜토");
         }
 
+        /// <summary>A new guest on the main screen after the prologue; the notice of the entry shows once per start of the app.</summary>
+        private static Game AtTutorial()
+        {
+            MainGNBScene.is_notice_once = false;
+            return Game.AtTutorial("튜토");
+        }
+
         [Fact]
         public void TheTutorialDrawsAreFreeStepByStepUntilMaxAndThenTheMainScreenIsTheUsualOne()
         {
-            using (var game = Game.AtTutorial("튜토"))
+            using (var game = AtTutorial())
             {
                 game.Run("wait 3");
                 Assert.True(Singleton<DataManager>.Instance.IsTutorialMode);
@@ -29,8 +36,8 @@ namespace Tests
                 Assert.Null(game.Host.Find(Notice));
 
                 game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_gacha", "wait 2");
-                Assert.False(game.Host.Find(List + "ui_table/ui_vip_gacha").activeSelf);
-                Assert.False(game.Host.Find(List + "ui_table/ui_friend_gacha").activeSelf);
+                Assert.False(game.Host.Find(List + "ui_vip_gacha").activeSelf);
+                Assert.False(game.Host.Find(List + "ui_friend_gacha").activeSelf);
                 int units = Me(game).List("unit_tbl").Count;
                 for (int level = 2; level <= TutorialLevel.MAX; level++)
                 {
@@ -64,7 +71,7 @@ namespace Tests
         public void AReturningTutorialPlayerLogsInStraightToTheMainScreenStillInTheTutorial()
         {
             string dataDir;
-            using (var game = Game.AtTutorial("튜토"))
+            using (var game = AtTutorial())
                 dataDir = game.DataDir;
             using (var game = new Game(dataDir))
             {

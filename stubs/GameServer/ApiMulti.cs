@@ -7,6 +7,23 @@ using Newtonsoft.Json.Linq;
 
 namespace GameServer
 {
+    // Rules (the numbers that are the server's own are in BattleModeInfo; the rest is over the data tables):
+    //  - Co-op rooms: ROOM_CREATE makes a room for the stage with the team and password given (a new room of the same
+    //    owner ends the earlier one); ROOMLIST lists the rooms whose owner has opened them on the room server, not
+    //    started, not full, in the asked channel, whose password is the one asked (99999, the client's "none", lists
+    //    the open rooms); ROOMJOIN refuses a wrong password (3202), a started or full room (3203), an unknown one (3201).
+    //  - Co-op game: MULTI_GAME_START needs the player in the room, pays the stage's stamina, and answers the room's
+    //    rounds and loot, made once per room as a quest stage's (ApiQuest.cs StageGame); MULTI_GAME_END pays each player
+    //    as a quest clear (QuestClear) over the team they named; SET_FAILED_STAGE_MULTI ends the game without a refund;
+    //    MULTI_GAME_RESURRECTION costs appConfig.game_revive_crystal crystals.
+    //  - 1v1: the battle chapter is the first of ExportChapter, open from today for a week, played on its first stage;
+    //    OVSO_ANTEROOM_JOIN keeps the team and helper under a new ante key; OVSO_GAME_JOIN answers the battle room
+    //    once paired (else 3204); OVSO_GAME_START takes one battle pass (one back each battle_pass_recharge_time
+    //    seconds, as the client counts) and answers the same rounds to both, with no card drops; OVSO_GAME_END settles
+    //    the reporter's own score once (BattleModeInfo's tier rule). GAME_BATTLEPASS_PURCHASE refills the pass to
+    //    battle_pass_max for battle_pass_buy_crystal crystals.
+    //  - Battle shop: every normal character (char_type 1) with a unit-book number (no > 0), one unit for its
+    //    sell_price in battle money; not enough battle money is refused (3205).
     public partial class Server
     {
         // Error codes of the multiplayer commands (texts in ExportServerText_<lang>).

@@ -13,6 +13,25 @@ using SocketCommon;
 
 namespace GameServer
 {
+    // Rules of the socket servers (each packet and each close is handled under the server's lock, in order):
+    //  - A connection is quiet until the client's login (AnteServerLogin_Req), answered with a header-only packet:
+    //    1001015 on the room and battle servers, 1003002 on the matchmaking server. A refusal is an ErrorPacket whose
+    //    code is one of the server texts (ExportServerText), which the client shows.
+    //  - Co-op room: the owner opens the room ROOM_CREATE made (1001015 with its key) and each guest that ROOMJOIN let
+    //    in joins it (1001008); after each, everyone in the room gets the room (RoomJoin_Ack: owner, stage, key, this
+    //    server's address and port, the players in the order they came, each with its team's leader and second unit).
+    //    Four players at most; no joining once MULTI_GAME_START has been called. A room message (1001010) goes to
+    //    everyone else in the room, one for the host (1001011) to the owner only, as 1001010; never back to the
+    //    sender. A force-logout (1003007) of a player in the sender's room sends that player 1001003 and closes it.
+    //    A guest's close sends RoomOut_Ack (1001013) to the rest and frees its seat; the owner's close breaks the room:
+    //    1001012 to the rest, and the room is gone.
+    //  - Matchmaking: a join (1003003) with the player's own OVSO_ANTEROOM_JOIN key waits in line; the two players who
+    //    have waited longest (not the same account) are paired into a new battle room, the first as its owner, and
+    //    each gets AnteRoomMatchOK_Ack (1003005: its ante key, the battle key). A bad key is refused with 1003004.
+    //    A close leaves the line.
+    //  - Battle: each of the two joins (1003103) with the battle key; once both are in, both get OvsoBattleRoomJoin_Ack
+    //    (1003104: owner, the battle stage, both players with their three team units and the helper, score, tier and
+    //    record). Room messages are relayed as in a co-op room; a close sends RoomOut_Ack to the other.
     public partial class Server
     {
         /// <summary>The address every socket server listens on and the API answers.</summary>
@@ -179,7 +198,7 @@ namespace GameServer
             }
             if (peer.Oid == 0)
             {
-                peer.Send(Error(4, "not logged in"));
+                peer.Send(Error(ErrorRoomClosed, "not logged in"));
                 return;
             }
             var room = peer.Room as CoopRoom;
@@ -191,8 +210,11 @@ namespace GameServer
                     coopRooms.TryGetValue(join.roomkey, out target);
                     string refused = null;
                     if (target == null)
-                        refused = "no such room";
-                    else if (room != null)
+                    {
+                        peer.Send(Error(ErrorNoRoom, "no such room"));
+                        return;
+                    }
+                    if (room != null)
                         refused = "already in a room";
                     else if (join.cmdCode == CommandCode.MULTI_ROOM_CREATE_OWNER && target.Owner != peer.Oid)
                         refused = "not the room's owner";
@@ -202,7 +224,7 @@ namespace GameServer
                         refused = "the room is full";
                     if (refused != null)
                     {
-                        peer.Send(Error(5, refused));
+                        peer.Send(Error(ErrorRoomClosed, refused));
                         return;
                     }
                     if (join.cmdCode == CommandCode.MULTI_ROOM_CREATE_OWNER)
@@ -389,7 +411,7 @@ namespace GameServer
                     if (peer.Oid == 0 || room != null || target == null || (target.Master.Oid != peer.Oid && target.Counter.Oid != peer.Oid)
                         || target.Peers.Any(p => p.Oid == peer.Oid))
                     {
-                        peer.Send(Error(5, "not in this battle"));
+                        peer.Send(Error(ErrorNotMatched, "not in this battle"));
                         return;
                     }
                     target.Peers.Add(peer);

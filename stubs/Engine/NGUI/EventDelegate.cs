@@ -62,7 +62,7 @@ public class EventDelegate
         }
         if (mMethod == null)
         {
-            mMethod = FindMethod(mTarget.GetType(), mMethodName);
+            mMethod = ScriptMethods.FindMethod(mTarget.GetType(), mMethodName, 0);
             if (mMethod == null)
             {
                 Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()", mTarget);
@@ -77,22 +77,6 @@ public class EventDelegate
         {
             ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
         }
-    }
-
-    private static MethodInfo FindMethod(Type type, string name)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-        {
-            foreach (MethodInfo method in t.GetMethods(flags))
-            {
-                if (method.Name == name && method.GetParameters().Length == 0 && !method.IsGenericMethodDefinition)
-                {
-                    return method;
-                }
-            }
-        }
-        return null;
     }
 
     private bool Matches(Callback callback)

@@ -1,6 +1,5 @@
 // Stand-in for NGUI (UIButton), written from the project's callers.
 using System.Collections.Generic;
-using UnityEngine;
 
 public class UIButton : UIButtonColor
 {

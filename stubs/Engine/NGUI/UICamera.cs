@@ -439,24 +439,8 @@ public class UICamera : MonoBehaviour
         {
             return method;
         }
-        method = hasValue ? (FindMethod(type, name, 1) ?? FindMethod(type, name, 0)) : FindMethod(type, name, 0);
+        method = hasValue ? (ScriptMethods.FindMethod(type, name, 1) ?? ScriptMethods.FindMethod(type, name, 0)) : ScriptMethods.FindMethod(type, name, 0);
         messageCache[key] = method;
         return method;
-    }
-
-    private static MethodInfo FindMethod(Type type, string name, int parameterCount)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-        {
-            foreach (MethodInfo method in t.GetMethods(flags))
-            {
-                if (method.Name == name && !method.IsGenericMethodDefinition && method.GetParameters().Length == parameterCount)
-                {
-                    return method;
-                }
-            }
-        }
-        return null;
     }
 }

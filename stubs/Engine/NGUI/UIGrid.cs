@@ -1,4 +1,5 @@
 // Stand-in for NGUI (UIGrid), written from the project's callers.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -38,7 +39,17 @@ public class UIGrid : MonoBehaviour
 
     private List<Transform> GetChildList()
     {
-        Transform t = transform;
+        if (sorting == Sorting.Alphabetic)
+        {
+            return ActiveChildren(transform, (a, b) => string.CompareOrdinal(a.name, b.name));
+        }
+        return ActiveChildren(transform, null);
+    }
+
+    // The active children of t in sibling order, or sorted by order when one is given (stable: a
+    // tie keeps the sibling order).
+    internal static List<Transform> ActiveChildren(Transform t, Comparison<Transform> order)
+    {
         List<Transform> list = new List<Transform>();
         for (int i = 0; i < t.childCount; i++)
         {
@@ -48,13 +59,12 @@ public class UIGrid : MonoBehaviour
                 list.Add(child);
             }
         }
-        if (sorting == Sorting.Alphabetic)
+        if (order != null)
         {
-            // stable: equal names keep their sibling order
             List<Transform> sorted = new List<Transform>(list);
             sorted.Sort((a, b) =>
             {
-                int c = string.CompareOrdinal(a.name, b.name);
+                int c = order(a, b);
                 return c != 0 ? c : list.IndexOf(a).CompareTo(list.IndexOf(b));
             });
             list = sorted;

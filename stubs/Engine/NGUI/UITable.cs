@@ -14,21 +14,7 @@ public class UITable : MonoBehaviour
     public void Reposition()
     {
         Transform t = transform;
-        List<Transform> list = new List<Transform>();
-        for (int i = 0; i < t.childCount; i++)
-        {
-            Transform child = t.GetChild(i);
-            if (child.gameObject.activeSelf)
-            {
-                list.Add(child);
-            }
-        }
-        List<Transform> order = new List<Transform>(list);
-        order.Sort((a, b) =>
-        {
-            int c = UIGrid.SortVertical(a, b);
-            return c != 0 ? c : list.IndexOf(a).CompareTo(list.IndexOf(b));
-        });
+        List<Transform> order = UIGrid.ActiveChildren(t, UIGrid.SortVertical);
 
         float y = 0f;
         foreach (Transform child in order)

@@ -1,6 +1,5 @@
 // Part of the Unity engine stand-in: the placeholder content that stands in for the scene and prefab data that is not written.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -15,7 +14,9 @@ namespace UnityEngine
     //    arrays stay empty, strings are empty, [Serializable] classes are made, and other assets
     //    (textures, sprites, audio clips, materials, ...) are blank placeholders. The components
     //    made for fields fill their own fields in turn, except a type already being filled further
-    //    up and below MaxFillDepth levels, so filling always ends.
+    //    up and below MaxFillDepth levels, so filling always ends. A component the game's code adds
+    //    at play time (AddComponent outside a prefab or a scene's build) gets only the non-reference
+    //    values, as in Unity: its references stay null for the code to set.
     internal static class ContentRules
     {
         private const int MaxFillDepth = 4;
@@ -62,8 +63,10 @@ namespace UnityEngine
             return MakeBlankChild(parent, name);
         }
 
-        // keep: fields a prefab file set, to null too, which stay as the file set them.
-        internal static void FillFields(Component component, ICollection<FieldInfo> keep = null)
+        // keep: fields a prefab file set, to null too, which stay as the file set them. Without
+        // references, only the values Unity's serializer gives any new component are filled (strings,
+        // arrays, lists, serializable classes); object references stay null.
+        internal static void FillFields(Component component, ICollection<FieldInfo> keep = null, bool references = true)
         {
             Type type = component.GetType();
             if (fillHeld || fillChain.Count >= MaxFillDepth || fillChain.Contains(type))
@@ -75,7 +78,8 @@ namespace UnityEngine
             {
                 foreach (FieldInfo field in SerializedFields.Get(type))
                 {
-                    if (field.GetValue(component) != null || keep != null && keep.Contains(field))
+                    if (field.GetValue(component) != null || keep != null && keep.Contains(field)
+                        || !references && typeof(Object).IsAssignableFrom(field.FieldType))
                     {
                         continue;
                     }

@@ -141,12 +141,13 @@ namespace UnityEngine
         }
 
         // Awake runs at once when the GameObject is active in the scene (else on its activation),
-        // then OnEnable. As in Unity, a component the game's code adds at play time starts with its
-        // fields empty; the placeholder rules fill the components of prefabs, of the scene being
-        // built and those GetComponent adds.
+        // then OnEnable. As in Unity, a component the game's code adds at play time starts with no
+        // object references (its other serialized fields get the serializer's values); the
+        // placeholder rules fill the references of prefabs' components, of the scene being built's
+        // and of those GetComponent adds.
         public Component AddComponent(Type componentType)
         {
-            return AddComponent(componentType, isAsset || PlayerLoop.IsBuildingScene);
+            return AddComponent(componentType, true);
         }
 
         internal Component AddComponent(Type componentType, bool fill)
@@ -166,9 +167,9 @@ namespace UnityEngine
             }
             Component component = ContentRules.NewComponent(componentType);
             AttachComponent(component);
-            if (isContent && fill)
+            if (isContent)
             {
-                ContentRules.FillFields(component);
+                ContentRules.FillFields(component, null, fill);
             }
             if (!isAsset && !m_destroyed && !component.m_destroyed && activeInHierarchy)
             {

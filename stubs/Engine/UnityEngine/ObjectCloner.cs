@@ -11,27 +11,35 @@ namespace UnityEngine
     {
         internal static Object Instantiate(Object original)
         {
-            GameObject go = original as GameObject;
-            Component component = original as Component;
-            if ((object)go == null && (object)component == null)
+            GameObject source = SourceObject(original);
+            if ((object)source == null)
             {
                 return CloneAsset(original);
             }
-            GameObject source = (object)go != null ? go : component.m_gameObject;
             Transform sourceTransform = source.m_transform;
             return CloneTree(source, original, sourceTransform.position, sourceTransform.rotation);
         }
 
         internal static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
         {
-            GameObject go = original as GameObject;
-            Component component = original as Component;
-            if ((object)go == null && (object)component == null)
+            GameObject source = SourceObject(original);
+            if ((object)source == null)
             {
                 return CloneAsset(original);
             }
-            GameObject source = (object)go != null ? go : component.m_gameObject;
             return CloneTree(source, original, position, rotation);
+        }
+
+        // The GameObject cloned for a GameObject or a component; null for an asset.
+        private static GameObject SourceObject(Object original)
+        {
+            GameObject go = original as GameObject;
+            if ((object)go != null)
+            {
+                return go;
+            }
+            Component component = original as Component;
+            return (object)component != null ? component.m_gameObject : null;
         }
 
         private static Object CloneTree(GameObject source, Object original, Vector3 position, Quaternion rotation)

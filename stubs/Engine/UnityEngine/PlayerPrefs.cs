@@ -24,32 +24,28 @@ namespace UnityEngine
 
         public static int GetInt(string key, int defaultValue)
         {
-            object value;
-            if (Values.TryGetValue(key, out value) && value is int)
-            {
-                return (int)value;
-            }
-            return defaultValue;
+            return Get(key, defaultValue);
         }
 
         public static float GetFloat(string key, float defaultValue)
         {
-            object value;
-            if (Values.TryGetValue(key, out value) && value is float)
-            {
-                return (float)value;
-            }
-            return defaultValue;
+            return Get(key, defaultValue);
         }
 
         public static string GetString(string key)
         {
+            return Get(key, "");
+        }
+
+        // The value stored under key when it is a T, else defaultValue.
+        private static T Get<T>(string key, T defaultValue)
+        {
             object value;
-            if (Values.TryGetValue(key, out value) && value is string)
+            if (Values.TryGetValue(key, out value) && value is T)
             {
-                return (string)value;
+                return (T)value;
             }
-            return "";
+            return defaultValue;
         }
 
         public static void SetInt(string key, int value)

@@ -498,28 +498,12 @@ namespace UnityEngine
                 foreach (Component component in go.components)
                 {
                     MonoBehaviour behaviour = component as MonoBehaviour;
-                    if ((object)behaviour != null && HasMethod(behaviour.GetType(), name))
+                    if ((object)behaviour != null && ScriptMethods.FindMethod(behaviour.GetType(), name, 0) != null)
                     {
                         return new EventDelegate(behaviour, name);
                     }
                 }
                 throw Error(key, "no MonoBehaviour at \"" + target.GetString() + "\" has an instance method " + name + "() without parameters");
-            }
-
-            private static bool HasMethod(Type type, string name)
-            {
-                const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-                for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    foreach (MethodInfo method in t.GetMethods(flags))
-                    {
-                        if (method.Name == name && method.GetParameters().Length == 0 && !method.IsGenericMethodDefinition)
-                        {
-                            return true;
-                        }
-                    }
-                }
-                return false;
             }
 
             // "@a/b": the object at that path below the root, by the names in "children".

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine.ScriptableObject), written from the project's callers.
 using System;
-using System.Reflection;
 
 namespace UnityEngine
 {
