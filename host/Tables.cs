@@ -83,8 +83,8 @@ namespace Host
             return new GameObject(name).AddComponent<T>();
         }
 
-        /// <summary>A scene root whose structure the code needs (its walls, cameras, arrays, empty references) from a
-        /// JSON view under src/Resources/Scenes, named after the view.</summary>
+        /// <summary>A scene root whose structure the code needs (cameras, arrays, references left empty) from a JSON
+        /// view under src/Resources/Scenes, named after the view.</summary>
         private static GameObject View(string path)
         {
             var go = (GameObject)Object.Instantiate(Resources.Load(path));

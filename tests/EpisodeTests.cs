@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using GameServer;
 using Newtonsoft.Json.Linq;
@@ -162,7 +161,7 @@ namespace Tests
             {
                 ToEpisodeStages(game);
                 PlayStory(game);
-                game.Run("click " + RewardPopup, "wait 2");
+                game.Run("click " + PointPopup, "wait 1", "click " + RewardPopup, "wait 2");
                 game.WaitFor("UI Root/ui_gnb_main");
 
                 // Again: the stage is at 100, so no point popup and no reward.
@@ -184,26 +183,31 @@ namespace Tests
                 var quest = (JObject)Me(game).Data["quest_game"];
                 Assert.Equal(3110102, (int)quest["stage_id"]);
 
-                // Its clear (GAME_END) gives the stage's 50 points and no reward yet.
-                var end = game.Host.Server.Call(new JObject
-                {
-                    ["CMD"] = "GAME_END", ["user_oid"] = Me(game).Oid, ["sessionkey"] = Me(game).Data["account_tbl"]["sessionkey"],
-                    ["mvp_unitoid"] = 0, ["clear_turn_count"] = 3, ["feedback"] = "{}", ["gamedata_index"] = quest["gamedata_index"],
-                });
-                Assert.Equal(50f, (float)end["episode_dungeon_tbl"]["clear_point"]);
-                Assert.False((bool)end["episode_reward_tbl"]["is_achieve"]);
+                // Shots until the result; after its screens the episode points of GAME_END: the stage's 50, no reward yet.
+                for (int i = 0; i < 30 && UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) == null; i++)
+                    game.Run("drag 300 700 320 450", "wait 6");
+                game.Run("wait 3", "click UI Root/ui_game_result", "wait 1", "click UI Root/ui_game_result", "wait 3",
+                    "click UI Root/ui_mission_rank", "wait 1", "click UI Root/ui_mission_rank", "wait 3",
+                    "click UI Root/ui_quest_bonus", "wait 1", "click UI Root/ui_quest_bonus", "wait 3",
+                    "click UI Root/ui_friend/window/btn_red", "wait 8");
+                string points = game.Host.Show(PointPopup);
+                Assert.Contains("stage_name \"숲의 시험\"", points);
+                Assert.Contains("rank_value \"50\"", points);
+                Assert.Contains("ui_progress =0.5", points);
+                game.Run("click " + PointPopup, "wait 4");
+                game.WaitFor("UI Root/ui_gnb_main");
+                Assert.Equal(50f, (float)Me(game).List("episode_dungeon_tbl").Single(e => (int)e["stage_id"] == 3110102)["clear_point"]);
+                Assert.Equal(10050L, (long)Me(game).User["game_money"]);  // the clear's gold; the episode's 500 comes at 100
             }
         }
 
-        /// <summary>The story stage from its row to the end of its cut-scene and the clear animation.</summary>
+        /// <summary>The story stage from its row to the end of its cut-scene and the clear animation (then SUBSCENARIO_GAME_END).</summary>
         private static void PlayStory(Game game)
         {
             game.Run("click " + Stages + "item_01", "wait 3");
             for (int i = 0; i < 4; i++)
                 game.Run("click " + CutScene + "/ui_bg/ui_bg", "wait 1");
             game.Run("send " + StageClear + " OnAnimationEnd", "wait 5");
-            if (game.Host.Find(PointPopup) != null)
-                game.Run("click " + PointPopup, "wait 1");
         }
 
         [Fact]
@@ -211,15 +215,20 @@ namespace Tests
         {
             using (var game = AtModeScreen("충전"))
             {
-                Me(game).User["last_energy"] = 2;
-                Singleton<AppManager>.Instance.userInfo.last_energy = 2;
+                // 4 AP and the point now due: the story stage (3) leaves 2, too little for it.
+                Me(game).User["last_energy"] = 4;
+                ToEpisodeStages(game);
+                PlayStory(game);
+                game.Run("click " + PointPopup, "wait 1", "click " + RewardPopup, "wait 2");
+                game.WaitFor("UI Root/ui_gnb_main");
+                game.Run("click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2");
                 ToEpisodeStages(game);
                 game.Run("click " + Stages + "item_01", "wait 1");
+                Assert.Null(game.Host.Find(CutScene));
                 game.Run("click UI Root/ui_popup_stamina_lack_root/ui_popup_stamina_lack/btn_ok", "wait 2");
                 Assert.Contains("AP를 회복했습니다.", game.Host.Show("UI Root/ui_popup_simplemessage_root"));
                 Assert.Equal(20, (int)Me(game).User["last_energy"]);
-                Assert.Equal(90, (int)Me(game).User["cash"]);
-                Assert.Null(game.Host.Find(CutScene));
+                Assert.Equal(95, (int)Me(game).User["cash"]);
             }
         }
 

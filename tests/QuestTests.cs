@@ -87,6 +87,14 @@ namespace Tests
             return go != null && go.activeInHierarchy;
         }
 
+        /// <summary>The player's log has no exception in it.</summary>
+        private static void NoExceptions(Game game)
+        {
+            string log = File.ReadAllText(Path.Combine(game.DataDir, "player.log"));
+            int at = log.IndexOf("[Exception]", StringComparison.Ordinal);
+            Assert.True(at < 0, at < 0 ? "" : log.Substring(at, Math.Min(1500, log.Length - at)));
+        }
+
         private static bool Cleared(Account account, int stageId)
         {
             return account.List("clearstage_tbl").Any(c => (int)c["stage_id"] == stageId);
@@ -149,6 +157,7 @@ namespace Tests
                 Assert.Null(me.Data["quest_game"]);
                 Assert.False(File.Exists(Path.Combine(game.DataDir, GameSave.SaveFileName)));
                 Assert.Contains("ui_gold \"10,050\"", game.Host.Show("UI Root/ui_global_navigation/ui_gnb_top"));
+                NoExceptions(game);
             }
         }
 
@@ -193,6 +202,7 @@ namespace Tests
                 Assert.Equal(15, (int)me.User["last_energy"]);
                 Assert.Equal(10000L, (long)me.User["game_money"]);
                 Assert.Equal(3, me.List("unit_tbl").Count);
+                NoExceptions(game);
             }
         }
 
@@ -214,11 +224,14 @@ namespace Tests
                 Assert.NotNull(me.Data["quest_game"]);
 
                 ShootUntil(game, () => Shows(game, Revive + "btn_pop_red"), 12);
+                // The boss's pattern (wait, ultimate, wait, its second active skill) has run its ultimate.
+                Assert.True(EntityManager.MobUnitList.Any(m => m.Mob.IsBoss && m.feedbackData.UltimateCount > 0));
                 game.Run("click " + Revive + "btn_pop_red", "wait 5");
                 game.WaitFor("UI Root/ui_gnb_main");
                 Assert.False(Cleared(me, SecondStage));
                 Assert.Null(me.Data["quest_game"]);
                 Assert.Equal(95, (int)me.User["cash"]);
+                NoExceptions(game);
             }
         }
 
@@ -295,6 +308,31 @@ namespace Tests
                 Assert.Equal(MobPattern.Active_01, mob.CurrentMobPattern);
                 mob.ResetTurn();
                 Assert.Equal(new[] { 3, 1066 }, mob.CurrentPaturnList);
+            }
+        }
+
+        [Fact]
+        public void AnUltimateIsSwitchedOnByTappingTheUnitsStatusWithFullSPAndFiresOnATapDuringTheShot()
+        {
+            using (var game = AtMain("striker"))
+            {
+                game.Run(ToChapter);
+                StartStage(game, "item_01");
+                var gm = GameManager.Instance;
+                var unit = gm.ActiveUnit;
+                Assert.Same(EntityManager.UserUnitList[0], unit);
+                const string Status = "GameManager/UI/ui_user_unit/status_0";
+                game.Run("click " + Status, "wait 1");
+                Assert.False(unit.IsUltimateSkillOn);
+                unit.User.SP = 100;
+                game.Run("click " + Status, "wait 1");
+                Assert.True(unit.IsUltimateSkillOn);
+                // Pull back and release, then a tap while the unit flies.
+                game.Run(Shot, "wait 0.3", "drag 500 900 500 900", "wait 8");
+                Assert.Equal(1, unit.feedbackData.UltimateCount);
+                Assert.InRange(unit.User.SP, 0, 99);
+                Assert.False(unit.IsUltimateSkillOn);
+                NoExceptions(game);
             }
         }
 

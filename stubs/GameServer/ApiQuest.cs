@@ -1,5 +1,5 @@
-// Stand-in for the game's server: the story quest commands (helper list, stamina purchase, a stage's start, end,
-// failure and revive).
+// Stand-in for the game's server: the story quest commands (helper list, a stage's start, end, failure and revive).
+// The stamina purchase of the shortage popup is the shop's (ApiShop.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;

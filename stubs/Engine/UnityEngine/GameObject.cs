@@ -147,7 +147,7 @@ namespace UnityEngine
         // and of those GetComponent adds.
         public Component AddComponent(Type componentType)
         {
-            return AddComponent(componentType, true);
+            return AddComponent(componentType, isAsset || PlayerLoop.IsBuildingScene);
         }
 
         internal Component AddComponent(Type componentType, bool fill)
