@@ -23,16 +23,7 @@ namespace Tests
         /// <summary>The path of the book or emblem slot showing this character under root.</summary>
         private static string SlotOfCharacter(Game game, string root, int charId)
         {
-            var top = game.Host.Find(root).transform;
-            var slot = top.GetComponentsInChildren<UIUnitSlot>().First(s => s.userCharacter != null && s.userCharacter.char_id == charId);
-            string path = "";
-            for (var t = slot.transform; t != top; t = t.parent)
-            {
-                var same = Enumerable.Range(0, t.parent.childCount).Select(i => t.parent.GetChild(i))
-                    .Where(c => c.name == t.name && c.gameObject.activeInHierarchy).ToList();
-                path = "/" + t.name + (same.Count > 1 ? "#" + same.IndexOf(t) : "") + path;
-            }
-            return root + path;
+            return UnitTests.SlotOf(game, root, u => u.char_id == charId);
         }
 
         [Fact]
@@ -100,7 +91,7 @@ namespace Tests
                 game.Run("click PrologueScene/ui_prologue_kr(Clone)/skip_object/btn_skip", "wait 8");
                 Assert.NotNull(game.Host.Find(Collection + "btn_group"));
                 Assert.Contains("ui_title_sub \"도감\"", game.Host.Show(Title.TrimEnd('/')));
-                Assert.Equal(TutorialLevel.MAX, (int)UnitTests.Me(game).User["tutorial_level"]);   // a replay is no tutorial
+                Assert.Equal(TutorialLevel.MAX, (int)Game.Me(game).User["tutorial_level"]);   // a replay is no tutorial
             }
         }
 
@@ -216,7 +207,7 @@ namespace Tests
                 me.List("unit_tbl").Last()["unit_luck_point"] = 12;
             }))
             {
-                var me = UnitTests.Me(game);
+                var me = Game.Me(game);
                 game.Run("click " + UnitTests.SlotOf(game, UnitTests.List, sphere), "wait 2");
                 const string Change = "UI Root/ui_luck_sphere/";
                 Assert.Contains("luck_point \"12[A8FF00FF]/10\"", game.Host.Show(Change + "luck_point"));

@@ -18,12 +18,7 @@ namespace Tests
         private static Game AtFriendTab(string nickname)
         {
             var game = Game.AtMain(nickname);
-            game.Run("wait 2");
-            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
-            {
-                if (game.Host.Find(ok) != null)
-                    game.Run("click " + ok, "wait 1");
-            }
+            game.PastEntryPopups();
             game.Run("click " + Bottom + "btn_friend", "wait 2");
             return game;
         }

@@ -23,12 +23,12 @@ namespace Tests
 
         private static JArray Units(Game game)
         {
-            return ShopTests.Account(game).List("unit_tbl");
+            return Game.Me(game).List("unit_tbl");
         }
 
         private static int User(Game game, string field)
         {
-            return (int)ShopTests.Account(game).User[field];
+            return (int)Game.Me(game).User[field];
         }
 
         /// <summary>The characters of the unit book in table order: what the draws give, one after the other.</summary>
@@ -286,7 +286,7 @@ namespace Tests
             using (var game = ShopTests.AtMain("뽑기10"))
             {
                 ShopTests.Call(game, "GACHA_FREE");
-                var user = ShopTests.Account(game).User;
+                var user = Game.Me(game).User;
                 Assert.True((System.DateTime)user["last_freegacha_checktime"] > System.DateTime.Now.AddHours(23));
                 Assert.Equal(0, (int)ShopTests.Call(game, "USER_INFO")["user_tbl"]["free_gacha"]);
                 user["last_freegacha_checktime"] = System.DateTime.Now.AddSeconds(-1);

@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using GameServer;
 using Host;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -56,6 +58,38 @@ namespace Tests
             UnityEngine.SceneManagement.SceneManager.LoadScene((int)SceneMode.MainGNB);
             Host.Wait(0.1f);
             WaitFor("UI Root/ui_gnb_main");
+        }
+
+        /// <summary>Past the notice and attendance popups the main screen opens with.</summary>
+        public void PastEntryPopups()
+        {
+            Run("wait 2");
+            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
+            {
+                if (Host.Find(ok) != null)
+                    Run("click " + ok, "wait 1");
+            }
+        }
+
+        /// <summary>The logged-in player's account in the server's store.</summary>
+        public static Account Me(Game game)
+        {
+            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
+        }
+
+        /// <summary>A command to the server with this account's session, as its client sends it.</summary>
+        public static JObject Call(Server server, Account account, string cmd, JObject args = null)
+        {
+            var json = args ?? new JObject();
+            json["CMD"] = cmd;
+            json["user_oid"] = account.Oid;
+            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
+            return server.Call(json);
+        }
+
+        public static int ErrorCode(JObject answer)
+        {
+            return (int)answer["res_result"]["err_code"];
         }
 
         public string Run(params string[] commands)

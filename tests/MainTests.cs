@@ -4,6 +4,7 @@ using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -39,25 +40,10 @@ namespace Tests
             return Game.AtMain(nickname);
         }
 
-        private static Account Me(Game game)
-        {
-            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
-        }
-
         /// <summary>A command to the server with this player's session, as the client sends it.</summary>
         private static JObject Call(Game game, string cmd, JObject args = null)
         {
-            var me = Me(game);
-            var json = args ?? new JObject();
-            json["CMD"] = cmd;
-            json["user_oid"] = me.Oid;
-            json["sessionkey"] = me.Data["account_tbl"]["sessionkey"];
-            return game.Host.Server.Call(json);
-        }
-
-        private static int ErrorCode(JObject answer)
-        {
-            return (int)answer["res_result"]["err_code"];
+            return Game.Call(game.Host.Server, Me(game), cmd, args);
         }
 
         private static GNBLayerMode Layer

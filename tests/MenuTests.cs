@@ -11,22 +11,11 @@ namespace Tests
         private const string UserInfo = "UI Root/ui_menu_userinfo/btn_group/";
         private const string Profile = "UI Root/ui_userinfo_profile/";
 
-        /// <summary>Past the notice and attendance popups the main screen opens with.</summary>
-        private static void PastMainPopups(Game game)
-        {
-            game.Run("wait 2");
-            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
-            {
-                if (game.Host.Find(ok) != null)
-                    game.Run("click " + ok, "wait 1");
-            }
-        }
-
         /// <summary>A new guest on the menu tab.</summary>
         private static Game AtMenu(string nickname)
         {
             var game = Game.AtMain(nickname);
-            PastMainPopups(game);
+            game.PastEntryPopups();
             game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_menu", "wait 2");
             return game;
         }
@@ -39,7 +28,7 @@ namespace Tests
             var again = new Game(dir);
             again.Run("wait 5", "click UI Root/ui_intro/ui_background");
             again.WaitFor("UI Root/ui_gnb_main");
-            PastMainPopups(again);
+            again.PastEntryPopups();
             return again;
         }
 

@@ -193,20 +193,13 @@ namespace Tests
         [Fact]
         public void BattleShopListsTheBookCharactersAndSellsOneForBattleMoney()
         {
-            string dir;
-            using (var game = Game.AtMain("shopper"))
+            // The battle shop is behind the 1v1 screen (rank 5); battle money comes from 1v1 wins.
+            using (var game = UnitTests.AtMain("shopper", (server, me) =>
             {
-                // The battle shop is behind the 1v1 screen (rank 5); battle money comes from 1v1 wins.
-                var user = Account(game, "shopper").User;
-                user["user_level"] = 5;
-                user["battle_money"] = 150;
-                game.Host.Server.Store.Save();
-                dir = game.DataDir;
-            }
-            using (var game = new Game(dir))
+                me.User["user_level"] = 5;
+                me.User["battle_money"] = 150;
+            }))
             {
-                game.Run("wait 5", "click UI Root/ui_intro/ui_background");
-                game.WaitFor("UI Root/ui_gnb_main");
                 game.Run("click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2", "click UI Root/ui_game_play_mode/ui_mode/btn_battle_mode", "wait 2");
                 Assert.Contains("value \"150\"", game.Host.Show("UI Root/ui_game_play_type/btn_battle_shop"));
                 game.Run("click UI Root/ui_game_play_type/btn_battle_shop", "wait 2");

@@ -73,11 +73,19 @@ namespace Tests
             Assert.NotNull(GameManager.Instance);
         }
 
-        /// <summary>Shoots (pull back and release) until the condition holds, at most this many shots.</summary>
-        private static void ShootUntil(Game game, Func<bool> done, int shots = 30)
+        /// <summary>
+        /// Shoots (pull back and release) until the condition holds, at most this many shots; with skills, a tap while
+        /// the unit flies fires its active skill.
+        /// </summary>
+        private static void ShootUntil(Game game, Func<bool> done, int shots = 30, bool skills = false)
         {
             for (int i = 0; i < shots && !done(); i++)
-                game.Run(Shot, "wait 6");
+            {
+                if (skills)
+                    game.Run(Shot, "wait 0.3", "drag 500 900 500 900", "wait 6");
+                else
+                    game.Run(Shot, "wait 6");
+            }
             Assert.True(done(), "still not done after " + shots + " shots\n" + game.Host.Show(""));
         }
 
@@ -104,7 +112,11 @@ namespace Tests
         public void AStoryStageIsPlayedFromTheMainScreenToItsResultAndBack()
         {
             long extra = 0;
-            using (var game = AtMain("hero", (server, me) => extra = (long)server.AddUnit(me, 1002)["unit_oid"]))
+            using (var game = AtMain("hero", (server, me) =>
+            {
+                extra = (long)server.AddUnit(me, 1002)["unit_oid"];
+                me.User["total_exp"] = 60;
+            }))
             {
                 var me = Me(game);
                 game.Run(ToActs);
@@ -128,15 +140,22 @@ namespace Tests
                 Assert.True(File.Exists(Path.Combine(game.DataDir, GameSave.SaveFileName)));
                 Assert.Equal(15, (int)me.User["last_energy"]);
 
-                // The battle: shots until the result scene; its screens are tapped through.
-                ShootUntil(game, () => UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) != null);
+                // The battle: shots, each with its unit's active skill (each character's is another kind), until the
+                // result scene; its screens are tapped through.
+                ShootUntil(game, () => UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) != null, 30, true);
                 game.Run("wait 3", "click UI Root/ui_game_result", "wait 1", "click UI Root/ui_game_result", "wait 3");
                 var missionRank = game.Host.Show("UI Root/ui_mission_rank");
                 Assert.Contains("total_coin \"50\"", missionRank);
+                Assert.Contains("total_exp \"50\"", missionRank);
                 Assert.Contains("rank_01 (rank_s)", missionRank);
                 game.Run("click UI Root/ui_mission_rank", "wait 1", "click UI Root/ui_mission_rank", "wait 3");
                 Assert.Contains("ui_unit_slot(Clone)", game.Host.Show("UI Root/ui_quest_bonus/window/quest_rewards/general"));
                 game.Run("click UI Root/ui_quest_bonus", "wait 1", "click UI Root/ui_quest_bonus", "wait 3");
+                // 60 + 50 experience reaches rank 2 (ExportUserRank: 100): the rank-up screen, one more AP.
+                var rankUp = game.Host.Show("UI Root/ui_rank_up/window/contents");
+                Assert.Contains("label_num \"2 [FD4F2A](+1)[-]\"", rankUp);
+                Assert.Contains("label_num \"21 [FD4F2A](+1)[-]\"", rankUp);
+                game.Run("click UI Root/ui_rank_up", "wait 1", "click UI Root/ui_rank_up", "wait 3");
                 Assert.Contains("friend_name \"helper\"", game.Host.Show("UI Root/ui_friend"));
                 game.Run("click UI Root/ui_friend/window/btn_red", "wait 4");
                 Assert.Contains("다음 스테이지로", game.Host.Show(OkCancel + "popupText"));
@@ -147,13 +166,14 @@ namespace Tests
                 // reward and the helper's friend points; the game is over and the save is gone.
                 Assert.Equal("S", (string)me.List("clearstage_tbl").Single(c => (int)c["stage_id"] == FirstStage)["cleargrade"]);
                 Assert.Equal(10050L, (long)me.User["game_money"]);
-                Assert.Equal(50L, (long)me.User["total_exp"]);
+                Assert.Equal(110L, (long)me.User["total_exp"]);
+                Assert.Equal(2, (int)me.User["user_level"]);
                 Assert.Equal(5, (int)me.User["friendship_point"]);
                 var chars = me.List("unit_tbl").Select(u => (int)u["unit_table_index"]).ToList();
                 Assert.Equal(5, chars.Count(c => c == 9001));
                 Assert.Equal(1, chars.Count(c => c == 9002));
                 Assert.Equal(3, chars.Count(c => c == 1002));
-                Assert.All(me.List("unit_tbl").Where(u => (long)u["unit_oid"] == extra), u => Assert.True((int)u["unit_total_exp"] >= 100));
+                Assert.InRange((int)me.List("unit_tbl").Single(u => (long)u["unit_oid"] == extra)["unit_total_exp"], 100, 200);
                 Assert.Null(me.Data["quest_game"]);
                 Assert.False(File.Exists(Path.Combine(game.DataDir, GameSave.SaveFileName)));
                 Assert.Contains("ui_gold \"10,050\"", game.Host.Show("UI Root/ui_global_navigation/ui_gnb_top"));
@@ -384,6 +404,21 @@ namespace Tests
             Assert.Equal("C", (string)end(18)["clear_result_tbl"]["stage_clear_rank"]);
             // The record keeps the best rank.
             Assert.Equal("S", (string)me.List("clearstage_tbl").Single()["cleargrade"]);
+
+            // Helpers: friends first, then the other players; a friend's help pays more friend points.
+            server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "stranger", ["device_id"] = "y" });
+            server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "buddy", ["device_id"] = "z" });
+            var buddy = server.Store.Accounts.Single(a => (string)a.User["nickname"] == "buddy");
+            Assert.Equal(0, ErrorCode(Call(server, me, "SET_FRIEND_REQUEST", new JObject { ["friend_oid"] = buddy.Oid })));
+            Assert.Equal(0, ErrorCode(Call(server, buddy, "SET_FRIEND_AGREE", new JObject { ["friend_oid"] = me.Oid })));
+            var helpers = Call(server, me, "GET_ASSISTANT_LIST")["assistant_tbl"];
+            Assert.Equal(new[] { "buddy", "stranger" }, helpers.Select(h => (string)h["nickname"]).ToArray());
+            Assert.Equal(new[] { "Complete", "None" }, helpers.Select(h => (string)h["status"]).ToArray());
+            me.User["last_energy"] = 20;
+            Call(server, me, "GAME_START", new JObject { ["stage_id"] = FirstStage, ["deck_oid"] = deck, ["assistant_oid"] = buddy.Oid, ["assistunit_table_index"] = 1001 });
+            int points = (int)me.User["friendship_point"];
+            end(9);
+            Assert.Equal(points + 10, (int)me.User["friendship_point"]);
 
             // A start pays the stage's stamina; a revive its crystals.
             me.User["last_energy"] = 4;

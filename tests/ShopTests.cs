@@ -25,25 +25,15 @@ namespace Tests
         public static Game AtMain(string nickname)
         {
             var game = Game.AtMain(nickname);
-            game.Run("wait 2");
-            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
-            {
-                if (game.Host.Find(ok) != null)
-                    game.Run("click " + ok, "wait 1");
-            }
+            game.PastEntryPopups();
             return game;
-        }
-
-        public static Account Account(Game game)
-        {
-            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
         }
 
         /// <summary>Sets fields of the account's user_tbl on the server, then lets the client read them again as it does on
         /// resume (USER_INFO).</summary>
         public static void SetUser(Game game, params (string field, JToken value)[] values)
         {
-            var account = Account(game);
+            var account = Game.Me(game);
             foreach (var v in values)
                 account.User[v.field] = v.value;
             var api = Singleton<ApiManager>.Instance;
@@ -59,7 +49,7 @@ namespace Tests
         /// <summary>A call to the server as the client makes it, with the account's session.</summary>
         public static JObject Call(Game game, string cmd, JObject fields = null)
         {
-            var account = Account(game);
+            var account = Game.Me(game);
             var json = fields ?? new JObject();
             json["CMD"] = cmd;
             json["game_lang_code"] = "lang_kr";
@@ -71,7 +61,7 @@ namespace Tests
 
         private static JArray Orders(Game game)
         {
-            return Account(game).List("purchase_order_tbl");
+            return Game.Me(game).List("purchase_order_tbl");
         }
 
         /// <summary>Buys the crystal product at the list's index as a guest: the guest warning, then the store.</summary>
@@ -108,7 +98,7 @@ namespace Tests
                 Assert.Contains("보관함을 확장했습니다.", Text(game, Simple + "popupText"));
                 game.Run("click " + Simple + "btn_ok", "wait 1");
 
-                var user = Account(game).User;
+                var user = Game.Me(game).User;
                 Assert.Equal(20, (int)user["last_energy"]);
                 Assert.Equal(5, (int)user["battle_pass"]);
                 Assert.Equal(200, (int)user["unit_inventory_max"]);
@@ -136,7 +126,7 @@ namespace Tests
                     Assert.False((bool)answer["res_result"]["result"]);
                     Assert.Equal(Server.ErrorCrystal, (int)answer["res_result"]["err_code"]);
                 }
-                var user = Account(game).User;
+                var user = Game.Me(game).User;
                 Assert.Equal(5, (int)user["cash"]);
                 Assert.Equal(3, (int)user["last_energy"]);
                 Assert.Equal(50, (int)user["unit_inventory_max"]);
@@ -160,7 +150,7 @@ namespace Tests
                 game.Run("click " + Shop + "btn_inventory", "wait 1");
                 Assert.Contains("더 이상 확장할 수 없습니다.", Text(game, Simple + "popupText"));
 
-                Assert.Equal(90, (int)Account(game).User["cash"]);
+                Assert.Equal(90, (int)Game.Me(game).User["cash"]);
             }
         }
 
@@ -177,7 +167,7 @@ namespace Tests
 
                 Assert.Contains("결제가 취소되었습니다.", Text(game, Ok + "popupText"));
                 Assert.Equal("cancelled", (string)Orders(game).Single()["status"]);
-                Assert.Equal(100, (int)Account(game).User["cash"]);
+                Assert.Equal(100, (int)Game.Me(game).User["cash"]);
                 Assert.Contains("\"100\"", Text(game, Top + "ui_cash"));
             }
         }
@@ -196,7 +186,7 @@ namespace Tests
                 game.Run("click " + Ok + "btn_ok", "wait 2");
 
                 Assert.Equal("paid", (string)Orders(game).Single()["status"]);
-                Assert.Equal(100 + 100 + 10, (int)Account(game).User["cash"]);
+                Assert.Equal(100 + 100 + 10, (int)Game.Me(game).User["cash"]);
                 Assert.Contains("\"210\"", Text(game, Top + "ui_cash"));
                 Assert.Equal(3300, Singleton<AppManager>.Instance.PurchaseMonthlyAmount);
             }
@@ -214,7 +204,7 @@ namespace Tests
 
                 Assert.Contains("구매 중 오류가 발생했습니다.", Text(game, Ok + "popupText"));
                 Assert.Equal("ordered", (string)Orders(game).Single()["status"]);
-                Assert.Equal(100, (int)Account(game).User["cash"]);
+                Assert.Equal(100, (int)Game.Me(game).User["cash"]);
                 Assert.Contains("\"100\"", Text(game, Top + "ui_cash"));
             }
         }
@@ -238,7 +228,7 @@ namespace Tests
                 BuyCrystals(game, 0);
                 Assert.Contains("구매 한도를 넘었습니다.", Text(game, Ok + "popupText"));
                 Assert.Equal(2, Orders(game).Count);
-                Assert.Equal(130, (int)Account(game).User["cash"]);
+                Assert.Equal(130, (int)Game.Me(game).User["cash"]);
             }
         }
 
@@ -260,7 +250,7 @@ namespace Tests
         {
             using (var game = AtMain("패키지1"))
             {
-                int units = Account(game).List("unit_tbl").Count;
+                int units = Game.Me(game).List("unit_tbl").Count;
                 game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_shop", "wait 2");
                 game.Run("click UI Root/ui_gnb_shop/ui_event_banner/ui_scroll/ui_wrap/banner_package_1", "wait 2");
                 Assert.Contains("ui_crystal \"50\"", Text(game, PackageItem.TrimEnd('/')));
@@ -277,10 +267,10 @@ namespace Tests
                 game.Run("click " + Ok + "btn_ok", "wait 2");
                 GachaTests.SkipToList(game);
 
-                var list = Account(game).List("unit_tbl");
+                var list = Game.Me(game).List("unit_tbl");
                 Assert.Equal(units + 2, list.Count);
                 Assert.Equal(new[] { 1002, 1003 }, list.Skip(units).Select(u => (int)u["unit_table_index"]));
-                Assert.Equal(50, (int)Account(game).User["cash"]);
+                Assert.Equal(50, (int)Game.Me(game).User["cash"]);
                 Assert.Contains("\"50\"", Text(game, Top + "ui_cash"));
             }
         }
@@ -290,7 +280,7 @@ namespace Tests
         {
             using (var game = AtMain("패키지2"))
             {
-                int units = Account(game).List("unit_tbl").Count;
+                int units = Game.Me(game).List("unit_tbl").Count;
                 game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_shop", "wait 2", "click " + Shop + "btn_package", "wait 2");
                 Assert.Contains("5,500", Text(game, PackageItem + "ui_price"));
                 game.Run("click UI Root/ui_shop_package/ui_category/btn_tab01", "wait 1");
@@ -301,7 +291,7 @@ namespace Tests
                 game.Run("click " + PackageItem + "btn_buy", "wait 1", "click " + OkCancel + "btn_ok", "wait 2");
                 Assert.Contains("결제가 취소되었습니다.", Text(game, Ok + "popupText"));
                 game.Run("click " + Ok + "btn_ok", "wait 1");
-                Assert.Equal(units, Account(game).List("unit_tbl").Count);
+                Assert.Equal(units, Game.Me(game).List("unit_tbl").Count);
 
                 EngineHost.BillingPaid = true;
                 game.Host.Server.Store.Paid = true;
@@ -311,8 +301,8 @@ namespace Tests
                 GachaTests.SkipToList(game);
 
                 Assert.Equal(new[] { "cancelled", "paid" }, Orders(game).Select(o => (string)o["status"]));
-                Assert.Equal(units + 1, Account(game).List("unit_tbl").Count);
-                Assert.Equal(200, (int)Account(game).User["cash"]);
+                Assert.Equal(units + 1, Game.Me(game).List("unit_tbl").Count);
+                Assert.Equal(200, (int)Game.Me(game).User["cash"]);
                 Assert.Contains("\"200\"", Text(game, Top + "ui_cash"));
                 Assert.Equal(5500, Singleton<AppManager>.Instance.PurchaseMonthlyAmount);
             }
@@ -334,7 +324,7 @@ namespace Tests
                 Assert.Equal(Server.ErrorCrystal, (int)answer["res_result"]["err_code"]);
                 answer = Call(game, "GAME_CRYTAL_PKG_PURCHASE", new JObject { ["purchase_system"] = 2, ["no"] = 101 });
                 Assert.Equal(Server.ErrorNoProduct, (int)answer["res_result"]["err_code"]);
-                Assert.Equal(10, (int)Account(game).User["cash"]);
+                Assert.Equal(10, (int)Game.Me(game).User["cash"]);
             }
         }
     }

@@ -4,6 +4,7 @@ using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -22,52 +23,15 @@ namespace Tests
         private const string Confirm = "UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/";
         private const int Floor1 = 4110101, Floor2 = 4110102;
 
-        private static Account Me(Game game)
-        {
-            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
-        }
-
         /// <summary>A new guest's account, changed by setup in the server's store, logged in again and on the tower list.</summary>
         private static Game AtTower(string nickname, Action<Server, Account> setup = null)
         {
-            var game = Game.AtMain(nickname);
-            if (setup != null)
-            {
-                string dir = game.DataDir;
-                var server = game.Host.Server;
-                setup(server, server.Store.Accounts.Single(a => (string)a.User["nickname"] == nickname));
-                server.Store.Save();
-                game.Dispose();
-                game = new Game(dir);
-                game.Run("wait 5", "click UI Root/ui_intro/ui_background");
-                game.WaitFor("UI Root/ui_gnb_main");
-            }
-            game.Run("wait 2");
-            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
-            {
-                if (game.Host.Find(ok) != null)
-                    game.Run("click " + ok, "wait 1");
-            }
+            var game = UnitTests.AtMain(nickname, setup);
             game.Run("click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2",
                 "click UI Root/ui_game_play_mode/ui_mode/btn_single", "wait 2",
                 "click UI Root/ui_game_play_mode/ui_type/btn_outcell", "wait 3");
             game.WaitFor(Floor + "0");
             return game;
-        }
-
-        /// <summary>A command to the server with this account's session, as its client sends it.</summary>
-        private static JObject Call(Server server, Account account, string cmd, JObject args = null)
-        {
-            var json = args ?? new JObject();
-            json["CMD"] = cmd;
-            json["user_oid"] = account.Oid;
-            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
-            return server.Call(json);
-        }
-
-        private static int ErrorCode(JObject answer)
-        {
-            return (int)answer["res_result"]["err_code"];
         }
 
         /// <summary>Another player: a new account through the API, with a fourth character in its first tower team.</summary>
@@ -367,7 +331,6 @@ namespace Tests
                 Assert.Equal(20, (int)Singleton<AppManager>.Instance.userInfo.last_energy);
             }
         }
-    
 
         [Fact]
         public void AFloorShortOfStaminaWithTooFewCrystalsOffersTheCrystalShopInstead()

@@ -4,6 +4,7 @@ using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -26,11 +27,6 @@ namespace Tests
         private const string EnchantSkip = "UI Root/ui_popup_enchant_ani_root/ui_popup_enchant_ani/btn_skip";
         private const string Detail = "UI Root/ui_popup_unit_detail_root/ui_popup_unit_detail/";
         private const string SellBottom = List + "/ui_bottom/ui_unit_sell_bottom(Clone)/";
-
-        internal static Account Me(Game game)
-        {
-            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
-        }
 
         /// <summary>
         /// A new guest on the main screen; with a setup, the account is changed in the server's store and the player logs
@@ -58,12 +54,7 @@ namespace Tests
                 game.Run("wait 5", "click UI Root/ui_intro/ui_background");
                 game.WaitFor("UI Root/ui_gnb_main");
             }
-            game.Run("wait 2");
-            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
-            {
-                if (game.Host.Find(ok) != null)
-                    game.Run("click " + ok, "wait 1");
-            }
+            game.PastEntryPopups();
             return game;
         }
 
@@ -78,8 +69,14 @@ namespace Tests
         /// <summary>The path of the unit slot showing this unit under root, with NAME#N where names repeat.</summary>
         internal static string SlotOf(Game game, string root, long oid)
         {
+            return SlotOf(game, root, u => u.uid == oid);
+        }
+
+        /// <summary>The same for the first slot under root whose unit matches.</summary>
+        internal static string SlotOf(Game game, string root, Func<UserCharacter, bool> shows)
+        {
             var top = game.Host.Find(root).transform;
-            var slot = top.GetComponentsInChildren<UIUnitSlot>().First(s => s.userCharacter != null && s.userCharacter.uid == oid);
+            var slot = top.GetComponentsInChildren<UIUnitSlot>().First(s => s.userCharacter != null && shows(s.userCharacter));
             string path = "";
             for (var t = slot.transform; t != top; t = t.parent)
             {
@@ -103,21 +100,6 @@ namespace Tests
         private static long FirstOf(Account account, int charId)
         {
             return Oid(account.List("unit_tbl").First(u => (int)u["unit_table_index"] == charId));
-        }
-
-        /// <summary>A command to the server with this account's session, as its client sends it.</summary>
-        internal static JObject Call(Server server, Account account, string cmd, JObject args = null)
-        {
-            var json = args ?? new JObject();
-            json["CMD"] = cmd;
-            json["user_oid"] = account.Oid;
-            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
-            return server.Call(json);
-        }
-
-        private static int ErrorCode(JObject answer)
-        {
-            return (int)answer["res_result"]["err_code"];
         }
 
         [Fact]

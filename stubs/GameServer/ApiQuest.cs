@@ -27,7 +27,7 @@ namespace GameServer
     //    reward is paid (reward_id: 1 crystals, 2 gold, 3 friend points, 4 stamina, else units of that character;
     //    reward_value of it).
     //  - Failure or surrender: SET_FAILED_STAGE ends the game; the stamina is not given back.
-    //  - Revive: GAME_RESURRECTION needs the game started and costs appConfig.game_revive_crystal crystals.
+    //  - Revive: GAME_RESURRECTION needs a story or tower game started and costs appConfig.game_revive_crystal crystals.
     public partial class Server
     {
         // Error codes of the quest commands (texts in ExportServerText_<lang>).
@@ -87,7 +87,7 @@ namespace GameServer
             On("GAME_RESURRECTION", r =>
             {
                 var user = r.User;
-                if (user.Data["quest_game"] == null)
+                if (user.Data["quest_game"] == null && user.Data["tower_game"] == null)
                     throw new ApiError(ErrorNoGame, "no game started");
                 Pay(user, "cash", AppConfig("game_revive_crystal"), ErrorCrystal);
                 return UserTbl(user);

@@ -222,30 +222,9 @@ namespace GameServer
             var floor = TowerFloor(stageId);
             var team = TowerTeam(account, (long)game["tower_deck_oid"]);
             var info = account.User;
-            int gain = (int)stage["user_exp"];
-            info["total_exp"] = (long)info["total_exp"] + gain;
-            info["game_money"] = (long)info["game_money"] + gain;
-            var ranks = Table("ExportUserRank");
-            while (true)
-            {
-                var row = ranks.FirstOrDefault(x => (int)x["level"] == (int)info["user_level"]);
-                if (row == null || (long)info["total_exp"] < (int)row["next_exp"] || !ranks.Any(x => (int)x["level"] == (int)info["user_level"] + 1))
-                    break;
-                info["user_level"] = (int)info["user_level"] + 1;
-            }
-            var units = new JArray();
-            foreach (var slot in TowerSlots)
-            {
-                var unit = FindUnit(account, (long)team[slot]);
-                int grade = (int)Character(unit)["grade"];
-                var top = LevelExp(grade, MaxLevel(grade));
-                int exp = (int)unit["unit_total_exp"] + (int)stage["unit_exp"] * ((long)unit["unit_oid"] == mvp ? 2 : 1);
-                if (top != null && exp >= (int)top["next_exp"])
-                    exp = (int)top["next_exp"] - 1;
-                unit["unit_total_exp"] = exp;
-                unit["unit_level"] = LevelOf(grade, exp);
-                units.Add(unit);
-            }
+            var members = TowerSlots.Select(slot => FindUnit(account, (long)team[slot])).ToList();
+            PayClear(account, stage, members, mvp);
+            var units = new JArray(members);
             foreach (int card in game["gameloot_tbl"].SelectMany(x => x).Select(x => (int)x["loot_unit_id"]).Where(c => c != 0))
                 units.Add(AddUnit(account, card));
 
@@ -304,6 +283,35 @@ namespace GameServer
             answer["clear_result_tbl"] = new JObject { ["stage_id"] = stageId, ["stage_clear_rank"] = QuestRank(stage, turns), ["mvp_unit"] = mvp };
             answer["tower_ranking_tbl"] = FriendRanking(account, towerId).FirstOrDefault(x => (long)x["user_id"] == account.Oid);
             return answer;
+        }
+
+        /// <summary>A clear's pay as a story clear's (ApiQuest.cs QuestClear pays the same): the stage's user_exp and as much
+        /// gold, ranks by ExportUserRank.next_exp; each unit the stage's unit_exp, twice the MVP, levels by ExportUnitLevelExp
+        /// up to the grade's top.</summary>
+        private void PayClear(Account account, JToken stage, IEnumerable<JObject> units, long mvp)
+        {
+            var info = account.User;
+            int gain = (int)stage["user_exp"];
+            info["total_exp"] = (long)info["total_exp"] + gain;
+            info["game_money"] = (long)info["game_money"] + gain;
+            var ranks = Table("ExportUserRank");
+            while (true)
+            {
+                var row = ranks.FirstOrDefault(x => (int)x["level"] == (int)info["user_level"]);
+                if (row == null || (long)info["total_exp"] < (int)row["next_exp"] || !ranks.Any(x => (int)x["level"] == (int)info["user_level"] + 1))
+                    break;
+                info["user_level"] = (int)info["user_level"] + 1;
+            }
+            foreach (var unit in units)
+            {
+                int grade = (int)Character(unit)["grade"];
+                var top = LevelExp(grade, MaxLevel(grade));
+                int exp = (int)unit["unit_total_exp"] + (int)stage["unit_exp"] * ((long)unit["unit_oid"] == mvp ? 2 : 1);
+                if (top != null && exp >= (int)top["next_exp"])
+                    exp = (int)top["next_exp"] - 1;
+                unit["unit_total_exp"] = exp;
+                unit["unit_level"] = LevelOf(grade, exp);
+            }
         }
 
         /// <summary>A week's ranking rows (ApiOutCellRankingInfo) in rank order: the seeded players' and every account's.</summary>

@@ -90,11 +90,7 @@ namespace GameServer
         private MultiGameRoomPlayerUnitInfoStruct RoomUnit(Account account, long unitOid)
         {
             var info = new MultiGameRoomPlayerUnitInfoStruct();
-            var u = account.List("unit_tbl").FirstOrDefault(x => (long)x["unit_oid"] == unitOid);
-            if (u != null)
-                info.SetUnitInfo((long)u["unit_oid"], (int)u["unit_table_index"], (long)u["unit_total_exp"], (int)u["unit_level"], (int?)u["unit_awake_level"] ?? 0,
-                    (int)u["unit_level_upgrade"], (int)u["unit_luck_point"], (int)u["boost_attack"], (int)u["boost_distance"], (int)u["boost_hp"],
-                    (long)u["ultimateskill"], (int)u["ultimateskill_exp"], (int)u["unit_equip_cubeid"]);
+            SetUnit(account, unitOid, info.SetUnitInfo);
             return info;
         }
 
@@ -102,12 +98,18 @@ namespace GameServer
         private OVsOGameRoomPlayerUnitInfoStruct BattleUnit(Account account, long unitOid)
         {
             var info = new OVsOGameRoomPlayerUnitInfoStruct();
+            SetUnit(account, unitOid, info.SetUnitInfo);
+            return info;
+        }
+
+        /// <summary>Gives the account's unit to a packet's SetUnitInfo; nothing for no unit.</summary>
+        private static void SetUnit(Account account, long unitOid, Action<long, int, long, int, int, int, int, int, int, int, long, int, int> set)
+        {
             var u = account == null ? null : account.List("unit_tbl").FirstOrDefault(x => (long)x["unit_oid"] == unitOid);
             if (u != null)
-                info.SetUnitInfo((long)u["unit_oid"], (int)u["unit_table_index"], (long)u["unit_total_exp"], (int)u["unit_level"], (int?)u["unit_awake_level"] ?? 0,
+                set((long)u["unit_oid"], (int)u["unit_table_index"], (long)u["unit_total_exp"], (int)u["unit_level"], (int?)u["unit_awake_level"] ?? 0,
                     (int)u["unit_level_upgrade"], (int)u["unit_luck_point"], (int)u["boost_attack"], (int)u["boost_distance"], (int)u["boost_hp"],
                     (long)u["ultimateskill"], (int)u["ultimateskill_exp"], (int)u["unit_equip_cubeid"]);
-            return info;
         }
 
         private static JObject Deck(Account account, long deckOid)
@@ -235,22 +237,34 @@ namespace GameServer
                     SendRoom(target);
                     return;
                 }
-                case RoomJsonData_Req json when room != null:
+                default:
+                    if (room != null)
+                        InRoom(peer, room.Peers, room.Owner, packet);
+                    return;
+            }
+        }
+
+        /// <summary>A room message or a force-logout, alike in a co-op room and a 1v1 battle: a message goes to everyone
+        /// else in the room, or to the room's owner (host) only; never back to the sender. A logout closes that player.</summary>
+        private static void InRoom(Peer peer, List<Peer> peers, long host, PacketBase packet)
+        {
+            switch (packet)
+            {
+                case RoomJsonData_Req json:
                 {
-                    // To everyone else in the room, or to the room's owner only; never back to the sender.
                     var ack = new RoomJsonData_Ack();
                     ack.MakeRoomJsonData_Ack(json.jsonData);
-                    foreach (var p in room.Peers)
+                    foreach (var p in peers)
                     {
                         bool toHost = json.cmdCode == (uint)MULTIPLAY_SOCKET_PROTOCOL.RESPONSE_GAME_MESSAGE_TO_HOST;
-                        if (p != peer && (!toHost || p.Oid == room.Owner))
+                        if (p != peer && (!toHost || p.Oid == host))
                             p.Send(ack);
                     }
                     return;
                 }
-                case AnteServerForceLogout_Req logout when room != null:
+                case AnteServerForceLogout_Req logout:
                 {
-                    var target = room.Peers.FirstOrDefault(p => p.Oid == logout.playeroid && p != peer);
+                    var target = peers.FirstOrDefault(p => p.Oid == logout.playeroid && p != peer);
                     if (target != null)
                     {
                         target.Send(Notice((uint)MULTIPLAY_SOCKET_PROTOCOL.RESPONSE_LOGOUT));
@@ -274,9 +288,15 @@ namespace GameServer
             }
             room.Peers.Remove(peer);
             room.Decks.Remove(peer.Oid);
+            SendOut(room.Peers, peer.Oid);
+        }
+
+        /// <summary>A player gone from a room or a battle: RoomOut_Ack (1001013) to the rest.</summary>
+        private static void SendOut(List<Peer> peers, long oid)
+        {
             var ack = new RoomOut_Ack();
-            ack.MakeRoomOut_Ack(peer.Oid);
-            foreach (var p in room.Peers)
+            ack.MakeRoomOut_Ack(oid);
+            foreach (var p in peers)
                 p.Send(ack);
         }
 
@@ -368,8 +388,6 @@ namespace GameServer
             public readonly List<long> Ended = new List<long>();
         }
 
-        public IEnumerable<BattleRoom> BattleRooms { get { return battleRooms.Values; } }
-
         private OVsOGameRoomPlayerStruct BattlePlayer(AnteEntry entry)
         {
             var account = Store.Find(entry.Oid);
@@ -425,28 +443,10 @@ namespace GameServer
                         p.Send(ack);
                     return;
                 }
-                case RoomJsonData_Req json when room != null:
-                {
-                    var ack = new RoomJsonData_Ack();
-                    ack.MakeRoomJsonData_Ack(json.jsonData);
-                    foreach (var p in room.Peers)
-                    {
-                        bool toHost = json.cmdCode == (uint)MULTIPLAY_SOCKET_PROTOCOL.RESPONSE_GAME_MESSAGE_TO_HOST;
-                        if (p != peer && (!toHost || p.Oid == room.Master.Oid))
-                            p.Send(ack);
-                    }
+                default:
+                    if (room != null)
+                        InRoom(peer, room.Peers, room.Master.Oid, packet);
                     return;
-                }
-                case AnteServerForceLogout_Req logout when room != null:
-                {
-                    var target = room.Peers.FirstOrDefault(p => p.Oid == logout.playeroid && p != peer);
-                    if (target != null)
-                    {
-                        target.Send(Notice((uint)MULTIPLAY_SOCKET_PROTOCOL.RESPONSE_LOGOUT));
-                        target.Close();
-                    }
-                    return;
-                }
             }
         }
 
@@ -457,10 +457,7 @@ namespace GameServer
                 return;
             peer.Room = null;
             room.Peers.Remove(peer);
-            var ack = new RoomOut_Ack();
-            ack.MakeRoomOut_Ack(peer.Oid);
-            foreach (var p in room.Peers)
-                p.Send(ack);
+            SendOut(room.Peers, peer.Oid);
         }
 
         #endregion
