@@ -3,6 +3,7 @@ using System.Linq;
 using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
+using static Tests.Game;
 
 namespace Tests
 {
@@ -31,19 +32,9 @@ namespace Tests
         {
             var game = Game.AtMain(nickname);
             game.Host.Server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = nickname + "2", ["device_id"] = nickname });
-            game.Run("wait 2");
-            foreach (var ok in new[] { "UI Root/ui_popup_notice_root/ui_popup_notice/btn_ok", "UI Root/ui_popup_attendance_root/ui_popup_attendance/btn_ok" })
-            {
-                if (game.Host.Find(ok) != null)
-                    game.Run("click " + ok, "wait 1");
-            }
+            game.PastEntryPopups();
             game.Run("click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2");
             return game;
-        }
-
-        private static Account Me(Game game)
-        {
-            return game.Host.Server.Store.Find(Singleton<AppManager>.Instance.userInfo.user_oid);
         }
 
         /// <summary>From a stage list: the stage, the helper, the team's start; the battle's loading.</summary>
@@ -54,7 +45,7 @@ namespace Tests
 
         private static JObject EventDungeon(Game game, int chapterId)
         {
-            var info = game.Host.Server.Call(new JObject { ["CMD"] = "GET_EVENT_INFORMATION2", ["user_oid"] = Me(game).Oid, ["sessionkey"] = Me(game).Data["account_tbl"]["sessionkey"] });
+            var info = Call(game.Host.Server, Me(game), "GET_EVENT_INFORMATION2");
             return info["special_dungeon_tbl"].Concat(info["event_standard_dungeon_tbl"]).OfType<JObject>().Single(d => (int)d["chapter_id"] == chapterId);
         }
 
