@@ -66,7 +66,7 @@ namespace Tests
                 Assert.Contains("ui_event_time \"종료까지 28d", game.Host.Show(Special + "item_00"));
                 Assert.Contains("ui_chapter_name \"그림자 슬라임의 동굴\"", game.Host.Show(Special + "item_01"));
 
-                game.Run("key escape", "wait 2", "key escape", "wait 2", "click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2",
+                game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_main", "wait 2", "click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2",
                     "click " + Mode + "ui_event_banner", "wait 2");
                 Assert.Contains("ui_stage_name \"황금 슬라임\"", game.Host.Show(Stage));
                 IntoBattle(game, Stage);
