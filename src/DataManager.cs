@@ -4487,7 +4487,6 @@ public class DataManager : Singleton<DataManager>
 		textData = ResourceHelper.LoadJsonData("ExportCube");
 		cubeCostDataList = JsonHelper.DeserializeObject<List<ExportCubeCostData>>(textData);
 
-		StartCoroutine(LoadCubeData());
 		yield break;
 	}
 
@@ -4647,6 +4646,7 @@ var unit = from u in unitMutationDataList
 			StartCoroutine(LoadEventData());
 			yield return new WaitForSeconds(0.1f);
 
+			StartCoroutine(LoadCubeData());
 			yield return new WaitForSeconds(0.1f);
 
 			loadedData = true;
@@ -4708,6 +4708,7 @@ var unit = from u in unitMutationDataList
 			callback(loadBundleCount++);
 			yield return new WaitForSeconds(0.1f);
 
+			StartCoroutine(LoadCubeData());
 			yield return new WaitForSeconds(0.1f);
 
 			loadedData = true;

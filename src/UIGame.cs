@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Holoville.HOTween;
 using UnityEngine;
-using FrigLib;
+using BroadcastSystem = FrigLib.BroadcastSystem;
 
 public class UIGame : MonoBehaviour, IUserStatusEventHandler
 {

@@ -1914,20 +1914,20 @@ public class Unit : Entity
 		// this silently. Interval and tween delay both apply, so the move starts after twice the
 		// delay.
 		sequence.Append(HOTween.To(this, 1.8f, new TweenParms().Delay(delay).Prop("CenterPosition", to).Ease(EaseType.EaseInOutExpo)));
-		sequence.InsertCallback(delay + 2.4f, delegate ()
+		sequence.InsertCallback(delay + 2.4f, delegate
 		{
 			LookAtDirection = lookAtDir;
 			AnimationControl.CheckAnimationDirection();
 		});
-		sequence.InsertCallback(delay + 1f, delegate ()
+		sequence.InsertCallback(delay + 1f, delegate
 		{
 			Sound.PlaySound(UnitSound.UnitSoundEffectType.NormalParticipation);
 		});
-		sequence.InsertCallback(delay + 0.5f, delegate ()
+		sequence.InsertCallback(delay + 0.5f, delegate
 		{
 			AnimationControl.PlayRun();
 		});
-		sequence.InsertCallback(delay + 1.2f, delegate ()
+		sequence.InsertCallback(delay + 1.2f, delegate
 		{
 			AnimationControl.PlayIdle();
 		});
@@ -1943,11 +1943,11 @@ public class Unit : Entity
 		Sequence sequence = new Sequence(new SequenceParms());
 		BodyTransform.localPosition = new Vector3(0f, 10f, 0f);
 		sequence.Append(HOTween.To(BodyTransform, 1f, new TweenParms().Prop("localPosition", Vector3.zero).Ease(EaseType.EaseInQuint)));
-		sequence.InsertCallback(0.7f, delegate ()
+		sequence.InsertCallback(0.7f, delegate
 		{
 			Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.EFFECT_BOSSAPPEARANCE, 1f);
 		});
-		sequence.InsertCallback(1f, delegate ()
+		sequence.InsertCallback(1f, delegate
 		{
 			Singleton<FXManager>.Instance.ActivateFX("ef_boss_appearance", BottomPosition, true);
 		});

@@ -8,7 +8,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The collection (jobs 25-28): the unit book with its sort and the prologue replay, the team emblems, the mini-novels,
+    /// The collection: the unit book with its sort and the prologue replay, the team emblems, the mini-novels,
     /// and the cube and luck-sphere screens that only a banner naming their layer opens.
     /// </summary>
     public class CollectionTests

@@ -7,7 +7,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>Special and event dungeons (job 8), character episodes (job 9) and the resume of a saved run.
+    /// <summary>Special and event dungeons, character episodes and the resume of a saved run.
     /// The server's event dungeons take turns: the first Special chapter (21101) is open, the next (21102) is listed
     /// before its turn.</summary>
     public class EpisodeTests
@@ -49,7 +49,7 @@ namespace Tests
             return info["special_dungeon_tbl"].Concat(info["event_standard_dungeon_tbl"]).OfType<JObject>().Single(d => (int)d["chapter_id"] == chapterId);
         }
 
-        // ---- job 8: special and event dungeons
+        // ---- special and event dungeons
 
         [Fact]
         public void TheOpenSpecialDungeonsBannerLeadsIntoItsBattleAndTheListShowsTheNextToo()
@@ -98,7 +98,7 @@ namespace Tests
             }
         }
 
-        // ---- job 9: character episodes
+        // ---- character episodes
 
         /// <summary>The episode list, Arin's team and chapter, the stages of the chapter.</summary>
         private static void ToEpisodeStages(Game game)

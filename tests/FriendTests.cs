@@ -1,10 +1,11 @@
 using System.Linq;
+using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>Friends (jobs 29-31): search and request, the lists and incoming requests, invite.
+    /// <summary>Friends: search and request, the lists and incoming requests, invite.
     /// The other accounts are made and act through the server's own API, as a second player's client would.</summary>
     public class FriendTests
     {
@@ -23,24 +24,16 @@ namespace Tests
             return game;
         }
 
-        /// <summary>A call to the server as another client makes it (encrypted, through the API).</summary>
-        private static JObject Call(Game game, JObject json)
+        /// <summary>Another player's new account.</summary>
+        private static Account OtherPlayer(Game game, string nickname)
         {
-            json["game_lang_code"] = "lang_kr";
-            string answer = game.Host.Server.Api(FGCrypt.AesEncryptBase64(json.ToString(), FGCrypt.ENCRYPTAPIKEY));
-            return JObject.Parse(FGCrypt.AesDecryptBase64(answer, FGCrypt.DECRYPTAPIKEY));
+            var answer = game.Host.Server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = nickname, ["device_id"] = nickname, ["account_platform"] = "account_none", ["account_platform_Id"] = "" });
+            return game.Host.Server.Store.Find((long)answer["account_tbl"]["user_oid"]);
         }
 
-        /// <summary>Another player's new account: its session (user_oid, sessionkey).</summary>
-        private static JObject OtherPlayer(Game game, string nickname)
+        private static void RequestFrom(Game game, Account other, long to)
         {
-            var answer = Call(game, new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = nickname, ["device_id"] = nickname, ["account_platform"] = "account_none", ["account_platform_Id"] = "" });
-            return (JObject)answer["account_tbl"];
-        }
-
-        private static void RequestFrom(Game game, JObject session, long to)
-        {
-            var answer = Call(game, new JObject { ["CMD"] = "SET_FRIEND_REQUEST", ["user_oid"] = session["user_oid"], ["sessionkey"] = session["sessionkey"], ["friend_oid"] = to });
+            var answer = Game.Call(game.Host.Server, other, "SET_FRIEND_REQUEST", new JObject { ["friend_oid"] = to });
             Assert.True((bool)answer["res_result"]["result"]);
         }
 
@@ -65,7 +58,7 @@ namespace Tests
         {
             using (var game = AtFriendTab("alpha"))
             {
-                long beta = (long)OtherPlayer(game, "beta")["user_oid"];
+                long beta = OtherPlayer(game, "beta").Oid;
                 game.Run("click UI Root/ui_gnb_friend/btn_group/btn_01", "wait 2");
                 Search(game, beta.ToString());
                 Assert.Contains("nickname \"beta\"", game.Host.Show("UI Root/ui_friend_search"));
@@ -116,7 +109,7 @@ namespace Tests
         {
             using (var game = AtFriendTab("alpha"))
             {
-                long beta = (long)OtherPlayer(game, "beta")["user_oid"];
+                long beta = OtherPlayer(game, "beta").Oid;
                 for (int i = 0; i < 2; i++)
                 {
                     game.Run("click UI Root/ui_gnb_friend/btn_group/btn_01", "wait 2");
@@ -139,7 +132,7 @@ namespace Tests
             using (var game = AtFriendTab("alpha"))
             {
                 var beta = OtherPlayer(game, "beta");
-                long betaOid = (long)beta["user_oid"];
+                long betaOid = beta.Oid;
                 RequestFrom(game, beta, Me);
 
                 game.Run("click UI Root/ui_gnb_friend/btn_group/btn_03", "wait 2");
@@ -173,12 +166,12 @@ namespace Tests
                     "click " + RequestItem, "wait 1",
                     "click UI Root/ui_popup_friend_acceptance_root/ui_popup_friend_acceptance/btn_denial", "wait 2");
                 Assert.Equal(2, game.Host.Server.Store.Find(Me).List("friend_tbl").Count);
-                Assert.Equal(1, others.Count(o => Status(game, (long)o["user_oid"], Me) == null));
+                Assert.Equal(1, others.Count(o => Status(game, o.Oid, Me) == null));
 
                 game.Run("click UI Root/ui_global_navigation/ui_gnb_title/ui_pattern/btn_sort", "wait 1",
                     "click UI Root/ui_popup_OkCancel_root/ui_popup_OkCancel/btn_ok", "wait 2");
                 Assert.Empty(game.Host.Server.Store.Find(Me).List("friend_tbl"));
-                Assert.All(others, o => Assert.Empty(game.Host.Server.Store.Find((long)o["user_oid"]).List("friend_tbl")));
+                Assert.All(others, o => Assert.Empty(o.List("friend_tbl")));
             }
         }
 

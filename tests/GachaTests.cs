@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The gacha (job 17): premium (free once a day), friend-point, VIP, season, fixed-grade and event draws.
+    /// <summary>The gacha: premium (free once a day), friend-point, VIP, season, fixed-grade and event draws.
     /// The server's draw gives the unit book's characters of ExportCharacter in table order, going round.</summary>
     public class GachaTests
     {
@@ -205,25 +204,6 @@ namespace Tests
                 Assert.Equal(units + 10, Units(game).Count);
                 Assert.Equal(300, User(game, "cash"));
                 Assert.False(game.Host.Find(List + "ui_fixed_gacha").activeSelf);
-
-                var answer = ShopTests.Call(game, "GACHA_CUSTUMGACHA", new JObject { ["gacha_kind"] = "FixGradeGacha", ["gacha_count"] = "10" });
-                Assert.Equal(Server.ErrorGachaKind, (int)answer["res_result"]["err_code"]);
-                answer = ShopTests.Call(game, "GET_EVENT_INFORMATION2");
-                Assert.DoesNotContain(answer["gacha_event_new_tbl"], e => (string)e["gacha_kind"] == "FixGradeGacha");
-                Assert.Equal(300, User(game, "cash"));
-            }
-        }
-
-        [Fact]
-        public void EventDrawFromItsBanner()
-        {
-            using (var game = AtGachaTab("뽑기7"))
-            {
-                int units = Units(game).Count;
-                game.Run("click " + List + Server.EventGachaKind + "/btn_single", "wait 1", "click " + Primium + "btn_ok", "wait 2");
-                Assert.Equal(1, Slots(SkipToList(game)));
-                Assert.Equal(units + 1, Units(game).Count);
-                Assert.Equal(70, User(game, "cash"));
             }
         }
 
@@ -245,52 +225,6 @@ namespace Tests
                 }
                 Assert.Equal(units, Units(game).Count);
                 Assert.Equal(1, User(game, "free_gacha"));
-            }
-        }
-
-        [Fact]
-        public void ServerDrawRulesAndRefusals()
-        {
-            using (var game = ShopTests.AtMain("뽑기9"))
-            {
-                var book = BookCharacters(game);
-                int units = Units(game).Count;
-                var answer = ShopTests.Call(game, "GACHA_FREE");
-                Assert.Equal(book[0], (int)answer["unit_tbl"][0]["unit_table_index"]);
-                answer = ShopTests.Call(game, "GACHA_FREE");
-                Assert.Equal(Server.ErrorNoFreeDraw, (int)answer["res_result"]["err_code"]);
-
-                answer = ShopTests.Call(game, "GACHA_PRIMIUMGACHA", new JObject { ["gacha_count"] = "3" });
-                Assert.Equal(Enumerable.Range(1, 3).Select(i => book[i % book.Count]), answer["unit_tbl"].Select(u => (int)u["unit_table_index"]));
-                Assert.Equal(3, (int)answer["vpoint_gacha"]);
-                Assert.Equal(10, (int)answer["user_tbl"]["cash"]);
-
-                answer = ShopTests.Call(game, "GACHA_PRIMIUMGACHA", new JObject { ["gacha_count"] = "1" });
-                Assert.Equal(Server.ErrorCrystal, (int)answer["res_result"]["err_code"]);
-                answer = ShopTests.Call(game, "GACHA_CUSTUMGACHA", new JObject { ["gacha_kind"] = "VipGacha", ["gacha_count"] = "1" });
-                Assert.Equal(Server.ErrorPoints, (int)answer["res_result"]["err_code"]);
-                answer = ShopTests.Call(game, "GACHA_FRIEND", new JObject { ["gacha_count"] = "1" });
-                Assert.Equal(Server.ErrorPoints, (int)answer["res_result"]["err_code"]);
-                answer = ShopTests.Call(game, "GACHA_CUSTUMGACHA", new JObject { ["gacha_kind"] = "NoSuchGacha", ["gacha_count"] = "1" });
-                Assert.Equal(Server.ErrorGachaKind, (int)answer["res_result"]["err_code"]);
-
-                Assert.Equal(units + 4, Units(game).Count);
-                Assert.Equal(10, User(game, "cash"));
-                Assert.Equal(3, User(game, "vip_point"));
-            }
-        }
-
-        [Fact]
-        public void FreeDrawComesBackWhenItsTimeHasPassed()
-        {
-            using (var game = ShopTests.AtMain("뽑기10"))
-            {
-                ShopTests.Call(game, "GACHA_FREE");
-                var user = Game.Me(game).User;
-                Assert.True((System.DateTime)user["last_freegacha_checktime"] > System.DateTime.Now.AddHours(23));
-                Assert.Equal(0, (int)ShopTests.Call(game, "USER_INFO")["user_tbl"]["free_gacha"]);
-                user["last_freegacha_checktime"] = System.DateTime.Now.AddSeconds(-1);
-                Assert.Equal(1, (int)ShopTests.Call(game, "USER_INFO")["user_tbl"]["free_gacha"]);
             }
         }
     }

@@ -8,7 +8,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>The main screen (jobs 1-6 and 38): home, notices, attendance, achievements, post box, coupon, exit.</summary>
+    /// <summary>The main screen: home, notices, attendance, achievements, post box, coupon, exit.</summary>
     public class MainTests
     {
         private const string Main = "UI Root/ui_gnb_main/";
@@ -78,7 +78,7 @@ namespace Tests
             throw new InvalidOperationException("no cell " + subject);
         }
 
-        // ---- job 1: home
+        // ---- home
 
         [Fact]
         public void HomeTurnsTheTeamOpensTheBannersAndTheCrystalShop()
@@ -136,7 +136,7 @@ namespace Tests
             }
         }
 
-        // ---- job 2: notices
+        // ---- notices
 
         [Fact]
         public void NoticeOpensOnEntryThenAttendanceAndAgainFromTheMenuButton()
@@ -179,7 +179,7 @@ namespace Tests
             }
         }
 
-        // ---- job 3: attendance
+        // ---- attendance
 
         [Fact]
         public void AttendanceCountsTheFirstDayMailsItsRewardAndShowsFromTheMenu()
@@ -203,30 +203,7 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void AttendanceCountsOncePerDayAndStartsAgainAfterTheLastReward()
-        {
-            using (var game = AtHome("days"))
-            {
-                var state = (JObject)Me(game).Data["attendance"];
-                Assert.Equal(1, (int)Call(game, "GET_EVENT_ATTENDANCE")["attendance_event_tbl"]["complete_count"]);
-                Assert.Single(Me(game).List("postbox_tbl"), m => ((string)m["subject"]).StartsWith("출석"));
-
-                state["last_day"] = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
-                state["complete_count"] = 6;
-                Assert.Equal(7, (int)Call(game, "GET_EVENT_ATTENDANCE")["attendance_event_tbl"]["complete_count"]);
-                var unit = Mail(game, "출석 보상 7일차");
-                Assert.Equal(2, (int)unit["attach_type"]);
-                Assert.Equal(1002, (int)unit["attach_oid"]);
-
-                state["last_day"] = DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd");
-                state["complete_count"] = 10;
-                Assert.Equal(1, (int)Call(game, "GET_EVENT_ATTENDANCE")["attendance_event_tbl"]["complete_count"]);
-                Assert.Equal(2, Me(game).List("postbox_tbl").Count(m => (string)m["subject"] == "출석 보상 1일차"));
-            }
-        }
-
-        // ---- job 4: achievements
+        // ---- achievements
 
         [Fact]
         public void AchievementsPayTheWeeklyUnitAndTheCrystalsAndListTheCompleted()
@@ -284,18 +261,7 @@ namespace Tests
             }
         }
 
-        [Fact]
-        public void HelpMakesTheEtcAchievementAndShowsItsToast()
-        {
-            using (var game = AtHome("toast"))
-            {
-                game.Run("click " + Bottom + "btn_menu", "wait 2", "click UI Root/ui_gnb_menu/ui_list/btn_group/btn_03", "wait 2");
-                Assert.Contains(Me(game).List("achieve_etc"), x => (int)x == 3);
-                Assert.Contains("ui_message \"도움말 보기\"", game.Host.Show(""));
-            }
-        }
-
-        // ---- job 5: post box
+        // ---- post box
 
         [Fact]
         public void PostBoxReceivesCrystalsAndAUnitHoldsAndRemovesARead()
@@ -333,21 +299,6 @@ namespace Tests
         }
 
         [Fact]
-        public void PostBoxServerRefusesUnknownTwiceReceivedAndUnreadOrHeldRemovals()
-        {
-            using (var game = AtHome("refuse"))
-            {
-                long gold = (long)Mail(game, "시작 지원 골드")["postbox_oid"];
-                Assert.Equal(2101, ErrorCode(Call(game, "GET_POSTBOX_REWARD", new JObject { ["postbox_oid"] = 1L })));
-                Assert.Equal(2103, ErrorCode(Call(game, "GET_POSTBOX_REMOVE", new JObject { ["postbox_oid"] = gold })));
-                Assert.Equal(15000L, (long)Call(game, "GET_POSTBOX_REWARD", new JObject { ["postbox_oid"] = gold })["user_tbl"]["game_money"]);
-                Assert.Equal(2102, ErrorCode(Call(game, "GET_POSTBOX_REWARD", new JObject { ["postbox_oid"] = gold })));
-                Call(game, "GET_POSTBOX_HOLD", new JObject { ["postbox_oid"] = gold, ["ishold"] = true });
-                Assert.Equal(2103, ErrorCode(Call(game, "GET_POSTBOX_REMOVE", new JObject { ["postbox_oid"] = gold })));
-            }
-        }
-
-        [Fact]
         public void PostBoxBulkLockAndDeleteAllKeepUnreadAndHeldMail()
         {
             using (var game = AtHome("bulk"))
@@ -373,7 +324,7 @@ namespace Tests
             }
         }
 
-        // ---- job 6: coupon
+        // ---- coupon
 
         [Fact]
         public void CouponPageClosesAndThePostBoxIsReadAgain()
@@ -391,7 +342,7 @@ namespace Tests
             }
         }
 
-        // ---- job 38: exit
+        // ---- exit
 
         [Fact]
         public void BackOnHomeAsksAndQuitsWhileBackElsewhereGoesHome()

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>The menu (jobs 32-37): options, user info, account transfer and sign-out, logout, backup and the
+    /// <summary>The menu: options, user info, account transfer and sign-out, logout, backup and the
     /// restore at the title, help.</summary>
     public class MenuTests
     {
@@ -218,13 +218,14 @@ namespace Tests
         }
 
         [Fact]
-        public void HelpOpensTheHelpPageAndCompletesTheHelpMission()
+        public void HelpOpensTheHelpPageAndCompletesTheHelpMissionWithItsToast()
         {
             using (var game = AtMenu("alpha"))
             {
                 game.Run("click " + Menu + "btn_03", "wait 2");
                 Assert.Contains("WebViewObject {http://help.example/Help}", game.Host.Show("UI Root/WebViewObject_root"));
                 Assert.True(Singleton<AppManager>.Instance.achieveDataList.Single(a => a.location_value == "HELP").is_achieve);
+                Assert.Contains("ui_message \"도움말 보기\"", game.Host.Show(""));
             }
         }
     }

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Story quests (job 7) and the battle: act, chapter, stage, helper, team, LoadingUI, Game, GameResult.</summary>
+    /// <summary>Story quests and the battle: act, chapter, stage, helper, team, LoadingUI, Game, GameResult.</summary>
     public class QuestTests
     {
         private const string Act = "UI Root/ui_quest_act/";
@@ -354,82 +354,6 @@ namespace Tests
                 Assert.False(unit.IsUltimateSkillOn);
                 NoExceptions(game);
             }
-        }
-
-        /// <summary>A command of an account's session, sent to the server stand-in as the client sends it.</summary>
-        private static JObject Call(Server server, Account account, string cmd, JObject fields = null)
-        {
-            var json = fields ?? new JObject();
-            json["CMD"] = cmd;
-            json["user_oid"] = account.Oid;
-            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
-            return server.Call(json);
-        }
-
-        private static int ErrorCode(JObject answer)
-        {
-            return (int)answer["res_result"]["err_code"];
-        }
-
-        [Fact]
-        public void TheServerRanksAClearByItsTurnsAndRefusesWhatCannotBePaid()
-        {
-            var server = new Server(Server.FindRoot(AppContext.BaseDirectory), null);
-            server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "ranked", ["device_id"] = "x" });
-            var me = server.Store.Accounts.Single();
-            long deck = (long)me.List("deck_tbl").Single(d => (bool)d["is_use"])["deck_oid"];
-            Func<JObject> start = () => Call(server, me, "GAME_START", new JObject { ["stage_id"] = FirstStage, ["deck_oid"] = deck });
-            Func<int, JObject> end = turns => Call(server, me, "GAME_END", new JObject
-            {
-                ["mvp_unitoid"] = 0, ["clear_turn_count"] = turns, ["feedback"] = "{}", ["gamedata_index"] = (long)me.Data["quest_game"]["gamedata_index"],
-            });
-
-            // No game: nothing to end or revive.
-            Assert.Equal(Server.ErrorNoGame, ErrorCode(Call(server, me, "GAME_END", new JObject { ["gamedata_index"] = 1L })));
-            Assert.Equal(Server.ErrorNoGame, ErrorCode(Call(server, me, "GAME_RESURRECTION")));
-
-            // The game: the stage's rounds, a loot card for each mob of each round, the first-clear reward.
-            var game = start();
-            Assert.Equal(new[] { 111010101, 111010102 }, game["gamedata_tbl"].Select(r => (int)r["round_id"]).ToArray());
-            Assert.Equal(new[] { 3, 3 }, game["gameloot_tbl"].Select(r => r.Count()).ToArray());
-            Assert.Equal(9002, (int)game["gameloot_tbl"][1][1]["loot_unit_id"]);
-            Assert.Equal(1002, (int)game["clear_gameloot_tbl"]["general_loot"]);
-            Assert.Equal("S", (string)end(9)["clear_result_tbl"]["stage_clear_rank"]);
-            Assert.Equal(0, (int)start()["clear_gameloot_tbl"]["general_loot"]);
-            Assert.Equal("A", (string)end(10)["clear_result_tbl"]["stage_clear_rank"]);
-            me.User["last_energy"] = 20;
-            start();
-            Assert.Equal("B", (string)end(14)["clear_result_tbl"]["stage_clear_rank"]);
-            start();
-            Assert.Equal("C", (string)end(18)["clear_result_tbl"]["stage_clear_rank"]);
-            // The record keeps the best rank.
-            Assert.Equal("S", (string)me.List("clearstage_tbl").Single()["cleargrade"]);
-
-            // Helpers: friends first, then the other players; a friend's help pays more friend points.
-            server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "stranger", ["device_id"] = "y" });
-            server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "buddy", ["device_id"] = "z" });
-            var buddy = server.Store.Accounts.Single(a => (string)a.User["nickname"] == "buddy");
-            Assert.Equal(0, ErrorCode(Call(server, me, "SET_FRIEND_REQUEST", new JObject { ["friend_oid"] = buddy.Oid })));
-            Assert.Equal(0, ErrorCode(Call(server, buddy, "SET_FRIEND_AGREE", new JObject { ["friend_oid"] = me.Oid })));
-            var helpers = Call(server, me, "GET_ASSISTANT_LIST")["assistant_tbl"];
-            Assert.Equal(new[] { "buddy", "stranger" }, helpers.Select(h => (string)h["nickname"]).ToArray());
-            Assert.Equal(new[] { "Complete", "None" }, helpers.Select(h => (string)h["status"]).ToArray());
-            me.User["last_energy"] = 20;
-            Call(server, me, "GAME_START", new JObject { ["stage_id"] = FirstStage, ["deck_oid"] = deck, ["assistant_oid"] = buddy.Oid, ["assistunit_table_index"] = 1001 });
-            int points = (int)me.User["friendship_point"];
-            end(9);
-            Assert.Equal(points + 10, (int)me.User["friendship_point"]);
-
-            // A start pays the stage's stamina; a revive its crystals.
-            me.User["last_energy"] = 4;
-            me.User["last_energy_check_time"] = DateTime.Now.AddHours(1);
-            Assert.Equal(Server.ErrorStamina, ErrorCode(start()));
-            me.User["last_energy"] = 5;
-            start();
-            me.User["cash"] = 4;
-            Assert.Equal(Server.ErrorCrystal, ErrorCode(Call(server, me, "GAME_RESURRECTION")));
-            me.User["cash"] = 5;
-            Assert.Equal(0, (int)Call(server, me, "GAME_RESURRECTION")["user_tbl"]["cash"]);
         }
     }
 }

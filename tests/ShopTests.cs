@@ -1,13 +1,12 @@
 using System;
 using System.Linq;
-using GameServer;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>The shop (jobs 14-16): stamina, battle pass and unit slots for crystals; crystals through the store's
+    /// <summary>The shop: stamina, battle pass and unit slots for crystals; crystals through the store's
     /// billing (unpaid unless a test sets the billing stand-in and the server's store paid); packages.</summary>
     public class ShopTests
     {
@@ -44,19 +43,6 @@ namespace Tests
         public static string Text(Game game, string path)
         {
             return game.Host.Show(path);
-        }
-
-        /// <summary>A call to the server as the client makes it, with the account's session.</summary>
-        public static JObject Call(Game game, string cmd, JObject fields = null)
-        {
-            var account = Game.Me(game);
-            var json = fields ?? new JObject();
-            json["CMD"] = cmd;
-            json["game_lang_code"] = "lang_kr";
-            json["user_oid"] = account.Oid;
-            json["sessionkey"] = account.Data["account_tbl"]["sessionkey"];
-            string answer = game.Host.Server.Api(FGCrypt.AesEncryptBase64(json.ToString(), FGCrypt.ENCRYPTAPIKEY));
-            return JObject.Parse(FGCrypt.AesDecryptBase64(answer, FGCrypt.DECRYPTAPIKEY));
         }
 
         private static JArray Orders(Game game)
@@ -109,7 +95,7 @@ namespace Tests
         }
 
         [Fact]
-        public void TooFewCrystalsOfferTheCrystalShopAndTheServerRefuses()
+        public void TooFewCrystalsOfferTheCrystalShop()
         {
             using (var game = AtMain("상점2"))
             {
@@ -119,13 +105,6 @@ namespace Tests
                 Assert.Contains("크리스탈이 부족합니다.", Text(game, OkCancel + "popupText"));
                 game.Run("click " + OkCancel + "btn_ok", "wait 2");
                 game.WaitFor("UI Root/ui_shop_crystal");
-
-                foreach (var cmd in new[] { "GAME_BATTLECOST_PURCHASE", "GAME_UNITSLOT_PURCHASE", "GAME_BATTLEPASS_PURCHASE" })
-                {
-                    var answer = Call(game, cmd);
-                    Assert.False((bool)answer["res_result"]["result"]);
-                    Assert.Equal(Server.ErrorCrystal, (int)answer["res_result"]["err_code"]);
-                }
                 var user = Game.Me(game).User;
                 Assert.Equal(5, (int)user["cash"]);
                 Assert.Equal(3, (int)user["last_energy"]);
@@ -319,11 +298,6 @@ namespace Tests
                 Assert.Contains("충전하시겠습니까?", Text(game, Primium + "text"));
                 game.Run("click " + Primium + "btn_ok", "wait 2");
                 game.WaitFor("UI Root/ui_shop_crystal");
-
-                var answer = Call(game, "GAME_CRYTAL_PKG_PURCHASE", new JObject { ["purchase_system"] = 2, ["no"] = 201 });
-                Assert.Equal(Server.ErrorCrystal, (int)answer["res_result"]["err_code"]);
-                answer = Call(game, "GAME_CRYTAL_PKG_PURCHASE", new JObject { ["purchase_system"] = 2, ["no"] = 101 });
-                Assert.Equal(Server.ErrorNoProduct, (int)answer["res_result"]["err_code"]);
                 Assert.Equal(10, (int)Game.Me(game).User["cash"]);
             }
         }

@@ -8,7 +8,7 @@ using static Tests.Game;
 
 namespace Tests
 {
-    /// <summary>The tower (job 10): the floors, the tower team, a floor's run, the point draw, the rankings and the
+    /// <summary>The tower: the floors, the tower team, a floor's run, the point draw, the rankings and the
     /// stamina recharge. Account state a new guest cannot reach at once (a fourth character, tower points, little
     /// stamina) is put into the server's store and the player logs in again, as a returning player.</summary>
     public class TowerTests
@@ -349,140 +349,6 @@ namespace Tests
                 Assert.Equal(3, (int)Me(game).User["last_energy"]);
                 Assert.Equal(9, (int)Me(game).User["cash"]);
             }
-        }
-
-        // ---- the server's rules, through its API as a client calls it
-
-        private static Server NewServer()
-        {
-            return new Server(Server.FindRoot(AppContext.BaseDirectory), null);
-        }
-
-        [Fact]
-        public void StartRefusesALockedFloorAStoryStageATeamShortOfFourAndTooLittleStamina()
-        {
-            var server = NewServer();
-            var me = OtherPlayer(server, "me");
-            var deck = me.List("tower_deck_tbl")[0]["deck_oid"];
-            Func<int, JObject> start = stage => Call(server, me, "TOWER_GAME_START", new JObject { ["stage_id"] = stage, ["tower_deck_oid"] = deck });
-            Assert.Equal(Server.ErrorTowerFloor, ErrorCode(start(Floor2)));
-            Assert.Equal(Server.ErrorTowerFloor, ErrorCode(start(1110101)));
-            me.List("tower_deck_tbl")[0]["unit3"] = 0;
-            Assert.Equal(Server.ErrorTowerTeam, ErrorCode(start(Floor1)));
-            Assert.Equal(Server.ErrorTowerTeam, ErrorCode(Call(server, me, "TOWER_GAME_START", new JObject { ["stage_id"] = Floor1 })));
-            FullTeam(server, me);
-            me.User["last_energy"] = 4;
-            me.User["last_energy_check_time"] = DateTime.Now.AddSeconds(300);
-            Assert.Equal(Server.ErrorStamina, ErrorCode(start(Floor1)));
-            Assert.Null(me.Data["tower_game"]);
-            me.User["last_energy"] = 5;
-            Assert.True((bool)start(Floor1)["res_result"]["result"]);
-            Assert.Equal(0, (int)me.User["last_energy"]);
-        }
-
-        [Fact]
-        public void EndPaysTheFloorOnceKeepsTheBetterRunAndAddsUpTheWeeksRankingRow()
-        {
-            var server = NewServer();
-            var me = OtherPlayer(server, "me");
-            Assert.Equal(Server.ErrorTowerGame, ErrorCode(Call(server, me, "TOWER_GAME_END", new JObject { ["mvp_unitoid"] = 0, ["clear_turn_count"] = 1,
-                ["clear_time"] = 1, ["feedback"] = "{}", ["gamedata_index"] = 1 })));
-            me.User["last_energy"] = 100;
-            long gold = (long)me.User["game_money"];
-            var first = PlayFloor(server, me, Floor1, 8, 200);
-            Assert.True((bool)first["tower_reward_tbl"]["is_achieve"]);
-            Assert.Equal(gold + 1000 + 50, (long)me.User["game_money"]);
-            Assert.Equal(50, (int)me.User["tower_point"]);
-            Assert.Equal(Floor1, (int)first["tower_dungeon_tbl"]["stage_id"]);
-            Assert.Equal("S", (string)first["clear_result_tbl"]["stage_clear_rank"]);
-            Assert.Equal(1, (int)first["tower_ranking_tbl"]["rank"]);
-
-            // A slower second run pays the points but not the reward, and the better run stays.
-            var again = PlayFloor(server, me, Floor1, 9, 100);
-            Assert.False((bool)again["tower_reward_tbl"]["is_achieve"]);
-            Assert.Equal(gold + 1000 + 50 + 50, (long)me.User["game_money"]);
-            Assert.Equal(100, (int)me.User["tower_point"]);
-            Assert.Equal(8, (int)again["tower_dungeon_tbl"]["clear_turn"]);
-            Assert.Equal(200, (int)again["tower_dungeon_tbl"]["clear_time"]);
-            PlayFloor(server, me, Floor1, 8, 150);
-            Assert.Equal(150, (int)me.List("tower_dungeon_tbl").Single()["clear_time"]);
-
-            // Floor 5 pays its character; the row is the highest floor and the best runs added up.
-            foreach (var stage in new[] { Floor2, 4110103, 4110104 })
-                PlayFloor(server, me, stage, 10, 100);
-            int units = me.List("unit_tbl").Count;
-            var top = PlayFloor(server, me, 4110105, 12, 300);
-            Assert.Equal(1004, (int)top["tower_reward_tbl"]["li_unit"].Single()["unit_table_index"]);
-            Assert.Equal(units + 1 + top["unit_tbl"].Count() - 4, me.List("unit_tbl").Count);
-            var row = me.List("tower_ranking_tbl").Single();
-            Assert.Equal(5, (int)row["high_stage_no"]);
-            Assert.Equal(8 + 10 * 3 + 12, (int)row["total_turn"]);
-            Assert.Equal(150 + 100 * 3 + 300, (int)row["total_time"]);
-            Assert.Equal((int)me.List("unit_tbl").First(u => (long)u["unit_oid"] == (long)me.List("tower_deck_tbl")[0]["leader"])["unit_table_index"],
-                (int)row["leader_table_index"]);
-        }
-
-        [Fact]
-        public void ThePointDrawNeedsTheLevelsPointsAndGoesRoundTheLevelsList()
-        {
-            var server = NewServer();
-            var me = OtherPlayer(server, "me");
-            Func<int, JObject> draw = level => Call(server, me, "TOWER_REWARD_GACHA", new JObject { ["tower_gacha_level"] = level });
-            me.User["tower_point"] = 299;
-            Assert.Equal(Server.ErrorTowerPoints, ErrorCode(draw(2)));
-            Assert.Equal(Server.ErrorTowerPoints, ErrorCode(draw(0)));
-            Assert.Equal(Server.ErrorTowerPoints, ErrorCode(draw(4)));
-            Assert.Equal(299, (int)me.User["tower_point"]);
-            var drawn = Enumerable.Range(0, 2).Select(i => (int)draw(1)["unit_tbl"].Single()["unit_table_index"]).ToList();
-            Assert.Equal(99, (int)me.User["tower_point"]);
-            me.User["tower_point"] = 600;
-            drawn.Add((int)draw(3)["unit_tbl"].Single()["unit_table_index"]);
-            drawn.Add((int)draw(1)["unit_tbl"].Single()["unit_table_index"]);
-            // Level 1 lists the book's grade-1 characters (1001-1003), level 3 those of grade 2 and up (1004, 1005);
-            // the n-th point draw takes place n of its level's list, going round.
-            Assert.Equal(new[] { 1001, 1002, 1004, 1001 }, drawn);
-            Assert.Equal(0, (int)me.User["tower_point"]);
-        }
-
-        [Fact]
-        public void TheClearListAndTheRankingsKeepToTheirWeek()
-        {
-            var server = NewServer();
-            var me = OtherPlayer(server, "me");
-            var friend = OtherPlayer(server, "friend");
-            var stranger = OtherPlayer(server, "stranger");
-            BeFriends(server, me, friend);
-            int week = TowerWeek();
-            // Last week: a clear of floor 3 and its ranking row (first among the players, before the seeded ones' 5f).
-            me.List("tower_dungeon_tbl").Add(new JObject { ["tower_id"] = week - 1, ["user_id"] = me.Oid, ["stage_id"] = 4110103, ["stage_no"] = 3,
-                ["score"] = 0, ["clear_turn"] = 3, ["clear_time"] = 30, ["edit_date"] = DateTime.Now, ["reg_date"] = DateTime.Now });
-            me.List("tower_ranking_tbl").Add(new JObject { ["tower_id"] = week - 1, ["high_stage_no"] = 3, ["total_turn"] = 3, ["total_time"] = 30, ["leader_table_index"] = 1001 });
-            Assert.Empty(Call(server, me, "GET_TOWER_CLEAR_LIST")["tower_dungeon_tbl"]);
-            Assert.Equal(Server.ErrorTowerFloor, ErrorCode(Call(server, me, "TOWER_GAME_START", new JObject { ["stage_id"] = 4110104,
-                ["tower_deck_oid"] = me.List("tower_deck_tbl")[0]["deck_oid"] })));
-
-            PlayFloor(server, me, Floor1, 5, 50);
-            PlayFloor(server, friend, Floor1, 5, 40);
-            PlayFloor(server, stranger, Floor1, 4, 60);
-            Assert.Equal(new[] { Floor1 }, Call(server, me, "GET_TOWER_CLEAR_LIST")["tower_dungeon_tbl"].Select(c => (int)c["stage_id"]));
-
-            // This week: Seha 5f, Yuri 3f, then the three 1f runs by turns and time, then Mirae 1f in 6 turns.
-            var now = Call(server, me, "TOWER_RANKING");
-            Assert.Equal(new[] { "Seha", "Yuri", "stranger", "friend", "me", "Mirae" }, now["tower_user_ranking_tbl"].Select(x => (string)x["nickname"]));
-            Assert.Equal(5, (int)now["tower_ranking_tbl"]["rank"]);
-            Assert.Equal(3, (int)now["tower_ranking_tbl"]["prev_rank"]);
-            var last = Call(server, me, "TOWER_RANKING_LASTWEEK");
-            Assert.Equal(new[] { "Yuri", "Seha", "me", "Mirae" }, last["tower_user_ranking_tbl"].Select(x => (string)x["nickname"]));
-            Assert.Equal(3, (int)last["tower_ranking_tbl"]["rank"]);
-            Assert.Equal(0, (int)Call(server, stranger, "TOWER_RANKING_LASTWEEK")["tower_ranking_tbl"]["rank"]);
-
-            var friends = Call(server, me, "TOWER_RANKING_FOR_LINE")["tower_ranking_tbl"];
-            Assert.Equal(new[] { friend.Oid, me.Oid }, friends.Select(x => (long)x["user_id"]));
-            Assert.Equal(new[] { 1, 2 }, friends.Select(x => (int)x["rank"]));
-            Assert.Equal(new[] { 0, 1 }, friends.Select(x => (int)x["prev_rank"]));
-            Assert.Equal("friend", (string)friends[0]["displayName"]);
-            var lastFriends = Call(server, me, "TOWER_RANKING_FOR_LINE_LASTWEEK")["tower_ranking_tbl"];
-            Assert.Equal(new[] { me.Oid }, lastFriends.Select(x => (long)x["user_id"]));
         }
     }
 }

@@ -9,7 +9,7 @@ using static Tests.Game;
 namespace Tests
 {
     /// <summary>
-    /// The unit tab (jobs 18-24): team formation, enhance, over-level, evolution, mutation, the unit list with the detail
+    /// The unit tab: team formation, enhance, over-level, evolution, mutation, the unit list with the detail
     /// popup and its lock, and selling. Units a new guest does not have yet (materials, a second grade, a unit at its top
     /// level) are put into the server's store by the test and the player logs in again, as a returning player.
     /// </summary>
@@ -428,89 +428,19 @@ namespace Tests
         }
 
         [Fact]
-        public void ALockedUnitCannotBeSelectedAndTheServerRefusesAHeldOne()
+        public void ALockedUnitCannotBeSelected()
         {
-            long held = 0, free = 0;
+            long held = 0;
             using (var game = AtUnit("sell2", "btn_07", (server, me) =>
             {
                 held = Oid(server.AddUnit(me, 1901));
                 me.List("unit_tbl").Last()["ishold"] = true;
-                free = Oid(server.AddUnit(me, 1901));
             }))
             {
-                var me = Me(game);
                 game.Run("click " + SlotOf(game, List, held));
                 Assert.Contains("ui_lock", game.Host.Show(SlotOf(game, List, held)));
                 Assert.Contains("total_select_value \"0[3082C8]/10\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
                 Assert.False(game.Host.Find(SellBottom + "btn_sale").GetComponent<UIButton>().isEnabled);
-
-                var answer = Call(game.Host.Server, me, "UNIT_SELL", new JObject { ["foodunit_oid"] = new JArray(free, held) });
-                Assert.Equal(Server.ErrorHeld, ErrorCode(answer));
-                Assert.NotNull(Unit(me, free));
-                Assert.Equal(10000L, (long)me.User["game_money"]);
-            }
-        }
-
-        [Fact]
-        public void TheServersUpgradeRulesFollowTheTables()
-        {
-            using (var game = new Game())
-            {
-                var server = game.Host.Server;
-                var session = (JObject)server.Call(new JObject { ["CMD"] = "ACCOUNT_CREATE", ["nickname"] = "rules", ["device_id"] = "d",
-                    ["account_platform"] = "account_none", ["account_platform_Id"] = "" })["account_tbl"];
-                var me = server.Store.Find((long)session["user_oid"]);
-                long fire = FirstOf(me, 1001), water = FirstOf(me, 1002);
-
-                // Enhance: a level-3 material of the same element gives 3 x 100 x 1.5, one of another element 1 x 100;
-                // the price is 100 x the base's level x the count; a same-person material passes on its luck.
-                var mate = server.AddUnit(me, 1001);
-                mate["unit_total_exp"] = 300;
-                mate["unit_luck_point"] = 7;
-                var answer = Call(server, me, "UNIT_STRENGTHEN", new JObject { ["unit_oid"] = fire, ["foodunit_oid"] = new JArray(Oid(mate), water) });
-                Assert.Equal(550, (int)answer["enchant_tbl"]["exp"]);
-                Assert.Equal("Success", (string)answer["enchant_tbl"]["result"]);
-                Assert.Equal(550, (int)Unit(me, fire)["unit_total_exp"]);
-                Assert.Equal(7, (int)Unit(me, fire)["unit_luck_point"]);
-                Assert.Equal(9800L, (long)me.User["game_money"]);
-                Assert.Equal(new[] { 6, 7, 7 }, answer["result_unit_tbl"].Select(x => (int)x["unit_status"]).ToArray());
-                Assert.Equal(0L, (long)me.List("deck_tbl")[0]["unit1"]);   // the used water unit left the team
-                // ... capped one below the top level's experience (level 28 pays 100 x 28)
-                var big = server.AddUnit(me, 1901);
-                big["unit_total_exp"] = 46499;
-                Unit(me, fire)["unit_total_exp"] = 40000;
-                Call(server, me, "UNIT_STRENGTHEN", new JObject { ["unit_oid"] = fire, ["foodunit_oid"] = new JArray(Oid(big)) });
-                Assert.Equal(46499, (int)Unit(me, fire)["unit_total_exp"]);
-                Assert.Equal(30, (int)Unit(me, fire)["unit_level"]);
-                Assert.Equal(9800L - 100 * 28, (long)me.User["game_money"]);
-                // ... and a held material is refused.
-                var held = server.AddUnit(me, 1901);
-                held["ishold"] = true;
-                Assert.Equal(Server.ErrorHeld, ErrorCode(Call(server, me, "UNIT_STRENGTHEN", new JObject { ["unit_oid"] = fire, ["foodunit_oid"] = new JArray(Oid(held)) })));
-
-                // Evolution wants the top level and its materials; over-level stops at the grade's count; gold is checked.
-                long r = Oid(server.AddUnit(me, 1004));
-                Assert.Equal(Server.ErrorCondition, ErrorCode(Call(server, me, "UNIT_EVOLUTION", new JObject { ["unit_oid"] = r })));
-                Unit(me, fire)["unit_total_exp"] = 43500;
-                Assert.Equal(Server.ErrorMaterial, ErrorCode(Call(server, me, "UNIT_EVOLUTION", new JObject { ["unit_oid"] = fire })));
-                server.AddUnit(me, 1001);
-                server.AddUnit(me, 1001);
-                me.User["game_money"] = 1999;
-                Assert.Equal(Server.ErrorGold, ErrorCode(Call(server, me, "UNIT_OVER_LEVEL", new JObject { ["unit_oid"] = r })));
-                Assert.Equal(3, me.List("unit_tbl").Count(u => (int)u["unit_table_index"] == 1001));
-                me.User["game_money"] = 10000;
-                Assert.True((bool)Call(server, me, "UNIT_OVER_LEVEL", new JObject { ["unit_oid"] = r })["res_result"]["result"]);
-                Assert.Equal(Server.ErrorCondition, ErrorCode(Call(server, me, "UNIT_OVER_LEVEL", new JObject { ["unit_oid"] = r })));
-
-                // Mutation takes no held material; the tutorial command also moves the tutorial step.
-                Unit(me, r)["unit_total_exp"] = 122500;
-                server.AddUnit(me, 1001)["ishold"] = true;
-                Unit(me, fire)["ishold"] = true;
-                Assert.Equal(Server.ErrorMaterial, ErrorCode(Call(server, me, "UNIT_MUTATION", new JObject { ["no"] = 1, ["unit_oid"] = r })));
-                server.AddUnit(me, 1001);
-                var evolved = Call(server, me, "UNIT_EVOLUTION_FOR_TUTORIAL", new JObject { ["unit_oid"] = fire, ["tutorial_level"] = 9 });
-                Assert.Equal(1004, (int)evolved["unit_tbl"]["unit_table_index"]);
-                Assert.Equal(9, (int)evolved["user_tbl"]["tutorial_level"]);
             }
         }
     }

@@ -1,5 +1,5 @@
-// Stand-in for library and engine namespaces that the project's files import but use nothing from
-// (build-gaps.md section 6). A namespace with no type in it does not exist for another assembly, so each
+// Stand-in for library and engine namespaces that the project's files import but use nothing from them.
+// A namespace with no type in it does not exist for another assembly, so each
 // holds one internal, empty marker class, which makes the `using` lines in src resolve and adds nothing
 // the project can reach. A stand-in elsewhere may add real types to any of them.
 

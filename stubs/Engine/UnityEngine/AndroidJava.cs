@@ -103,7 +103,7 @@ namespace UnityEngine
         private const string UnityPlayer = "com.unity3d.player.UnityPlayer";
         private const string Activity = "com.unity3d.player.UnityPlayerActivity";
         private const string Receiver = "NativeManager";
-        private const string TokenPrefix = "standin-lantelio-token:";
+        private const string TokenPrefix = "standin-token:";
 
         private struct Message
         {

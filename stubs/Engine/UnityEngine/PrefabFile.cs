@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: a prefab read from a plain JSON .prefab file (the views a job needs, see the team contract).
+// Stand-in for the Unity engine: a prefab read from a plain JSON .prefab file (the views a job needs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
