@@ -176,10 +176,12 @@ public class UIPostBoxList : UIGNBLayer
 		{
 			UIPopupBase.Pop(popupBase);
 			// Ok (received or lock changed), Custom 0 (deleted) and Custom 1 (reloaded after an
-			// error) all changed the list; Cancel only closed the popup.
+			// error) all changed the list; Cancel only closed the popup. A receive may have made a
+			// mission, so the changed data is read again, as the shop does.
 			if (popupBase.popupParam.msg != UIPopupMsg.Cancel)
 			{
 				RefreshList();
+				UIGlobalNavigation.Instance.ReloadChangeData();
 			}
 		};
 	}

@@ -93,7 +93,7 @@ public class UIPopupAchievement : UIPopupBase
 		{
 			// Unachieved entries with a location get a challenge button; the rest keep only a
 			// centred cancel button.
-			if (achieveData.location_type == BannerAction.Scene)
+			if (achieveData.location_type != 0)
 			{
 				transform.FindChild("btn_ok/Label").GetComponent<UILabel>().text = Singleton<DataManager>.Instance.GetGameText("now_challenge");
 				transform.FindChild("btn_ok").GetComponent<UISprite>().spriteName = "btn_friend";
@@ -124,7 +124,7 @@ public class UIPopupAchievement : UIPopupBase
 		}
 		else
 		{
-			if (achieveWeeklyData.location_type == BannerAction.Scene)
+			if (achieveWeeklyData.location_type != 0)
 			{
 				transform.FindChild("btn_ok/Label").GetComponent<UILabel>().text = Singleton<DataManager>.Instance.GetGameText("now_challenge");
 				transform.FindChild("btn_ok").GetComponent<UISprite>().spriteName = "btn_friend";

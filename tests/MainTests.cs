@@ -268,14 +268,21 @@ namespace Tests
                 game.Run("click " + AchievePopup + "btn_ok", "wait 2");
                 Assert.Equal(GNBLayerMode.PostBoxList, Layer);
 
-                // Receiving a mail makes it: reported once in the sync result, then paid once.
+                // Receiving a mail makes it: the missions are read again, so the home badge counts it beside the
+                // unit and weekly ones; it is paid once.
                 ClickMail(game, "시작 지원 골드");
-                game.Run("click " + PostPopup + "btn_ok", "wait 3");
-                Assert.True(Singleton<ApiManager>.Instance.SyncResult.is_sync_achieve);
+                game.Run("click " + PostPopup + "btn_ok", "wait 3", "click " + Bottom + "btn_main", "wait 2");
+                Assert.Contains("notice_count \"3\"", game.Host.Show(Main + "ui_group/ui_menu/btn_2"));
                 Assert.Contains(2L, Singleton<ApiManager>.Instance.SyncResult.li_complete_achievement);
                 var paid = Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 });
                 Assert.Equal(16000L, (long)paid["user_tbl"]["game_money"]);
                 Assert.Equal(2203, ErrorCode(Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 })));
+
+                // Help's challenge button goes to the menu, where the help button is.
+                game.Run("click " + Main + "ui_group/ui_menu/btn_2", "wait 2", "click " + Achievements + "ui_btn/finished", "wait 1");
+                ClickCell(game, Achievements + "ui_list/ui_scroll/contents", "도움말 보기");
+                game.Run("click " + AchievePopup + "btn_ok", "wait 2");
+                Assert.Equal(GNBLayerMode.GNB_Menu, Layer);
 
                 // A unit raised to level 2 (as an upgrade does) is told after the next command, once.
                 Me(game).List("unit_tbl")[0]["unit_level"] = 2;

@@ -6,6 +6,7 @@ namespace Tests
     public class StartTests
     {
         private const string Nickname = "UI Root/ui_popup_nickname_root/ui_popup_nickname";
+        private const string Agreed = "UI Root/ui_popup_agreed_root/ui_popup_agreed/";
 
         [Fact]
         public void NewGuestReachesTheMainScreenAndLogsInAgainWithTheSavedId()
@@ -34,11 +35,16 @@ namespace Tests
         }
 
         [Fact]
-        public void TheNicknameRuleRefusesAnEmptyAndANineLetterName()
+        public void TheTermsRefuseADisagreementAndTheNicknameRuleAnEmptyAndANineLetterName()
         {
             using (var game = new Game())
             {
-                game.Run(Game.NewGuest("x").Take(13).ToArray());
+                // Both agreed, then privacy disagreed: its agree is unticked and OK refuses.
+                string[] guest = Game.NewGuest("x");
+                game.Run(guest.Take(5).ToArray());
+                game.Run("click " + Agreed + "privacy/btn_false", "click " + Agreed + "btn_ok", "wait 1");
+                Assert.Null(game.Host.Find("UI Root/ui_popup_common_ok_root"));
+                game.Run(guest.Skip(4).Take(9).ToArray());
                 foreach (var name in new[] { "", "abcdefghi" })
                 {
                     game.Run("type " + Nickname + "/popupText " + name, "click " + Nickname + "/btn_ok", "wait 1");

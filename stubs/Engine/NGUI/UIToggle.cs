@@ -2,9 +2,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-// A check box: a click flips it; onChange runs when its value changes.
+// A check box: a click flips it; onChange runs when its value changes. Turning one toggle of a
+// group (not 0) on turns the others of that group off.
 public class UIToggle : MonoBehaviour
 {
+    private static List<UIToggle> list = new List<UIToggle>();
+
+    public int group;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [SerializeField] private bool mIsActive;
@@ -22,11 +26,31 @@ public class UIToggle : MonoBehaviour
         {
             return;
         }
+        if (state && group != 0)
+        {
+            foreach (UIToggle toggle in list.ToArray())
+            {
+                if (toggle != this && toggle.group == group)
+                {
+                    toggle.Set(false, true);
+                }
+            }
+        }
         mIsActive = state;
         if (notify)
         {
             EventDelegate.Execute(onChange);
         }
+    }
+
+    private void OnEnable()
+    {
+        list.Add(this);
+    }
+
+    private void OnDisable()
+    {
+        list.Remove(this);
     }
 
     private void OnClick()
