@@ -551,6 +551,7 @@ public class NativeManager : Singleton<NativeManager>
             {
 				NativeMessage result_return = new NativeMessage();
 				result_return.param1 = 0;
+				result_return.data = result.text;
                 nativeCallback(result_return);
             }
 		}));

@@ -83,13 +83,14 @@ namespace Tests
                 game.Run("click " + Menu + "btn_04", "wait 2", "click " + UserInfo + "btn_00", "wait 2");
                 var user = game.Host.Server.Store.Find(Me).User;
 
-                // one character: refused before any call, the field goes back to the stored greeting
-                game.Run("type " + Profile + "btn_greetings a", "send " + Profile.TrimEnd('/') + " Change_greetings a", "wait 1");
+                // one character: refused before any call with the rule's toast, the field goes back to the stored greeting
+                game.Run("type " + Profile + "btn_greetings a", "wait 0.5");
                 Assert.Contains("btn_greetings <>", game.Host.Show(Profile.TrimEnd('/')));
+                Assert.Contains(Singleton<AppManager>.Instance.GetSystemText("comment_rule_text2"), game.Host.Show("UI Root/ui_toast_message"));
                 Assert.Null(game.Host.Find("UI Root/ui_popup_common_OkCancel_root"));
                 Assert.Equal("", (string)user["today_comment"]);
 
-                game.Run("type " + Profile + "btn_greetings 반갑습니다 친구해요", "send " + Profile.TrimEnd('/') + " Change_greetings 반갑습니다 친구해요", "wait 1",
+                game.Run("type " + Profile + "btn_greetings 반갑습니다 친구해요", "wait 1",
                     "click UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/btn_ok", "wait 2");
                 Assert.Equal("반갑습니다 친구해요", (string)user["today_comment"]);
 
@@ -105,12 +106,16 @@ namespace Tests
         {
             using (var game = AtMenu("alpha"))
             {
-                var user = game.Host.Server.Store.Find(Me).User;
+                // 140 crystals held, 30 of them from a paid order: paid 30, free 110; with 20 held, paid 20, free 0
+                var account = game.Host.Server.Store.Find(Me);
+                var user = account.User;
+                user["cash"] = 140;
+                account.List("purchase_order_tbl").Add(new Newtonsoft.Json.Linq.JObject { ["order_no"] = "order-1", ["no"] = 1, ["price"] = "1100", ["status"] = "paid" });
                 game.Run("click " + Menu + "btn_04", "wait 2", "click " + UserInfo + "btn_01", "wait 2");
-                string purchase = game.Host.Show("UI Root/ui_userinfo_purchase_info");
-                int paid = (int)user["remain_goods"], free = (int)user["remain_free_goods"];
-                Assert.Contains("value1 \"" + paid.ToString("N0") + "\"", purchase);
-                Assert.Contains("value3 \"" + (paid + free).ToString("N0") + "\"", purchase);
+                Assert.Contains("value1 \"30\"\n  value2 \"110\"\n  value3 \"140\"", game.Host.Show("UI Root/ui_userinfo_purchase_info"));
+                user["cash"] = 20;
+                game.Run("click UI Root/ui_userinfo_purchase_info/btn_ok", "wait 2", "click " + UserInfo + "btn_01", "wait 2");
+                Assert.Contains("value1 \"20\"\n  value2 \"0\"\n  value3 \"20\"", game.Host.Show("UI Root/ui_userinfo_purchase_info"));
 
                 game.Run("click UI Root/ui_userinfo_purchase_info/btn_ok", "wait 2", "click " + UserInfo + "btn_02", "wait 2");
                 string record = game.Host.Show("UI Root/ui_userinfo_battle_record");
@@ -149,6 +154,22 @@ namespace Tests
                 game.Run("click " + UserInfo + "btn_03", "wait 5");
                 Assert.Contains("ID:000,000,000", game.Host.Show("UI Root/ui_intro"));
                 Assert.Null(Singleton<AppManager>.Instance.userSession);
+
+                // a second guest on this device can't move to the Google account the first one holds
+                game.Run("click UI Root/ui_intro/ui_background", "wait 5", "click UI Root/ui_popup_login_choice_root/ui_popup_login_choice/btn_guest", "wait 1",
+                    "click UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/btn_ok", "wait 1",
+                    "type UI Root/ui_popup_nickname_root/ui_popup_nickname/popupText beta", "click UI Root/ui_popup_nickname_root/ui_popup_nickname/btn_ok", "wait 1",
+                    "click UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/btn_ok", "wait 20",
+                    "click PrologueScene/ui_prologue_kr(Clone)/skip_object/btn_skip");
+                game.WaitFor("UI Root/ui_gnb_main");
+                game.PastEntryPopups();
+                long second = Me;
+                game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_menu", "wait 2", "click " + Menu + "btn_04", "wait 2",
+                    "click " + UserInfo + "btn_03", "wait 1", "click UI Root/ui_popup_login_choice_root/ui_popup_login_choice/btn_google", "wait 5");
+                Assert.Contains(Singleton<DataManager>.Instance.GetGameText("transfer_unavailable"), game.Host.Show("UI Root/ui_popup_common_ok_root"));
+                Assert.Equal(second, Me);
+                Assert.NotEqual("account_google", (string)game.Host.Server.Store.Find(second).Data["platform"]["account_platform"]);
+                QuestTests.NoExceptions(game);
             }
             finally
             {

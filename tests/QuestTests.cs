@@ -96,7 +96,7 @@ namespace Tests
         }
 
         /// <summary>The player's log has no exception in it.</summary>
-        private static void NoExceptions(Game game)
+        internal static void NoExceptions(Game game)
         {
             string log = File.ReadAllText(Path.Combine(game.DataDir, "player.log"));
             int at = log.IndexOf("[Exception]", StringComparison.Ordinal);

@@ -142,8 +142,6 @@ namespace GameServer
                     ["battle_money"] = 0,
                     ["ovsobattlescore"] = 0,
                     ["ovsobattlescoregrade"] = 0,
-                    ["remain_goods"] = 100,
-                    ["remain_free_goods"] = 0,
                     ["tower_point"] = 0,
                     ["free_gacha"] = 1,
                     ["last_freegacha_checktime"] = now,

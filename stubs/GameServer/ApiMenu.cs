@@ -7,13 +7,14 @@ namespace GameServer
 {
     // Rules:
     //  - UPDATE_COMMENT and UPDATE_NICKNAME store what they are given (a nickname another account has is refused, 1010).
-    //  - GET_CRYSTAL: crystal_log_tbl is the account's paid and free crystals (remain_goods, remain_free_goods).
+    //  - GET_CRYSTAL: crystal_log_tbl is the account's paid crystals (those its paid orders gave, at most those it
+    //    holds) and free ones (the rest of those it holds).
     //  - GET_GAMERECORD: user_rank and user_exp are the account's level and exp; total_login_count counts its sessions,
     //    nonstop_login_count the calendar days in a row it logged in on; total_fspoint_amount and total_gold_amount are
     //    the friend points and gold it holds; ovobattle_rankN_count is 1 for the 1v1 tier it holds now, else 0.
     //  - ACCOUNT_AUTH_CHANGE links the account to the platform account given (account_platform, account_platform_Id);
-    //    a platform account already linked to another account is refused. ACCOUNT_LOGIN of no saved user logs in the
-    //    account linked to the platform account given.
+    //    a platform account already linked to another account is refused (transfer_unavailable). ACCOUNT_LOGIN of no
+    //    saved user logs in the account linked to the platform account given.
     //  - ACCOUNT_BACKUP records the platform and the platform's account id (the e-mail) on the account; the restore
     //    commands find the accounts backed up under that platform and id (ACCOUNT_RESTORE_DATA lists them,
     //    LANNOVIA_TESTSEARCHUSER answers the one with the searched user id, else 2402), and ACCOUNT_RESTORE moves the
@@ -41,10 +42,12 @@ namespace GameServer
             On("GET_CRYSTAL", r =>
             {
                 var answer = UserTbl(r.User);
+                int held = (int)r.User.User["cash"];
+                int paid = Math.Min(held, r.User.List("purchase_order_tbl").Where(o => (string)o["status"] == "paid").Sum(o => OrderCrystals((int)o["no"])));
                 answer["crystal_log_tbl"] = new JObject
                 {
-                    ["RemainGoods"] = r.User.User["remain_goods"],
-                    ["RemainFreeGoods"] = r.User.User["remain_free_goods"],
+                    ["RemainGoods"] = paid,
+                    ["RemainFreeGoods"] = held - paid,
                 };
                 return answer;
             });
@@ -75,7 +78,7 @@ namespace GameServer
                 string id = (string)r.Json["account_platform_Id"];
                 var linked = LinkedAccount(platform, id);
                 if (linked != null && linked.Oid != account.Oid)
-                    throw new ApiError(ErrorAlreadyLinked, "platform account already linked");
+                    throw new ApiError(ErrorAlreadyLinked, "transfer_unavailable");
                 account.Data["platform"] = new JObject { ["account_platform"] = platform, ["account_platform_Id"] = id };
                 return new JObject { ["account_tbl"] = NewSession(account) };
             });

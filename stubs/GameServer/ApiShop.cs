@@ -140,7 +140,7 @@ namespace GameServer
                 var product = CrystalProducts.FirstOrDefault(p => p.No == no);
                 var units = new List<JObject>();
                 if (product != null)
-                    account.User["cash"] = (int)account.User["cash"] + product.Volume + product.Bonus + product.SpecialBonus;
+                    account.User["cash"] = (int)account.User["cash"] + OrderCrystals(no);
                 else
                     units = GivePackage(account, Packages.First(p => p.No == no));
                 order["status"] = "paid";
@@ -191,6 +191,13 @@ namespace GameServer
             if (order == null)
                 throw new ApiError(ErrorNoOrder, "no open order " + orderNo);
             return order;
+        }
+
+        /// <summary>The crystals a paid order of a product or package gives.</summary>
+        private static int OrderCrystals(int no)
+        {
+            var product = CrystalProducts.FirstOrDefault(p => p.No == no);
+            return product != null ? product.Volume + product.Bonus + product.SpecialBonus : Packages.First(p => p.No == no).Crystals;
         }
 
         private List<JObject> GivePackage(Account account, Package package)

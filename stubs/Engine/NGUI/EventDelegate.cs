@@ -6,9 +6,9 @@ using System.Runtime.ExceptionServices;
 using UnityEngine;
 
 // A callback held in a list (onClick, onFinished, onChange, ...). It is either a delegate or a
-// script and the name of one of its methods without parameters. A delegate naming a method of a
-// script also keeps the script and the method name, which are what Instantiate copies (a lambda is
-// not copied, as in Unity).
+// script and the name of one of its methods, with a parameter for each of the method's arguments
+// (none for a method without). A delegate naming a method of a script also keeps the script and the
+// method name, which are what Instantiate copies (a lambda is not copied, as in Unity).
 [Serializable]
 public class EventDelegate
 {
@@ -16,6 +16,7 @@ public class EventDelegate
 
     [SerializeField] private MonoBehaviour mTarget;
     [SerializeField] private string mMethodName;
+    [SerializeField] private Parameter[] mParameters;
     [NonSerialized] private Callback mCallback;
     [NonSerialized] private MethodInfo mMethod;
 
@@ -43,6 +44,45 @@ public class EventDelegate
         mMethodName = methodName;
     }
 
+    internal EventDelegate(MonoBehaviour target, string methodName, Parameter[] parameters)
+        : this(target, methodName)
+    {
+        mParameters = parameters;
+    }
+
+    // An argument of the method: a field or property of an object (the object itself when no field
+    // is named), read each time the callback runs.
+    [Serializable]
+    public class Parameter
+    {
+        public UnityEngine.Object obj;
+        public string field;
+
+        public Parameter()
+        {
+        }
+
+        public Parameter(UnityEngine.Object obj, string field)
+        {
+            this.obj = obj;
+            this.field = field;
+        }
+
+        public object value
+        {
+            get
+            {
+                string name = this.field;
+                if (string.IsNullOrEmpty(name))
+                {
+                    return obj;
+                }
+                PropertyInfo property = obj.GetType().GetProperty(name);
+                return property != null ? property.GetValue(obj, null) : obj.GetType().GetField(name).GetValue(obj);
+            }
+        }
+    }
+
     // Runs the callback. A callback on a destroyed script is skipped.
     internal void Execute()
     {
@@ -60,18 +100,28 @@ public class EventDelegate
         {
             return;
         }
+        int count = mParameters == null ? 0 : mParameters.Length;
         if (mMethod == null)
         {
-            mMethod = ScriptMethods.FindMethod(mTarget.GetType(), mMethodName, 0);
+            mMethod = ScriptMethods.FindMethod(mTarget.GetType(), mMethodName, count);
             if (mMethod == null)
             {
-                Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + "()", mTarget);
+                Debug.LogError("EventDelegate: " + mTarget.GetType().Name + " has no method " + mMethodName + " of " + count + " parameters", mTarget);
                 return;
+            }
+        }
+        object[] args = null;
+        if (count > 0)
+        {
+            args = new object[count];
+            for (int i = 0; i < count; i++)
+            {
+                args[i] = mParameters[i].value;
             }
         }
         try
         {
-            mMethod.Invoke(mTarget, null);
+            mMethod.Invoke(mTarget, args);
         }
         catch (TargetInvocationException e)
         {

@@ -23,7 +23,10 @@ namespace UnityEngine
     // null stays null, as an empty reference in a prefab does); "@a/b" for a GameObject, Transform or
     // component (the component of that type at the path below the root, added when missing; "@" is
     // the root); { "target": "@path", "method": "Name" } for an EventDelegate (the first
-    // MonoBehaviour at path with an instance method Name()). Mistakes throw, naming file and key.
+    // MonoBehaviour at path with an instance method Name()), with "parameters": [ { "obj": "@path",
+    // "field": "name" } ] for a method Name(x) of as many arguments (each the first component at
+    // path with a public field or property of that name; no "field": the object at path). Mistakes
+    // throw, naming file and key.
     internal static class PrefabFile
     {
         private static readonly ConditionalWeakTable<Component, List<KeyValuePair<MemberInfo, object>>> unserialized
@@ -486,11 +489,19 @@ namespace UnityEngine
                 {
                     throw Error(key, "expected { \"target\": \"@path\", \"method\": \"Name\" }");
                 }
+                List<EventDelegate.Parameter> parameters = new List<EventDelegate.Parameter>();
                 foreach (JsonProperty property in element.EnumerateObject())
                 {
-                    if (property.Name != "target" && property.Name != "method")
+                    if (property.Name == "parameters" && property.Value.ValueKind == JsonValueKind.Array)
                     {
-                        throw Error(key, "unknown key \"" + property.Name + "\" (expected target, method)");
+                        foreach (JsonElement parameter in property.Value.EnumerateArray())
+                        {
+                            parameters.Add(ReadParameter(parameter, key + " parameters[" + parameters.Count + "]"));
+                        }
+                    }
+                    else if (property.Name != "target" && property.Name != "method")
+                    {
+                        throw Error(key, "unknown key \"" + property.Name + "\" (expected target, method, parameters: an array)");
                     }
                 }
                 string name = method.GetString();
@@ -498,12 +509,35 @@ namespace UnityEngine
                 foreach (Component component in go.components)
                 {
                     MonoBehaviour behaviour = component as MonoBehaviour;
-                    if ((object)behaviour != null && ScriptMethods.FindMethod(behaviour.GetType(), name, 0) != null)
+                    if ((object)behaviour != null && ScriptMethods.FindMethod(behaviour.GetType(), name, parameters.Count) != null)
                     {
-                        return new EventDelegate(behaviour, name);
+                        return new EventDelegate(behaviour, name, parameters.ToArray());
                     }
                 }
-                throw Error(key, "no MonoBehaviour at \"" + target.GetString() + "\" has an instance method " + name + "() without parameters");
+                throw Error(key, "no MonoBehaviour at \"" + target.GetString() + "\" has an instance method " + name + " of " + parameters.Count + " parameters");
+            }
+
+            private EventDelegate.Parameter ReadParameter(JsonElement element, string key)
+            {
+                JsonElement obj, field;
+                if (element.ValueKind != JsonValueKind.Object || !element.TryGetProperty("obj", out obj) || obj.ValueKind != JsonValueKind.String)
+                {
+                    throw Error(key, "expected { \"obj\": \"@path\", \"field\": \"name\" }");
+                }
+                GameObject go = Find(obj.GetString(), key);
+                if (!element.TryGetProperty("field", out field))
+                {
+                    return new EventDelegate.Parameter(go, null);
+                }
+                string name = field.GetString();
+                foreach (Component component in go.components)
+                {
+                    if (component.GetType().GetProperty(name) != null || component.GetType().GetField(name) != null)
+                    {
+                        return new EventDelegate.Parameter(component, name);
+                    }
+                }
+                throw Error(key, "no component at \"" + obj.GetString() + "\" has a public field or property " + name);
             }
 
             // "@a/b": the object at that path below the root, by the names in "children".
