@@ -5,11 +5,23 @@
 /// is dropped).
 /// The tutorial runs from tutorial_level 0 (the intro starts it) until TutorialLevel.MAX. While it
 /// runs every event belongs to it and DataManager.IsTutorialMode is on, so the screens take their
-/// tutorial branches, each of which moves tutorial_level on by one step; the next event after MAX
-/// turns the mode off. The prologue is the step of level 0.
+/// tutorial branches, each of which moves tutorial_level on by one step; the step's answer that
+/// brings it to MAX turns the mode off. The prologue is the step of level 0.
 /// </summary>
 public static class TutorialManager
 {
+	static TutorialManager()
+	{
+		AppManager.AddChangeDataEvent(eventType =>
+		{
+			ApiUserInfo userInfo = Singleton<AppManager>.Instance.userInfo;
+			if (eventType == ApiChangeEventType.UserInfo && userInfo != null && userInfo.IsTutorialComplete())
+			{
+				Singleton<DataManager>.Instance.IsTutorialMode = false;
+			}
+		});
+	}
+
 	public static bool SetEventMessage(TutorialEvent tutorialEvent)
 	{
 		int level = Singleton<AppManager>.Instance.userInfo.tutorial_level;

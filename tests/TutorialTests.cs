@@ -1,6 +1,5 @@
 using System.Linq;
 using GameServer;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Tests
@@ -49,21 +48,30 @@ namespace Tests
                 }
                 Assert.Equal(units + TutorialLevel.MAX - 1, Me(game).List("unit_tbl").Count);
                 Assert.Equal(100, (int)Me(game).User["cash"]);
+                Assert.False(Singleton<DataManager>.Instance.IsTutorialMode);
 
-                // Past MAX the tutorial draw is the premium one, priced, and the level stays.
-                var again = game.Host.Server.Call(new JObject
-                {
-                    ["CMD"] = "GACHA_PRIMIUMGACHA_FOR_TUTORIAL", ["user_oid"] = Me(game).Oid, ["sessionkey"] = Me(game).Data["account_tbl"]["sessionkey"],
-                    ["gacha_count"] = 1, ["tutorial_level"] = TutorialLevel.MAX + 1,
-                });
-                Assert.Equal(70, (int)again["user_tbl"]["cash"]);
+                // From MAX on the draws are the usual ones: the day's free draw, then 30 crystals, then the shortage popup
+                // once, to the crystal shop.
+                Me(game).User["cash"] = 40;
+                game.Run("click " + List + "ui_premium_gacha/btn_single", "wait 1");
+                Assert.Null(game.Host.Find(Primium + "count"));
+                GachaTests.SkipToList(game);
+                game.Run("click " + List + "ui_premium_gacha/btn_single", "wait 1");
+                Assert.Contains("[A9FE02]30[-]", game.Host.Show(Primium + "count"));
+                game.Run("click " + Primium + "btn_ok", "wait 2");
+                GachaTests.SkipToList(game);
+                Assert.Equal(10, (int)Me(game).User["cash"]);
+                game.Run("click " + List + "ui_premium_gacha/btn_single", "wait 1");
+                Assert.Contains("[FE842A]10", game.Host.Show(Primium + "value"));
+                game.Run("click " + Primium + "btn_ok", "wait 2");
+                Assert.Null(game.Host.Find(Primium + "count"));
+                game.WaitFor("UI Root/ui_shop_crystal");
                 Assert.Equal(TutorialLevel.MAX, (int)Me(game).User["tutorial_level"]);
 
-                // The next event (the main screen entered again) ends the tutorial mode: the notice comes as usual.
+                // The main screen entered again is the usual one: the notice comes.
                 UnityEngine.SceneManagement.SceneManager.LoadScene((int)SceneMode.MainGNB);
                 game.Run("wait 1");
                 game.WaitFor(Notice);
-                Assert.False(Singleton<DataManager>.Instance.IsTutorialMode);
             }
         }
 
