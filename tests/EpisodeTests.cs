@@ -69,6 +69,9 @@ namespace Tests
                 game.Run("click UI Root/ui_global_navigation/ui_gnb_bottom/btn_main", "wait 2", "click UI Root/ui_gnb_main/ui_group/ui_menu/btn_quest", "wait 2",
                     "click " + Mode + "ui_event_banner", "wait 2");
                 Assert.Contains("ui_stage_name \"황금 슬라임\"", game.Host.Show(Stage));
+                game.Run("click UI Root/ui_quest_stage/ui_stage_info_bottom(Clone)/btn_more", "wait 1");
+                Assert.Contains("name \"킹 슬라임\"", game.Host.Show("UI Root/ui_popup_special_info_small_root/ui_popup_special_info_small/ui_list"));
+                game.Run("click UI Root/ui_popup_special_info_small_root/ui_popup_special_info_small/btn_ok", "wait 1");
                 IntoBattle(game, Stage);
                 game.WaitFor("GameManager");
                 Assert.Equal(2110101, (int)Me(game).Data["quest_game"]["stage_id"]);

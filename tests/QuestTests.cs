@@ -213,6 +213,11 @@ namespace Tests
                 game.Run(ToChapter);
                 StartStage(game, "item_01");
                 game.Run(Shot, "wait 6", "key escape", "wait 1");
+                // The pause popup shows the stage's goals: S under its S-rank turns, A under +4, B under +8.
+                string pause = game.Host.Show("UI Root/ui_popup_pause_root");
+                Assert.Contains("objectS\n      Label \"10턴\"", pause);
+                Assert.Contains("objectA\n      Label \"14턴\"", pause);
+                Assert.Contains("objectB\n      Label \"18턴\"", pause);
                 // The pause popup's exit asks again; its yes surrenders (SET_FAILED_STAGE) and goes back to the main screen.
                 game.Run("click UI Root/ui_popup_pause_root/ui_popup_pause/btn_cancel", "wait 1",
                     "click UI Root/ui_popup_exit_game_confirm_root/ui_popup_exit_game_confirm/btn_pop_yellow", "wait 5");

@@ -194,6 +194,9 @@ namespace Tests
                 string result = game.Host.Show("UI Root/ui_popup_unit_upgrade_root");
                 Assert.Contains("currentLevel \"3\"", result);
                 Assert.Contains("remain_lv_exp \"300\"", result);
+                // A plain success: the title and no banner of a great or super success.
+                Assert.Contains("title \"강화 결과\"", result);
+                Assert.DoesNotContain("success", result);
                 Assert.Equal(3, Singleton<DataManager>.Instance.GetUserCharacter(baseOid).level);
             }
         }
@@ -268,20 +271,22 @@ namespace Tests
         [Fact]
         public void OverLevelTakesTwoSpareMaterialsAndLightsAStar()
         {
-            long r = 0, a = 0, b = 0;
+            long r = 0, r2 = 0, a = 0, b = 0;
             using (var game = AtUnit("over1", "btn_02", (server, me) =>
             {
                 r = Oid(server.AddUnit(me, 1004));
+                r2 = Oid(server.AddUnit(me, 1004));
                 a = Oid(server.AddUnit(me, 1001));
                 b = Oid(server.AddUnit(me, 1001));
             }))
             {
                 var me = Me(game);
-                // Only the R unit can still go over its level (N has no over-level).
-                Assert.Single(game.Host.Find(List).GetComponentsInChildren<UIUnitSlot>());
+                // Only the R units can still go over their level (N has no over-level).
+                Assert.Equal(2, game.Host.Find(List).GetComponentsInChildren<UIUnitSlot>().Length);
                 game.Run("click " + SlotOf(game, List, r), "wait 2");
                 string screen = game.Host.Show("UI Root/ui_overlevel_upgrade");
                 Assert.Contains("value \"3[7E9860]/2\"", screen);
+                Assert.Contains("targetLable \"한계 돌파\"", screen);
                 Assert.Contains("ui_coin \"[FFD700]2,000\"", screen);
                 Assert.Contains("star_00 (star_g)", screen);
 
@@ -294,6 +299,13 @@ namespace Tests
                 Assert.Equal(8000L, (long)me.User["game_money"]);
                 Assert.Contains("star(Clone) (star_on", game.Host.Show("UI Root/ui_popup_unit_overlevelillust_root"));
                 Assert.Contains("ui_gold \"8,000\"", game.Host.Show(Gold));
+
+                // The second R unit finds one of the two materials left (the team's): the client says why and sends nothing.
+                game.Run("click UI Root/ui_popup_unit_overlevelillust_root/ui_popup_unit_overlevelillust", "wait 1",
+                    "click " + Tab + "btn_unit", "wait 2", "click " + UnitMenu + "btn_02", "wait 2");
+                game.Run("click " + SlotOf(game, List, r2), "wait 2", "click UI Root/ui_overlevel_upgrade/btn_upgrade", "wait 1");
+                Assert.Contains("popupText \"한계 돌파 재료가 부족합니다.\"", game.Host.Show(IconPopup.TrimEnd('/')));
+                Assert.Equal(0, (int)Unit(me, r2)["unit_level_upgrade"]);
             }
         }
 
