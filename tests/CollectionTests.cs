@@ -86,8 +86,8 @@ namespace Tests
         {
             using (var game = UnitTests.AtMain("prolog1"))
             {
-                game.Run("click " + Home, "wait 2", "click " + Collection + "btn_group/btn_03", "wait 3");
-                Assert.NotNull(game.Host.Find("PrologueScene/ui_prologue_kr(Clone)"));
+                game.Run("click " + Home, "wait 2", "click " + Collection + "btn_group/btn_03");
+                game.WaitFor("PrologueScene/ui_prologue_kr(Clone)");
                 game.Run("click PrologueScene/ui_prologue_kr(Clone)/skip_object/btn_skip", "wait 8");
                 Assert.NotNull(game.Host.Find(Collection + "btn_group"));
                 Assert.Contains("ui_title_sub \"도감\"", game.Host.Show(Title.TrimEnd('/')));

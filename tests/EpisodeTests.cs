@@ -124,14 +124,15 @@ namespace Tests
                 Assert.Contains("ui_text \"오늘도 블랙쉽의 하루가 시작된다.\"", game.Host.Show(CutScene));
                 game.Run("click " + CutScene + "/ui_bg/ui_bg", "wait 1");
                 Assert.Contains("ui_text \"숲에 슬라임이 늘었다는 소문이 있어. 가 보자!\"", game.Host.Show(CutScene));
-                game.Run("click " + CutScene + "/ui_bg/ui_bg", "wait 1", "click " + CutScene + "/ui_bg/ui_bg", "wait 1");
+                game.Run("click " + CutScene + "/ui_bg/ui_bg", "wait 0.5");
 
-                // The clear animation's end event, then the points of SUBSCENARIO_GAME_END.
-                game.Run("send " + StageClear + " OnAnimationEnd", "wait 1");
+                // The clear animation plays to its end by itself, then the points of SUBSCENARIO_GAME_END.
+                Assert.NotNull(game.Host.Find(StageClear));
+                game.WaitFor(PointPopup, 2);
                 string points = game.Host.Show(PointPopup);
                 Assert.Contains("add_point \"+100\"", points);
                 Assert.Contains("ui_reward_value \"x5\"", points);
-                game.Run("wait 4", "click " + PointPopup, "wait 1");
+                game.Run("wait 5", "click " + PointPopup, "wait 1");
                 Assert.Contains("count \"x5\"", game.Host.Show(RewardPopup));
                 game.Run("click " + RewardPopup, "wait 2");
                 game.WaitFor("UI Root/ui_gnb_main");
@@ -198,7 +199,7 @@ namespace Tests
             game.Run("click " + Stages + "item_01", "wait 3");
             for (int i = 0; i < 4; i++)
                 game.Run("click " + CutScene + "/ui_bg/ui_bg", "wait 1");
-            game.Run("send " + StageClear + " OnAnimationEnd", "wait 5");
+            game.Run("wait 5");
         }
 
         [Fact]

@@ -7,6 +7,7 @@ namespace Tests
     {
         private const string Nickname = "UI Root/ui_popup_nickname_root/ui_popup_nickname";
 
+        /// <summary>NewGuest.txt leaves the prologue to play to its end, without its skip.</summary>
         [Fact]
         public void NewGuestReachesTheMainScreenAndLogsInAgainWithTheSavedId()
         {

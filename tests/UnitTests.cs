@@ -24,7 +24,8 @@ namespace Tests
         private const string Upgrade = "UI Root/ui_unit_upgrade/";
         private const string OkCancel = "UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/";
         private const string IconPopup = "UI Root/ui_popup_common_with_icon_root/ui_popup_common_with_icon/";
-        private const string EnchantSkip = "UI Root/ui_popup_enchant_ani_root/ui_popup_enchant_ani/btn_skip";
+        private const string Enchant = "UI Root/ui_popup_enchant_ani_root/ui_popup_enchant_ani/";
+        private const string EnchantSkip = Enchant + "btn_skip";
         private const string Detail = "UI Root/ui_popup_unit_detail_root/ui_popup_unit_detail/";
         private const string SellBottom = List + "/ui_bottom/ui_unit_sell_bottom(Clone)/";
 
@@ -181,9 +182,10 @@ namespace Tests
                 Assert.Contains("ui_coin \"200\"", info);
                 Assert.Contains("ui_exp \"+300\"", info);
 
-                game.Run("click " + Upgrade + "ui_material_unit/btn_upgrade", "wait 1", "click " + OkCancel + "btn_ok", "wait 3");
-                Assert.NotNull(game.Host.Find(EnchantSkip));
-                game.Run("click " + EnchantSkip, "wait 5");
+                // The enhance animation plays to its end by itself and shows the success; a tap closes it.
+                game.Run("click " + Upgrade + "ui_material_unit/btn_upgrade", "wait 1", "click " + OkCancel + "btn_ok", "wait 5");
+                Assert.Contains("success_01", game.Host.Show(Enchant + "success"));
+                game.Run("click " + Enchant + "ui_bg", "wait 5");
 
                 Assert.Null(Unit(me, a));
                 Assert.Null(Unit(me, b));

@@ -7,7 +7,10 @@ namespace UnityEngine
     // There is no controller data: the animator keeps its parameters and the state it was last told to
     // play. Every state lasts DefaultStateLength seconds and its time runs with scaled game time
     // (Time.time) plus whatever Update(deltaTime) adds. Parameters move the state only through the
-    // transitions a view gives (the controller's conditions that the code waits on).
+    // transitions a view gives (the controller's conditions that the code waits on). A view that gives
+    // the clip's end event makes the animator play: while it is enabled on an active object, its state
+    // runs from the start, and when the state has run its length the event calls that method on the
+    // object (as SendMessage does), once a state, as the clip's animation event at its last frame would.
     public class Animator : Behaviour
     {
         internal const float DefaultStateLength = 1f;
@@ -15,6 +18,12 @@ namespace UnityEngine
 
         // "parameter=true>state": setting that bool parameter to that value makes the state current.
         [SerializeField] private List<string> transitions = new List<string>();
+        // The method the clip's animation event at its last frame calls ("OnAnimationEnd"); empty: none.
+        [SerializeField] private string endEvent = "";
+
+        private static readonly List<Animator> animators = new List<Animator>();
+        private bool playing;
+        private bool endSent;
 
         private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
         private string stateName = "";
@@ -25,6 +34,34 @@ namespace UnityEngine
         public Animator()
         {
             stateStartTime = Time.time;
+            animators.Add(this);
+        }
+
+        // Once a frame, after the coroutines and before LateUpdate, as Unity updates its animators.
+        internal static void PlayClips()
+        {
+            animators.RemoveAll(a => a.m_destroyed);
+            foreach (Animator animator in animators.ToArray())
+            {
+                if (animator.endEvent.Length == 0 || animator.m_destroyed)
+                {
+                    continue;
+                }
+                if (!animator.isActiveAndEnabled || animator.m_gameObject.isAsset)
+                {
+                    animator.playing = false;
+                }
+                else if (!animator.playing)
+                {
+                    animator.playing = true;
+                    animator.EnterState(animator.stateName, 0f);
+                }
+                else if (!animator.endSent && animator.GetCurrentAnimatorStateInfo(0).normalizedTime >= 1f)
+                {
+                    animator.endSent = true;
+                    animator.m_gameObject.SendMessage(animator.endEvent);
+                }
+            }
         }
 
         // Unity's hash: the CRC-32 of the UTF-8 text, as an int.
@@ -119,6 +156,7 @@ namespace UnityEngine
             stateStartTime = Time.time;
             stateStartNormalized = normalizedTime;
             extraTime = 0f;
+            endSent = false;
         }
 
         private static string FullPath(string name)

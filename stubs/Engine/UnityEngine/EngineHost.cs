@@ -48,7 +48,7 @@ namespace UnityEngine
             ContentRules.RegisterPrefab(name, rootComponent);
         }
 
-        // One frame of 1/30 s: Start, FixedUpdate steps, Update, OnFrameUpdate, coroutines,
+        // One frame of 1/30 s: Start, FixedUpdate steps, Update, OnFrameUpdate, coroutines, animators,
         // LateUpdate, end-of-frame coroutines, deferred Destroy, then a pending scene load.
         public static void Frame()
         {

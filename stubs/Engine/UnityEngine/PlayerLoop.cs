@@ -68,6 +68,7 @@ namespace UnityEngine
                 CallAll(Phase.Update);
                 EngineHost.RaiseFrameUpdate();
                 CoroutineRunner.RunFrameWaits();
+                Animator.PlayClips();
                 CallAll(Phase.LateUpdate);
                 CoroutineRunner.RunEndOfFrameWaits();
                 RunDestroyQueue();
