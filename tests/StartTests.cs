@@ -8,6 +8,7 @@ namespace Tests
         private const string Nickname = "UI Root/ui_popup_nickname_root/ui_popup_nickname";
         private const string Agreed = "UI Root/ui_popup_agreed_root/ui_popup_agreed/";
 
+        /// <summary>NewGuest.txt leaves the prologue to play to its end, without its skip.</summary>
         [Fact]
         public void NewGuestReachesTheMainScreenAndLogsInAgainWithTheSavedId()
         {
