@@ -87,11 +87,6 @@ namespace Tests
             return server.Call(json);
         }
 
-        public static int ErrorCode(JObject answer)
-        {
-            return (int)answer["res_result"]["err_code"];
-        }
-
         public string Run(params string[] commands)
         {
             string output = null;

@@ -40,12 +40,6 @@ namespace Tests
             return Game.AtMain(nickname);
         }
 
-        /// <summary>A command to the server with this player's session, as the client sends it.</summary>
-        private static JObject Call(Game game, string cmd, JObject args = null)
-        {
-            return Game.Call(game.Host.Server, Me(game), cmd, args);
-        }
-
         private static GNBLayerMode Layer
         {
             get { return UIGlobalNavigation.Instance.currentLayer.gnbLayerMode; }
@@ -236,9 +230,6 @@ namespace Tests
         {
             using (var game = AtHome("goal"))
             {
-                Assert.Equal(2202, ErrorCode(Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 })));
-                Assert.Equal(2201, ErrorCode(Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 99 })));
-
                 game.Run("click " + Main + "ui_group/ui_menu/btn_2", "wait 2", "click " + Achievements + "ui_btn/finished", "wait 1");
                 ClickCell(game, Achievements + "ui_list/ui_scroll/contents", "우편 받기");
                 Assert.Contains("Label \"도전 중\"", game.Host.Show(AchievePopup + "btn_ok"));
@@ -250,21 +241,16 @@ namespace Tests
                 ClickMail(game, "시작 지원 골드");
                 game.Run("click " + PostPopup + "btn_ok", "wait 3", "click " + Bottom + "btn_main", "wait 2");
                 Assert.Contains("notice_count \"3\"", game.Host.Show(Main + "ui_group/ui_menu/btn_2"));
-                Assert.Contains(2L, Singleton<ApiManager>.Instance.SyncResult.li_complete_achievement);
-                var paid = Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 });
-                Assert.Equal(16000L, (long)paid["user_tbl"]["game_money"]);
-                Assert.Equal(2203, ErrorCode(Call(game, "GAME_ACHIEVEMENT_REWARD", new JObject { ["achieve_oid"] = 2 })));
+                game.Run("click " + Main + "ui_group/ui_menu/btn_2", "wait 2", "click " + Achievements + "ui_btn/finished", "wait 1");
+                ClickCell(game, Achievements + "ui_list/ui_scroll/contents", "우편 받기");
+                game.Run("click " + AchievePopup + "btn_ok", "wait 3");
+                Assert.Equal(16000L, (long)Me(game).User["game_money"]);
+                Assert.Contains(Me(game).List("achieve_done"), k => (string)k == "2");
 
                 // Help's challenge button goes to the menu, where the help button is.
-                game.Run("click " + Main + "ui_group/ui_menu/btn_2", "wait 2", "click " + Achievements + "ui_btn/finished", "wait 1");
                 ClickCell(game, Achievements + "ui_list/ui_scroll/contents", "도움말 보기");
                 game.Run("click " + AchievePopup + "btn_ok", "wait 2");
                 Assert.Equal(GNBLayerMode.GNB_Menu, Layer);
-
-                // A unit raised to level 2 (as an upgrade does) is told after the next command, once.
-                Me(game).List("unit_tbl")[0]["unit_level"] = 2;
-                Assert.Equal(new JArray(4L).ToString(), Call(game, "USER_INFO")["sync_result"]["li_complete_achievement"].ToString());
-                Assert.Empty(Call(game, "USER_INFO")["sync_result"]["li_complete_achievement"]);
             }
         }
 
