@@ -159,8 +159,7 @@ namespace Tests
                 game.Run("click UI Root/ui_intro/ui_background", "wait 5", "click UI Root/ui_popup_login_choice_root/ui_popup_login_choice/btn_guest", "wait 1",
                     "click UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/btn_ok", "wait 1",
                     "type UI Root/ui_popup_nickname_root/ui_popup_nickname/popupText beta", "click UI Root/ui_popup_nickname_root/ui_popup_nickname/btn_ok", "wait 1",
-                    "click UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/btn_ok", "wait 20",
-                    "click PrologueScene/ui_prologue_kr(Clone)/skip_object/btn_skip");
+                    "click UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel/btn_ok", "wait 20");
                 game.WaitFor("UI Root/ui_gnb_main");
                 game.PastEntryPopups();
                 long second = Me;
