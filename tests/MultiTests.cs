@@ -78,7 +78,18 @@ namespace Tests
                 for (int turn = 0; turn < 20 && UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) == null; turn++)
                     Both(host, new[] { "drag 300 700 320 450", "wait 8" }, guest, "drag 300 700 320 450", "wait 8");
                 Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)));
-                Both(host, new[] { "wait 2" }, guest, "wait 2");
+                // Both tap through the result's screens back to the main screen; the lucky bonus has a row for each player.
+                var toBonus = new[] { "wait 3", "click UI Root/ui_game_result", "wait 1", "click UI Root/ui_game_result", "wait 3",
+                    "click UI Root/ui_mission_rank", "wait 1", "click UI Root/ui_mission_rank", "wait 3" };
+                Both(host, toBonus, guest, toBonus);
+                Assert.Contains("name \"coguest\"", host.Host.Show("UI Root/ui_quest_bonus/window/lucky_bonus/2p"));
+                var toMain = new[] { "click UI Root/ui_quest_bonus", "wait 1", "click UI Root/ui_quest_bonus", "wait 3",
+                    "click UI Root/ui_friend_multi/window/btn_confirm", "wait 1" };
+                Both(host, toMain, guest, toMain);
+                host.WaitFor("UI Root/ui_gnb_main");
+                guest.WaitFor("UI Root/ui_gnb_main");
+                QuestTests.NoExceptions(host.DataDir);
+                QuestTests.NoExceptions(guest.DataDir);
 
                 foreach (var account in host.Host.Server.Store.Accounts)
                 {
@@ -175,7 +186,14 @@ namespace Tests
                     for (int turn = 0; turn < 20 && UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) == null; turn++)
                         Both(first, new[] { "drag 300 700 320 450", "wait 8" }, second, "wait 8");
                     Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)));
-                    Both(first, new[] { "wait 5" }, second, "wait 5");
+                    // Both tap through the result (the winner's tier-up and helper too) back to the main screen.
+                    Both(first, new[] { "wait 5", "click UI Root/ui_result_battle", "wait 2", "click UI Root/ui_tier_up", "wait 3",
+                        "click UI Root/ui_friend/window/btn_red", "wait 1" },
+                        second, "wait 5", "click UI Root/ui_result_battle", "wait 1");
+                    first.WaitFor("UI Root/ui_gnb_main");
+                    second.WaitFor("UI Root/ui_gnb_main");
+                    QuestTests.NoExceptions(first.DataDir);
+                    QuestTests.NoExceptions(second.DataDir);
 
                     var winner = Account(first, "duel1");
                     var loser = Account(first, "duel2");

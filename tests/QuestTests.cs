@@ -96,9 +96,9 @@ namespace Tests
         }
 
         /// <summary>The player's log has no exception in it.</summary>
-        private static void NoExceptions(Game game)
+        internal static void NoExceptions(string dataDir)
         {
-            string log = File.ReadAllText(Path.Combine(game.DataDir, "player.log"));
+            string log = File.ReadAllText(Path.Combine(dataDir, "player.log"));
             int at = log.IndexOf("[Exception]", StringComparison.Ordinal);
             Assert.True(at < 0, at < 0 ? "" : log.Substring(at, Math.Min(1500, log.Length - at)));
         }
@@ -177,7 +177,7 @@ namespace Tests
                 Assert.Null(me.Data["quest_game"]);
                 Assert.False(File.Exists(Path.Combine(game.DataDir, GameSave.SaveFileName)));
                 Assert.Contains("ui_gold \"10,050\"", game.Host.Show("UI Root/ui_global_navigation/ui_gnb_top"));
-                NoExceptions(game);
+                NoExceptions(game.DataDir);
             }
         }
 
@@ -222,7 +222,7 @@ namespace Tests
                 Assert.Equal(15, (int)me.User["last_energy"]);
                 Assert.Equal(10000L, (long)me.User["game_money"]);
                 Assert.Equal(3, me.List("unit_tbl").Count);
-                NoExceptions(game);
+                NoExceptions(game.DataDir);
             }
         }
 
@@ -251,7 +251,7 @@ namespace Tests
                 Assert.False(Cleared(me, SecondStage));
                 Assert.Null(me.Data["quest_game"]);
                 Assert.Equal(95, (int)me.User["cash"]);
-                NoExceptions(game);
+                NoExceptions(game.DataDir);
             }
         }
 
@@ -352,7 +352,7 @@ namespace Tests
                 Assert.Equal(1, unit.feedbackData.UltimateCount);
                 Assert.InRange(unit.User.SP, 0, 99);
                 Assert.False(unit.IsUltimateSkillOn);
-                NoExceptions(game);
+                NoExceptions(game.DataDir);
             }
         }
 

@@ -13,9 +13,10 @@ namespace GameServer
     //    started, not full, in the asked channel, whose password is the one asked (99999, the client's "none", lists
     //    the open rooms); ROOMJOIN refuses a wrong password (3202), a started or full room (3203), an unknown one (3201).
     //  - Co-op game: MULTI_GAME_START needs the player in the room, pays the stage's stamina, and answers the room's
-    //    rounds and loot, made once per room as a quest stage's (ApiQuest.cs StageGame); MULTI_GAME_END pays each player
-    //    as a quest clear (QuestClear) over the team they named; SET_FAILED_STAGE_MULTI ends the game without a refund;
-    //    MULTI_GAME_RESURRECTION costs appConfig.game_revive_crystal crystals.
+    //    rounds and loot, made once per room as a quest stage's (ApiQuest.cs StageGame), and a quest's bonus (none) for
+    //    each party slot; MULTI_GAME_END pays each player as a quest clear (QuestClear) over the team they named;
+    //    SET_FAILED_STAGE_MULTI ends the game without a refund; MULTI_GAME_RESURRECTION costs appConfig.game_revive_crystal
+    //    crystals.
     //  - 1v1: the battle chapter is the first of ExportChapter, open from today for a week, played on its first stage;
     //    OVSO_ANTEROOM_JOIN keeps the team and helper under a new ante key; OVSO_GAME_JOIN answers the battle room
     //    once paired (else 3204); OVSO_GAME_START takes one battle pass (one back each battle_pass_recharge_time
@@ -129,7 +130,7 @@ namespace GameServer
                 user.Data["multi_game"] = kept;
                 var answer = UserTbl(user);
                 answer.Merge(game);
-                answer["bonus_gameloot_tbl"] = new JArray();
+                answer["bonus_gameloot_tbl"] = new JArray(Enumerable.Range(0, DataManager.MaxUserCharacterOfBattle).Select(i => BonusLoot()));
                 return answer;
             });
 
@@ -216,7 +217,7 @@ namespace GameServer
                 answer["gameloot_tbl"] = new JArray(room.Game["gameloot_tbl"].Select(round => new JArray(round.Select(mob => new JObject { ["mob_id"] = mob["mob_id"], ["loot_unit_id"] = 0 }))));
                 answer["clear_gameloot_tbl"] = new JObject { ["general_loot"] = 0, ["rank_loot"] = 0, ["event_loot"] = 0 };
                 answer.Merge(room.Game);
-                answer["bonus_gameloot_tbl"] = new JObject { ["item1"] = 0, ["item2"] = 0 };
+                answer["bonus_gameloot_tbl"] = BonusLoot();
                 return answer;
             });
 

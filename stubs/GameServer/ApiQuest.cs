@@ -58,7 +58,7 @@ namespace GameServer
                 var game = StageGame(stageId);
                 bool cleared = user.List("clearstage_tbl").Any(x => (int)x["stage_id"] == stageId);
                 game["clear_gameloot_tbl"] = new JObject { ["general_loot"] = cleared ? 0 : (int)stage["reward_id"], ["rank_loot"] = 0, ["event_loot"] = 0 };
-                game["bonus_gameloot_tbl"] = new JObject { ["item1"] = 0, ["item2"] = 0 };
+                game["bonus_gameloot_tbl"] = BonusLoot();
                 game["gamedata_index"] = Store.NextOid();
                 var kept = (JObject)game.DeepClone();
                 kept["stage_id"] = stageId;
@@ -126,6 +126,12 @@ namespace GameServer
                 })),
                 ["gameloot_tbl"] = loot,
             };
+        }
+
+        /// <summary>A player's bonus loot (bonus_gameloot_tbl): no bonus.</summary>
+        private static JObject BonusLoot()
+        {
+            return new JObject { ["item1"] = 0, ["item2"] = 0 };
         }
 
         private static JObject QuestGame(Account account, long index)

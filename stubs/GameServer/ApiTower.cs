@@ -119,7 +119,7 @@ namespace GameServer
                 SpendStamina(user, (int)stage["bc_cost"]);
                 var game = StageGame(stageId);
                 game["clear_gameloot_tbl"] = new JObject { ["general_loot"] = 0, ["rank_loot"] = 0, ["event_loot"] = 0 };
-                game["bonus_gameloot_tbl"] = new JObject { ["item1"] = 0, ["item2"] = 0 };
+                game["bonus_gameloot_tbl"] = BonusLoot();
                 game["gamedata_index"] = Store.NextOid();
                 var kept = (JObject)game.DeepClone();
                 kept["stage_id"] = stageId;
