@@ -168,7 +168,7 @@ namespace Tests
                 Assert.Contains(Singleton<DataManager>.Instance.GetGameText("transfer_unavailable"), game.Host.Show("UI Root/ui_popup_common_ok_root"));
                 Assert.Equal(second, Me);
                 Assert.NotEqual("account_google", (string)game.Host.Server.Store.Find(second).Data["platform"]["account_platform"]);
-                QuestTests.NoExceptions(game);
+                QuestTests.NoExceptions(game.DataDir);
             }
             finally
             {
