@@ -208,6 +208,10 @@ namespace Tests
                 Assert.Equal(6, data.currentOutCellTeam);
                 game.Run("click " + Team + "ui_team/btns/btn_right", "wait 1", "click " + Team + "ui_team/btns/btn_right", "wait 1");
                 Assert.Equal(1, data.currentOutCellTeam);
+                // The page dots are made again on each page change.
+                string dots = game.Host.Show(Team + "ui_page_list");
+                Assert.Contains("page_02_on", dots);
+                Assert.Equal(7, dots.Split("\n  page_").Length - 1);
                 Assert.True(reset.enabled);
 
                 // Team 2 gets a unit through the picker, then reset empties it; leaving saves it and the team in use.

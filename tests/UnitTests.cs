@@ -410,9 +410,19 @@ namespace Tests
         public void SellingRemovesTheUnitsAndPaysTheirPrice()
         {
             long a = 0, b = 0;
-            using (var game = AtUnit("sell1", "btn_07", (server, me) => { a = Oid(server.AddUnit(me, 1901)); b = Oid(server.AddUnit(me, 1004)); }))
+            using (var game = AtUnit("sell1", "btn_07", (server, me) =>
+            {
+                for (int i = 0; i < 28; i++)
+                    server.AddUnit(me, 1041);
+                a = Oid(server.AddUnit(me, 1901));
+                b = Oid(server.AddUnit(me, 1004));
+            }))
             {
                 var me = Me(game);
+                // 28 units of a later character come first (the list runs from the highest table row down), filling the
+                // grid's reused cells: a drag up brings the two after them into view.
+                Assert.DoesNotContain(game.Host.Find(List).GetComponentsInChildren<UIUnitSlot>(), s => s.userCharacter.uid == b);
+                game.Run("drag 360 100 360 700", "wait 1");
                 game.Run("click " + SlotOf(game, List, a));
                 game.Run("click " + SlotOf(game, List, b));
                 // 1901: 50 + level 1 x 10 (grade N); 1004: 300 + level 1 x 20 (grade R)
@@ -423,7 +433,7 @@ namespace Tests
                 Assert.Null(Unit(me, b));
                 Assert.Equal(10380L, (long)me.User["game_money"]);
                 Assert.Contains("ui_gold \"10,380\"", game.Host.Show(Gold));
-                Assert.Contains("unit_amount_value \"3[3082C8]/50\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
+                Assert.Contains("unit_amount_value \"31[3082C8]/50\"", game.Host.Show(SellBottom + "ui_unit_sell_info"));
             }
         }
 

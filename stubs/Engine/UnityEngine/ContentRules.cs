@@ -10,7 +10,8 @@ namespace UnityEngine
     //  - Find/FindChild makes a missing child as a blank content child of that name;
     //  - GetComponent/GetComponentInChildren of a concrete component type adds one when none is there;
     //  - a component added gets, for each null serialized field of type GameObject, Transform or a
-    //    component, a blank content child named after the field (with that component); lists and
+    //    component, a blank content child named after the field (with that component), or for a
+    //    GameObject field named as a prefab (prefab_page_on), a blank content prefab; lists and
     //    arrays stay empty, strings are empty, [Serializable] classes are made, and other assets
     //    (textures, sprites, audio clips, materials, ...) are blank placeholders. The components
     //    made for fields fill their own fields in turn, except a type already being filled further
@@ -104,7 +105,16 @@ namespace UnityEngine
         {
             if (type == typeof(GameObject))
             {
-                return owner == null ? null : FindOrMakeChild(owner.transform, name).m_gameObject;
+                if (owner == null)
+                {
+                    return null;
+                }
+                // A prefab field refers to a prefab, not to a child of its owner.
+                if (name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+                {
+                    return MakePrefab(name, null, null);
+                }
+                return FindOrMakeChild(owner.transform, name).m_gameObject;
             }
             if (type == typeof(Transform))
             {
