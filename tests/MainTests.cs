@@ -82,13 +82,13 @@ namespace Tests
                 Assert.Contains("ui_leader \"LEADER\"", game.Host.Show(Main + "ui_unit_info"));
                 game.Run("click " + Main + "ui_group/ui_team/btn_right", "wait 2");
                 Assert.DoesNotContain("\"LEADER\"", game.Host.Show(Main + "ui_unit_info"));
-                game.Run("drag 360 800 460 800", "wait 2");
+                game.Run("drag 360 640 460 640", "wait 2");
                 Assert.Contains("ui_leader \"LEADER\"", game.Host.Show(Main + "ui_unit_info"));
 
                 // A long press on the team opens the unit's detail.
-                EngineHost.SetMouse(new Vector3(360, 800, 0), true);
+                EngineHost.SetMouse(new Vector3(360, 640, 0), true);
                 game.Host.Wait(1f);
-                EngineHost.SetMouse(new Vector3(360, 800, 0), false);
+                EngineHost.SetMouse(new Vector3(360, 640, 0), false);
                 game.Run("wait 1");
                 Assert.Contains("unit_name \"아린\"", game.Host.Show("UI Root/ui_popup_unit_detail_root"));
                 game.Run("key escape", "wait 1");
