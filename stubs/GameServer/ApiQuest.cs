@@ -154,17 +154,6 @@ namespace GameServer
             int stageId = (int)game["stage_id"];
             var stage = QuestStage(stageId);
             var info = account.User;
-            int gain = (int)stage["user_exp"];
-            info["total_exp"] = (long)info["total_exp"] + gain;
-            info["game_money"] = (long)info["game_money"] + gain;
-            var ranks = Table("ExportUserRank");
-            while (true)
-            {
-                var row = ranks.FirstOrDefault(x => (int)x["level"] == (int)info["user_level"]);
-                if (row == null || (long)info["total_exp"] < (int)row["next_exp"] || !ranks.Any(x => (int)x["level"] == (int)info["user_level"] + 1))
-                    break;
-                info["user_level"] = (int)info["user_level"] + 1;
-            }
             long helper = (long)game["assistant_oid"];
             if (helper != 0)
             {
@@ -172,22 +161,10 @@ namespace GameServer
                 bool friend = row != null && (string)row["status"] == "Complete";
                 info["friendship_point"] = (int)info["friendship_point"] + AppConfig(friend ? "help_friend_point" : "help_recommend_point");
             }
-            var units = new JArray();
             var deck = NeedDeck(account, (long)game["deck_oid"]);
-            foreach (var slot in new[] { "leader", "unit1", "unit2" })
-            {
-                var unit = FindUnit(account, (long?)deck[slot] ?? 0);
-                if (unit == null)
-                    continue;
-                int grade = (int)Character(unit)["grade"];
-                var top = LevelExp(grade, MaxLevel(grade));
-                int exp = (int)unit["unit_total_exp"] + (int)stage["unit_exp"] * ((long)unit["unit_oid"] == mvp ? 2 : 1);
-                if (top != null && exp >= (int)top["next_exp"])
-                    exp = (int)top["next_exp"] - 1;
-                unit["unit_total_exp"] = exp;
-                unit["unit_level"] = LevelOf(grade, exp);
-                units.Add(unit);
-            }
+            var team = new[] { "leader", "unit1", "unit2" }.Select(slot => FindUnit(account, (long?)deck[slot] ?? 0)).Where(u => u != null).ToList();
+            PayClear(account, stage, team, mvp);
+            var units = new JArray(team);
             var cards = game["gameloot_tbl"].SelectMany(x => x).Select(x => (int)x["loot_unit_id"]).ToList();
             cards.Add((int)game["clear_gameloot_tbl"]["general_loot"]);
             foreach (int card in cards.Where(c => c != 0))

@@ -285,7 +285,7 @@ namespace GameServer
             return answer;
         }
 
-        /// <summary>A clear's pay as a story clear's (ApiQuest.cs QuestClear pays the same): the stage's user_exp and as much
+        /// <summary>A story or tower clear's pay (ApiQuest.cs QuestClear, TOWER_GAME_END): the stage's user_exp and as much
         /// gold, ranks by ExportUserRank.next_exp; each unit the stage's unit_exp, twice the MVP, levels by ExportUnitLevelExp
         /// up to the grade's top.</summary>
         private void PayClear(Account account, JToken stage, IEnumerable<JObject> units, long mvp)
