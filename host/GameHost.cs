@@ -227,7 +227,7 @@ namespace Host
             return go;
         }
 
-        /// <summary>The active objects under a path (all roots when empty), with label texts, sprite names, values and web view urls.</summary>
+        /// <summary>The active objects under a path (all roots when empty), with label texts, sprite names, values, web view urls and animator states.</summary>
         public string Show(string path)
         {
             var text = new StringBuilder();
@@ -266,6 +266,9 @@ namespace Host
             var web = Existing<WebViewObject>(t);
             if (web != null && web.Visible)
                 text.Append(" {").Append(web.Url).Append('}');
+            var animator = Existing<Animator>(t);
+            if (animator != null && EngineHost.AnimatorState(animator).Length > 0)
+                text.Append(" @").Append(EngineHost.AnimatorState(animator));
             text.Append('\n');
             for (int i = 0; i < t.childCount; i++)
                 Show(t.GetChild(i), depth + 1, text);

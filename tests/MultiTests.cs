@@ -133,6 +133,14 @@ namespace Tests
 
         private const string Ok = "UI Root/ui_popup_common_ok_root/ui_popup_common_ok";
         private const string OkCancel = "UI Root/ui_popup_common_OkCancel_root/ui_popup_common_OkCancel";
+        /// <summary>The first bomb of the second player's gauge, which both screens show.</summary>
+        private const string Bomb = "GameManager/UI/uiBattleIndicator/battle_gauge_1/bomb_slot/ef_round_gauge_bomb_0";
+        private const string Sp = "GameManager/UI/ui_user_unit/status_0/ui_sp_1st_progress_bar";
+
+        private static double SpValue(string shown)
+        {
+            return double.Parse(System.Text.RegularExpressions.Regex.Match(shown, "ui_sp_1st_progress_bar =([0-9.]+)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
 
         [Fact]
         public void DuelTheFirstPlayerBuysTheEmptyPassBothAreMatchedAndTheFirstToClearWinsATier()
@@ -177,9 +185,41 @@ namespace Tests
                     Assert.NotNull(first.Host.Find("UI Root/ui_popup_battle_search_root"));
                     Both(first, new[] { "wait 15" }, second, "click UI Root/ui_battle_team/btn_start", "wait 15");
                     Assert.NotNull(GameManager.Instance);
-                    // Both race the same stage; the first to clear it wins. The second player does not shoot.
+                    // Both race the same stage; the first to clear it wins. The first aims at a battle box until it hits one;
+                    // the second shoots only once, to reach the next turn where the bomb it was sent goes off.
+                    bool sent = false;
                     for (int turn = 0; turn < 20 && UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) == null; turn++)
-                        Both(first, new[] { "drag 300 700 320 450", "wait 8" }, second, "wait 8");
+                    {
+                        var box = EntityManager.GameItemList.OfType<GameBattleItem>().FirstOrDefault();
+                        if (sent || box == null)
+                        {
+                            Both(first, new[] { "drag 300 700 320 450", "wait 8" }, second, "wait 8");
+                            continue;
+                        }
+                        var aim = (box.transform.position - EntityManager.AttackUnit.CenterPosition).normalized * 200f;
+                        first.Run(FormattableString.Invariant($"drag 360 800 {360 - aim.x} {800 - aim.y}"));
+                        for (int t = 0; t < 16 && !sent; t++)
+                        {
+                            Both(first, new[] { "wait 0.5" }, second, "wait 0.5");
+                            sent = first.Host.Show(Bomb).Contains("@create");
+                        }
+                        if (!sent)
+                            continue;
+                        // The shooter sees "bomb sent", the other "bomb received"; both show the bomb on the second's gauge.
+                        Assert.Contains("폭탄을 보냈습니다.", first.Host.Show("GameManager/uiBattleText"));
+                        Assert.Contains("폭탄을 받았습니다.", second.Run("show GameManager/uiBattleText"));
+                        Assert.Contains("@create", second.Run("show " + Bomb));
+                        // At the second's next turn the bomb goes off: its effect shows and halves its units' SP; the first's gauge empties.
+                        second.Run("drag 300 700 320 450");
+                        string effect = "";
+                        for (int t = 0; t < 60 && !effect.Contains("Label_01"); t++)
+                            effect = Both(first, new[] { "wait 0.5" }, second, "wait 0.5", "show UI Root/UI Top Panel/ef_round_debuff_boom(Clone)", "show " + Sp);
+                        Assert.Contains("Label_01 \"SP 감소\"", effect);
+                        string after = Both(first, new[] { "wait 2" }, second, "wait 2", "show " + Sp);
+                        Assert.Equal(SpValue(effect) / 2, SpValue(after), 2);
+                        Assert.DoesNotContain("@create", first.Host.Show(Bomb));
+                    }
+                    Assert.True(sent);
                     Assert.NotNull(UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)));
                     // Both tap through the result (the winner's tier-up and helper too) back to the main screen.
                     Both(first, new[] { "wait 5", "click UI Root/ui_result_battle", "wait 2", "click UI Root/ui_tier_up", "wait 3",

@@ -26,7 +26,7 @@ namespace UnityEngine
         private bool endSent;
 
         private readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-        private string stateName = "";
+        internal string stateName = "";
         private float stateStartTime;
         private float stateStartNormalized;
         private float extraTime;

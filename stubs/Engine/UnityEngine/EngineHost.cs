@@ -97,6 +97,12 @@ namespace UnityEngine
             }
         }
 
+        // The state an animator plays ("" for its default state), since nothing draws it.
+        public static string AnimatorState(Animator animator)
+        {
+            return animator.stateName;
+        }
+
         internal static void RaiseFrameUpdate()
         {
             Action handler = OnFrameUpdate;
