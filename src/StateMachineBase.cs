@@ -7,7 +7,7 @@ using System.Reflection;
 /// <summary>
 /// A state machine driven by method names. Setting CurrentState to a value of the subclass's State
 /// enum stops the old state's Enter coroutine, runs "&lt;old state&gt;Exit" when the subclass declares
-/// it, calls OnChangeState and starts "&lt;new state&gt;Enter". While a state is current, its
+/// it, starts "&lt;new state&gt;Enter" and calls OnChangeState. While a state is current, its
 /// "&lt;state&gt;UpdateCoroutine" is started every Update and its "&lt;state&gt;FixedUpdateCoroutine" every
 /// FixedUpdate, where declared. The methods are found by name, which is why they carry
 /// [SkipRename] and the State enums [Skip].
@@ -54,8 +54,8 @@ public class StateMachineBase : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called on every state change, after the old state's Exit has started and before the new
-	/// state's Enter.
+	/// Called on every state change, after the new state's Enter has run to its first yield (the
+	/// active unit GameManager's Enter sets is then the one OnChangeState sees).
 	/// </summary>
 	protected virtual void OnChangeState()
 	{
@@ -78,12 +78,12 @@ public class StateMachineBase : MonoBehaviour
 			StartStateMethod(oldState.ToString() + "Exit");
 		}
 
-		OnChangeState();
-
 		if (state != null)
 		{
 			StartStateMethod(state.ToString() + "Enter");
 		}
+
+		OnChangeState();
 	}
 
 	/// <summary>

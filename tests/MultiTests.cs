@@ -69,6 +69,23 @@ namespace Tests
 
                 Both(host, new[] { "click " + Waiting + "/btn_start", "wait 15" }, guest, "wait 15");
                 Assert.NotNull(GameManager.Instance);
+                // While the guest's unit acts, the host opens the emoji box and taps an emoji: it shows over the host's status on both screens.
+                Both(host, new[] { "drag 300 700 320 450", "wait 12" }, guest, "wait 12");
+                Assert.Contains("frameGlow", host.Host.Show("GameManager/UI/ui_user_unit/status_1"));
+                const string emoji = "GameManager/uiEmojiControl";
+                host.Run("click " + emoji + "/ui_container/btn_arrow", "wait 1");
+                Assert.True(GameManager.Instance.uiGame.GetEmojiControl().IsOpenEmojiBox);
+                Assert.Contains("item_3", host.Host.Show(emoji));
+                host.Run("click " + emoji + "/ui_container/ui_scroll/ui_grid/item_1");
+                var status = host.Host.Find("GameManager/UI/ui_user_unit/status_0").transform.position;
+                Assert.Equal(status.y + 1f, host.Host.Find(emoji + "/emoji_slot_0").transform.position.y, 3);
+                Assert.Contains("emoji_slot_0", guest.Run("wait 0.3", "show " + emoji));
+                // Once its animation has ended on both screens, the host sends a second one.
+                Assert.DoesNotContain("emoji_slot_0", Both(host, new[] { "wait 2" }, guest, "wait 2", "show " + emoji));
+                Assert.DoesNotContain("emoji_slot_0", host.Host.Show(emoji));
+                host.Run("click " + emoji + "/ui_container/ui_scroll/ui_grid/item_2");
+                Assert.Contains("emoji_slot_0", host.Host.Show(emoji));
+                Assert.Contains("emoji_slot_0", guest.Run("wait 0.3", "show " + emoji));
                 // Each plays its own units' turns (the other's drag does nothing); the host moves the mobs.
                 for (int turn = 0; turn < 20 && UnityEngine.Object.FindObjectOfType(typeof(MVPUIManager)) == null; turn++)
                     Both(host, new[] { "drag 300 700 320 450", "wait 8" }, guest, "drag 300 700 320 450", "wait 8");
