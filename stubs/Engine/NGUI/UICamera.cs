@@ -67,6 +67,7 @@ public class UICamera : MonoBehaviour
     {
         list.Clear();
         UIRoot.list.Clear();
+        UIToggle.list.Clear();
         mTouch = new MouseOrTouch();
         currentTouch = mTouch;
         lastWorldPosition = Vector3.zero;

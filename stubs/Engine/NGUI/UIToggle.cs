@@ -6,7 +6,7 @@ using UnityEngine;
 // group (not 0) on turns the others of that group off.
 public class UIToggle : MonoBehaviour
 {
-    private static List<UIToggle> list = new List<UIToggle>();
+    internal static List<UIToggle> list = new List<UIToggle>();
 
     public int group;
     public List<EventDelegate> onChange = new List<EventDelegate>();
