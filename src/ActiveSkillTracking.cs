@@ -111,7 +111,7 @@ public class ActiveSkillTracking : ActiveSkill
 	/// <summary>
 	/// 추적 탄 스킬(Active Skill)의 발사를 제어한다.
 	/// </summary>
-	public void Fire()
+	public virtual void Fire()
 	{
 		SOTrackingBullet soTrackingBullet = SOTrackingBullet.soTrackingBulletGameObjectPool.Get();
 
