@@ -113,6 +113,11 @@ public class ActiveSkillTracking : ActiveSkill
 	/// </summary>
 	public virtual void Fire()
 	{
+		if(!EntityManager.ActiveUnitList.Exists((u) => { return u.IsMob; })) {
+			fireCount++;
+			return;
+		}
+
 		SOTrackingBullet soTrackingBullet = SOTrackingBullet.soTrackingBulletGameObjectPool.Get();
 
 		// Each shot leaves at a 45 degree step around the caster, starting straight up, so eight
@@ -143,7 +148,7 @@ public class ActiveSkillTracking : ActiveSkill
 		});
 
 		// Shots cycle through mobs from nearest to farthest; with 3 mobs, shots 0..4 go to mobs
-		// 0,1,2,0,1. An empty mob list makes this modulo throw.
+		// 0,1,2,0,1. A shot with no active mob is skipped above, so the list is never empty here.
 		int index = fireCount % mobUnitList.Count;
 		soTrackingBullet.Speed = 1.0f;
 		soTrackingBullet.OwnerSkill = this;
