@@ -32,8 +32,13 @@ public class ActiveSkillWave : ActiveSkill
 
 		List<Unit> unitList = EntityManager.ActiveUnitList;
 		// The nearest living mob fixes the direction for the whole wave; with no living mob this
-		// is null and the next line throws.
+		// is null and the skill does not run.
 		Unit targetUnit = unitList.Where(u => u.IsMob && u.IsAlive).OrderBy(u => Vector3.Distance( u.CenterPosition, Owner.CenterPosition )).FirstOrDefault();
+		if(targetUnit == null)
+		{
+			Activated = false;
+			yield break;
+		}
 
 		fireDirection = targetUnit.CenterPosition - Owner.CenterPosition;
 		fireDirection.Normalize();

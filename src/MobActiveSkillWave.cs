@@ -16,7 +16,7 @@ public class MobActiveSkillWave : MobActiveSkill
 
 	/// <summary>
 	/// Direction is fixed once at cast time toward the nearest living user unit; with none,
-	/// targetUnit is null and this throws.
+	/// targetUnit is null and the skill does not run.
 	/// </summary>
 	public override IEnumerator OnExecute()
 	{
@@ -27,6 +27,11 @@ public class MobActiveSkillWave : MobActiveSkill
 
 		List<Unit> units = EntityManager.ActiveUnitList;
 		Unit targetUnit = units.Where(u => u.IsUser && u.IsAlive).OrderBy(u => Vector3.Distance(u.CenterPosition, Owner.CenterPosition)).FirstOrDefault();
+		if(targetUnit == null)
+		{
+			Activated = false;
+			yield break;
+		}
 		fireDirection = (targetUnit.CenterPosition - Owner.CenterPosition);
 		fireDirection.Normalize();
 		fireCount = 0;
