@@ -88,7 +88,7 @@ public partial class ApiManager : Singleton<ApiManager>
                 dataManager.EpisodePointReward = result.json["episode_reward_tbl"].ToObject<ApiChapterReward>();
 
                 List<ApiUserUnit> unitList = result.json["unit_tbl"].ToObject<List<ApiUserUnit>>();
-                if(dataManager.ChapterReward.is_achieve == true && dataManager.ChapterReward.li_unit.Length > 0)
+                if(dataManager.ChapterReward.is_achieve == true && dataManager.ChapterReward.li_unit != null && dataManager.ChapterReward.li_unit.Length > 0)
                 {
                     unitList.AddRange(dataManager.ChapterReward.li_unit);
                 }

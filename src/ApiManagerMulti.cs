@@ -172,7 +172,7 @@ public partial class ApiManager : Singleton<ApiManager>
 
                 List<ApiUserUnit> unitList = result.json["unit_tbl"].ToObject<List<ApiUserUnit>>();
 
-                if (dataManager.ChapterReward.is_achieve == true && dataManager.ChapterReward.li_unit.Length > 0)
+                if (dataManager.ChapterReward.is_achieve == true && dataManager.ChapterReward.li_unit != null && dataManager.ChapterReward.li_unit.Length > 0)
                 {
                     unitList.AddRange(dataManager.ChapterReward.li_unit);
                 }

@@ -268,7 +268,7 @@ public partial class ApiManager : Singleton<ApiManager>
                 dataManager.LastClearResult = result.json["clear_result_tbl"].ToObject<ApiGameClearResult>();
                 dataManager.MyOutCellLineRank = result.json["tower_ranking_tbl"].ToObject<ApiOutCellRankingLineInfo>();
 
-                if (dataManager.ChapterReward.is_achieve == true && dataManager.ChapterReward.li_unit.Length > 0)
+                if (dataManager.ChapterReward.is_achieve == true && dataManager.ChapterReward.li_unit != null && dataManager.ChapterReward.li_unit.Length > 0)
                 {
                     unitList.AddRange(dataManager.ChapterReward.li_unit);
                 }
