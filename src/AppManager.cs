@@ -3016,9 +3016,9 @@ public class AppManager : Singleton<AppManager>
 
 
 
-		// Assigning LanguageType to itself reruns its setter so the prefix matches the type. Note
-		// that the type saved in the options is not read back into it here.
-		LanguageType = LanguageType;
+		// Assigning the type saved in the options to LanguageType runs its setter, so the prefix
+		// matches that type.
+		LanguageType = saveUserOptionData.language;
 
 	}
 
