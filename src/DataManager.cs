@@ -1919,6 +1919,11 @@ public class DataManager : Singleton<DataManager>
 	//Collection
 	public void LoadAchievementList()
 	{
+		if (AchievementDicList == null)
+		{
+			AchievementDicList = new Dictionary<int, bool>();
+		}
+
 		string arrayString = AppManager.GetPlayerPrefsCrypt("AchievementList");
 		if (!string.IsNullOrEmpty(arrayString))
 		{
