@@ -297,6 +297,7 @@ public abstract class Entity : MonoBehaviour
         get { return scale; }
         set
         {
+            float prevScale = this.scale;
             // A scale of zero is treated as 1.
             if (Mathf.Approximately(value, 0))
             {
@@ -307,9 +308,9 @@ public abstract class Entity : MonoBehaviour
                 this.scale = value;
             }
 
-            // Multiplies the stored radius each time it is set, so the scaling compounds. For
-            // example, a radius of 1 set to scale 2 twice becomes 4.
-            radiusData.MeterGame = radiusData.MeterGame * this.scale;
+            // Rescales the stored radius from the previous scale to the new one. For example, a
+            // radius of 1 set to scale 2 twice becomes 2.
+            radiusData.MeterGame = radiusData.MeterGame / prevScale * this.scale;
             _myTransform.localScale = new Vector3(this.scale, this.scale, 1);
         }
     }
