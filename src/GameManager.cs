@@ -597,7 +597,7 @@ public class GameManager : StateMachineBase, IGameEventHandler
 			return null;
 		}
 		List<ApiLootData> roundLootList = db.Setting.lootDataList[round - 1];
-		if (mobOrderNo < 0 || round > db.Setting.lootDataList.Count)
+		if (mobOrderNo <= 0 || mobOrderNo > roundLootList.Count)
 		{
 			return null;
 		}
@@ -4288,6 +4288,7 @@ public class GameManager : StateMachineBase, IGameEventHandler
 		db.Record.feedback.userOid = MyUserOid;
 		db.Record.feedback.turn = db.Record.currentTurn;
 		db.Record.feedback.userMaxHP = Unit.UserMaxHP;
+		db.Record.feedback.list.Clear();
 
 		for (int i = 0; i < EntityManager.UserUnitList.Count; i++)
 		{
@@ -5358,13 +5359,13 @@ public class GameManager : StateMachineBase, IGameEventHandler
 				if (bossDeHp > 0)
 				{
 					targetList.Add(unit);
-					unit.SetHP((int)(unit.HPMax * (1 - bossDeHp)));
+					unit.SetHP(Mathf.Min(unit.HP, (int)(unit.HPMax * (1 - bossDeHp))));
 				}
 			}
 			else if (elementDeHp[(int)unit.Element - 1] > 0)
 			{
 				targetList.Add(unit);
-				unit.SetHP((int)(unit.HPMax * (1 - elementDeHp[(int)unit.Element - 1])));
+				unit.SetHP(Mathf.Min(unit.HP, (int)(unit.HPMax * (1 - elementDeHp[(int)unit.Element - 1]))));
 			}
 		}
 
