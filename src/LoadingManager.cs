@@ -514,9 +514,14 @@ public class LoadingManager : StateMachineBase
         //-----------------------------------------------------
         requestCount ++;
 
-		// The result of Load is not checked; gsd is used as it is.
+		// A save that does not load (missing, changed, out of date or another user's) returns to the main scene.
 		GameSaveData gsd;
 		GameSave.ResultLoad ret = GameSave.Load(out gsd);
+		if (ret != GameSave.ResultLoad.SUCESS)
+		{
+			CurrentState = LoadingState.LoadMainSceneState;
+			yield break;
+		}
 		CachedDataManager.GameDataIndex = gsd.GameDataIndex;
 		CachedDataManager.SelectedStageId = gsd.selectedStageId;
 		CachedDataManager.CreateHelperDataFromSaveGame(gsd);
