@@ -100,6 +100,12 @@ public class MobActiveSkillTracking : MobActiveSkill
 
 	public void Fire()
 	{
+		if (!EntityManager.ActiveUnitList.Exists(u => u.IsUser == true))
+		{
+			fireCount++;
+			return;
+		}
+
 		var bullet = SOTrackingBullet.soTrackingBulletGameObjectPool.Get();
 
 		// Launch angle turns 45 degrees per shot, repeating every eight shots.
@@ -126,7 +132,7 @@ public class MobActiveSkillTracking : MobActiveSkill
 		});
 
 		// Shots cycle through targets nearest first; e.g. with 3 user units shot 4 goes to the
-		// second nearest. No user units gives a division by zero.
+		// second nearest. With no user units the shot is skipped above.
 		int targetIndex = fireCount % userUnitList.Count;
 
 		bullet.Speed = 1f;
