@@ -498,6 +498,7 @@ public class NativeManager : Singleton<NativeManager>
 			var msg = new NativeMessage();
 			msg.param1 = 0;
 			callback(msg);	
+			return;
 		}
 	    mainActivity.Call("lantelioTokenCheck", lantelio_provider_type,lantelio_auth_accessToken);		
 		
