@@ -57,13 +57,13 @@ public class OutCellTeam
 	}
 
 	/// <summary>
-	/// The scan stops before slot 3, so a duplicate placed there is not detected.
+	/// The scan covers all four slots, so a duplicate in any slot is detected.
 	/// </summary>
 	public bool CheckSameUnit(int selectTeamPosition, UserCharacter character)
 	{
 		if(_userCharacters[selectTeamPosition] == null)
 		{
-			for (int i = 0; i < _userCharacters.Length - 1; i++)
+			for (int i = 0; i < _userCharacters.Length; i++)
 			{
 				if (_userCharacters[i] != null && _userCharacters[i].char_id == character.char_id)
 				{
@@ -81,7 +81,7 @@ public class OutCellTeam
 			if(_userCharacters[selectTeamPosition].char_id == character.char_id)
 				return false;
 			
-			for (int i = 0; i < _userCharacters.Length - 1; i++)
+			for (int i = 0; i < _userCharacters.Length; i++)
 			{
 				if (_userCharacters[i] != null && _userCharacters[i].char_id == character.char_id)
 				{
