@@ -140,7 +140,7 @@ public class SOShield : SkillObject, ITurnableSkillObject, IGameSave
         CurrentTurn = turn;
 
         // Negative turn values update the count but leave the label text as it was.
-        if (turn >= 0)
+        if (turn >= 0 && numberTurnLabel != null)
             numberTurnLabel.GetComponent<UILabel>().text = turn.ToString();
     }
 
