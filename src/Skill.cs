@@ -193,7 +193,7 @@ public abstract class Skill : MonoBehaviour
             float maxSize = GameMeterData.UserMeterToGameMeter((int)(tempSize / 100));
             float minSize = GameMeterData.UserMeterToGameMeter((int)tempSize % 100);
 
-            if (distance <= minSize + targetUnit.Radius && distance >= maxSize - targetUnit.Radius)
+            if (distance <= maxSize + targetUnit.Radius && distance >= minSize - targetUnit.Radius)
             {
                 return true;
             }
@@ -297,8 +297,8 @@ public abstract class Skill : MonoBehaviour
         else if (GetScopeType() == SkillScopeType.DIAMOND)
         {
             // 오일러 회전
-            float rotatedPosX = Mathf.Cos(45) * (targetUnit.CenterPosition.x - transform.position.x) - Mathf.Sin(45) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.y;
-            float rotatedPosY = Mathf.Sin(45) * (targetUnit.CenterPosition.x - transform.position.x) - Mathf.Cos(45) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.y;
+            float rotatedPosX = Mathf.Cos(45 * Mathf.Deg2Rad) * (targetUnit.CenterPosition.x - transform.position.x) - Mathf.Sin(45 * Mathf.Deg2Rad) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.x;
+            float rotatedPosY = Mathf.Sin(45 * Mathf.Deg2Rad) * (targetUnit.CenterPosition.x - transform.position.x) + Mathf.Cos(45 * Mathf.Deg2Rad) * (targetUnit.CenterPosition.y - transform.position.y) + transform.position.y;
 
             if (rotatedPosX >= transform.position.x - GetSize() - targetUnit.Radius)
             {
