@@ -226,6 +226,7 @@ public class TextSerializer : MonoBehaviour
 			}
 			catch (System.Exception)
 			{
+				throw;
 				
 			}
 			finally
@@ -255,6 +256,7 @@ public class TextSerializer : MonoBehaviour
 					}
 					catch (System.Exception)
 					{
+						throw;
 						
 					}
 					finally
