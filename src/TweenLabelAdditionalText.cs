@@ -30,8 +30,7 @@ public class TweenLabelAdditionalText : UITweener
     }
 
     /// <summary>
-    /// The current label text becomes the fixed prefix. additionalText must be non-null here, since
-    /// its Length is read.
+    /// The current label text becomes the fixed prefix. A null additionalText here counts as empty.
     /// </summary>
     void Awake()
     {
@@ -39,7 +38,7 @@ public class TweenLabelAdditionalText : UITweener
         {
             originalText = uiLabel.text;
         }
-        additionalTextLength = additionalText.Length;
+        additionalTextLength = additionalText != null ? additionalText.Length : 0;
 
         from = 0f;
         // One past the length, so the floor reaches the full text before the end: with 4
