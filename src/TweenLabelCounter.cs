@@ -16,6 +16,8 @@ public class TweenLabelCounter : UITweener
 
     public string formatString;
 
+    private int? _count;
+
     private UILabel _label;
     public UILabel label
     {
@@ -26,9 +28,10 @@ public class TweenLabelCounter : UITweener
     public int Value
     {
         // Convert.ToInt32 throws when the label holds formatted or non-numeric text. Begin reads
-        // this, so the label must show a plain integer first.
+        // this unless a format string is set and a count has been written, so the label must show a
+        // plain integer first.
         get { return Convert.ToInt32(label.text); }
-        set { label.text = value.ToString(); }
+        set { _count = value; label.text = value.ToString(); }
     }
 
     protected override void OnUpdate(float factor, bool isFinished)
@@ -41,6 +44,7 @@ public class TweenLabelCounter : UITweener
 
         // Floors: from 0 to 10 at factor 0.55 gives 5, and -2.5 becomes -3.
         int count = Mathf.FloorToInt(from * (1f - factor) + to * factor);
+        _count = count;
         label.text = formatString != null && formatString.Length > 0 ? string.Format(formatString, count) : count.ToString();
     }
 
@@ -49,7 +53,7 @@ public class TweenLabelCounter : UITweener
         TweenLabelCounter comp = UITweener.Begin<TweenLabelCounter>(go, duration);
 
         // Counting starts from the number the label currently shows.
-        comp.from = comp.Value;
+        comp.from = comp._count.HasValue && !string.IsNullOrEmpty(comp.formatString) ? comp._count.Value : comp.Value;
         comp.to = value;
 
         if (duration <= 0f)
