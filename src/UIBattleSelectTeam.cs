@@ -262,7 +262,7 @@ public class UIBattleSelectTeam : UIGNBLayer
 		// 全てフレンド一人の場合
 		bool isFriend = false;
 		// Only team 0's friend slot decides the GUEST label, and it is applied to every team.
-		if (dataManager.GetUserHelper(battleTeamList[0].GetFriendCharacter().UserUnit.user_oid).status != FriendStatus.Complete) {
+		if (battleTeamList != null && dataManager.GetUserHelper(battleTeamList[0].GetFriendCharacter().UserUnit.user_oid).status != FriendStatus.Complete) {
 			isFriend = true;
 		}
 		if (battleTeamList != null) {
