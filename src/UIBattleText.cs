@@ -116,6 +116,12 @@ public class UIBattleText:MonoBehaviour
 		{
 			return !x.go.activeSelf;
 		});
+		if(entry == null)
+		{
+			entry		= new Entry();
+			entry.go	= NGUITools.AddChild(gameObject,textObject);
+			pool.Add(entry);
+		}
 		return entry;
 	}
 
