@@ -102,6 +102,8 @@ public class UIChapterItem : MonoBehaviour
 				ui_get.SetActive (false);
 			}
 			
+			ui_reward_icon.enabled = true;
+			unitslot.gameObject.SetActive (false);
 			// Ids outside the named reward types are unit tags or character ids and fall to the
 			// default branch.
 			switch ((RewardType)chapterData.reward_id)
@@ -153,8 +155,8 @@ public class UIChapterItem : MonoBehaviour
 					ui_reward_icon.MakePixelPerfect();
 					count.text = string.Format ("x{0}", chapterData.reward_value);
 				} else {
-					// The reward icon is turned off and never turned back on here, so a reused row
-					// that later gets a currency reward keeps it hidden.
+					// The reward icon is turned off here; it is turned back on before the switch
+					// when the row gets another chapter.
 					ui_reward_icon.enabled = false;
 					ExCharacterData character = Singleton<DataManager>.Instance.GetExportCharacter(chapterData.reward_id);
 					unitslot.gameObject.SetActive (true);
