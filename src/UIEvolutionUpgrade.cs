@@ -228,15 +228,18 @@ public class UIEvolutionUpgrade : UIGNBLayer
 		baseUnit.CheckMaxLevel();
 		
 		// 진화 대상 유닛 갱신
-		ui_atk_type.spriteName = baseUserCharacter.GetAttackTypeImgName();
-		ui_atk_type.MakePixelPerfect();
 		if (baseUserCharacter == null)
 		{
 			exportEvolution = null;
 		}
 		else
 		{
+			ui_atk_type.spriteName = baseUserCharacter.GetAttackTypeImgName();
+			ui_atk_type.MakePixelPerfect();
 			exportEvolution = dataManager.GetUnitEvolution(baseUserCharacter.Origin.evolution_id);
+		}
+		if (exportEvolution != null)
+		{
 			exCharacterData = dataManager.GetExportCharacter(exportEvolution.evo_unit_id);
 			UserCharacter upgradeUnit = new UserCharacter(exCharacterData);
 			// The preview unit keeps the player's own unit data but with the evolved id and
