@@ -9,6 +9,7 @@ public class UIFriendLineSearch : UIGNBLayer
 	private ApiManager apiManager;
 	private Transform trans;
 	[SerializeField] private List<ApiLineFriendGamePlayer> userFriendList;
+	private HashSet<long> requestedOidSet = new HashSet<long>();
 
 	UIGridReuse contents;
 	GameObject friendItem;
@@ -71,6 +72,11 @@ public class UIFriendLineSearch : UIGNBLayer
 			obj.name = "ui_unit_slot";
 			UIEventListener.Get(reuseCell.transform.FindChild("btn").gameObject).onClick = OnClickFriendRequest;
 		}
+		
+		GameObject btnReq = reuseCell.transform.FindChild("btn").gameObject;
+		bool requested = requestedOidSet.Contains(userFriendList[index].user_oid);
+		btnReq.GetComponent<UISprite>().color = requested ? Color.gray : Color.white;
+		UIEventListener.Get(btnReq).onClick = requested ? null : (UIEventListener.VoidDelegate)OnClickFriendRequest;
 		
 		UISlider slider = reuseCell.transform.FindChild("friendpoint").GetComponent<UISlider>();
 		slider.value = userFriendList[index].rspoint / 100f;
@@ -156,8 +162,9 @@ public class UIFriendLineSearch : UIGNBLayer
 				
 				if(result.isSuccess)
 				{
-					// After a successful request the button is greyed and its handler removed so
-					// the same cell cannot send it twice.
+					// After a successful request the button is greyed and its handler removed, and
+					// the friend is remembered so a reused cell shows it the same way.
+					requestedOidSet.Add(userFriendList[rc.Index].user_oid);
 					go.GetComponent<UISprite>().color = Color.gray;
 					UIEventListener.Get(go).onClick = null;
 					
