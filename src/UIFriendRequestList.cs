@@ -155,6 +155,10 @@ public class UIFriendRequestList : UIGNBLayer {
             userFriendRequestList[index].userCharacter.UserUnit.user_oid = userFriendRequestList[index].friend_oid;
             unitSlot.SetUserCharacter(userFriendRequestList[index].userCharacter);
         }
+        else
+        {
+            unitSlot.SetUserCharacter(null);
+        }
 
         unitSlot.onLongClick = OnClickUnitDetail;
 
