@@ -379,9 +379,9 @@ public class IntroBaseGlobal : IntroBase
 			
 			string search_user_oid_str = popupBase.PopupText;
 			// At least two digits, digits only; a failing entry keeps the popup open with its text
-			// cleared. The pattern also guarantees long.Parse below never sees a sign or empty
-			// string, though 20 or more digits would still overflow.
-			if(!Regex.IsMatch(search_user_oid_str, @"^[0-9]{2,}$"))
+			// cleared, as does a number too large for a long.
+			long search_user_oid;
+			if(!Regex.IsMatch(search_user_oid_str, @"^[0-9]{2,}$") || !long.TryParse(search_user_oid_str, out search_user_oid))
 			{
 				string message = appManager.GetSystemText("text_enter_number");
 				UIToastMessage.ShowMessage(message, UIToastMessage.AlignMode.Top, 2);
@@ -390,8 +390,6 @@ public class IntroBaseGlobal : IntroBase
 				popup.PopupText = string.Empty;
 				return;
 			}
-			
-			long search_user_oid = long.Parse(search_user_oid_str);
 			
 			Action<BackupPlatform, string, string> action_backup = delegate(BackupPlatform platform, string email, string sub_id) {
 				string account_id = email;

@@ -609,9 +609,9 @@ public class IntroBaseKorea : IntroBase {
 			
 			string s = popupBase.PopupText;
 			// The input must be digits only, at least two of them. For example "7" or "12a" are
-			// rejected and the field is cleared. A very long digit run can still overflow
-			// long.Parse.
-			if (!Regex.IsMatch(s, @"^[0-9]{2,}$"))
+			// rejected and the field is cleared, as is a number too large for a long.
+			long search_user_oid;
+			if (!Regex.IsMatch(s, @"^[0-9]{2,}$") || !long.TryParse(s, out search_user_oid))
 			{
 				string msg = appManager.GetSystemText("text_enter_number");
 				UIToastMessage.ShowMessage(msg, UIToastMessage.AlignMode.Top, 2f);
@@ -619,7 +619,6 @@ public class IntroBaseKorea : IntroBase {
 				return;
 			}
 			
-			long search_user_oid = long.Parse(s);
 			System.Action<BackupPlatform, string, string> action_backup = (BackupPlatform platform, string email, string sub_id) => { 
 				
 				string account_id = email;

@@ -59,9 +59,13 @@ public class UIFriendSearch : UIGNBLayer {
                 string Azustr = searchPopup.transform.FindChild("bg/toucharea/label").GetComponent<UILabel>().text;
                 if (Azustr != null && Azustr != String.Empty)
                 {
-                    // int.Parse throws on text that is not a number or is too large for an int.
-                    int Azu = int.Parse(Azustr);
-                    if (Azu == Singleton<AppManager>.Instance.userInfo.user_oid)
+                    // Text that is not a number or is too large for an int counts as no match.
+                    int Azu;
+                    if (!int.TryParse(Azustr, out Azu))
+                    {
+                        FriendNoMatchPopup();
+                    }
+                    else if (Azu == Singleton<AppManager>.Instance.userInfo.user_oid)
                     {
                         SearchTrue = false;
                     }

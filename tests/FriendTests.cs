@@ -92,6 +92,11 @@ namespace Tests
                 Assert.Contains(noMatch, game.Host.Show("UI Root/ui_popup_simplemessage_root"));
                 game.Run("click UI Root/ui_popup_simplemessage_root/ui_popup_simplemessage/btn_ok", "wait 1");
 
+                // an id too large for an int: the same notice, the popup does not stay stuck
+                Search(game, "123456789012");
+                Assert.Contains(noMatch, game.Host.Show("UI Root/ui_popup_simplemessage_root"));
+                game.Run("click UI Root/ui_popup_simplemessage_root/ui_popup_simplemessage/btn_ok", "wait 1");
+
                 // an id under 10000000: no match without asking the server
                 Search(game, "9999999");
                 Assert.Contains(noMatch, game.Host.Show("UI Root/ui_popup_simplemessage_root"));
