@@ -64,7 +64,7 @@ public class UIFriendInvite : UIGNBLayer
 					
 					Singleton<AppManager> .Instance.LoadFromCacheOrDownload(bannerData.resource_url, (_www)=>
 					                                                        {
-						if (string.IsNullOrEmpty(_www.error))
+						if (string.IsNullOrEmpty(_www.error) && ui_event_banner != null)
 						{
 							// A failed download leaves the banner visible with whatever texture
 							// the prefab already had.

@@ -69,7 +69,7 @@ public class UIGNBFriend : UIGNBLayer {
             ApiBannerData banner = app.bannerFriendList[0];
             app.LoadFromCacheOrDownload(banner.resource_url, (_WWW) =>
             {
-                if (string.IsNullOrEmpty(_WWW.error))
+                if (string.IsNullOrEmpty(_WWW.error) && ui_event_banner != null)
                 {
                     ui_event_banner.mainTexture = _WWW.texture;
                 }

@@ -265,7 +265,7 @@ public class UIGNBMain : UIGNBLayer
 
 					appManager.LoadFromCacheOrDownload(packageItem.image_main,
 				                                   delegate(WWW _www) {
-						if (string.IsNullOrEmpty(_www.error)) {
+						if (string.IsNullOrEmpty(_www.error) && item != null) {
 							UITexture bannerTexture = item.GetComponent<UITexture>();
 							bannerTexture.mainTexture = _www.texture;
 							// Downloaded textures are kept here so OnDestroy can free them. They
@@ -300,7 +300,7 @@ public class UIGNBMain : UIGNBLayer
 
 				appManager.LoadFromCacheOrDownload(bannerData.resource_url,
 				                                   delegate(WWW _www) {
-					if (string.IsNullOrEmpty(_www.error)) {
+					if (string.IsNullOrEmpty(_www.error) && item != null) {
 						UITexture bannerTexture = item.GetComponent<UITexture>();
 						bannerTexture.mainTexture = _www.texture;
 						unloadTextureList.Add(bannerTexture.mainTexture);

@@ -103,7 +103,7 @@ public class UIGNBShop : UIGNBLayer {
 
 					App.LoadFromCacheOrDownload (pItem.image_sub, new System.Action<WWW> (
 						(WWW _www) => {
-							if (string.IsNullOrEmpty (_www.error)) {
+							if (string.IsNullOrEmpty (_www.error) && item != null) {
 								UITexture ui_banner = item.GetComponent<UITexture>();
 								ui_banner.mainTexture = _www.texture;
 								ui_banner.MakePixelPerfect();
@@ -138,7 +138,7 @@ public class UIGNBShop : UIGNBLayer {
 
 				App.LoadFromCacheOrDownload (banner.resource_url, new System.Action<WWW> (
 					(WWW _www) => {
-						if (string.IsNullOrEmpty (_www.error)) {
+						if (string.IsNullOrEmpty (_www.error) && item != null) {
 							UITexture ui_banner = item.GetComponent<UITexture>();
 							ui_banner.mainTexture = _www.texture;
 							ui_banner.MakePixelPerfect();

@@ -104,7 +104,7 @@ public class UIGachaTexture : MonoBehaviour
                 appManager.LoadFromCacheOrDownload(gachaEvent.event_banner_img_array[i],
                     (WWW _www) =>
                     {
-                        if (string.IsNullOrEmpty(_www.error))
+                        if (string.IsNullOrEmpty(_www.error) && texture != null)
                         {
                             texture.mainTexture = _www.texture;
                             // Downloaded textures are tracked so TextureDelete can free them on

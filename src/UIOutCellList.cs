@@ -512,7 +512,7 @@ public class UIOutCellList : UIGNBLayer
         string url = bannerInfo.fileServerUrl + bannerInfo.fileName;
         appManager.LoadFromCacheOrDownload(url, www =>
         {
-            if (string.IsNullOrEmpty(www.error))
+            if (string.IsNullOrEmpty(www.error) && tex_banner != null)
             {
                 tex_banner.mainTexture = www.texture;
                 // Downloaded textures are kept here so OnDestroy can destroy them when the screen
