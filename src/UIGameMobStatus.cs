@@ -31,6 +31,7 @@ public class UIGameMobStatus : MonoBehaviour {
 	private Vector3 targetOldPosition = Vector3.zero;
 	[SerializeField]
 	protected Unit targetUnit;
+	private Coroutine positionRoutine = null;
 
 	[SerializeField]
 	private UIUnitGameStatusEffect uiUnitGameStatusEffect;
@@ -86,7 +87,10 @@ public class UIGameMobStatus : MonoBehaviour {
 			this.targetUnit = value;
 			// The position loop only runs while a non-null target is set; the loop dereferences
 			// targetUnit every frame.
-			this.StopCoroutine(this.UpdatePosition());
+			if(positionRoutine != null) {
+				this.StopCoroutine(positionRoutine);
+				positionRoutine = null;
+			}
 			if(targetUnit != null) {
 				// Order matters: boss flag first (icon table and layout), then element, then max
 				// HP before SetHP divides by it.
@@ -95,7 +99,7 @@ public class UIGameMobStatus : MonoBehaviour {
 				maxHP = targetUnit.HPMax;
 				SetHP(targetUnit.HP);
 				uiUnitGameStatusEffect.Owner = targetUnit;
-				this.StartCoroutine(this.UpdatePosition());
+				positionRoutine = this.StartCoroutine(this.UpdatePosition());
 			}
 		}
 	}
