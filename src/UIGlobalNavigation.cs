@@ -548,7 +548,7 @@ public class UIGlobalNavigation : MonoBehaviour
 							}));
 						}
 						AppManager.OnChangeExecute(ApiChangeEventType.UserInfo);
-						break;
+						yield break;
 					}
 				}
 			}
@@ -570,7 +570,7 @@ public class UIGlobalNavigation : MonoBehaviour
 					if (subTime.TotalSeconds > 0)
 					{
 						AppManager.OnChangeExecute(ApiChangeEventType.UserInfo);
-						break;
+						yield break;
 					}
 				}
 			}
