@@ -121,16 +121,16 @@ public class UIGridReuseTower : UIGridReuse
 
 	protected override float GetMaxScrollHeight ()
 	{
-		// Until both lists exist the real total height is unknown, so one cellHeight stands in.
+		// Until the needed lists exist the real total height is unknown, so one cellHeight stands in.
 		if(reuseCellList.Count == 0||
-		   reuseGroupList.Count == 0){
+		   (reuseGroupList.Count == 0 && MaxDataCount > SINGLE_CELL_MAX)){
 			return cellHeight;
 		}
 		float height = 0f;
 		// Example: singleHeight 100, groupHeight 150, offset 10, 12 items gives 110*5 + 160*7 =
 		// 1670.
-		height += (singleHeight+offset)*SINGLE_CELL_MAX;
-		height += (groupHeight+offset)*(MaxDataCount-SINGLE_CELL_MAX);
+		height += (singleHeight+offset)*Mathf.Min(MaxDataCount, SINGLE_CELL_MAX);
+		height += (groupHeight+offset)*Mathf.Max(0, MaxDataCount-SINGLE_CELL_MAX);
 		return height;
 	}
 	
@@ -201,6 +201,7 @@ public class UIGridReuseTower : UIGridReuse
 			if(moveLeft){
 				int headIndex = GetScreenHeadIndex()-1;
 				headIndex = Mathf.Clamp(headIndex, 0, MaxDataCount-1);
+				headIndex = Mathf.Max(headIndex, SINGLE_CELL_MAX);
 				// Recycling to the head is limited to group indices and to heads that still leave
 				// room for the whole pool.
 				if(headIndex >= SINGLE_CELL_MAX 
