@@ -59,11 +59,11 @@ public class UIGridVisible : UnityEngine.MonoBehaviour {
 	public int maxCol{
 		get{
 			if(scroll_view.movement == UIScrollView.Movement.Horizontal){
-				// In horizontal mode maxColumn counts items per column, so columns and rows swap
-				// meaning.
-				return ItemCount >= maxColumn ? maxColumn : ItemCount;
-			}else{
+				// In horizontal mode maxColumn counts items per column, so columns are the filled
+				// lines.
 				return UnityEngine.Mathf.CeilToInt((float)ItemCount/(float)maxColumn);
+			}else{
+				return ItemCount >= maxColumn ? maxColumn : ItemCount;
 			}
 		}
 	}
@@ -71,9 +71,9 @@ public class UIGridVisible : UnityEngine.MonoBehaviour {
 	public int maxRow{
 		get{
 			if(scroll_view.movement == UIScrollView.Movement.Horizontal){
-                return UnityEngine.Mathf.CeilToInt((float)ItemCount / (float)maxColumn);
-			}else{
 				return ItemCount >= maxColumn ? maxColumn : ItemCount;
+			}else{
+                return UnityEngine.Mathf.CeilToInt((float)ItemCount / (float)maxColumn);
 			}
 		}
 	}
@@ -192,15 +192,15 @@ public class UIGridVisible : UnityEngine.MonoBehaviour {
 
 		if (scroll_view.movement == UIScrollView.Movement.Horizontal)
 		{
-			clip.x -= a;
-			clip.y += b + view_margin.y;
-            clip.w += view_margin.y * 2f;
-		}
-		else
-		{
 			clip.x -= a + view_margin.x;
 			clip.y += b;
             clip.z += view_margin.x * 2f;
+		}
+		else
+		{
+			clip.x -= a;
+			clip.y += b + view_margin.y;
+            clip.w += view_margin.y * 2f;
         }
 
         visibleBounds.Set(clip.x, clip.y, clip.z, clip.w);
@@ -290,9 +290,9 @@ public class UIGridVisible : UnityEngine.MonoBehaviour {
 			col = index - row*maxColumn;
 		}
 
-		// row drives x and col drives y, which is how the horizontal fill above lays items out.
-		float x = startPos.x + (itemSize.x + itemMargin.x) * row;
-		float y = startPos.y - (itemSize.y + itemMargin.y) * col;
+		// col drives x and row drives y, so items run down each column and across each row.
+		float x = startPos.x + (itemSize.x + itemMargin.x) * col;
+		float y = startPos.y - (itemSize.y + itemMargin.y) * row;
 		return new UnityEngine.Rect(x, y, itemSize.x, itemSize.y);
 	}
 	
