@@ -440,17 +440,20 @@ public class UIMutationUpgrade : UIGNBLayer
 		baseUnit.CheckMaxLevel();
 
         //캐릭터 타입 표시
-        ui_atk_type.spriteName = baseUnit.userCharacter.GetAttackTypeImgName();
-        ui_atk_type.MakePixelPerfect();
+        if (baseUnit.userCharacter != null)
+        {
+            ui_atk_type.spriteName = baseUnit.userCharacter.GetAttackTypeImgName();
+            ui_atk_type.MakePixelPerfect();
 
-        GameObject shot_effect = ui_atk_type.transform.FindChild("timing_shot").gameObject;
-        if (baseUnit.userCharacter.timing_tick > 0)
-        {
-            shot_effect.SetActive(true);
-        }
-        else
-        {
-            shot_effect.SetActive(false);
+            GameObject shot_effect = ui_atk_type.transform.FindChild("timing_shot").gameObject;
+            if (baseUnit.userCharacter.timing_tick > 0)
+            {
+                shot_effect.SetActive(true);
+            }
+            else
+            {
+                shot_effect.SetActive(false);
+            }
         }
         
 
