@@ -640,7 +640,7 @@ public class UIOutCellList : UIGNBLayer
 
                     // Saving the crossed threshold rather than obtainPoint lets the next pass
                     // detect the boundary through isLevelup and fill the following level.
-                    if (currentPointLv < POINT_LV_MAX)
+                    if (nextLv < POINT_LV_MAX)
                     {
                         PlayerPrefs.SetInt("last_outcell_point", towerLevelPoints[lastLevel]);
                         PlayerPrefs.Save();
@@ -654,6 +654,7 @@ public class UIOutCellList : UIGNBLayer
                         PlayerPrefs.Save();
                         ui_get_point.text = string.Empty;
                         ui_max_point.text = "MAX";
+                        LoadGachaBanner(currentPointLv);
                     }
                 }));
             }
