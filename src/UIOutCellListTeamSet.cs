@@ -51,13 +51,16 @@ public class UIOutCellListTeamSet : UIUnitList
 	public override void OnGNBLayerChange(System.Action<bool> onComplete)
 	{
 		// Saves to the server only when the shown squad changed or a slot was edited. On a failed
-		// save the flags are still cleared before onComplete runs.
+		// save the flags are kept, so the squad screen can save again later.
 		if (LastTeamIndex != dataManager.currentOutCellTeam || IsModifyTeam)
 		{
 			ApplyApiTeamSetting(is_success =>
 			{
-				IsModifyTeam = false;
-				LastTeamIndex = dataManager.currentOutCellTeam;
+				if (is_success)
+				{
+					IsModifyTeam = false;
+					LastTeamIndex = dataManager.currentOutCellTeam;
+				}
 				onComplete(is_success);
 			});
 			return;

@@ -71,8 +71,11 @@ public class UIUnitListTeamSet : UIUnitList
         if (LastTeamIndex != dataManager.currentBattleTeam || IsModifyTeam)
         {
             ApplyApiTeamSetting((bool is_success) => {
-                IsModifyTeam = false;
-                LastTeamIndex = dataManager.currentBattleTeam;
+                if (is_success)
+                {
+                    IsModifyTeam = false;
+                    LastTeamIndex = dataManager.currentBattleTeam;
+                }
                 onComplete(is_success);
             });
         }
