@@ -29,8 +29,9 @@ public class UIPopupCubeDecomposition : UIPopupBase
     var trans = this.transform;
 
     var prefab = ResourceHelper.LoadPrefab("prefabs/GNBUnit/cubeItem");
-    // The spawned cube item is never parented under this popup, so it stays at the scene root.
+    // The spawned cube item is parented under this popup so it closes along with it.
     var tmp = Object.Instantiate(prefab) as GameObject;
+    tmp.transform.SetParent(trans, false);
     cubeItem = tmp.GetComponent<UIUnitCubeItem>();
 
     subList = new List<SubOption>();
