@@ -123,6 +123,7 @@ public class UIPopupUnitSale : UIPopupBase
 
         if (unitList != null)
         {
+            unitList = unitList.Where(a => a != null).ToArray();
             // Capped size: 150 characters give an array of 100.
             unitSaleList = new UserCharacter[unitList.Length < autoSellLimitCount ? unitList.Length : autoSellLimitCount];
             ui_r_gradeover.SetActive(true);
@@ -136,8 +137,7 @@ public class UIPopupUnitSale : UIPopupBase
 
             for (int i = 0; i < unitList.Length; i++)
             {
-                // Stops at the first null entry, so later slots stay null and the grade filters
-                // below would fail on them.
+                // Null entries were removed above, so this stops only at the cap.
                 if (unitList[i] != null && i < autoSellLimitCount)
                 {
                     sell_price += unitList[i].GetSellPrice();
