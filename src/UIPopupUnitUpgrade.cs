@@ -211,7 +211,7 @@ public class UIPopupUnitUpgrade : UIPopupBase
 
         if (baseUsercharacter != null)
         {
-            SetExpGage();
+            if (afterUsercharacter != null) SetExpGage();
             SetUnitAttackType();
         }
 
@@ -238,8 +238,8 @@ public class UIPopupUnitUpgrade : UIPopupBase
             UpdateExpAndLevel(baseUsercharacter.Clone());
             UpdateUltiExpAndLevel(baseUsercharacter.Clone());
 
-            unitExp.remainAni.Play();
-            ultimateExp.remainAni.Play();
+            if (unitExp.add_exp.gameObject.activeSelf) unitExp.remainAni.Play();
+            if (ultimateExp.add_exp.gameObject.activeSelf) ultimateExp.remainAni.Play();
         }
     }
     
