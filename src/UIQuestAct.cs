@@ -99,8 +99,7 @@ public class UIQuestAct : UIGNBLayer
         {
             yield return new WaitForSeconds(0.5f);
 
-            // indexNewUnlockAct is a list index, yet it is used as a child index; the two agree
-            // only when every act before it is unlocked.
+            // indexNewUnlockAct is the grid child index of the newly unlocked act.
             Transform select_act = ui_act_grid.transform.GetChild(indexNewUnlockAct);
             ui_act_center.CenterOn(select_act);
         }
@@ -200,12 +199,12 @@ public class UIQuestAct : UIGNBLayer
             //해당하는 act index를 찾음
             if (areaDataList[i].id == dataManager.SelectedAreaId)
             {
-                indexAct = i;
+                indexAct = item.transform.GetSiblingIndex();
             }
             // 첫 unlock
             else if (areaDataList[i].IsNewUnlock)
             {
-                indexNewUnlockAct = i;
+                indexNewUnlockAct = item.transform.GetSiblingIndex();
                 areaDataList[i].IsNewUnlock = false;
             }
 
