@@ -38,7 +38,7 @@ public class UIRoomListItem : MonoBehaviour {
 		// with this object.
 		GameObject obj = NGUITools.AddChild(gameObject,ResourceHelper.LoadPrefab("prefabs/Unit/ui_unit_slot")) ;
 		obj.transform.localPosition = new Vector3(-228,-126);
-		ui_unit_slot = obj.AddComponent<UIUnitSlot>();
+		ui_unit_slot = obj.GetComponent<UIUnitSlot>();
 		ui_unit_slot.onClick = OnClickUnitSlot;
 		ui_unit_slot.infoType = UIUnitSlot.InfoType.None;
 
