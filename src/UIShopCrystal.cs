@@ -78,7 +78,7 @@ public class UIShopCrystal : UIGNBLayer
         if (isCurrentPopup)
         {
             trans_top.gameObject.SetActive(true);
-            ui_event_noti.gameObject.SetActive(crystalProduct.is_event);
+            ui_event_noti.gameObject.SetActive(crystalProduct != null && crystalProduct.is_event);
 
             UILabel ui_title = trans_top.FindChild("ui_title").GetComponent<UILabel>();
             if (ui_title != null)
@@ -89,8 +89,8 @@ public class UIShopCrystal : UIGNBLayer
         else
         {
             trans_top.gameObject.SetActive(false);
-            ui_event_noti.gameObject.SetActive(crystalProduct.is_event);
-            if (crystalProduct.is_event)
+            ui_event_noti.gameObject.SetActive(crystalProduct != null && crystalProduct.is_event);
+            if (crystalProduct != null && crystalProduct.is_event)
             {
                 UIGlobalNavigation.Instance.ShowGNBTitleKey("crystal_buy", GNBTitleType.SubTitle, ui_event_noti.transform, new Vector3(-230, 30));
 
