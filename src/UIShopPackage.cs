@@ -289,7 +289,7 @@ public class UIShopPackage : UIGNBLayer
 		for (int i = 0; i < tabPackageList.Count; i++)
 		{
 			var item = tabPackageList[i];
-			if ((int)AppManager.Instance.userInfo.user_level >= 51 && item.no.ToString().Substring(1, 1) == "5")
+			if ((int)AppManager.Instance.userInfo.user_level >= 51 && item.no.ToString().Length > 1 && item.no.ToString().Substring(1, 1) == "5")
 				continue;
 			if (item == null)
 			{
