@@ -69,12 +69,23 @@ public class UIShopPackageItem : MonoBehaviour
         {
             // The callback can arrive after the row is gone. The texture is kept only when the
             // download reported no error.
+            var requested_item = crystal_package_item;
             AppManager.Instance.LoadFromCacheOrDownload(crystal_package_item.image, _www => 
             	{
 					if (string.IsNullOrEmpty(_www.error) == true)
 	                {
-	                    unload_texture = _www.texture;
-	                    ui_image.mainTexture = unload_texture;
+	                    var texture = _www.texture;
+	                    if (this == null || crystal_package_item != requested_item)
+	                    {
+	                        GameObject.Destroy(texture);
+	                    }
+	                    else
+	                    {
+	                        if (unload_texture != null)
+	                            GameObject.Destroy(unload_texture);
+	                        unload_texture = texture;
+	                        ui_image.mainTexture = unload_texture;
+	                    }
 	                }
 	                _www.Dispose();
 	                _www = null;
