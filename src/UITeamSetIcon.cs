@@ -18,6 +18,7 @@ public class UITeamSetIcon : MonoBehaviour {
 		}
 
 		arrUnitSlot = new UIUnitSlot[4];
+		arrPooled = new bool[arrUnitSlot.Length];
 		Transform unitGrp = transform.FindChild("ui_unit_group");
 		GameObject unitGrpObj = unitGrp.gameObject;
 
@@ -26,9 +27,10 @@ public class UITeamSetIcon : MonoBehaviour {
 			Transform slot = unitGrp.FindChild(slotName);
 
 			// When the prefab lacks a slot, one is taken from the shared pool and parented under
-			// the group; OnDestroy releases all four back to the pool.
+			// the group; OnDestroy releases those pooled slots back to the pool.
 			if (slot == null) {
 				arrUnitSlot[i] = UIUnitSlot.unitSlotPool.Get();
+				arrPooled[i] = true;
 
 				arrUnitSlot[i].transform.parent = unitGrpObj.transform;
 				arrUnitSlot[i].transform.localScale = Vector3.one;
@@ -50,6 +52,9 @@ public class UITeamSetIcon : MonoBehaviour {
 
 	public void OnDestroy() {
 		for (int i = 0; i < arrUnitSlot.Length; ++i) {
+			if (!arrPooled[i] || arrUnitSlot[i] == null) {
+				continue;
+			}
 			UIUnitSlot.unitSlotPool.Release(arrUnitSlot[i]);
 		}
 	}
@@ -107,6 +112,7 @@ public class UITeamSetIcon : MonoBehaviour {
 	}
 
 	UIUnitSlot[] arrUnitSlot;
+	bool[] arrPooled;
 	BattleTeam battleTeam;
 	OutCellTeam outCellTeam;
 

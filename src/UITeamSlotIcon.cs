@@ -14,6 +14,7 @@ public class UITeamSlotIcon : MonoBehaviour {
 
 			if (slot == null) {
 				arrUnitSlot[i] = UIUnitSlot.unitSlotPool.Get();
+				arrPooled[i] = true;
 
 				// Passing false to SetParent keeps the local transform rather than the world pose,
 				// before scale is reset.
@@ -36,10 +37,13 @@ public class UITeamSlotIcon : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Returns every slot to the shared pool, including slots that were found in the prefab.
+	/// Returns the slots taken from the shared pool to it; slots found in the prefab stay.
 	/// </summary>
 	public void OnDestroy() {
 		for (int i = 0; i < arrUnitSlot.Length; ++i) {
+			if (!arrPooled[i] || arrUnitSlot[i] == null) {
+				continue;
+			}
 			UIUnitSlot.unitSlotPool.Release(arrUnitSlot[i]);
 		}
 	}
@@ -75,6 +79,7 @@ public class UITeamSlotIcon : MonoBehaviour {
 	}
 
 	UIUnitSlot[] arrUnitSlot = new UIUnitSlot[3];
+	bool[] arrPooled = new bool[3];
 	BattleTeam battleTeam;
 
 	public System.Action<BattleTeam, int> onClickUnitIcon;
