@@ -920,7 +920,8 @@ public class UITowerRanking : UIGNBLayer
 				time.text = "---";
 				nickName.text = "---";
 				diffRank.text = "(---)";
-				reuseCell.transform.FindChild("ui_unit_slot/ui_unit_slot").gameObject.SetActive(false);
+				Transform lineUnitSlot = reuseCell.transform.FindChild("ui_unit_slot/ui_unit_slot");
+				if (lineUnitSlot != null) lineUnitSlot.gameObject.SetActive(false);
 				reuseCell.transform.FindChild("ui_unit_slot/frame").gameObject.SetActive(true);
 			}
 			else
