@@ -77,7 +77,7 @@ public class UIUnitBook : UIGNBLayer
 	private void InitData()
 	{
 		dataManager = Singleton<DataManager>.Instance;
-		// Sort modes Level, Lucky, Acquire and Login are switched to No before the list is built,
+		// Sort modes Level, Lucky, Acquire, Login and Awake are switched to No before the list is built,
 		// so this screen never opens in them. The book's units are built from table data at level
 		// 1 (see below). The change is written back to the shared static setting, so other screens
 		// reading it see No afterwards.
@@ -87,6 +87,7 @@ public class UIUnitBook : UIGNBLayer
 		case UnitSortMode.Lucky:
 		case UnitSortMode.Acquire:
 		case UnitSortMode.Login:
+		case UnitSortMode.Awake:
 			UIPopupUnitSort.SortMode = UnitSortMode.No;
 			break;
 		}
