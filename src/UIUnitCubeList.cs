@@ -227,6 +227,7 @@ public class UIUnitCubeList : UIUnitList
 			// rows are hidden.
 			if (show)
 			{
+				bottomCubeItem.CubeData = SelectCubeData;
 				for (int i = 0; i < subList.Count; i++)
 				{
 					subList [i].lock_obj.SetActive (true);
