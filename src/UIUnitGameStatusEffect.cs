@@ -169,6 +169,7 @@ public class UIUnitGameStatusEffect : MonoBehaviour {
 					sprite.spriteName = currentAnimationIconInfo.spriteName;
 					// Timeline: 0.1 s gap, 0.3 s fade in, 0.7 s hold, 0.3 s fade out, 0.1 s gap,
 					// so each icon takes 1.5 s.
+					isPlay = true;
 					tweener = new Sequence();
 					 
 					TweenDelegate.TweenCallback tweenCallBack = () => {
@@ -247,6 +248,7 @@ public class UIUnitGameStatusEffect : MonoBehaviour {
 					}
 					
 					sprite.spriteName = currentAnimationIconInfo.spriteName;
+					isPlay = true;
 					tweener = new Sequence();
 					
 					TweenDelegate.TweenCallback tweenCallBack = () => {
