@@ -199,7 +199,8 @@ public class UIPopupSpecialInfo : UIPopupBase
 			((Component)uIUnitSlot).transform.localScale = Vector3.one;
 			((Component)uIUnitSlot).transform.localPosition = new Vector3((float)(j % 5 * 170), (float)(j / 5 * -150));
 			uIUnitSlot.ParentHasChangedChild();
-			((Component)uIUnitSlot).gameObject.AddComponent<UIDragScrollView>();
+			if (((Component)uIUnitSlot).GetComponent<UIDragScrollView>() == null)
+				((Component)uIUnitSlot).gameObject.AddComponent<UIDragScrollView>();
 			this.unitSlotList.Add(uIUnitSlot);
 		}
 		// Counts the extra rows: 11 items give (11-1)/5 = 2, so the background grows by 220. With
@@ -237,7 +238,8 @@ public class UIPopupSpecialInfo : UIPopupBase
 				((Component)uIUnitSlot).transform.localPosition = Vector3.zero;
 				((Component)uIUnitSlot).transform.localScale = Vector3.one;
 				uIUnitSlot.ParentHasChangedChild();
-				((Component)uIUnitSlot).gameObject.AddComponent<UIDragScrollView>();
+				if (((Component)uIUnitSlot).GetComponent<UIDragScrollView>() == null)
+					((Component)uIUnitSlot).gameObject.AddComponent<UIDragScrollView>();
 				uIUnitSlot.onClick = new Action<UIUnitSlot>(this.OnClickUnitSlot);
 				uIUnitSlot.onLongClick = new Action<UIUnitSlot>(this.OnClickUnitSlot);
 				this.unitSlotList.Add(uIUnitSlot);
@@ -257,7 +259,8 @@ public class UIPopupSpecialInfo : UIPopupBase
 						((Component)uIUnitSlot1).transform.localScale = Vector3.one;
 						((Component)uIUnitSlot1).transform.localPosition = Vector3.zero;
 						uIUnitSlot1.ParentHasChangedChild();
-						((Component)uIUnitSlot1).gameObject.AddComponent<UIDragScrollView>();
+						if (((Component)uIUnitSlot1).GetComponent<UIDragScrollView>() == null)
+							((Component)uIUnitSlot1).gameObject.AddComponent<UIDragScrollView>();
 						uIUnitSlot1.onClick = new Action<UIUnitSlot>(this.OnClickUnitSlot);
 						uIUnitSlot1.onLongClick = new Action<UIUnitSlot>(this.OnClickUnitSlot);
 						this.unitSlotList.Add(uIUnitSlot1);

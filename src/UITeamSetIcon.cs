@@ -36,7 +36,8 @@ public class UITeamSetIcon : MonoBehaviour {
 				arrUnitSlot[i].transform.localScale = Vector3.one;
 				NGUITools.MarkParentAsChanged(arrUnitSlot[i].gameObject);
 
-				arrUnitSlot[i].gameObject.AddComponent<UIDragScrollView>();
+				if (arrUnitSlot[i].GetComponent<UIDragScrollView>() == null)
+					arrUnitSlot[i].gameObject.AddComponent<UIDragScrollView>();
 			}
 			else {
 				arrUnitSlot[i] = slot.GetComponent<UIUnitSlot>();

@@ -37,7 +37,7 @@ public class UIUnitList : UIGNBLayer
 	void Awake ()
 	{
 		// These modes are not kept when the screen opens and fall back to Level; GetSortUnitList
-		// has no ordering for them and would otherwise return an empty list.
+		// has no ordering for them and would otherwise keep the base order.
 		switch(UIPopupUnitSort.SortMode)
 		{
 		case UnitSortMode.Mutation:	UIPopupUnitSort.SortMode = UnitSortMode.Level;	break;
@@ -218,7 +218,8 @@ public class UIUnitList : UIGNBLayer
 		if(reuseCell == null)
 		{
 			item = UIUnitSlot.unitSlotPool.Get();
-			item.gameObject.AddComponent< UIDragScrollView >();
+			if(item.GetComponent< UIDragScrollView >() == null)
+				item.gameObject.AddComponent< UIDragScrollView >();
 		}
 		else
 			item = reuseCell.GetComponent< UIUnitSlot >();
@@ -435,7 +436,7 @@ public class UIUnitList : UIGNBLayer
 
 	protected List< UserCharacter > GetSortUnitList(List< UserCharacter > unitList, UnitSortMode sortMode)
 	{
-		List< UserCharacter > arrRetList	= new List< UserCharacter > ();
+		List< UserCharacter > arrRetList	= new List< UserCharacter > (unitList);
 
 		if(UIPopupUnitSort.SortBy == UnitSortBy.OrderBy)
 		{
@@ -508,7 +509,7 @@ public class UIUnitList : UIGNBLayer
 		arrUnitList								= GetFilterElementList(arrUnitList, UIPopupUnitSort.SortElementBitMask);
 		arrUnitList								= GetFilterGradeList(arrUnitList, UIPopupUnitSort.SortGradeBitMask);
 		// If SortMode has no branch in GetSortUnitList (Mutation, Team, Login, Awake), this
-		// returns an empty list and the screen shows no units.
+		// keeps the base order.
 		arrUnitList								= GetSortUnitList(arrUnitList, UIPopupUnitSort.SortMode);
 		if(UIPopupUnitSort.IS_HOID)  arrUnitList = GetSortHoldUnit(arrUnitList);
 		if(UIPopupUnitSort.IS_SETTING_UNIT) arrUnitList	= GetSortSettingUnit(arrUnitList);			// 전투, 파견 중인 유닛들 정렬

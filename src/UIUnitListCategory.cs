@@ -307,7 +307,8 @@ public class UIUnitListCategory : UIUnitList
             var unitSlot = UIUnitSlot.unitSlotPool.Get();
 
             // Lets drags that start on a slot scroll the list instead of being taken by the slot.
-            unitSlot.gameObject.AddComponent<UIDragScrollView>();
+            if (unitSlot.GetComponent<UIDragScrollView>() == null)
+                unitSlot.gameObject.AddComponent<UIDragScrollView>();
             unitSlot.sortInfoType = UIPopupUnitSort.SortMode;
             unitSlot.SetUserCharacter(item, true);
 

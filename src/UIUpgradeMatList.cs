@@ -241,7 +241,8 @@ public class UIUpgradeMatList : UIUnitListCategory
       if (item_index.userObject == null)
       {
         unit_slot = UIUnitSlot.unitSlotPool.Get();
-        unit_slot.gameObject.AddComponent<UIDragScrollView>();
+        if (unit_slot.GetComponent<UIDragScrollView>() == null)
+          unit_slot.gameObject.AddComponent<UIDragScrollView>();
       }
       else
       {
