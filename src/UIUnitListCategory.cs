@@ -467,7 +467,7 @@ public class UIUnitListCategory : UIUnitList
     {
         scroll = Mathf.Clamp(scroll, 0.0f, 1.0f);
 
-        Vector2 sp = mStartOffset;
+        Vector2 sp = mStartOffset - new Vector2(ScrollPanel.baseClipRegion.x, ScrollPanel.baseClipRegion.y);
         Vector3 localPos = mStartPosition;
 
         UIScrollView.Movement movement = ScrollView.movement;
