@@ -229,9 +229,10 @@ public class UIUnitListCubeUsed : UIUnitList
             if (unit_slot == null)
             {
                 unit_slot = UIUnitSlot.unitSlotPool.Get();
-                // Added only to slots new from the pool, so a reused slot never gets a second
+                // Added only when the slot has none yet, so a reused slot never gets a second
                 // UIDragScrollView.
-                unit_slot.gameObject.AddComponent<UIDragScrollView>();
+                if (unit_slot.GetComponent<UIDragScrollView>() == null)
+                    unit_slot.gameObject.AddComponent<UIDragScrollView>();
                 unit_slot.sortInfoType = UIPopupUnitSort.SortMode;
             }
 
