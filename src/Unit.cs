@@ -1613,9 +1613,9 @@ public class Unit : Entity
 				yield return new WaitForSeconds(delayTime);
 			}
 		}
-		// Called with this unit as the attacker, so the check runs against the attacker's own
-		// state and buffs after its hits finish.
-		CheckBerserk(this);
+		// Called on the target with this unit as the attacker, so the check runs against the
+		// target's state and buffs after the hits finish.
+		targetUnit.CheckBerserk(this);
 		currentAttackCount--;
 	}
 
