@@ -324,6 +324,12 @@ public class UnitMob : MonoBehaviour
 			Destroy(uiGameMobStatus.gameObject);
 			uiGameMobStatus = null;
 		}
+		if (iconIgnoreKnockback != null) {
+			Destroy(iconIgnoreKnockback);
+		}
+		if (iconSeige != null) {
+			Destroy(iconSeige);
+		}
 		HideMobUltimateSkillEffect();
 	}
 
@@ -467,7 +473,7 @@ public class UnitMob : MonoBehaviour
 	
 	public MobActiveSkill GetMobActiveSkillByUid (long uid)
 	{
-		return Array.Find (MyMobActiveSkillList, s => s.Uid == uid);
+		return Array.Find (MyMobActiveSkillList, s => s != null && s.Uid == uid);
 	}
 	
 	
@@ -543,7 +549,7 @@ public class UnitMob : MonoBehaviour
 	
 	public MobUltimateSkill GetMobUltimateSkillById (int id)
 	{
-		return Array.Find (MyMobUltimateSkillList, u => u.Id == id);
+		return Array.Find (MyMobUltimateSkillList, u => u != null && u.Id == id);
 	}
 	
 	public void CheckMobUltimateSecondaryEffect () {
