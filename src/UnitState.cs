@@ -241,6 +241,11 @@ public class UnitState
         attackBonusPercent = 0;
         attackPenaltyPercent = 0;
         backAttackBonus = 0;
+        hitcountBonus = 0;
+        fullhpAttackBonus = 0;
+        attackBonusWithMale = 0;
+        attackBonusWithFemale = 0;
+        attackBonusWithNoSex = 0;
         hpMax = 0;
         hpMaxPercent = 0;
         hpDamagePercent = 0;
@@ -285,6 +290,9 @@ public class UnitState
         barrierShotPercent = 0;
         barrierSkillPercent = 0;
         boss = 0.0f;
+        movementPowerBonus = 0;
+        movementPowerPenalty = 0;
+        damageLinePower = 0;
     }
 
     public float GetBackAttackBonus()
@@ -513,7 +521,12 @@ public class UnitState
         result.bitArray = new System.Collections.BitArray(lhs.bitArray);
         result.bitArray.Or(rhs.bitArray);
         result.barrierPercent = lhs.barrierPercent + rhs.barrierPercent;
+        result.barrierShotPercent = lhs.barrierShotPercent + rhs.barrierShotPercent;
+        result.barrierSkillPercent = lhs.barrierSkillPercent + rhs.barrierSkillPercent;
         result.boss = lhs.boss + rhs.boss;
+        result.movementPowerBonus = lhs.movementPowerBonus + rhs.movementPowerBonus;
+        result.movementPowerPenalty = lhs.movementPowerPenalty + rhs.movementPowerPenalty;
+        result.damageLinePower = lhs.damageLinePower + rhs.damageLinePower;
         return result;
     }
 }
