@@ -38,7 +38,7 @@ public class UriParam : System.Uri
 		if(dic_params == null)
 		{
 			dic_params = new Dictionary<string, string>();
-			string url = this.OriginalString;
+			string url = this.OriginalString.Split('#')[0];
 			if( !string.IsNullOrEmpty(url) )
 			{
 				// The whole original string is split, so the part before '?' is also an item.
