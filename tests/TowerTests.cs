@@ -137,6 +137,40 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void AUnitOfTheFourthSlotsCharacterIsTurnedAwayFromAnotherSlot()
+        {
+            long fourth = 0, twin = 0;
+            using (var game = AtTower("tower10", (server, me) =>
+            {
+                fourth = (long)server.AddUnit(me, 1004)["unit_oid"];
+                twin = (long)server.AddUnit(me, 1004)["unit_oid"];
+            }))
+            {
+                game.Run("click " + Floor + "0", "wait 2");
+                foreach (var (slot, unit) in new[] { ("03", fourth), ("00", twin) })
+                {
+                    game.Run("click " + TeamItem + "0/ui_unit_group/ui_unit_slot_" + slot, "wait 2");
+                    UICamera.Click(Enumerable.Range(0, 5).Select(i => game.Host.Find(Picker + i).GetComponent<UIUnitSlot>())
+                        .Single(s => s.userCharacter.uid == unit).gameObject);
+                    game.Run("wait 2");
+                }
+                Assert.Contains(Singleton<DataManager>.Instance.GetGameText("text_same_unit"), game.Host.Show("UI Root/ui_popup_common_ok_root"));
+            }
+        }
+
+        [Fact]
+        public void PointsPastTheLastLevelFillEveryLevelUpToMax()
+        {
+            using (var game = AtTower("tower11", (server, me) => me.User["tower_point"] = 100000))
+            {
+                game.Run("wait 10");
+                string list = game.Host.Show(List);
+                Assert.Contains("ui_lv \"Lv.3\"", list);
+                Assert.Contains("ui_max_point \"MAX\"", list);
+            }
+        }
+
         /// <summary>Plays the battle as the other battle tests do (a flick up the screen each turn) until the result scene.</summary>
         private static void PlayToResult(Game game)
         {
