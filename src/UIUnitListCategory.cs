@@ -307,7 +307,8 @@ public class UIUnitListCategory : UIUnitList
             var unitSlot = UIUnitSlot.unitSlotPool.Get();
 
             // Lets drags that start on a slot scroll the list instead of being taken by the slot.
-            unitSlot.gameObject.AddComponent<UIDragScrollView>();
+            if (unitSlot.GetComponent<UIDragScrollView>() == null)
+                unitSlot.gameObject.AddComponent<UIDragScrollView>();
             unitSlot.sortInfoType = UIPopupUnitSort.SortMode;
             unitSlot.SetUserCharacter(item, true);
 
@@ -466,7 +467,7 @@ public class UIUnitListCategory : UIUnitList
     {
         scroll = Mathf.Clamp(scroll, 0.0f, 1.0f);
 
-        Vector2 sp = mStartOffset;
+        Vector2 sp = mStartOffset - new Vector2(ScrollPanel.baseClipRegion.x, ScrollPanel.baseClipRegion.y);
         Vector3 localPos = mStartPosition;
 
         UIScrollView.Movement movement = ScrollView.movement;
