@@ -56,22 +56,22 @@ public class UIFriendSearch : UIGNBLayer {
         {
             if (popupBase.popupParam.msg == UIPopupMsg.Ok)
             {
-                string Azustr = searchPopup.transform.FindChild("bg/toucharea/label").GetComponent<UILabel>().text;
-                if (Azustr != null && Azustr != String.Empty)
+                string searchIdText = searchPopup.transform.FindChild("bg/toucharea/label").GetComponent<UILabel>().text;
+                if (searchIdText != null && searchIdText != String.Empty)
                 {
                     // Text that is not a number or is too large for an int counts as no match.
-                    int Azu;
-                    if (!int.TryParse(Azustr, out Azu))
+                    int searchId;
+                    if (!int.TryParse(searchIdText, out searchId))
                     {
                         FriendNoMatchPopup();
                     }
-                    else if (Azu == Singleton<AppManager>.Instance.userInfo.user_oid)
+                    else if (searchId == Singleton<AppManager>.Instance.userInfo.user_oid)
                     {
                         SearchTrue = false;
                     }
                     else
                     {
-                        SearchFriend(Azu);
+                        SearchFriend(searchId);
                     }
                 }
                 else
