@@ -31,13 +31,13 @@ public class UIGNBFriend : UIGNBLayer {
 
         // Buttons are named btn_00, btn_01, and so on; each one calls the OnClickButton method
         // with the same number, found by name.
-        for (int cucc = 0; cucc < group.childCount; cucc++)
+        for (int buttonIndex = 0; buttonIndex < group.childCount; buttonIndex++)
         {
-            string num = string.Format("{0:00}", cucc);
+            string num = string.Format("{0:00}", buttonIndex);
             Transform btn = group.FindChild("btn_" + num);
             if (btn != null)
             {
-                if (cucc == 0)
+                if (buttonIndex == 0)
                 {
                     // The first button, btn_00, is always hidden.
                     btn.gameObject.SetActive(false);//맨처음 친구코드검색 비공개
