@@ -980,23 +980,23 @@ public class DataManager : Singleton<DataManager>
 
 	public ExCharacterData GetExportCharacter(int id)
 	{
-		var chrctr = characterDataList.Find(c => c.char_id == id);
+		var character = characterDataList.Find(c => c.char_id == id);
 
-		return chrctr;
+		return character;
 	}
 
 	public ExCharacterData GetExportCharacter(int personId, CharacterGrade grade)
 	{
-		ExCharacterData chrctr = null;
+		ExCharacterData character = null;
 		for (int i = 0; i < characterDataList.Count; ++i)
 		{
 			if (characterDataList[i].personId == personId && characterDataList[i].grade == grade)
 			{
-				chrctr = characterDataList[i];
+				character = characterDataList[i];
 				break;
 			}
 		}
-		return chrctr;
+		return character;
 	}
 
 
