@@ -804,9 +804,9 @@ public class UserCharacter
     /// </summary>
     public int GetMaxLevelFinal()
     {
-        int fan = DefaultMaxLevel + (((int)grade - 1) * UpgradeAddLevel);
-        if (grade == CharacterGrade.SSR)  fan += SSRAddLevel;
-        return fan;
+        int maxLevel = DefaultMaxLevel + (((int)grade - 1) * UpgradeAddLevel);
+        if (grade == CharacterGrade.SSR)  maxLevel += SSRAddLevel;
+        return maxLevel;
     }
 
     /// <summary>
