@@ -1235,7 +1235,7 @@ public class GameManager : StateMachineBase, IGameEventHandler
 	{
 		StartCoroutine(CheckEntitySorting()); 
 		StartCoroutine(CheckInput());
-		StartCoroutine(CheckDog());
+		StartCoroutine(CheckUserHP());
 		yield break;
 	}
 
@@ -1286,7 +1286,7 @@ public class GameManager : StateMachineBase, IGameEventHandler
 		}
 	}
 
-	IEnumerator CheckDog()
+	IEnumerator CheckUserHP()
 	{
 		int oldUserHP = 0;
 		while (true) 
