@@ -297,11 +297,6 @@ public class IntroBaseGlobal : IntroBase
 		}
 		// Always moves on to the touch screen, whatever the stored agreement value is.
 		CurrentState = State.TouchScreenState;
-    
-		Transform uc;
-		UILabel uaa;
-		UILabel uab;
-		UIButton uac;
     }
     
     void ClickPrecaution()
