@@ -315,12 +315,12 @@ public class UIGNBShop : UIGNBLayer {
 
 
 	void ExecInventoryExpand() {
-		ApiManager App = Singleton<ApiManager>.Instance;
-		App.ShowProgress = true;
+		ApiManager apiManager = Singleton<ApiManager>.Instance;
+		apiManager.ShowProgress = true;
 
-		StartCoroutine (App.ApiInventoryPurchase (
+		StartCoroutine (apiManager.ApiInventoryPurchase (
 			(ApiHttpResult result) => {
-				App.ShowProgress = false;
+				apiManager.ShowProgress = false;
 
 				// An HTTP status error returns quietly here, and no finish popup is shown.
 				if (result.isHttpStatusError) {
@@ -328,7 +328,7 @@ public class UIGNBShop : UIGNBLayer {
 				}
 
 				if (result.isApiError) {
-					App.ShowApiErrorPopup (result, null);
+					apiManager.ShowApiErrorPopup (result, null);
 					return;
 				}
 
@@ -346,19 +346,19 @@ public class UIGNBShop : UIGNBLayer {
 
 
 	void ExecStaminaRecharge() {
-		ApiManager App = Singleton<ApiManager>.Instance;
-		App.ShowProgress = true;
+		ApiManager apiManager = Singleton<ApiManager>.Instance;
+		apiManager.ShowProgress = true;
 
-		StartCoroutine (App.ApiStaminaPurchase (
+		StartCoroutine (apiManager.ApiStaminaPurchase (
 			(ApiHttpResult result) => {
-				App.ShowProgress = false;
+				apiManager.ShowProgress = false;
 
 				if (result.isHttpStatusError) {
 					return;
 				}
 
 				if (result.isApiError) {
-					App.ShowApiErrorPopup (result, null);
+					apiManager.ShowApiErrorPopup (result, null);
 					return;
 				}
 
@@ -374,19 +374,19 @@ public class UIGNBShop : UIGNBLayer {
 
 
 	void ExecBattlePointRecharge() {
-		ApiManager App = Singleton<ApiManager>.Instance;
-		App.ShowProgress = true;
+		ApiManager apiManager = Singleton<ApiManager>.Instance;
+		apiManager.ShowProgress = true;
 
-		StartCoroutine (App.ApiBattlePassPurchase (
+		StartCoroutine (apiManager.ApiBattlePassPurchase (
 			(ApiHttpResult result) => {
-				App.ShowProgress = false;
+				apiManager.ShowProgress = false;
 
 				if (result.isHttpStatusError) {
 					return;
 				}
 
 				if (result.isApiError) {
-					App.ShowApiErrorPopup (result, null);
+					apiManager.ShowApiErrorPopup (result, null);
 					return;
 				}
 
