@@ -1827,9 +1827,9 @@ public class MVPUIManager : StateMachineBase
         if (next_tier_point != 0)
         {
             next_point.from = next_tier_point - (int)userInfoBackupData.ovsobattlescore;
-            int ctp = next_tier_point - (int)userInfoCurrentData.ovsobattlescore;
-            if (ctp < 0) ctp = 0;
-            next_point.to = ctp;
+            int pointsToNextTier = next_tier_point - (int)userInfoCurrentData.ovsobattlescore;
+            if (pointsToNextTier < 0) pointsToNextTier = 0;
+            next_point.to = pointsToNextTier;
             next_point.Play();
         }
         else
