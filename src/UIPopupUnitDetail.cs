@@ -690,14 +690,14 @@ public class UIPopupUnitDetail : UIPopupBase
 
         if (effectAaura != null)
         {
-            UIWidgetRenderQ[] wrs = effectAaura.GetComponentsInChildren<UIWidgetRenderQ>();
+            UIWidgetRenderQ[] renderQs = effectAaura.GetComponentsInChildren<UIWidgetRenderQ>();
 
-            if (wrs != null)
+            if (renderQs != null)
             {
-                for (int i = 0; i < wrs.Length; i++)
+                for (int i = 0; i < renderQs.Length; i++)
                 {
-                    wrs[i].targetWidget = unit_image;
-                    wrs[i].type = UIWidgetRenderQ.Type.Back;
+                    renderQs[i].targetWidget = unit_image;
+                    renderQs[i].type = UIWidgetRenderQ.Type.Back;
                 }
             }
 
