@@ -46,12 +46,12 @@ public class UriParam : System.Uri
 				string[] param_items = url.Split(new char[]{'?','&'});          
 				for(int i=0; i<param_items.Length; i++)
 				{
-					string[] paix = param_items[i].Split(new char[]{'='});//键值对
-					if(paix.Length == 2)
+					string[] key_value = param_items[i].Split(new char[]{'='});//键值对
+					if(key_value.Length == 2)
 					{
 						// A repeated key keeps its last value. Values are stored as written,
 						// without decoding.
-						dic_params[paix[0]] = paix[1];
+						dic_params[key_value[0]] = key_value[1];
 					}
 				}			
 			}
