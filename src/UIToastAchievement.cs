@@ -68,13 +68,13 @@ public class UIToastAchievement : MonoBehaviour
         ui_message = transform.FindChild("ui_message").GetComponent<UILabel>();
         ui_panel.alpha = 0;
 
-        Transform tans = transform;
-        rewardItemIcon = tans.FindChild("reward/icon/icon").GetComponent<UISprite>();
-        trans_unit = tans.FindChild("reward/unit").gameObject;
-        trans_icon = tans.FindChild("reward/icon").gameObject;
+        Transform toastTransform = transform;
+        rewardItemIcon = toastTransform.FindChild("reward/icon/icon").GetComponent<UISprite>();
+        trans_unit = toastTransform.FindChild("reward/unit").gameObject;
+        trans_icon = toastTransform.FindChild("reward/icon").gameObject;
 
-        FGEventListener.Get(tans.FindChild("ui/btn/btn_ok").gameObject).onClick = OnClickAchievementNotice;
-        FGEventListener.Get(tans.FindChild("ui/btn/btn_no").gameObject).onClick = OnClickBtn_No;
+        FGEventListener.Get(toastTransform.FindChild("ui/btn/btn_ok").gameObject).onClick = OnClickAchievementNotice;
+        FGEventListener.Get(toastTransform.FindChild("ui/btn/btn_no").gameObject).onClick = OnClickBtn_No;
 
     }
 
