@@ -71,10 +71,10 @@ public class UIBattleGuage : MonoBehaviour
 	{
 		// Expects finalRound of 2 or more. Fill = (currentRound - 1 + progress) / (finalRound -
 		// 1); finalRound 5, round 3 and progress 0.5 give 0.625.
-		float num = 1f / (float)(this.finalRound - 1);
-		float num2 = num * (float)(this.currentRound - 1) + num * this.progress;
-		num2 = Mathf.Clamp01(num2);
-		this.gauge.fillAmount = num2;
+		float roundFill = 1f / (float)(this.finalRound - 1);
+		float fill = roundFill * (float)(this.currentRound - 1) + roundFill * this.progress;
+		fill = Mathf.Clamp01(fill);
+		this.gauge.fillAmount = fill;
 		Vector3[] localCorners = this.gauge.localCorners;
 		Vector4 border = this.gauge.border;
 		// Insets the thumb track 5 units from each side.
@@ -93,12 +93,12 @@ public class UIBattleGuage : MonoBehaviour
 		}
 		else if (this.gauge.fillAmount > 0.75f)
 		{
-			float num3 = 1f - (0.8f - this.gauge.fillAmount) / 0.05f;
-			float num4 = Mathf.Lerp(0f, 4f, num3);
-			localCorners[0].y = localCorners[0].y + num4;
-			localCorners[1].y = localCorners[1].y + num4;
-			localCorners[2].y = localCorners[2].y + num4;
-			localCorners[3].y = localCorners[3].y + num4;
+			float rampRatio = 1f - (0.8f - this.gauge.fillAmount) / 0.05f;
+			float lift = Mathf.Lerp(0f, 4f, rampRatio);
+			localCorners[0].y = localCorners[0].y + lift;
+			localCorners[1].y = localCorners[1].y + lift;
+			localCorners[2].y = localCorners[2].y + lift;
+			localCorners[3].y = localCorners[3].y + lift;
 		}
 		Transform cachedTransform = this.gauge.cachedTransform;
 		for (int i = 0; i < 4; i++)
@@ -117,16 +117,16 @@ public class UIBattleGuage : MonoBehaviour
 	{
 		// Slots below the clamped count show as created and the rest as removed. bombCount is left
 		// unchanged.
-		int num = Mathf.Clamp(value, 0, 3);
+		int shownCount = Mathf.Clamp(value, 0, 3);
 		for (int i = 0; i < 3; i++)
 		{
-			bool flag = i < num;
-			bool flag2 = !flag;
+			bool created = i < shownCount;
+			bool removed = !created;
 			Animator component = this.bombsGo[i].gameObject.GetComponent<Animator>();
-			component.SetBool("create", flag);
+			component.SetBool("create", created);
 			component.SetBool("mine", mine);
 			component.SetBool("explosion", false);
-			component.SetBool("remove", flag2);
+			component.SetBool("remove", removed);
 		}
 	}
 
@@ -199,10 +199,10 @@ public class UIBattleGuage : MonoBehaviour
 		{
 			return;
 		}
-		float num = 52f;
+		float startX = 52f;
 		// Lines split a 212-unit span starting at x 52 into lineCount + 1 equal parts; 3 lines sit
 		// at 105, 158 and 211.
-		float num2 = 212f / (float)(lineCount + 1);
+		float lineSpacing = 212f / (float)(lineCount + 1);
 		for (int i = 0; i < lineCount; i++)
 		{
 			GameObject gameObject = new GameObject("line", new Type[]
@@ -218,8 +218,8 @@ public class UIBattleGuage : MonoBehaviour
 			component.depth = 49;
 			component.pivot = UIWidget.Pivot.Bottom;
 			component.MakePixelPerfect();
-			int num3 = i + 1;
-			float xPosition = num + num2 * (float)num3;
+			int lineNumber = i + 1;
+			float xPosition = startX + lineSpacing * (float)lineNumber;
 			component.gameObject.transform.SetLocalPosition(xPosition, -15f, 0f);
 		}
 	}
