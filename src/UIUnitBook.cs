@@ -97,10 +97,10 @@ public class UIUnitBook : UIGNBLayer
 		DivisionUnitList = new List<List<UserCharacter>>();
 		// Only table entries with collection_visible equal to 0 appear in the book.
 		List<ExCharacterData> list = dataManager.GetExCharacterList().Where((ExCharacterData a) => a.collection_visible == 0).ToList();
-		List<ApiCollectionData> list2 = new List<ApiCollectionData>();
+		List<ApiCollectionData> remainingCollection = new List<ApiCollectionData>();
 		// This is a copy of the collection list, so matched entries can be removed without
 		// touching the data manager's list.
-		list2.AddRange(dataManager.collectionList);
+		remainingCollection.AddRange(dataManager.collectionList);
 		for (int i = 0; i < list.Count; i++)
 		{
 			UserCharacter userCharacter = new UserCharacter(list[i]);
@@ -112,11 +112,11 @@ public class UIUnitBook : UIGNBLayer
 				// SingleOrDefault throws if two collection entries share the same
 				// unit_table_index. Matched entries are removed, so each one is used at most once
 				// and later lookups scan a shorter list.
-				ApiCollectionData apiCollectionData = list2.Where((ApiCollectionData a) => a.unit_table_index == userCharacter.char_id).SingleOrDefault();
+				ApiCollectionData apiCollectionData = remainingCollection.Where((ApiCollectionData a) => a.unit_table_index == userCharacter.char_id).SingleOrDefault();
 				if (apiCollectionData != null)
 				{
 					userCharacter.CollectionUnitState = apiCollectionData.unit_state;
-					list2.Remove(apiCollectionData);
+					remainingCollection.Remove(apiCollectionData);
 				}
 				else
 				{
@@ -154,142 +154,142 @@ public class UIUnitBook : UIGNBLayer
 			return;
 		}
 		DivisionUnitList.Clear();
-		// num is the sum of the shown groups and becomes the displayed total. In Team mode a unit
-		// whose teamId matches no entry in the team table is in no group, so num can be smaller
-		// than SortUnitList.Count.
-		int num = 0;
+		// groupedCount is the sum of the shown groups and becomes the displayed total. In Team mode
+		// a unit whose teamId matches no entry in the team table is in no group, so groupedCount
+		// can be smaller than SortUnitList.Count.
+		int groupedCount = 0;
 		switch (UIPopupUnitSort.SortMode)
 		{
 		case UnitSortMode.Class:
 		{
-			List<UserCharacter> list4 = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.STRIKER).ToList();
-			List<UserCharacter> list5 = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.CASTER).ToList();
-			List<UserCharacter> list6 = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.RANGER).ToList();
-			List<UserCharacter> list7 = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.FIGHTER).ToList();
-			List<UserCharacter> list8 = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.LANCER).ToList();
-			List<UserCharacter> list9 = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.ELEMENTER).ToList();
-			if (list4.Count > 0)
+			List<UserCharacter> strikers = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.STRIKER).ToList();
+			List<UserCharacter> casters = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.CASTER).ToList();
+			List<UserCharacter> rangers = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.RANGER).ToList();
+			List<UserCharacter> fighters = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.FIGHTER).ToList();
+			List<UserCharacter> lancers = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.LANCER).ToList();
+			List<UserCharacter> elementers = this.SortUnitList.Where((UserCharacter a) => a.job == CharacterJob.ELEMENTER).ToList();
+			if (strikers.Count > 0)
 			{
-				num += list4.Count;
-				this.SetDivisionList(list4);
+				groupedCount += strikers.Count;
+				this.SetDivisionList(strikers);
 			}
-			if (list5.Count > 0)
+			if (casters.Count > 0)
 			{
-				num += list5.Count;
-				this.SetDivisionList(list5);
+				groupedCount += casters.Count;
+				this.SetDivisionList(casters);
 			}
-			if (list6.Count > 0)
+			if (rangers.Count > 0)
 			{
-				num += list6.Count;
-				this.SetDivisionList(list6);
+				groupedCount += rangers.Count;
+				this.SetDivisionList(rangers);
 			}
-			if (list7.Count > 0)
+			if (fighters.Count > 0)
 			{
-				num += list7.Count;
-				this.SetDivisionList(list7);
+				groupedCount += fighters.Count;
+				this.SetDivisionList(fighters);
 			}
-			if (list8.Count > 0)
+			if (lancers.Count > 0)
 			{
-				num += list8.Count;
-				this.SetDivisionList(list8);
+				groupedCount += lancers.Count;
+				this.SetDivisionList(lancers);
 			}
-			if (list9.Count > 0)
+			if (elementers.Count > 0)
 			{
-				num += list9.Count;
-				this.SetDivisionList(list9);
+				groupedCount += elementers.Count;
+				this.SetDivisionList(elementers);
 			}
 			break;
 		}
 		case UnitSortMode.Element:
 		{
-			List<UserCharacter> list10 = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.DARK).ToList();
-			List<UserCharacter> list11 = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.FIRE).ToList();
-			List<UserCharacter> list12 = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.LIGHT).ToList();
-			List<UserCharacter> list13 = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.TREE).ToList();
-			List<UserCharacter> list14 = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.WATER).ToList();
+			List<UserCharacter> darkUnits = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.DARK).ToList();
+			List<UserCharacter> fireUnits = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.FIRE).ToList();
+			List<UserCharacter> lightUnits = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.LIGHT).ToList();
+			List<UserCharacter> treeUnits = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.TREE).ToList();
+			List<UserCharacter> waterUnits = this.SortUnitList.Where((UserCharacter a) => a.property == CharacterElement.WATER).ToList();
 			// Element groups are shown in the order Fire, Water, Tree, Light, Dark, whatever their
 			// enum order.
-			if (list11.Count > 0)
+			if (fireUnits.Count > 0)
 			{
-				num += list11.Count;
-				this.SetDivisionList(list11);
+				groupedCount += fireUnits.Count;
+				this.SetDivisionList(fireUnits);
 			}
-			if (list14.Count > 0)
+			if (waterUnits.Count > 0)
 			{
-				num += list14.Count;
-				this.SetDivisionList(list14);
+				groupedCount += waterUnits.Count;
+				this.SetDivisionList(waterUnits);
 			}
-			if (list13.Count > 0)
+			if (treeUnits.Count > 0)
 			{
-				num += list13.Count;
-				this.SetDivisionList(list13);
+				groupedCount += treeUnits.Count;
+				this.SetDivisionList(treeUnits);
 			}
-			if (list12.Count > 0)
+			if (lightUnits.Count > 0)
 			{
-				num += list12.Count;
-				this.SetDivisionList(list12);
+				groupedCount += lightUnits.Count;
+				this.SetDivisionList(lightUnits);
 			}
-			if (list10.Count > 0)
+			if (darkUnits.Count > 0)
 			{
-				num += list10.Count;
-				this.SetDivisionList(list10);
+				groupedCount += darkUnits.Count;
+				this.SetDivisionList(darkUnits);
 			}
 			break;
 		}
 		case UnitSortMode.Grade:
 		{
-			List<UserCharacter> list = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.N).ToList();
-			List<UserCharacter> list2 = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.R).ToList();
-			List<UserCharacter> list3 = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.SR).ToList();
-			List<UserCharacter> list4 = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.SSR).ToList();
-			List<UserCharacter> list5 = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.PLUS).ToList();
-			List<UserCharacter> list6 = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.EX).ToList();
+			List<UserCharacter> gradeNUnits = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.N).ToList();
+			List<UserCharacter> gradeRUnits = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.R).ToList();
+			List<UserCharacter> gradeSRUnits = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.SR).ToList();
+			List<UserCharacter> gradeSSRUnits = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.SSR).ToList();
+			List<UserCharacter> gradePlusUnits = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.PLUS).ToList();
+			List<UserCharacter> gradeEXUnits = this.SortUnitList.Where((UserCharacter a) => a.gradeEX == CharacterGradeEX.EX).ToList();
 			// Grades are listed from highest to lowest: EX, PLUS, SSR, SR, R, N.
-			if (list6.Count > 0)
+			if (gradeEXUnits.Count > 0)
 			{
-				num += list6.Count;
-				this.SetDivisionList(list6);
+				groupedCount += gradeEXUnits.Count;
+				this.SetDivisionList(gradeEXUnits);
 			}
-			if (list5.Count > 0)
+			if (gradePlusUnits.Count > 0)
 			{
-				num += list5.Count;
-				this.SetDivisionList(list5);
+				groupedCount += gradePlusUnits.Count;
+				this.SetDivisionList(gradePlusUnits);
 			}
-			if (list4.Count > 0)
+			if (gradeSSRUnits.Count > 0)
 			{
-				num += list4.Count;
-				this.SetDivisionList(list4);
+				groupedCount += gradeSSRUnits.Count;
+				this.SetDivisionList(gradeSSRUnits);
 			}
-			if (list3.Count > 0)
+			if (gradeSRUnits.Count > 0)
 			{
-				num += list3.Count;
-				this.SetDivisionList(list3);
+				groupedCount += gradeSRUnits.Count;
+				this.SetDivisionList(gradeSRUnits);
 			}
-			if (list2.Count > 0)
+			if (gradeRUnits.Count > 0)
 			{
-				num += list2.Count;
-				this.SetDivisionList(list2);
+				groupedCount += gradeRUnits.Count;
+				this.SetDivisionList(gradeRUnits);
 			}
-			if (list.Count > 0)
+			if (gradeNUnits.Count > 0)
 			{
-				num += list.Count;
-				this.SetDivisionList(list);
+				groupedCount += gradeNUnits.Count;
+				this.SetDivisionList(gradeNUnits);
 			}
 			break;
 		}
 		case UnitSortMode.Mutation:
 		{
-			List<UserCharacter> list15 = this.SortUnitList.Where((UserCharacter a) => a.mutation_id != 0).ToList();
-			List<UserCharacter> list16 = this.SortUnitList.Where((UserCharacter a) => a.mutation_id == 0).ToList();
-			if (list15.Count > 0)
+			List<UserCharacter> mutatedUnits = this.SortUnitList.Where((UserCharacter a) => a.mutation_id != 0).ToList();
+			List<UserCharacter> unmutatedUnits = this.SortUnitList.Where((UserCharacter a) => a.mutation_id == 0).ToList();
+			if (mutatedUnits.Count > 0)
 			{
-				num += list15.Count;
-				this.SetDivisionList(list15);
+				groupedCount += mutatedUnits.Count;
+				this.SetDivisionList(mutatedUnits);
 			}
-			if (list16.Count > 0)
+			if (unmutatedUnits.Count > 0)
 			{
-				num += list16.Count;
-				this.SetDivisionList(list16);
+				groupedCount += unmutatedUnits.Count;
+				this.SetDivisionList(unmutatedUnits);
 			}
 			break;
 		}
@@ -299,49 +299,49 @@ public class UIUnitBook : UIGNBLayer
 			// Team groups follow the order of the team table, not the teamId sort.
 			for (int j = 0; j < teamList.Count; j++)
 			{
-				List<UserCharacter> list13 = this.SortUnitList.FindAll((UserCharacter a) => a.teamId == teamList[j].id);
-				if (list13.Count > 0)
+				List<UserCharacter> teamUnits = this.SortUnitList.FindAll((UserCharacter a) => a.teamId == teamList[j].id);
+				if (teamUnits.Count > 0)
 				{
-					num += list13.Count;
-					this.SetDivisionList(list13);
+					groupedCount += teamUnits.Count;
+					this.SetDivisionList(teamUnits);
 				}
 			}
 			break;
 		}
 		case UnitSortMode.AttackType:
 		{
-			List<UserCharacter> list17 = this.SortUnitList.Where((UserCharacter a) => a.attackType == AttackType.PENETRATION).ToList();
-			List<UserCharacter> list18 = this.SortUnitList.Where((UserCharacter a) => a.attackType == AttackType.PUSH).ToList();
-			List<UserCharacter> list19 = this.SortUnitList.Where((UserCharacter a) => a.attackType == AttackType.REFLECTION).ToList();
+			List<UserCharacter> penetrationUnits = this.SortUnitList.Where((UserCharacter a) => a.attackType == AttackType.PENETRATION).ToList();
+			List<UserCharacter> pushUnits = this.SortUnitList.Where((UserCharacter a) => a.attackType == AttackType.PUSH).ToList();
+			List<UserCharacter> reflectionUnits = this.SortUnitList.Where((UserCharacter a) => a.attackType == AttackType.REFLECTION).ToList();
 			// Reflection, penetration and push each get their own group. Every attack type value
 			// above 3 is placed together in one final group.
-			List<UserCharacter> list20 = this.SortUnitList.Where((UserCharacter a) => (int)a.attackType > 3).ToList();
-			if (list19.Count > 0)
+			List<UserCharacter> otherAttackTypeUnits = this.SortUnitList.Where((UserCharacter a) => (int)a.attackType > 3).ToList();
+			if (reflectionUnits.Count > 0)
 			{
-				num += list19.Count;
-				this.SetDivisionList(list19);
+				groupedCount += reflectionUnits.Count;
+				this.SetDivisionList(reflectionUnits);
 			}
-			if (list17.Count > 0)
+			if (penetrationUnits.Count > 0)
 			{
-				num += list17.Count;
-				this.SetDivisionList(list17);
+				groupedCount += penetrationUnits.Count;
+				this.SetDivisionList(penetrationUnits);
 			}
-			if (list18.Count > 0)
+			if (pushUnits.Count > 0)
 			{
-				num += list18.Count;
-				this.SetDivisionList(list18);
+				groupedCount += pushUnits.Count;
+				this.SetDivisionList(pushUnits);
 			}
-			if (list20.Count > 0)
+			if (otherAttackTypeUnits.Count > 0)
 			{
-				num += list20.Count;
-				this.SetDivisionList(list20);
+				groupedCount += otherAttackTypeUnits.Count;
+				this.SetDivisionList(otherAttackTypeUnits);
 			}
 			break;
 		}
 		}
 		// The owned count counts CollectionState.Get over the whole filtered list, not only the
 		// units that were grouped.
-		SetUnitAmount(SortUnitList.Where((UserCharacter a) => a.CollectionUnitState == CollectionState.Get).ToList().Count, num);
+		SetUnitAmount(SortUnitList.Where((UserCharacter a) => a.CollectionUnitState == CollectionState.Get).ToList().Count, groupedCount);
 		grid.InitGrid(DivisionUnitList.Count, OnMakeReuseCellList);
 	}
 
@@ -362,14 +362,14 @@ public class UIUnitBook : UIGNBLayer
 		{
 			transform.FindChild("ui").gameObject.SetActive(value: true);
 			transform.FindChild("info").gameObject.SetActive(value: false);
-			UISprite component = transform.FindChild("ui/sprite").GetComponent<UISprite>();
-			UISprite component2 = transform.FindChild("ui/attackType").GetComponent<UISprite>();
-			UITexture component3 = transform.FindChild("ui/texture").GetComponent<UITexture>();
-			component.enabled = true;
-			component2.enabled = false;
-			component3.enabled = false;
-			UILabel component4 = transform.FindChild("ui/count").GetComponent<UILabel>();
-			UILabel component5 = transform.FindChild("ui/label").GetComponent<UILabel>();
+			UISprite headerSprite = transform.FindChild("ui/sprite").GetComponent<UISprite>();
+			UISprite attackTypeSprite = transform.FindChild("ui/attackType").GetComponent<UISprite>();
+			UITexture emblemTexture = transform.FindChild("ui/texture").GetComponent<UITexture>();
+			headerSprite.enabled = true;
+			attackTypeSprite.enabled = false;
+			emblemTexture.enabled = false;
+			UILabel countLabel = transform.FindChild("ui/count").GetComponent<UILabel>();
+			UILabel nameLabel = transform.FindChild("ui/label").GetComponent<UILabel>();
 			switch (UIPopupUnitSort.SortMode)
 			{
 			case UnitSortMode.Class:
@@ -378,62 +378,62 @@ public class UIUnitBook : UIGNBLayer
 				// then the rows), so index + 1 holds the group's units and its first unit gives
 				// the group key.
 				CharacterJob jobCheck = DivisionUnitList[index + 1][0].job;
-				component4.text = SortUnitList.Where((UserCharacter a) => a.job == jobCheck).ToList().Count.ToString();
-				component.spriteName = null;
-				component.enabled = false;
-				component5.text = dataManager.GetGameText(string.Format("text_{0}", jobCheck.ToString().ToLower()));
+				countLabel.text = SortUnitList.Where((UserCharacter a) => a.job == jobCheck).ToList().Count.ToString();
+				headerSprite.spriteName = null;
+				headerSprite.enabled = false;
+				nameLabel.text = dataManager.GetGameText(string.Format("text_{0}", jobCheck.ToString().ToLower()));
 				break;
 			}
 			case UnitSortMode.Element:
 			{
 				CharacterElement elementCheck = DivisionUnitList[index + 1][0].property;
-				component4.text = SortUnitList.Where((UserCharacter a) => a.property == elementCheck).ToList().Count.ToString();
-				component.spriteName = SpriteNameHelper.GetElementName(elementCheck);
-				component5.text = dataManager.GetGameText(string.Format("text_{0}", elementCheck.ToString().ToLower()));
+				countLabel.text = SortUnitList.Where((UserCharacter a) => a.property == elementCheck).ToList().Count.ToString();
+				headerSprite.spriteName = SpriteNameHelper.GetElementName(elementCheck);
+				nameLabel.text = dataManager.GetGameText(string.Format("text_{0}", elementCheck.ToString().ToLower()));
 				break;
 			}
 			case UnitSortMode.Grade:
 			{
 				CharacterGradeEX gradeCheck = DivisionUnitList[index + 1][0].gradeEX;
-				component4.text = SortUnitList.Where((UserCharacter a) => a.gradeEX == gradeCheck).ToList().Count.ToString();
-				component.spriteName = SpriteNameHelper.GetGradeNameEX(gradeCheck);
-				component5.text = gradeCheck.ToString().ToUpper();
+				countLabel.text = SortUnitList.Where((UserCharacter a) => a.gradeEX == gradeCheck).ToList().Count.ToString();
+				headerSprite.spriteName = SpriteNameHelper.GetGradeNameEX(gradeCheck);
+				nameLabel.text = gradeCheck.ToString().ToUpper();
 				break;
 			}
 			case UnitSortMode.Mutation:
-				component4.text = SortUnitList.Where((UserCharacter a) => a.mutation_id != 0).ToList().Count.ToString();
-				component.spriteName = "cut-scene_arrow";
-				component5.text = dataManager.GetGameText("mutation");
+				countLabel.text = SortUnitList.Where((UserCharacter a) => a.mutation_id != 0).ToList().Count.ToString();
+				headerSprite.spriteName = "cut-scene_arrow";
+				nameLabel.text = dataManager.GetGameText("mutation");
 				break;
 			case UnitSortMode.Team:
 			{
 				int teamCheck = DivisionUnitList[index + 1][0].teamId;
-				component4.text = SortUnitList.Where((UserCharacter a) => a.teamId == teamCheck).ToList().Count.ToString();
-				component.enabled = false;
-				component3.enabled = true;
+				countLabel.text = SortUnitList.Where((UserCharacter a) => a.teamId == teamCheck).ToList().Count.ToString();
+				headerSprite.enabled = false;
+				emblemTexture.enabled = true;
 				TeamList teamList = (TeamList)DivisionUnitList[index + 1][0].teamId;
 				// The two species teams get no emblem texture. The frame sprite below is set only
 				// when an emblem was loaded.
-				component3.mainTexture = ((teamList != TeamList.HumanDimensionSpecies && teamList != TeamList.CreatureDimensionSpecies) ? ResourceHelper.LoadEmblemImage(SpriteNameHelper.GetEmblemTextureName(DivisionUnitList[index + 1][0].teamId)) : null);
-				component.spriteName = ((component3.mainTexture == null) ? null : SpriteNameHelper.GetGradeName(CharacterGrade.SSR));
-				component5.text = dataManager.GetTeamDataById(teamCheck).Name;
+				emblemTexture.mainTexture = ((teamList != TeamList.HumanDimensionSpecies && teamList != TeamList.CreatureDimensionSpecies) ? ResourceHelper.LoadEmblemImage(SpriteNameHelper.GetEmblemTextureName(DivisionUnitList[index + 1][0].teamId)) : null);
+				headerSprite.spriteName = ((emblemTexture.mainTexture == null) ? null : SpriteNameHelper.GetGradeName(CharacterGrade.SSR));
+				nameLabel.text = dataManager.GetTeamDataById(teamCheck).Name;
 				break;
 			}
 			case UnitSortMode.AttackType:
 			{
 				AttackType attType = DivisionUnitList[index + 1][0].attackType;
-				component4.text = SortUnitList.Where((UserCharacter a) => a.attackType == attType).ToList().Count.ToString();
-				component.enabled = false;
-				component2.enabled = true;
-				component2.spriteName = DivisionUnitList[index + 1][0].GetAttackTypeImgName();
-				component2.MakePixelPerfect();
+				countLabel.text = SortUnitList.Where((UserCharacter a) => a.attackType == attType).ToList().Count.ToString();
+				headerSprite.enabled = false;
+				attackTypeSprite.enabled = true;
+				attackTypeSprite.spriteName = DivisionUnitList[index + 1][0].GetAttackTypeImgName();
+				attackTypeSprite.MakePixelPerfect();
 				// The label key is built from the enum value with a leading 0; for example, value
 				// 2 gives tutorial_attacktype_02.
-				component5.text = dataManager.GetGameText($"tutorial_attacktype_0{(int)attType}");
+				nameLabel.text = dataManager.GetGameText($"tutorial_attacktype_0{(int)attType}");
 				break;
 			}
 			}
-			component.MakePixelPerfect();
+			headerSprite.MakePixelPerfect();
 			return reuseCell;
 		}
 		transform.FindChild("ui").gameObject.SetActive(value: false);
@@ -442,23 +442,23 @@ public class UIUnitBook : UIGNBLayer
 		// SetDivisionList.
 		for (int i = 0; i < 4; i++)
 		{
-			Transform transform2 = transform.FindChild($"info/Unit{i + 1}");
+			Transform unitAnchor = transform.FindChild($"info/Unit{i + 1}");
 			if (DivisionUnitList[index].Count > i)
 			{
-				transform2.gameObject.SetActive(value: true);
+				unitAnchor.gameObject.SetActive(value: true);
 				// The unit slot is created once per anchor and reused when the cell is recycled.
-				if (transform2.transform.childCount == 0)
+				if (unitAnchor.transform.childCount == 0)
 				{
 					GameObject gameObject = Object.Instantiate(prefabUnitSlot);
 					gameObject.AddComponent<UIDragScrollView>();
-					gameObject.transform.parent = transform2;
+					gameObject.transform.parent = unitAnchor;
 					gameObject.transform.localPosition = Vector3.zero;
 					gameObject.transform.localScale = Vector3.one;
 					unitSlot = gameObject.GetComponent<UIUnitSlot>();
 				}
 				else
 				{
-					unitSlot = transform2.GetChild(0).GetComponent<UIUnitSlot>();
+					unitSlot = unitAnchor.GetChild(0).GetComponent<UIUnitSlot>();
 				}
 				// Only the stat sort modes show a stat on the slot; every other mode shows none.
 				switch (UIPopupUnitSort.SortMode)
@@ -477,45 +477,45 @@ public class UIUnitBook : UIGNBLayer
 					break;
 				}
 				unitSlot.SetUserCharacter(DivisionUnitList[index][i], true);
-				UISprite component6 = unitSlot.transform.FindChild("ui_slot_frame").GetComponent<UISprite>();
-				UITexture component7 = component6.transform.FindChild("ui_unit_icon").GetComponent<UITexture>();
-				component7.enabled = true;
+				UISprite slotFrame = unitSlot.transform.FindChild("ui_slot_frame").GetComponent<UISprite>();
+				UITexture unitIcon = slotFrame.transform.FindChild("ui_unit_icon").GetComponent<UITexture>();
+				unitIcon.enabled = true;
 				unitSlot.isActived = true;
 				unitSlot.onClick = OnClickUnitSlot;
 				unitSlot.onLongClick = OnClickUnitSlot;
 				switch (unitSlot.userCharacter.CollectionUnitState)
 				{
 				case CollectionState.Experience:
-					component7.color = new Color(0.5f, 0.5f, 0.5f);
-					component6.type = UIBasicSprite.Type.Sliced;
-					component6.spriteName = "btn_frame";
-					component6.SetDimensions(128, 128);
+					unitIcon.color = new Color(0.5f, 0.5f, 0.5f);
+					slotFrame.type = UIBasicSprite.Type.Sliced;
+					slotFrame.spriteName = "btn_frame";
+					slotFrame.SetDimensions(128, 128);
 					break;
 				case CollectionState.Get:
-					component7.color = new Color(1f, 1f, 1f);
-					component6.spriteName = "unit book_frame";
-					component6.MakePixelPerfect();
+					unitIcon.color = new Color(1f, 1f, 1f);
+					slotFrame.spriteName = "unit book_frame";
+					slotFrame.MakePixelPerfect();
 					break;
 				case CollectionState.None:
-					component7.color = new Color(0.5f, 0.5f, 0.5f);
-					component7.enabled = false;
+					unitIcon.color = new Color(0.5f, 0.5f, 0.5f);
+					unitIcon.enabled = false;
 					// Unknown units lose their click handlers, so they cannot open the detail
 					// popup.
 					unitSlot.isActived = false;
 					unitSlot.onClick = null;
 					unitSlot.onLongClick = null;
-					component6.spriteName = "unit book_none";
-					component6.color = Color.white;
-					component6.MakePixelPerfect();
+					slotFrame.spriteName = "unit book_none";
+					slotFrame.color = Color.white;
+					slotFrame.MakePixelPerfect();
 					unitSlot.transform.FindChild("ui_slot_frame/ui_info_bar/value").GetComponent<UILabel>().color = Color.gray;
 					break;
 				}
 				// The grade badge is always hidden in the book.
-				component6.transform.FindChild("ui_grade").GetComponent<UISprite>().enabled = false;
+				slotFrame.transform.FindChild("ui_grade").GetComponent<UISprite>().enabled = false;
 			}
 			else
 			{
-				transform2.gameObject.SetActive(value: false);
+				unitAnchor.gameObject.SetActive(value: false);
 			}
 		}
 		return reuseCell;
@@ -766,21 +766,21 @@ public class UIUnitBook : UIGNBLayer
 		{
 			DivisionUnitList.Add(null);
 		}
-		int num = _diviList.Count / 4;
+		int rowCount = _diviList.Count / 4;
 		if (_diviList.Count % 4 > 0)
 		{
-			num++;
+			rowCount++;
 		}
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < rowCount; i++)
 		{
 			List<UserCharacter> list = new List<UserCharacter>();
-			int num2 = 4 * i;
-			while (num2 < 4 * i + 4)
+			int unitIndex = 4 * i;
+			while (unitIndex < 4 * i + 4)
 			{
-				if (_diviList.Count > num2)
+				if (_diviList.Count > unitIndex)
 				{
-					list.Add(_diviList[num2]);
-					num2++;
+					list.Add(_diviList[unitIndex]);
+					unitIndex++;
 					continue;
 				}
 				break;
