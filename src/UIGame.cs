@@ -915,8 +915,8 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
 			GameObject go = uiAnimationGameObjectDic[UIAnimationType.Round];
 			go.SetActive(true);
 			
-			UILabel num1 = go.transform.FindChild("num/num_01").GetComponent<UILabel>();
-			num1.text = string.Format("{0}", db.Record.currentRound).ToString();
+			UILabel roundNumberLabel = go.transform.FindChild("num/num_01").GetComponent<UILabel>();
+			roundNumberLabel.text = string.Format("{0}", db.Record.currentRound).ToString();
 			
 			yield return StartCoroutine(WaitForAnimationEnd(go));
 			
