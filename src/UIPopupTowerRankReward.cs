@@ -26,18 +26,18 @@ public class UIPopupTowerRankReward : UIPopupBase
 		// Only entries from index 3 on get a rank label, named rank_{i-3}.
 		for (int i = 3; i < this.rewardList.Count; i++)
 		{
-			int num = this.rewardList[i].range;
+			int range = this.rewardList[i].range;
 			string str = string.Format("ui_rank/rank_{0}", i - 3);
 			UILabel component = base.transform.FindChild(str).GetComponent<UILabel>();
-			int popupBaseDepth = num / PopupBaseDepth;
-			int num1 = num % PopupBaseDepth;
+			int rankStart = range / PopupBaseDepth;
+			int rankEnd = range % PopupBaseDepth;
 			StringBuilder stringBuilder = new StringBuilder();
 			stringBuilder.Append("▶ ");
-			stringBuilder.Append(popupBaseDepth);
+			stringBuilder.Append(rankStart);
 			// The "~" upper bound is added only when the remainder is not 0.
-			if (num1 != 0)
+			if (rankEnd != 0)
 			{
-				object[] objArray = new object[] { num1 };
+				object[] objArray = new object[] { rankEnd };
 				stringBuilder.Append(string.Format("~{0}", objArray));
 			}
 			component.text = string.Format(Singleton<DataManager>.Instance.GetGameText("text_ranking2"), stringBuilder.ToString());
