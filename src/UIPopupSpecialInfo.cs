@@ -113,19 +113,19 @@ public class UIPopupSpecialInfo : UIPopupBase
 
 	private void SetBossInfo()
 	{
-		UILabel component = ((Component)this.ui_stage_info.FindChild("name")).GetComponent<UILabel>();
-		UILabel uILabel = ((Component)this.ui_stage_info.FindChild("element")).GetComponent<UILabel>();
-		UILabel uILabel1 = ((Component)this.ui_stage_info.FindChild("specificity")).GetComponent<UILabel>();
-		UISprite component1 = ((Component)this.ui_stage_info.FindChild("ui_unit/ui_property")).GetComponent<UISprite>();
-		UITexture uITexture = ((Component)this.ui_stage_info.FindChild("ui_unit/ui_unit_icon")).GetComponent<UITexture>();
+		UILabel nameLabel = ((Component)this.ui_stage_info.FindChild("name")).GetComponent<UILabel>();
+		UILabel elementLabel = ((Component)this.ui_stage_info.FindChild("element")).GetComponent<UILabel>();
+		UILabel gimmickLabel = ((Component)this.ui_stage_info.FindChild("specificity")).GetComponent<UILabel>();
+		UISprite elementSprite = ((Component)this.ui_stage_info.FindChild("ui_unit/ui_property")).GetComponent<UISprite>();
+		UITexture unitIcon = ((Component)this.ui_stage_info.FindChild("ui_unit/ui_unit_icon")).GetComponent<UITexture>();
 		// bossData is also read by SetMutationMaterialInfo, so SetBossInfo must run first.
 		this.bossData = this.dataManager.GetExportCharacter(this.bossInfo.boss_unit_id);
 		// Units other than Normal show the chapter name and "?" placeholders instead of their own
 		// details.
 		if (this.bossData.char_type == CharacterType.Normal)
 		{
-			component.text = this.bossData.Name;
-			uILabel.text = this.dataManager.GetGameText(string.Format("text_{0}", this.bossData.element.ToString().ToLower()));
+			nameLabel.text = this.bossData.Name;
+			elementLabel.text = this.dataManager.GetGameText(string.Format("text_{0}", this.bossData.element.ToString().ToLower()));
 			// A leading "none" entry means the boss has no gimmicks, and the rest of the list is
 			// not read.
 			if (this.bossInfo.gimmickList.First<string>() != "none")
@@ -145,28 +145,28 @@ public class UIPopupSpecialInfo : UIPopupBase
 				}
 				if (stringBuilder.ToString() != string.Empty && stringBuilder.Length > 0)
 				{
-					uILabel1.text = stringBuilder.ToString();
+					gimmickLabel.text = stringBuilder.ToString();
 				}
 				else
 				{
-					uILabel1.text = this.dataManager.GetGameText("text_none");
+					gimmickLabel.text = this.dataManager.GetGameText("text_none");
 				}
 			}
 			else
 			{
-				uILabel1.text = this.dataManager.GetGameText("text_none");
+				gimmickLabel.text = this.dataManager.GetGameText("text_none");
 			}
-			component1.spriteName = SpriteNameHelper.GetElementName(this.bossData.element);
-			uITexture.mainTexture = ResourceHelper.LoadCharacterIcon(this.bossData.resourceData.resIcon);
+			elementSprite.spriteName = SpriteNameHelper.GetElementName(this.bossData.element);
+			unitIcon.mainTexture = ResourceHelper.LoadCharacterIcon(this.bossData.resourceData.resIcon);
 			((Component)this.ui_stage_info.FindChild("ui_unit/bg_icon")).gameObject.SetActive(false);
 		}
 		else
 		{
-			component.text = this.chapterData.Name;
-			uILabel.text = "?";
-			uILabel1.text = "?";
-			((Component)component1).gameObject.SetActive(false);
-			uITexture.mainTexture = null;
+			nameLabel.text = this.chapterData.Name;
+			elementLabel.text = "?";
+			gimmickLabel.text = "?";
+			((Component)elementSprite).gameObject.SetActive(false);
+			unitIcon.mainTexture = null;
 		}
 	}
 
