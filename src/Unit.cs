@@ -1429,12 +1429,12 @@ public class Unit : Entity
 		if (IsAlive && IsMove)
 		{
 			Direction.Normalize();
-			Vector3 vector = Direction * CurrentMoveSpeed;
+			Vector3 velocity = Direction * CurrentMoveSpeed;
 			// Uses the fixed time step, so this is expected to be called once per fixed update;
 			// calling it per frame would change travel distance.
-			Vector3 vector2 = vector * Time.fixedDeltaTime;
-			base.transform.Translate(vector2);
-			currentMoveDistance -= vector2.magnitude;
+			Vector3 step = velocity * Time.fixedDeltaTime;
+			base.transform.Translate(step);
+			currentMoveDistance -= step.magnitude;
 			// Within 2 units of the remaining distance the unit starts braking; breakAcceleratoion
 			// is negative, so speed drops every fixed step.
 			if (currentMoveDistance <= 2f)
