@@ -42,7 +42,7 @@ public class GameBattleItemSpawner : MonoBehaviour, ISpawner
 	private void MakeRandomSelectGameBattleItemDataList()
 	{
 		// Weights for spawning 1, 2 or 3 items at once.
-		int[] array = new int[]
+		int[] countWeights = new int[]
 		{
 			60,
 			30,
@@ -50,7 +50,7 @@ public class GameBattleItemSpawner : MonoBehaviour, ISpawner
 		};
 		for (int i = 0; i < 3; i++)
 		{
-			this.spawnItemCountRandomSelect.Add((float)array[i], i + 1);
+			this.spawnItemCountRandomSelect.Add((float)countWeights[i], i + 1);
 		}
 	}
 
