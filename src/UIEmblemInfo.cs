@@ -241,7 +241,7 @@ public class UIEmblemInfo : UIGNBLayer
 	void SetEmblemUnit(List<UserCharacter> _emblemList)
 	{
 		EmblemUnitList.Add(null);
-		int cnt = (int)(_emblemList.Count / 5);
+		int cnt = _emblemList.Count / 5;
 		if (_emblemList.Count % 5 > 0)
 		{
 			cnt++;

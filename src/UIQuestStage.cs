@@ -251,7 +251,7 @@ public class UIQuestStage : UIGNBLayer {
 		{
 			// If the cost is above max stamina, buying cannot help, so only a notice is shown.
 			// Otherwise a purchase is offered.
-			if ((int)appManager.userInfo.bc_max < needBC)
+			if (appManager.userInfo.bc_max < needBC)
 			{
 				UIPopupBase ok = UIPopupBase.Push("ui_popup_common_ok");
 				ok.PopupTextKey = "stamina_max_over_stage";

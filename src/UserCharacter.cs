@@ -920,13 +920,13 @@ public class UserCharacter
     {
         // Adds the slot bit without disturbing other slots. Repeating the call has no further
         // effect.
-        teamIndex = teamIndex | ((int)TeamIndexBitValue >> team_index);
+        teamIndex = teamIndex | (TeamIndexBitValue >> team_index);
     }
 
     public void DettachBattleTeamIndex(int team_index)
     {
         // Clears only this slot's bit. Clearing an unset slot changes nothing.
-        teamIndex = teamIndex & ~((int)TeamIndexBitValue >> team_index);
+        teamIndex = teamIndex & ~(TeamIndexBitValue >> team_index);
     }
 
     public bool hasBattleTeam()
@@ -936,17 +936,17 @@ public class UserCharacter
 
     public bool IsBattleTeamIndex(int team_index)
     {
-        return (teamIndex & (int)TeamIndexBitValue >> team_index) != 0;
+        return (teamIndex & TeamIndexBitValue >> team_index) != 0;
     }
 
     public void AttachOutCellTeamIndex(int team_index)
     {
-        outCellIndex = outCellIndex | ((int)TeamIndexBitValue >> team_index);
+        outCellIndex = outCellIndex | (TeamIndexBitValue >> team_index);
     }
 
     public void DettachOutCellTeamIndex(int team_index)
     {
-        outCellIndex = outCellIndex & ~((int)TeamIndexBitValue >> team_index);
+        outCellIndex = outCellIndex & ~(TeamIndexBitValue >> team_index);
     }
 
     public bool hasOutCellTeam()
@@ -956,7 +956,7 @@ public class UserCharacter
 
     public bool IsOutCellTeamIndex(int team_index)
     {
-        return (outCellIndex & (int)TeamIndexBitValue >> team_index) != 0;
+        return (outCellIndex & TeamIndexBitValue >> team_index) != 0;
     }
 
     public ExEmblemData GetEmblemData()
