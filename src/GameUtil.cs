@@ -165,16 +165,16 @@ public static class GameUtil
 				float hitBonus = 1 + Mathf.Abs (attackUnit.hitCountBonus) * 0.01f;
 				// Compounding bonus: with hitCountBonus 10 and 3 hits, 130 * 1.1^3 - 130 is about
 				// 43.
-				hitCountBonusDamage = (float)((secendDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)) - secendDamage);
+				hitCountBonusDamage = (secendDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)) - secendDamage;
 				if (attackUnit.IsUser)
-					luckCountBonus = (float)((luckPointDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)) - luckPointDamage);
+					luckCountBonus = (luckPointDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)) - luckPointDamage;
 			} else {
 				// Negative bonus shrinks damage per hit instead; 1 - |x| * 0.01 goes negative when
 				// |x| exceeds 100.
 				float hitBonus = 1 - Mathf.Abs (attackUnit.hitCountBonus) * 0.01f;
-				hitCountBonusDamage = -(secendDamage - (float)(secendDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)));
+				hitCountBonusDamage = -(secendDamage - (secendDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)));
 				if (attackUnit.IsUser)
-					luckCountBonus = -(luckPointDamage - (float)(luckPointDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)));
+					luckCountBonus = -(luckPointDamage - (luckPointDamage * Mathf.Pow (hitBonus, attackUnit.feedbackData.AccumulatedSlingShotHitCount)));
 			}
 		}
 

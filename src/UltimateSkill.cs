@@ -189,7 +189,7 @@ public class UltimateSkill : Skill
 					{
 						// Relaunches the owner itself along its current direction, with the
 						// distance converted from user meters.
-						unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), (float)unit.MovementSpeed.MeterGame);
+						unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), unit.MovementSpeed.MeterGame);
 						unit.AnimationControl.PlayRun();
 					}
 				}
@@ -274,7 +274,7 @@ public class UltimateSkill : Skill
 					{
 						if (Unit.IsRelation(this.Owner, unit, Unit.Relation.ME) && this.SkillData.SecondaryEffectValue > 0f)
 						{
-							unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), (float)unit.MovementSpeed.MeterGame);
+							unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), unit.MovementSpeed.MeterGame);
 							unit.AnimationControl.PlayRun();
 							unit.attackType = AttackType.REFLECTION;
 						}
@@ -283,14 +283,14 @@ public class UltimateSkill : Skill
 					{
 						if (Unit.IsRelation(this.Owner, unit, Unit.Relation.ME) && this.SkillData.SecondaryEffectValue > 0f)
 						{
-							unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), (float)unit.MovementSpeed.MeterGame);
+							unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), unit.MovementSpeed.MeterGame);
 							unit.AnimationControl.PlayRun();
 							unit.attackType = AttackType.PUSH;
 						}
 					}
 					else if (this.SkillData.SkillInfo.secondaryEffectType == SkillSecondaryEffect.MOVE_N_PENETRATION && Unit.IsRelation(this.Owner, unit, Unit.Relation.ME) && this.SkillData.SecondaryEffectValue > 0f)
 					{
-						unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), (float)unit.MovementSpeed.MeterGame);
+						unit.Shoot(unit.Direction, GameMeterData.UserMeterToGameMeter(this.SkillData.SecondaryEffectValue), unit.MovementSpeed.MeterGame);
 						unit.AnimationControl.PlayRun();
 						unit.attackType = AttackType.PENETRATION;
 					}
