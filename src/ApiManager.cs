@@ -585,7 +585,7 @@ public partial class ApiManager : Singleton<ApiManager>
     private void AchievementListSave(ApiHttpResult result)
     {
         appManager.achieveDataList = result.json["achieve_tbl"].ToObject<List<ApiAchieveData>>()
-                                        .OrderByDescending(a => (bool)a.is_achieve).ToList();
+                                        .OrderByDescending(a => a.is_achieve).ToList();
         appManager.achieveCompleteDataList = result.json["achieve_complete_tbl"].ToObject<List<ApiAchieveData>>();
 
         Dictionary<int, bool> achievementDic = new Dictionary<int, bool>();
@@ -609,7 +609,7 @@ public partial class ApiManager : Singleton<ApiManager>
     private void AchievementWeeklyListSave(ApiHttpResult result)
     {
         appManager.achieveWeeklyDataList = result.json["achieve_weekly_tbl"].ToObject<List<ApiAchieveWeeklyData>>()
-                                              .OrderByDescending(a => (bool)a.is_achieve).ToList();
+                                              .OrderByDescending(a => a.is_achieve).ToList();
         appManager.achieveWeeklyCompleteDataList = result.json["achieve_weekly_complete_tbl"].ToObject<List<ApiAchieveWeeklyData>>();
 
         List<ApiAchieveWeeklyData> allWeeklyList = new List<ApiAchieveWeeklyData>();
