@@ -116,7 +116,7 @@ public class FXManager : Singleton<FXManager>
         if (fxPrefab != null)
         {
             // New instances start disabled in the pool; callers activate them.
-            GameObject go = GameObject.Instantiate(fxPrefab) as GameObject;
+            GameObject go = GameObject.Instantiate(fxPrefab);
             go.name = fxPrefabName;
             fx = go.GetComponent<FXData>();
             fx.fxManager = this;
@@ -163,7 +163,7 @@ public class FXManager : Singleton<FXManager>
         {
             for (int i = 0; i < count; i++)
             {
-                GameObject go = GameObject.Instantiate(fxPrefab) as GameObject;
+                GameObject go = GameObject.Instantiate(fxPrefab);
                 go.name = fxPrefabName;
                 fx = go.GetComponent<FXData>();
                 fx.fxManager = this;

@@ -1457,7 +1457,7 @@ public class GameManager : StateMachineBase, IGameEventHandler
 					{
 						GameObject go = ResourceHelper.LoadCharacterUnit(characterData.resourceData.resCharacter);
 
-						GameObject instanceObject = Instantiate(go) as GameObject;
+						GameObject instanceObject = Instantiate(go);
 						loadedCharacterList.Add(characterData.resourceData.resCharacter);
 						Destroy(instanceObject);
 					}
@@ -1473,7 +1473,7 @@ public class GameManager : StateMachineBase, IGameEventHandler
 				if (!loadedCharacterList.Contains(settings[i].resource))
 				{
 					GameObject go = ResourceHelper.LoadCharacterUnit(settings[i].resource);
-					GameObject instanceObject = Instantiate(go) as GameObject;
+					GameObject instanceObject = Instantiate(go);
 					loadedCharacterList.Add(settings[i].resource);
 					Destroy(instanceObject);
 				}

@@ -51,7 +51,7 @@ public class ResourceHelper
 
 	public static GameObject Instantiate(string path)
 	{
-		return UnityEngine.Object.Instantiate(LoadPrefab(path)) as GameObject;
+		return UnityEngine.Object.Instantiate(LoadPrefab(path));
 	}
 
 	public static Texture LoadEmblemImage(string name)

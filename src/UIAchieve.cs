@@ -111,7 +111,7 @@ public class UIAchieve : UIGNBLayer
 		// is overwritten below.
 		if (reuseCell == null)
 		{
-			reuseCell = Instantiate(achieveItem) as GameObject;
+			reuseCell = Instantiate(achieveItem);
 		}
 
 		ApiAchieveData achieveData = AppManager.Instance.achieveDataList[index];
@@ -190,7 +190,7 @@ public class UIAchieve : UIGNBLayer
 	{
 		if (reuseCell == null)
 		{
-			reuseCell = Instantiate(achieveItem) as GameObject;
+			reuseCell = Instantiate(achieveItem);
 
 		}
 		ApiAchieveWeeklyData achieveData = AppManager.Instance.achieveWeeklyDataList[index];

@@ -90,7 +90,7 @@ public class UIFriendList : UIGNBLayer
         if (reuseCell == null)
         {
 			// Clone the cell game object
-			reuseCell = UnityEngine.Object.Instantiate(friendItem) as GameObject;
+			reuseCell = UnityEngine.Object.Instantiate(friendItem);
 
 			GameObject unitSlot = NGUITools.AddChild(reuseCell.transform.FindChild("ui_unit_slot").gameObject, ResourceHelper.LoadPrefab("prefabs/Unit/ui_unit_slot"));
             unitSlot.name = "ui_unit_slot";

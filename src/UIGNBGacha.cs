@@ -356,7 +356,7 @@ public class UIGNBGacha : UIGNBLayer
                             prefab.transform.localPosition = Vector3.zero;
                         }
                         else {
-                            prefab = NGUITools.AddChild(ui_table.gameObject, event_gacha_prefab) as GameObject;
+                            prefab = NGUITools.AddChild(ui_table.gameObject, event_gacha_prefab);
                             reuseObj.Add(prefab);
                         }
                         reuseCount++;
@@ -566,7 +566,7 @@ public class UIGNBGacha : UIGNBLayer
         // because this prefab is instantiated directly and not pushed by name.
         if (currnt_multi_friend_gacha == 0)
         {
-            GameObject popup_prefab = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/PopupUI/ui_popup_friendpoint_low")) as GameObject;
+            GameObject popup_prefab = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/PopupUI/ui_popup_friendpoint_low"));
             popup_prefab.transform.FindChild("value1").GetComponent<UILabel>().text = string.Format("{0:N0}", GachaCostFriend);
             popup_prefab.transform.FindChild("value3").GetComponent<UILabel>().text = string.Format("{0:N0}", appManager.userInfo.friendship_point);
             UIButton btn = popup_prefab.transform.FindChild("btn_cancel").GetComponent<UIButton>();
@@ -710,7 +710,7 @@ public class UIGNBGacha : UIGNBLayer
         }
 
         string cost_format = string.Format("[A9FE02]{0}[-]", cost_cash);
-        GameObject popup_prefab = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/PopupUI/ui_popup_primium")) as GameObject;
+        GameObject popup_prefab = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/PopupUI/ui_popup_primium"));
         UIPopupBase popup = popup_prefab.GetComponent<UIPopupBase>();
 
         if (gachaType == GachaType.Season)
@@ -795,7 +795,7 @@ public class UIGNBGacha : UIGNBLayer
                 popup_prefab = ResourceHelper.LoadPrefab("prefabs/PopupUI/ui_popup_friendgacha");
             }
 
-            GameObject popup_instance = UnityEngine.Object.Instantiate(popup_prefab) as GameObject;
+            GameObject popup_instance = UnityEngine.Object.Instantiate(popup_prefab);
             UIPopupBase popupbase = popup_instance.GetComponent<UIPopupBase>();
             popupbase.popupTween = UIPopupTween.None;
             popup_instance.transform.FindChild("value1").GetComponent<UILabel>().text = string.Format("{0:N0}", GachaCostFriend);

@@ -107,7 +107,7 @@ public class UIPageList : MonoBehaviour {
 			if(i == page_now)
 			{
 				if(null != prefab_page_on){
-					new_child = NGUITools.AddChild(parent_obj, prefab_page_on.gameObject) as GameObject;
+					new_child = NGUITools.AddChild(parent_obj, prefab_page_on.gameObject);
 					// The on prefab gets no collider or listener, so tapping the current page does
 					// nothing.
 					new_child.name = string.Format("page_{0:00}_on", i);

@@ -24,7 +24,7 @@ public class UIPopupCubeMake : UIPopupBase
   /// </summary>
   public void SetPieceItem(UIUnitPieceItem _pieceitem)
   {
-    var temp = Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/Unit/ui_cube_piece")) as GameObject;
+    var temp = Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/Unit/ui_cube_piece"));
     temp.transform.parent = trans_root.FindChild("piece_position");
     temp.transform.localPosition = Vector3.zero;
     temp.transform.localScale = Vector3.one;

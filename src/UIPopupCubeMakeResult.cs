@@ -15,7 +15,7 @@ public class UIPopupCubeMakeResult : UIPopupBase
     this.main_dec = trans.FindChild("main_dec").GetComponent<UILabel>();
     this.cube_position = trans.FindChild("cube_position");
 
-    var obj = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/GNBUnit/cubeItem")) as GameObject;
+    var obj = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/GNBUnit/cubeItem"));
     obj.transform.parent = this.cube_position;
     obj.transform.localScale = Vector3.one;
     obj.transform.localPosition = Vector3.zero;

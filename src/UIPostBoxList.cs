@@ -88,7 +88,7 @@ public class UIPostBoxList : UIGNBLayer
 		// is overwritten below.
 		if (reuseCell == null)
 		{
-			reuseCell = Instantiate(postBoxItem) as GameObject;
+			reuseCell = Instantiate(postBoxItem);
 		}
 
 		ApiPostBoxData postData = postBoxList[index];

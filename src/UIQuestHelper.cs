@@ -173,7 +173,7 @@ public class UIQuestHelper : UIGNBLayer
                     prefabHelperUnit = ResourceHelper.LoadPrefab("prefabs/GNBSingle/ui_helper_unit");
                 }
             }
-            reuseCell = Instantiate(prefabHelperUnit) as GameObject;
+            reuseCell = Instantiate(prefabHelperUnit);
         }
         UIHelperUnit item = reuseCell.GetComponent<UIHelperUnit>();
         item.onClick = OnClickHelperUnit;

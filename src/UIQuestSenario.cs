@@ -105,7 +105,7 @@ public class UIQuestSenario : UIGNBLayer
 		// must be activated, because InitUI hid it.
 		if (reuseCell == null)
 		{
-			reuseCell = UnityEngine.Object.Instantiate(prefab_special_item) as GameObject;
+			reuseCell = UnityEngine.Object.Instantiate(prefab_special_item);
 			reuseCell.SetActive(true);
 		}
 
@@ -152,7 +152,7 @@ public class UIQuestSenario : UIGNBLayer
 		this.dataManager.SelectedStageId = item.ChapterInfo.stageDataList[0].id;
 
         GameObject prefab = ResourceHelper.LoadPrefab("prefabs/GameUI/ui_ingame_ani_stage_name");
-        GameObject obj = UnityEngine.Object.Instantiate(prefab) as GameObject;
+        GameObject obj = UnityEngine.Object.Instantiate(prefab);
         UIPopupBase popupBase = UIPopupBase.Push(obj);
 
         // No tween, so the title animation starts at once and the one-second wait in
@@ -240,7 +240,7 @@ public class UIQuestSenario : UIGNBLayer
         Singleton<FGSoundManager>.Instance.PlayBGM(FGSoundDefine.BGM_MISSIONCOMPLETE, false);
 
         var prefab = ResourceHelper.LoadGame("ui_ingame_ani_stage_clear");
-        var go = Instantiate(prefab) as GameObject;
+        var go = Instantiate(prefab);
         var popup = UIPopupBase.Push(go);
         popup.popupTween = UIPopupTween.None;
 

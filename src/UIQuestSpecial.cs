@@ -51,7 +51,7 @@ public class UIQuestSpecial : UIGNBLayer
 
         // The title button is cloned because the original was hidden in InitUI. The clone goes to
         // the navigation title.
-        GameObject btn = GameObject.Instantiate(btn_mode.gameObject) as GameObject;
+        GameObject btn = GameObject.Instantiate(btn_mode.gameObject);
         Transform titleTrans = btn.transform;
 
         FGEventListener.Get(btn).onClick = OnClickButtonMode;
@@ -208,7 +208,7 @@ public class UIQuestSpecial : UIGNBLayer
 	{
 		if (reuseCell == null)
 		{
-			reuseCell = UnityEngine.Object.Instantiate(prefab_special_item) as GameObject;
+			reuseCell = UnityEngine.Object.Instantiate(prefab_special_item);
 			reuseCell.SetActive(true);
 		}
 

@@ -93,7 +93,7 @@ public class UIQuestStage : UIGNBLayer {
 			return;
 		}
 
-		GameObject stateInfo = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/GNBSingle/ui_stage_info_bottom")) as GameObject;
+		GameObject stateInfo = UnityEngine.Object.Instantiate(ResourceHelper.LoadPrefab("prefabs/GNBSingle/ui_stage_info_bottom"));
 		Transform trans_info = stateInfo.transform;
 
 		trans_info.parent = trans;

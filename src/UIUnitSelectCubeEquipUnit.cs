@@ -30,7 +30,7 @@ public class UIUnitSelectCubeEquipUnit : UIUnitList
 
 		SetReSizeScroll(640, 650);
 
-		GameObject bottom = GameObject.Instantiate(ResourceHelper.LoadPrefab("prefabs/GNBSingle/ui_cube_bottom")) as GameObject;
+		GameObject bottom = GameObject.Instantiate(ResourceHelper.LoadPrefab("prefabs/GNBSingle/ui_cube_bottom"));
 		bottom.transform.parent = this.trans_root;
 		bottom.transform.localPosition = Vector3.zero;
 		bottom.transform.localScale = Vector3.one;
