@@ -43,13 +43,13 @@ public class LandMine : SkillObject, ITurnableSkillObject, IGameSave
         // Blast radius used by Explode, separate from the contact radius set by SetSize.
         bombSize.MeterUser = 10.0f;
 
-        GameObject eS = (GameObject)GameObject.Instantiate(ResourceHelper.LoadPrefab("Game/LandMine"));
+        GameObject eS = GameObject.Instantiate(ResourceHelper.LoadPrefab("Game/LandMine"));
         eS.name = "Entity Sprite"; ;
         eS.transform.parent = BodyTransform;
         eS.transform.Reset();
 
         GameObject numberTurn = ResourceHelper.LoadPrefab("Game/NumberTarget");
-        numberTurnLabel = ((GameObject)GameObject.Instantiate(numberTurn));
+        numberTurnLabel = GameObject.Instantiate(numberTurn);
         FollowObject fo = numberTurnLabel.GetComponent<FollowObject>();
         fo.targetObject = gameObject;
         fo.offset = new Vector3(0.25f, -0.25f, 0);

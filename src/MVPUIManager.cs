@@ -593,7 +593,7 @@ public class MVPUIManager : StateMachineBase
 
         for (int i = 0; i < dataManager.newUnitList.Count; i++)
         {
-            GameObject go = (GameObject)GameObject.Instantiate(ui_unit_slot_prefab);
+            GameObject go = GameObject.Instantiate(ui_unit_slot_prefab);
             go.name = "ui_unit_slot";
 
             UIUnitSlot unitSlot = go.GetComponent<UIUnitSlot>();

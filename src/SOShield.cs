@@ -41,13 +41,13 @@ public class SOShield : SkillObject, ITurnableSkillObject, IGameSave
 
         defaultSize.MeterUser = 2.5f;
 
-        GameObject eS = (GameObject)GameObject.Instantiate(ResourceHelper.LoadPrefab(Owner.IsUser?"Game/ef_active_protectzone_team":"Game/ef_active_protectzone_enemy"));
+        GameObject eS = GameObject.Instantiate(ResourceHelper.LoadPrefab(Owner.IsUser?"Game/ef_active_protectzone_team":"Game/ef_active_protectzone_enemy"));
         eS.name = "Entity Shield";
         eS.transform.parent = BodyTransform;
         eS.transform.Reset();
         eS.transform.localScale = new Vector3(0.6f, 0.6f, 1f);
         GameObject numberTurn = ResourceHelper.LoadPrefab("Game/NumberTarget");
-        numberTurnLabel = ((GameObject)GameObject.Instantiate(numberTurn));
+        numberTurnLabel = GameObject.Instantiate(numberTurn);
         FollowObject fo = numberTurnLabel.GetComponent<FollowObject>();
         fo.targetObject = gameObject;
         fo.offset = new Vector3(0.25f, -0.25f, 0);

@@ -82,7 +82,7 @@ public class UIBattleShop : UIGNBLayer
 
 		if(reuseCell == null)
 		{
-			reuseCell = (GameObject)Instantiate(prefabShopItem);
+			reuseCell = Instantiate(prefabShopItem);
 			unit_slot_wrap = reuseCell.AddComponent<UIBattleShopItem>();
 			unit_slot_wrap.AddUnitSlotObject(unitSlotObj);
             unit_slot_wrap.onClickButton = OnClickPurchaseGoods;
