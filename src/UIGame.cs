@@ -212,7 +212,7 @@ public class UIGame : MonoBehaviour, IUserStatusEventHandler
         BroadcastSystem.RegisterBroadcastReceiver<IUserStatusEventHandler>(this.gameObject);
 
 		//옵저버를 구해옴.
-		gm = GetComponent<GameManager>() as GameManager;
+		gm = GetComponent<GameManager>();
 		
 		dm = Singleton<DataManager>.Instance;
 		

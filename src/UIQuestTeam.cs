@@ -105,7 +105,7 @@ public class UIQuestTeam : UIGNBLayer
         ui_pagelist = trans_root.FindChild("ui_page_list").GetComponent<UIPageList>();
         ui_pagelist.onClickPage = OnClickPage;
 
-        btn_start = trans_root.FindChild("btn_start").GetComponent<UISprite>() as UISprite;
+        btn_start = trans_root.FindChild("btn_start").GetComponent<UISprite>();
 
         FGEventListener.Get(btn_start.gameObject).onClick = OnClickButtonStart;
 
@@ -115,7 +115,7 @@ public class UIQuestTeam : UIGNBLayer
 
     void SelectedOnCenter()
     {
-        SpringPanel spring_panel = ui_scroll.GetComponent<SpringPanel>() as SpringPanel;
+        SpringPanel spring_panel = ui_scroll.GetComponent<SpringPanel>();
         if (spring_panel != null) {
             spring_panel.enabled = false;
         }
@@ -162,7 +162,7 @@ public class UIQuestTeam : UIGNBLayer
                 BattleTeam team = dataManager.GetBattleTeamIndex(i);
                 // Relies on the wrap content already holding one child per team; no icons are
                 // created here.
-                UITeamSetIcon team_icon = ui_wrapcontent.transform.GetChild(i).GetComponent<UITeamSetIcon>() as UITeamSetIcon;
+                UITeamSetIcon team_icon = ui_wrapcontent.transform.GetChild(i).GetComponent<UITeamSetIcon>();
 
                 team_icon.name = string.Format("item_{0:00}", i);
 
