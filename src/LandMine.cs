@@ -206,7 +206,7 @@ public class LandMine : SkillObject, ITurnableSkillObject, IGameSave
 
     public void FXBomb()
     {
-        FXData fD = Singleton<FXManager>.Instance.ActivateFX("ef_boom", CenterPosition, true);
+        Singleton<FXManager>.Instance.ActivateFX("ef_boom", CenterPosition, true);
     }
 
     /// <summary>
