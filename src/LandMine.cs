@@ -44,7 +44,7 @@ public class LandMine : SkillObject, ITurnableSkillObject, IGameSave
         bombSize.MeterUser = 10.0f;
 
         GameObject eS = GameObject.Instantiate(ResourceHelper.LoadPrefab("Game/LandMine"));
-        eS.name = "Entity Sprite"; ;
+        eS.name = "Entity Sprite";
         eS.transform.parent = BodyTransform;
         eS.transform.Reset();
 

@@ -1094,7 +1094,7 @@ public class MVPUIManager : StateMachineBase
 
         UIUnitSlot unitSlot = goFriendWindow.transform.FindChild("ui_unit_slot").GetComponent<UIUnitSlot>();
         UILabel labelFriendName = goFriendWindow.transform.FindChild("friend_name").GetComponent<UILabel>();
-        UIMainStatGage statGage = goFriendWindow.transform.FindChild("ui_stat_gage").GetComponent<UIMainStatGage>(); ;
+        UIMainStatGage statGage = goFriendWindow.transform.FindChild("ui_stat_gage").GetComponent<UIMainStatGage>();
 
         UILabel friendpoint = goFriendWindow.transform.FindChild("friendPoint").GetComponent<UILabel>();
         UISprite attacktype = goFriendWindow.transform.FindChild("attacktype").GetComponent<UISprite>();
@@ -1303,7 +1303,7 @@ public class MVPUIManager : StateMachineBase
                     if (localFriend.rspoint_cycle != aUF.rspoint_cycle)
                     {
                         ExStageData clearStage = DataManager.Instance.GetStageDataById(DataManager.Instance.SelectedStageId);
-                        progress.value = Mathf.Clamp((float)(aUF.rspoint - clearStage.bc_cost) / (float)100, 0f, 1f); ;
+                        progress.value = Mathf.Clamp((float)(aUF.rspoint - clearStage.bc_cost) / (float)100, 0f, 1f);
                     }
                     else
                     {

@@ -656,7 +656,7 @@ public class UIGlobalNavigation : MonoBehaviour
 			{
 				tab_buttons[i].SetTabFocus(true);
 				tab_focus = tab_buttons[i];
-				break;;
+				break;
 			}
 		}
 	}

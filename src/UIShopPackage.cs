@@ -789,7 +789,7 @@ public class UIShopPackage : UIGNBLayer
 			unit_overflow_msg = "[i]" + (string.Format(unit_overflow_msg, margin - unit_inventory_max));
 		}
 
-		UIPopupBase popup = UIPopupBase.Push("ui_popup_unit_overflow");;
+		UIPopupBase popup = UIPopupBase.Push("ui_popup_unit_overflow");
 		popup.PopupText = unit_overflow_msg;
 		popup.onPopupMessage = (popupBase) =>
 		{

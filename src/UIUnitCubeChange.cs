@@ -144,7 +144,7 @@ public class UIUnitCubeChange : UIGNBLayer
 		popup.PopupTextKey = "Text_Cube_Confirm";
 
 		// The shared OK/Cancel popup is relabelled to yes/no for this confirmation.
-		UILocaleText locale = popup.transform.FindChild ("btn_cancel/Label").GetComponent<UILocaleText> ();;
+		UILocaleText locale = popup.transform.FindChild ("btn_cancel/Label").GetComponent<UILocaleText> ();
 		locale.findKey = "btn_no";
 		locale.ApplyLableValue ();
 

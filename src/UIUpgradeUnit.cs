@@ -76,7 +76,7 @@ public class UIUpgradeUnit : UIGNBLayer
 		{
 			if(i < 9)
 			{
-				mat_slot_position = trans_mat_info.FindChild("mat_amount_0" + (i + 1));;
+				mat_slot_position = trans_mat_info.FindChild("mat_amount_0" + (i + 1));
 			}
 			else
 			{
