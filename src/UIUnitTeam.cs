@@ -136,7 +136,7 @@ public class UIUnitTeam : UIGNBLayer
   {
     // Child order under the wrap content is the team index: child i is team i, which OnClickPage
     // and OnCenterScrollView rely on.
-    for (int i = 0; i < 7; i++)
+    for (int i = 0; i < DataManager.MaxBattleTeam; i++)
     {
       var team = Singleton<DataManager>.Instance.GetBattleTeamIndex(i);
       GameObject obj = ui_wrapcontent.transform.GetChild(i).gameObject;
