@@ -345,7 +345,7 @@ public class UIUpgradeMatList : UIUnitListCategory
     else
     {
       // At most ten materials; further clicks are ignored.
-      if (matUnitList.Count >= 10)
+      if (matUnitList.Count >= AppManager.MaxUpgradeMaterialUnitSlot)
         return;
 
       matUnitList.Add(item.userCharacter);

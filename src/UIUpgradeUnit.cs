@@ -34,7 +34,7 @@ public class UIUpgradeUnit : UIGNBLayer
 	}
 
 	UIUnitSlot baseUnit;
-	UIUnitSlot[] matUnit = new UIUnitSlot[10];
+	UIUnitSlot[] matUnit = new UIUnitSlot[AppManager.MaxUpgradeMaterialUnitSlot];
 
 	float savePosition;
 
@@ -72,7 +72,7 @@ public class UIUpgradeUnit : UIGNBLayer
 		Transform mat_slot_position;
 		// Slot anchors are named with two digits: mat_amount_01 to mat_amount_09, then
 		// mat_amount_10.
-		for(int i = 0; i < 10; i++)
+		for(int i = 0; i < AppManager.MaxUpgradeMaterialUnitSlot; i++)
 		{
 			if(i < 9)
 			{
@@ -444,7 +444,7 @@ public class UIUpgradeUnit : UIGNBLayer
         Singleton<FGSoundManager>.Instance.PlayEFT(FGSoundDefine.UI_BUTTONTOUCH, 1.0f);
 		// The ten-slot array keeps slot positions, leaving nulls for empty slots, so the list
 		// screen can leave out units that are already chosen.
-		UserCharacter[] ignoreUnit = new UserCharacter[10];
+		UserCharacter[] ignoreUnit = new UserCharacter[AppManager.MaxUpgradeMaterialUnitSlot];
 
 		for(int i = 0; i < matUnit.Length; i++)
 		{
