@@ -23,8 +23,8 @@ public class UIMutationUpgrade : UIGNBLayer
 	/// Exactly four material slots. ApplyMaterialData indexes them by the material position in the
 	/// data row, so a row with more than four materials would run past the end of these arrays.
 	/// </summary>
-	private UIUnitSlot[] matUnit = new UIUnitSlot[4];
-	private UILabel[] matUnitCount = new UILabel[4];
+	private UIUnitSlot[] matUnit = new UIUnitSlot[AppManager.MaxMaterialUnitSlot];
+	private UILabel[] matUnitCount = new UILabel[AppManager.MaxMaterialUnitSlot];
 
 	private List<UIUnitInfo> unitInfoList;
 
@@ -113,7 +113,7 @@ public class UIMutationUpgrade : UIGNBLayer
         ui_atk_type = transBase.FindChild("ui_atk_type").GetComponent<UISprite>();
 
 		// [재료]
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < AppManager.MaxMaterialUnitSlot; i++)
 		{
             Transform transMat = transBase.FindChild("mat_amount_0" + (i + 1));
             matUnit[i] = NGUITools.AddChild(transMat.gameObject, prefabSlot).GetComponent<UIUnitSlot>();

@@ -25,9 +25,9 @@ public class UIOverLevelUpgrade : UIGNBLayer
 	private UISprite		ui_atk_type;		// unit base atk type
 	private UISprite		btn_upgrade;		// 한계돌파 버튼
 	private UILabel			ui_upgrade_coin;	// 소모 코인
-	private UIUnitSlot[]	matUnit = new UIUnitSlot[4];
-	private UILabel[]		matUnitCount = new UILabel[4];
-	private GameObject[]	matEmpty = new GameObject[4];
+	private UIUnitSlot[]	matUnit = new UIUnitSlot[AppManager.MaxMaterialUnitSlot];
+	private UILabel[]		matUnitCount = new UILabel[AppManager.MaxMaterialUnitSlot];
+	private GameObject[]	matEmpty = new GameObject[AppManager.MaxMaterialUnitSlot];
 
 	// current data
 	private UIUnitSlot		baseUnit;
@@ -61,7 +61,7 @@ public class UIOverLevelUpgrade : UIGNBLayer
 
 		// Four material slots map to children mat_amount_01..04, while the slot objects are named
 		// mat_unit_icon_00..03.
-		for( int i=0; i<4; i++ )
+		for( int i=0; i<AppManager.MaxMaterialUnitSlot; i++ )
 		{
 			Transform materialSprite = trans.FindChild("ui_unit_base/mat_amount_0" + (i+1) );
 			resultObject = NGUITools.AddChild(materialSprite.gameObject, prefabSlot);
