@@ -162,7 +162,7 @@ public class FGUtil {
 	{
 		Vector3 obj = Vector3.zero;
 		
-		int num = arrPoint.Length - 1;
+		int degree = arrPoint.Length - 1;
 		
 		int n,l,k;
 		float temp, temp2, tPowK;
@@ -171,21 +171,21 @@ public class FGUtil {
 		// last point is returned directly instead.
 		if(t == 1)
 		{
-			return arrPoint[num];
+			return arrPoint[degree];
 		}
-		temp2 = Mathf.Pow(1.0f-t, num);
-		for(k=0; k<=num; k++)
+		temp2 = Mathf.Pow(1.0f-t, degree);
+		for(k=0; k<=degree; k++)
 		{
-			n = num;
+			n = degree;
 			l = k;
-			int m = num - k;
-			// The weight uses t^k and (1-t)^(num-k) before both are stepped for the next k.
+			int m = degree - k;
+			// The weight uses t^k and (1-t)^(degree-k) before both are stepped for the next k.
 			temp = tPowK * temp2;
 			tPowK *= t;
 			temp2 /= (1.0f - t);
 			
-			// Builds the binomial coefficient num!/(k!(num-k)!), dividing as it multiplies so the
-			// values stay small. For 3 points and k = 1 it gives 2.
+			// Builds the binomial coefficient degree!/(k!(degree-k)!), dividing as it multiplies so
+			// the values stay small. For 3 points and k = 1 it gives 2.
 			while(n>=1)
 			{
 				temp *= n;
