@@ -61,17 +61,17 @@ public class FPSDisplay : MonoBehaviour {
 			arrFps[arrCount] = lastFPS;
 			arrCount++;
 			
-			int num = arrFps.Length;
-			if(arrCount >= num)
+			int ringSize = arrFps.Length;
+			if(arrCount >= ringSize)
 			{
 				arrCount = 0;
 			}
 			avgFPS = 0;
-			for(int i = 0; i < num; i++)
+			for(int i = 0; i < ringSize; i++)
 			{
 				avgFPS += arrFps[i];
 			}
-			avgFPS = avgFPS / num;
+			avgFPS = avgFPS / ringSize;
 		}
 	}
 	
