@@ -76,8 +76,8 @@ public class GameItemSpawner : MonoBehaviour, ISpawner
 			{
 				// A 5 by 5 grid from (-2.48, -2.8) to (2.48, 2.8) in steps of 1.24 and 1.4. Index
 				// is i * 5 + j, with row i and column j.
-				Vector2 vector = new Vector2(-2.48f + (float)j * 1.24f, -2.8f + (float)i * 1.4f);
-				this.gameItemSpawnData.spawnPositionList.Add(vector);
+				Vector2 position = new Vector2(-2.48f + (float)j * 1.24f, -2.8f + (float)i * 1.4f);
+				this.gameItemSpawnData.spawnPositionList.Add(position);
 			}
 		}
 	}
@@ -93,15 +93,15 @@ public class GameItemSpawner : MonoBehaviour, ISpawner
 
 	public void Ready()
 	{
-		int num = (int)Singleton<GameDataBase>.Instance.Record.currentTurnInRound;
-		if (num == 0)
+		int currentTurn = (int)Singleton<GameDataBase>.Instance.Record.currentTurnInRound;
+		if (currentTurn == 0)
 		{
-			// Resetting to -1 lets turn 0 pass the spawnTurn < num check.
+			// Resetting to -1 lets turn 0 pass the spawnTurn < currentTurn check.
 			this.gameItemSpawnData.spawnTurn = -1;
 		}
 		// Plans an item on turns 0, 4, 8 and so on. spawnTurn prevents a second plan within the
 		// same turn.
-		if (this.gameItemSpawnData.spawnTurn < num && num >= 0 && num % 4 == 0)
+		if (this.gameItemSpawnData.spawnTurn < currentTurn && currentTurn >= 0 && currentTurn % 4 == 0)
 		{
 			ExGameItemData exGameItemData = this.gameItemSpawnData.randomSelect.GetItem();
 			if (exGameItemData != null)
@@ -115,7 +115,7 @@ public class GameItemSpawner : MonoBehaviour, ISpawner
 			{
 				this.gameItemSpawnData.spawnData = null;
 			}
-			this.gameItemSpawnData.spawnTurn = num;
+			this.gameItemSpawnData.spawnTurn = currentTurn;
 		}
 	}
 
