@@ -16,13 +16,13 @@ public class MultiRoomSetting
     /// </summary>
     public int GetPasswordNumber()
     {
-        int num = 99999;
+        int passwordNumber = 99999;
         if (password_used)
         {
-            if (!int.TryParse(password_value, out num)) num = 99999;
-            if (num < 0 || 9999 < num) num = 99999;
+            if (!int.TryParse(password_value, out passwordNumber)) passwordNumber = 99999;
+            if (passwordNumber < 0 || 9999 < passwordNumber) passwordNumber = 99999;
         }
-		return num;
+		return passwordNumber;
     }
 
     public void SetPlatformInit()
