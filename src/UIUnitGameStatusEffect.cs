@@ -50,8 +50,8 @@ public class UIUnitGameStatusEffect : MonoBehaviour {
 		set {
 			owner = value;
 			Reset();
-			for (int num = 0; num < owner.buffList.Count; num++) {
-				AddGameStatusEffect(owner.buffList[num].Type);
+			for (int i = 0; i < owner.buffList.Count; i++) {
+				AddGameStatusEffect(owner.buffList[i].Type);
 			}
 		}
 	}
@@ -87,8 +87,8 @@ public class UIUnitGameStatusEffect : MonoBehaviour {
 		isPlay = false;
 		currentAnimationIconInfo = null;
 
-		for(int num = 0; num < UnitStateIconInfoList.Count; num++) {
-			UnitStateIconInfoList[num].count = 0;
+		for(int i = 0; i < UnitStateIconInfoList.Count; i++) {
+			UnitStateIconInfoList[i].count = 0;
 		}
 		
 		if(tweener != null && !tweener.isComplete) {
