@@ -209,8 +209,8 @@ public class Unit : Entity
 		if (textThinking == null)
 		{
 			textThinking = ResourceHelper.Instantiate("Game/TextThinking");
-			FollowUnit component = textThinking.GetComponent<FollowUnit>();
-			component.TargetUnit = this;
+			FollowUnit followUnit = textThinking.GetComponent<FollowUnit>();
+			followUnit.TargetUnit = this;
 		}
 	}
 
@@ -937,13 +937,13 @@ public class Unit : Entity
 			// With overlay, older buffs of the same type that still have turns left are killed
 			// first, so the new one replaces rather than stacks with them; buffs with turn 0 are
 			// left in place.
-			List<GameBuff> list = buffList.FindAll((GameBuff b) => b.Type == buff.Type);
+			List<GameBuff> sameTypeBuffs = buffList.FindAll((GameBuff b) => b.Type == buff.Type);
 			int i = 0;
-			while (i < list.Count)
+			while (i < sameTypeBuffs.Count)
 			{
-				if (list[i].turn > 0)
+				if (sameTypeBuffs[i].turn > 0)
 				{
-					list[i].Kill();
+					sameTypeBuffs[i].Kill();
 				}
 				i++;
 			}
@@ -1068,20 +1068,20 @@ public class Unit : Entity
 	{
 		if (IsUser)
 		{
-			int num = 0;
+			int bonusSP = 0;
 			if (state3.spBonusKill > 0 && feedbackData.KillCount > 0)
 			{
 				// Scales with the number of kills recorded in this turn's feedback data.
-				num += state3.spBonusKill * feedbackData.KillCount;
+				bonusSP += state3.spBonusKill * feedbackData.KillCount;
 			}
 			if (state3.spBonusThreeHit > 0 && feedbackData.AccumulatedHitCount >= 3)
 			{
 				// Rewarded once per full three hits; e.g. 7 accumulated hits pay the bonus twice.
-				num += state3.spBonusThreeHit * (feedbackData.AccumulatedHitCount / 3);
+				bonusSP += state3.spBonusThreeHit * (feedbackData.AccumulatedHitCount / 3);
 			}
-			if (num > 0)
+			if (bonusSP > 0)
 			{
-				User.RecoverySP(num);
+				User.RecoverySP(bonusSP);
 			}
 		}
 	}
@@ -1556,19 +1556,19 @@ public class Unit : Entity
 			StartCoroutine(AttackContinuous(targetUnit, result, luckDamage, multiHitNum, MultiHitTime, true, backAttack));
 			if (IsUser)
 			{
-				int num = 0;
+				int spReward = 0;
 				if (backAttack)
 				{
-					num += GameSettings.Get().skillPointSettings.WeakAttack;
+					spReward += GameSettings.Get().skillPointSettings.WeakAttack;
 				}
 				else
 				{
-					num += GameSettings.Get().skillPointSettings.EnemyCollision;
+					spReward += GameSettings.Get().skillPointSettings.EnemyCollision;
 				}
 				// SP reward is paid once per hit of the multi-hit, so 3 hits triple the
 				// back-attack or collision bonus.
-				num *= multiHitNum;
-				User.SP += num;
+				spReward *= multiHitNum;
+				User.SP += spReward;
 			}
 		}));
 		yield return null;
@@ -1812,8 +1812,8 @@ public class Unit : Entity
 						// DefaultHPMax 1000 gives 45, below a statusValue of 50, which turns
 						// berserk on. Integer division truncates, and a DefaultHPMax of 0 would
 						// throw.
-						int num = HP * 100 / DefaultHPMax;
-						if (num < gameBuff.statusValue)
+						int hpPercent = HP * 100 / DefaultHPMax;
+						if (hpPercent < gameBuff.statusValue)
 						{
 							Mob.BerserkStatus = 1;
 							ShowFXBerserk();
