@@ -122,11 +122,11 @@ public class UIBattleGuage : MonoBehaviour
 		{
 			bool created = i < shownCount;
 			bool removed = !created;
-			Animator component = this.bombsGo[i].gameObject.GetComponent<Animator>();
-			component.SetBool("create", created);
-			component.SetBool("mine", mine);
-			component.SetBool("explosion", false);
-			component.SetBool("remove", removed);
+			Animator bombAnimator = this.bombsGo[i].gameObject.GetComponent<Animator>();
+			bombAnimator.SetBool("create", created);
+			bombAnimator.SetBool("mine", mine);
+			bombAnimator.SetBool("explosion", false);
+			bombAnimator.SetBool("remove", removed);
 		}
 	}
 
@@ -140,11 +140,11 @@ public class UIBattleGuage : MonoBehaviour
 		this.bombCount++;
 		for (int i = 0; i < this.bombCount; i++)
 		{
-			Animator component = this.bombsGo[i].gameObject.GetComponent<Animator>();
-			component.SetBool("create", true);
-			component.SetBool("explosion", false);
-			component.SetBool("remove", false);
-			component.SetBool("mine", mine);
+			Animator bombAnimator = this.bombsGo[i].gameObject.GetComponent<Animator>();
+			bombAnimator.SetBool("create", true);
+			bombAnimator.SetBool("explosion", false);
+			bombAnimator.SetBool("remove", false);
+			bombAnimator.SetBool("mine", mine);
 		}
 	}
 
@@ -156,11 +156,11 @@ public class UIBattleGuage : MonoBehaviour
 		}
 		this.bombCount--;
 		// Removes the most recently filled slot.
-		Animator component = this.bombsGo[this.bombCount].gameObject.GetComponent<Animator>();
-		component.SetBool("create", false);
-		component.SetBool("explosion", false);
-		component.SetBool("remove", true);
-		component.SetBool("mine", mine);
+		Animator bombAnimator = this.bombsGo[this.bombCount].gameObject.GetComponent<Animator>();
+		bombAnimator.SetBool("create", false);
+		bombAnimator.SetBool("explosion", false);
+		bombAnimator.SetBool("remove", true);
+		bombAnimator.SetBool("mine", mine);
 	}
 
 	public void ExplosionBomb()
@@ -169,11 +169,11 @@ public class UIBattleGuage : MonoBehaviour
 		this.bombCount = 0;
 		for (int i = 0; i < 3; i++)
 		{
-			Animator component = this.bombsGo[i].gameObject.GetComponent<Animator>();
-			component.SetBool("create", false);
-			component.SetBool("mine", true);
-			component.SetBool("explosion", true);
-			component.SetBool("remove", false);
+			Animator bombAnimator = this.bombsGo[i].gameObject.GetComponent<Animator>();
+			bombAnimator.SetBool("create", false);
+			bombAnimator.SetBool("mine", true);
+			bombAnimator.SetBool("explosion", true);
+			bombAnimator.SetBool("remove", false);
 		}
 	}
 
@@ -205,22 +205,22 @@ public class UIBattleGuage : MonoBehaviour
 		float lineSpacing = 212f / (float)(lineCount + 1);
 		for (int i = 0; i < lineCount; i++)
 		{
-			GameObject gameObject = new GameObject("line", new Type[]
+			GameObject line = new GameObject("line", new Type[]
 			{
 				typeof(UISprite)
 			});
-			gameObject.transform.parent = base.gameObject.transform;
-			gameObject.transform.Reset();
-			gameObject.layer = base.gameObject.layer;
-			UISprite component = gameObject.GetComponent<UISprite>();
-			component.atlas = this.dummy.atlas;
-			component.spriteName = this.dummy.spriteName;
-			component.depth = 49;
-			component.pivot = UIWidget.Pivot.Bottom;
-			component.MakePixelPerfect();
+			line.transform.parent = base.gameObject.transform;
+			line.transform.Reset();
+			line.layer = base.gameObject.layer;
+			UISprite lineSprite = line.GetComponent<UISprite>();
+			lineSprite.atlas = this.dummy.atlas;
+			lineSprite.spriteName = this.dummy.spriteName;
+			lineSprite.depth = 49;
+			lineSprite.pivot = UIWidget.Pivot.Bottom;
+			lineSprite.MakePixelPerfect();
 			int lineNumber = i + 1;
 			float xPosition = startX + lineSpacing * (float)lineNumber;
-			component.gameObject.transform.SetLocalPosition(xPosition, -15f, 0f);
+			lineSprite.gameObject.transform.SetLocalPosition(xPosition, -15f, 0f);
 		}
 	}
 
