@@ -27,8 +27,8 @@ public class UIPopupTowerRankReward : UIPopupBase
 		for (int i = 3; i < this.rewardList.Count; i++)
 		{
 			int range = this.rewardList[i].range;
-			string str = string.Format("ui_rank/rank_{0}", i - 3);
-			UILabel component = base.transform.FindChild(str).GetComponent<UILabel>();
+			string labelPath = string.Format("ui_rank/rank_{0}", i - 3);
+			UILabel rankLabel = base.transform.FindChild(labelPath).GetComponent<UILabel>();
 			int rankStart = range / PopupBaseDepth;
 			int rankEnd = range % PopupBaseDepth;
 			StringBuilder stringBuilder = new StringBuilder();
@@ -37,10 +37,10 @@ public class UIPopupTowerRankReward : UIPopupBase
 			// The "~" upper bound is added only when the remainder is not 0.
 			if (rankEnd != 0)
 			{
-				object[] objArray = new object[] { rankEnd };
-				stringBuilder.Append(string.Format("~{0}", objArray));
+				object[] rankEndValue = new object[] { rankEnd };
+				stringBuilder.Append(string.Format("~{0}", rankEndValue));
 			}
-			component.text = string.Format(Singleton<DataManager>.Instance.GetGameText("text_ranking2"), stringBuilder.ToString());
+			rankLabel.text = string.Format(Singleton<DataManager>.Instance.GetGameText("text_ranking2"), stringBuilder.ToString());
 		}
 	}
 
@@ -50,10 +50,10 @@ public class UIPopupTowerRankReward : UIPopupBase
 		// returns null.
 		for (int i = 0; i < this.rewardList.Count; i++)
 		{
-			string str = string.Format("ui_reward/item_{0}/count", i);
-			UILabel component = base.transform.FindChild(str).GetComponent<UILabel>();
+			string labelPath = string.Format("ui_reward/item_{0}/count", i);
+			UILabel countLabel = base.transform.FindChild(labelPath).GetComponent<UILabel>();
 			object[] rewardItemValue = new object[] { this.rewardList[i].reward_item_value };
-			component.text = string.Format("x{0}", rewardItemValue);
+			countLabel.text = string.Format("x{0}", rewardItemValue);
 		}
 	}
 }
