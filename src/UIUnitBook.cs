@@ -96,14 +96,14 @@ public class UIUnitBook : UIGNBLayer
 		AllUnitList = new List<UserCharacter>();
 		DivisionUnitList = new List<List<UserCharacter>>();
 		// Only table entries with collection_visible equal to 0 appear in the book.
-		List<ExCharacterData> list = dataManager.GetExCharacterList().Where((ExCharacterData a) => a.collection_visible == 0).ToList();
+		List<ExCharacterData> visibleCharacters = dataManager.GetExCharacterList().Where((ExCharacterData a) => a.collection_visible == 0).ToList();
 		List<ApiCollectionData> remainingCollection = new List<ApiCollectionData>();
 		// This is a copy of the collection list, so matched entries can be removed without
 		// touching the data manager's list.
 		remainingCollection.AddRange(dataManager.collectionList);
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < visibleCharacters.Count; i++)
 		{
-			UserCharacter userCharacter = new UserCharacter(list[i]);
+			UserCharacter userCharacter = new UserCharacter(visibleCharacters[i]);
 			userCharacter.level = 1;
 			// A unit whose state is already set keeps it; only NULL states are filled from the
 			// collection data.
@@ -449,12 +449,12 @@ public class UIUnitBook : UIGNBLayer
 				// The unit slot is created once per anchor and reused when the cell is recycled.
 				if (unitAnchor.transform.childCount == 0)
 				{
-					GameObject gameObject = Object.Instantiate(prefabUnitSlot);
-					gameObject.AddComponent<UIDragScrollView>();
-					gameObject.transform.parent = unitAnchor;
-					gameObject.transform.localPosition = Vector3.zero;
-					gameObject.transform.localScale = Vector3.one;
-					unitSlot = gameObject.GetComponent<UIUnitSlot>();
+					GameObject slotObject = Object.Instantiate(prefabUnitSlot);
+					slotObject.AddComponent<UIDragScrollView>();
+					slotObject.transform.parent = unitAnchor;
+					slotObject.transform.localPosition = Vector3.zero;
+					slotObject.transform.localScale = Vector3.one;
+					unitSlot = slotObject.GetComponent<UIUnitSlot>();
 				}
 				else
 				{
@@ -563,53 +563,53 @@ public class UIUnitBook : UIGNBLayer
 
 	protected virtual void SetSortText()
 	{
-		string str;
+		string sortName;
 		switch (UIPopupUnitSort.SortMode)
 		{
 		case UnitSortMode.HP:
-			str = dataManager.GetGameText("text_hp");
+			sortName = dataManager.GetGameText("text_hp");
 			break;
 		case UnitSortMode.Attack:
-			str = dataManager.GetGameText("text_attack");
+			sortName = dataManager.GetGameText("text_attack");
 			break;
 		case UnitSortMode.Speed:
-			str = dataManager.GetGameText("text_speed");
+			sortName = dataManager.GetGameText("text_speed");
 			break;
 		case UnitSortMode.Awake:
-			str = dataManager.GetGameText("text_wakeup");
+			sortName = dataManager.GetGameText("text_wakeup");
 			break;
 		case UnitSortMode.Acquire:
-			str = dataManager.GetGameText("text_recent");
+			sortName = dataManager.GetGameText("text_recent");
 			break;
 		case UnitSortMode.No:
-			str = "No.";
+			sortName = "No.";
 			break;
 		case UnitSortMode.Element:
-			str = dataManager.GetGameText("text_element");
+			sortName = dataManager.GetGameText("text_element");
 			break;
 		case UnitSortMode.Grade:
-			str = dataManager.GetGameText("text_grade");
+			sortName = dataManager.GetGameText("text_grade");
 			break;
 		case UnitSortMode.Lucky:
-			str = dataManager.GetGameText("text_lucky");
+			sortName = dataManager.GetGameText("text_lucky");
 			break;
 		case UnitSortMode.Mutation:
-			str = dataManager.GetGameText("mutation");
+			sortName = dataManager.GetGameText("mutation");
 			break;
 		case UnitSortMode.Team:
-			str = dataManager.GetGameText("text_team");
+			sortName = dataManager.GetGameText("text_team");
 			break;
 		case UnitSortMode.Class:
-			str = dataManager.GetGameText("unit_class");
+			sortName = dataManager.GetGameText("unit_class");
 			break;
 		case UnitSortMode.AttackType:
-			str = dataManager.GetGameText("text_attack_type");
+			sortName = dataManager.GetGameText("text_attack_type");
 			break;
 		default:
-			str = dataManager.GetGameText("text_level");
+			sortName = dataManager.GetGameText("text_level");
 			break;
 		}
-		ui_sort_name.text = str;
+		ui_sort_name.text = sortName;
 	}
 
 	protected List<UserCharacter> GetFilterElementList(List<UserCharacter> unitList, UnitSortElement sortElement)
@@ -773,19 +773,19 @@ public class UIUnitBook : UIGNBLayer
 		}
 		for (int i = 0; i < rowCount; i++)
 		{
-			List<UserCharacter> list = new List<UserCharacter>();
+			List<UserCharacter> row = new List<UserCharacter>();
 			int unitIndex = 4 * i;
 			while (unitIndex < 4 * i + 4)
 			{
 				if (_diviList.Count > unitIndex)
 				{
-					list.Add(_diviList[unitIndex]);
+					row.Add(_diviList[unitIndex]);
 					unitIndex++;
 					continue;
 				}
 				break;
 			}
-			DivisionUnitList.Add(list);
+			DivisionUnitList.Add(row);
 		}
 	}
 }
