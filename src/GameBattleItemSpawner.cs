@@ -68,8 +68,8 @@ public class GameBattleItemSpawner : MonoBehaviour, ISpawner
 		}
 		// Turn 0 of a round always spawns. After that the countdown spawns every second turn: turn
 		// 1 leaves 1, turn 2 reaches 0 and spawns.
-		int num = (int)Singleton<GameDataBase>.Instance.Record.currentTurnInRound;
-		if (num == 0)
+		int currentTurn = (int)Singleton<GameDataBase>.Instance.Record.currentTurnInRound;
+		if (currentTurn == 0)
 		{
 			this.doSpawn = true;
 			this.spawnTurn = 2;
@@ -87,10 +87,10 @@ public class GameBattleItemSpawner : MonoBehaviour, ISpawner
 		{
 			GameBattleController component = base.GetComponent<GameBattleController>();
 			int superiorityId = component.GetSuperiorityId();
-			int num;
+			int spawnProbability;
 			// An unknown superiority id never spawns. Range(0, 100) yields 0 to 99, so prob 30
 			// spawns 30% of the time.
-			if (this.spawnProbabilityDic.TryGetValue(superiorityId, out num) && UnityEngine.Random.Range(0, 100) < num)
+			if (this.spawnProbabilityDic.TryGetValue(superiorityId, out spawnProbability) && UnityEngine.Random.Range(0, 100) < spawnProbability)
 			{
 				int item = this.spawnItemCountRandomSelect.GetItem();
 				for (int i = 0; i < item; i++)
