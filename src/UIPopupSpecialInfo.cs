@@ -205,9 +205,9 @@ public class UIPopupSpecialInfo : UIPopupBase
 		}
 		// Counts the extra rows: 11 items give (11-1)/5 = 2, so the background grows by 220. With
 		// 0 items, -1/5 truncates to 0.
-		int num = Mathf.Clamp((stageLootList.Count - 1) / 5, 0, (stageLootList.Count - 1) / 5);
+		int extraRows = Mathf.Clamp((stageLootList.Count - 1) / 5, 0, (stageLootList.Count - 1) / 5);
 		UISprite height = this.ui_loot_bg;
-		height.height = height.height + num * 110;
+		height.height = height.height + extraRows * 110;
 	}
 
 	private void SetMutationMaterialInfo()
@@ -268,9 +268,9 @@ public class UIPopupSpecialInfo : UIPopupBase
 				}
 			}
 			// Same as Count - 1 here, since Count is at least 1: 3 mutations add 300 pixels.
-			int num = Mathf.Clamp(unitMutationByMaterialID.Count - 1, 0, unitMutationByMaterialID.Count - 1);
+			int extraRows = Mathf.Clamp(unitMutationByMaterialID.Count - 1, 0, unitMutationByMaterialID.Count - 1);
 			UISprite height = this.ui_mutation_bg;
-			height.height = height.height + num * 150;
+			height.height = height.height + extraRows * 150;
 		}
 		// Runs even when there are no mutations, so the template never shows.
 		this.ui_mutation_item.SetActive(false);
