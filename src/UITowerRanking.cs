@@ -751,10 +751,10 @@ public class UITowerRanking : UIGNBLayer
 					newRanking.FindChild("1").gameObject.SetActive(false);
 					newRanking.FindChild("2").gameObject.SetActive(false);
 					newRanking.FindChild("3").gameObject.SetActive(false);
-					GameObject num = newRanking.FindChild(rankingInfo.rank.ToString()).gameObject;
-					if (num != null)
+					GameObject rankIcon = newRanking.FindChild(rankingInfo.rank.ToString()).gameObject;
+					if (rankIcon != null)
 					{
-						num.SetActive(true);
+						rankIcon.SetActive(true);
 					}
 				}
 
@@ -941,10 +941,10 @@ public class UITowerRanking : UIGNBLayer
 					newRanking.FindChild("1").gameObject.SetActive(false);
 					newRanking.FindChild("2").gameObject.SetActive(false);
 					newRanking.FindChild("3").gameObject.SetActive(false);
-					GameObject num = newRanking.FindChild(rankingInfo.rank.ToString()).gameObject;
-					if (num != null)
+					GameObject rankIcon = newRanking.FindChild(rankingInfo.rank.ToString()).gameObject;
+					if (rankIcon != null)
 					{
-						num.SetActive(true);
+						rankIcon.SetActive(true);
 					}
 				}
 
