@@ -19,6 +19,8 @@ namespace Tests
         public Game(string dataDir = null)
         {
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+            // A new start of the app: an earlier test's draw result may have left the back key off.
+            MainGNBScene.IsBackKeyCheck = true;
             Host = new GameHost(null, DataDir);
             Host.Start();
         }
