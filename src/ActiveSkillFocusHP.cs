@@ -8,11 +8,6 @@ public class ActiveSkillFocusHP : ActiveSkillTracking
 	//-----------------------------------------------------------//
 	public override void Fire()
 	{
-		if(!EntityManager.ActiveUnitList.Exists((u) => { return u.IsMob; })) {
-			fireCount++;
-			return;
-		}
-
 		SOTrackingBullet bullet			= SOTrackingBullet.soTrackingBulletGameObjectPool.Get();
 		// The launch angle advances 45° with each bullet fired, wrapping after 8 shots.
 		Vector3 direction				= Quaternion.AngleAxis(fireCount * 45, Vector3.forward) * Vector3.up;
@@ -20,8 +15,8 @@ public class ActiveSkillFocusHP : ActiveSkillTracking
 		bullet.Direction				= direction;
 		List<Unit> unitList				= EntityManager.ActiveUnitList;
 		List<Unit> mobList				= unitList.FindAll(u=>u.IsMob);
-		// Ascending HP sort, so mobList[0] is the mob with the lowest HP. A shot with no active mob
-		// is skipped above. The target is fixed at fire time.
+		// Ascending HP sort, so mobList[0] is the mob with the lowest HP. UpdateTime skips a shot
+		// with no active mob. The target is fixed at fire time.
 		mobList.Sort(delegate (Unit a, Unit b)
 		{
 			if (a.HP > b.HP) return 1;

@@ -8,19 +8,14 @@ public class ActiveSkillFocusPW : ActiveSkillTracking
 	//-----------------------------------------------------------//
 	public override void Fire()
 	{
-		if(!EntityManager.ActiveUnitList.Exists((u) => { return u.IsMob; })) {
-			fireCount++;
-			return;
-		}
-
 		SOTrackingBullet bullet			= SOTrackingBullet.soTrackingBulletGameObjectPool.Get();
 		Vector3 direction				= Quaternion.AngleAxis(fireCount * 45, Vector3.forward) * Vector3.up;
 		bullet.transform.position		= transform.position + direction.normalized * 0.5f;
 		bullet.Direction				= direction;
 		List<Unit> unitList				= EntityManager.ActiveUnitList;
 		List<Unit> mobList				= unitList.FindAll(u=>u.IsMob);
-		// Ascending sort on IB_ATTACK_DAMAGE, so mobList[0] is the mob with the lowest value. A
-		// shot with no active mob is skipped above. The target is chosen once, at fire time.
+		// Ascending sort on IB_ATTACK_DAMAGE, so mobList[0] is the mob with the lowest value.
+		// UpdateTime skips a shot with no active mob. The target is chosen once, at fire time.
 		mobList.Sort(delegate (Unit a, Unit b)
 		{
 			float aAttack = a.GetData(InGameData.Param.IB_ATTACK_DAMAGE.ToString());

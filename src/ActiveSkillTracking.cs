@@ -87,7 +87,11 @@ public class ActiveSkillTracking : ActiveSkill
 			// Shots are spaced 0.1 seconds apart: shot n fires once ElapseTime reaches n * 0.1, so
 			// at most one shot fires per fixed step.
 			if(ElapseTime >= fireCount * 0.1f) {
-				Fire();
+				// A shot with no active mob is skipped, so Fire always finds a target.
+				if(EntityManager.ActiveUnitList.Exists((u) => { return u.IsMob; }))
+					Fire();
+				else
+					fireCount++;
 			}
 
 			if(fireCount >= SkillData.SkillInfo.quantity) {
@@ -113,11 +117,6 @@ public class ActiveSkillTracking : ActiveSkill
 	/// </summary>
 	public virtual void Fire()
 	{
-		if(!EntityManager.ActiveUnitList.Exists((u) => { return u.IsMob; })) {
-			fireCount++;
-			return;
-		}
-
 		SOTrackingBullet soTrackingBullet = SOTrackingBullet.soTrackingBulletGameObjectPool.Get();
 
 		// Each shot leaves at a 45 degree step around the caster, starting straight up, so eight
@@ -148,7 +147,7 @@ public class ActiveSkillTracking : ActiveSkill
 		});
 
 		// Shots cycle through mobs from nearest to farthest; with 3 mobs, shots 0..4 go to mobs
-		// 0,1,2,0,1. A shot with no active mob is skipped above, so the list is never empty here.
+		// 0,1,2,0,1. UpdateTime skips a shot with no active mob, so the list is never empty here.
 		int index = fireCount % mobUnitList.Count;
 		soTrackingBullet.Speed = 1.0f;
 		soTrackingBullet.OwnerSkill = this;
