@@ -514,7 +514,8 @@ public class LoadingManager : StateMachineBase
         //-----------------------------------------------------
         requestCount ++;
 
-		// A save that does not load (missing, changed, out of date or another user's) returns to the main scene.
+		// A save that does not load (missing, changed, out of date or another user's) returns to
+		// the main scene.
 		GameSaveData gsd;
 		GameSave.ResultLoad ret = GameSave.Load(out gsd);
 		if (ret != GameSave.ResultLoad.SUCESS)
