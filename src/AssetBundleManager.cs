@@ -253,7 +253,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 	/// <summary>
 	/// Three cases: already registered, reported at once without waiting; another coroutine is
 	/// downloading the same name, so wait for it and report its result; otherwise start the
-	/// download here.
+	/// download here. Each success takes one reference, which the caller drops with FreeAsset.
 	/// </summary>
 	public IEnumerator Download(string bundleName, string url, int cachedVersion, OnFinishDownload onFinishDownload, OnDownloadProgress onDownloadProgress)
 	{
@@ -261,6 +261,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 		{
 			if( assetReferenceDic[bundleName].bundle != null)
 			{
+				assetReferenceDic[bundleName].Increase();
 				if (onFinishDownload != null)
 					onFinishDownload(true, null);
 			}
@@ -285,6 +286,7 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 
 			if (assetReferenceDic.ContainsKey(bundleName) && assetReferenceDic[bundleName].bundle != null)
 			{
+				assetReferenceDic[bundleName].Increase();
 				if (onFinishDownload != null)
 					onFinishDownload(true, null);
 			}
@@ -554,7 +556,8 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 	}
 
 	/// <summary>
-	/// Keys are copied first because FreeAsset removes entries from the dictionary being iterated.
+	/// Drops every reference of each bundle. Keys are copied first because FreeAsset removes
+	/// entries from the dictionary being iterated.
 	/// </summary>
 	public void FreeAllAssets()
 	{
@@ -564,7 +567,8 @@ public class AssetBundleManager : Singleton<AssetBundleManager>
 		}
 
 		foreach (string item in removeKeys) {
-			FreeAsset(item);
+			while (assetReferenceDic.ContainsKey(item))
+				FreeAsset(item);
 		}
 	}
 	
