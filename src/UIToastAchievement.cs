@@ -213,14 +213,14 @@ public class UIToastAchievement : MonoBehaviour
    
 
     /// <summary>
-    /// Complete on the current tween runs its OnComplete. During fade-in, that starts a delayed
-    /// fade-out; REWARD_POPUP then stops the queue from moving on until the popup closes.
+    /// Kill stops the current tween without its OnComplete, so no fade-out is left to end the next
+    /// toast; REWARD_POPUP then stops the queue from moving on until the popup closes.
     /// </summary>
     void OnClickAchievementNotice()
     {
         REWARD_POPUP = true;
 
-        ui_tweener.Complete();
+        ui_tweener.Kill();
         ui_panel.alpha = 0;
 
         // sound
@@ -229,6 +229,7 @@ public class UIToastAchievement : MonoBehaviour
         // next scene toast message skip
         if (UIGlobalNavigation.Instance.currentLayer.gnbLayerMode == GNBLayerMode.Achievement)
         {
+            REWARD_POPUP = false;
             instance.OnCompleteToast();
             return;
         }
@@ -372,7 +373,7 @@ public class UIToastAchievement : MonoBehaviour
     /// </summary>
     void OnClickBtn_No()
     {
-        ui_tweener.Complete();
+        ui_tweener.Kill();
         OnCompleteToast();
     }
 

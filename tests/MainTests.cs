@@ -254,6 +254,54 @@ namespace Tests
             }
         }
 
+        private const string Toast = "UI Root/ui_toast_achievement";
+
+        /// <summary>Missions made elsewhere wait for the next toast: help's, which brings its own after them.</summary>
+        private static void HelpWithToasts(Game game, params long[] madeElsewhere)
+        {
+            foreach (long oid in madeElsewhere)
+                Me(game).Completed(oid);
+            game.Run("click " + Bottom + "btn_menu", "wait 2", "click UI Root/ui_gnb_menu/ui_list/btn_group/btn_03", "wait 0.1");
+        }
+
+        [Fact]
+        public void AchievementToastsFollowOneAnotherThroughAClaimAndADismiss()
+        {
+            using (var game = AtHome("toast1"))
+            {
+                HelpWithToasts(game, 1, 4);
+                Assert.Contains("ui_message \"유닛 3체 보유\"", game.Host.Show(Toast));
+                // A tap while it fades in opens the mission; the claim brings the next toast, which keeps its full time.
+                game.Run("click " + Toast + "/ui/btn/btn_ok", "wait 1", "click " + AchievePopup + "btn_ok", "wait 3");
+                Assert.Contains("ui_message \"유닛 강화\"", game.Host.Show(Toast));
+                // Dismissed while it fades out, it gives way to the next one.
+                game.Run("wait 0.4", "click " + Toast + "/ui/btn/btn_no");
+                Assert.Contains("ui_message \"도움말 보기\"", game.Host.Show(Toast));
+            }
+        }
+
+        [Fact]
+        public void ATapOnAToastOverTheMissionsLeavesLaterToastsToFollow()
+        {
+            using (var game = AtHome("toast2"))
+            {
+                HelpWithToasts(game, 1);
+                game.Run("click " + Bottom + "btn_main", "wait 1", "click " + Main + "ui_group/ui_menu/btn_2", "wait 1",
+                    "click " + Toast + "/ui/btn/btn_ok", "wait 1");
+                Assert.Equal(GNBLayerMode.Achievement, Layer);
+                Assert.DoesNotContain("ui_message", game.Host.Show(Toast));
+
+                // Later, two more come with a draw: the second follows the first.
+                Me(game).Completed(1);
+                Me(game).Completed(4);
+                game.Run("click " + Bottom + "btn_gacha", "wait 2", "click UI Root/ui_gnb_gacha/ui_list/ui_premium_gacha/btn_single", "wait 2");
+                GachaTests.SkipToList(game);
+                Assert.Contains("ui_message \"유닛 3체 보유\"", game.Host.Show(Toast));
+                game.Run("wait 2");
+                Assert.Contains("ui_message \"유닛 강화\"", game.Host.Show(Toast));
+            }
+        }
+
         // ---- post box
 
         [Fact]
