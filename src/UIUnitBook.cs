@@ -401,10 +401,13 @@ public class UIUnitBook : UIGNBLayer
 				break;
 			}
 			case UnitSortMode.Mutation:
-				countLabel.text = SortUnitList.Where((UserCharacter a) => a.mutation_id != 0).ToList().Count.ToString();
+			{
+				bool mutationCheck = DivisionUnitList[index + 1][0].mutation_id != 0;
+				countLabel.text = SortUnitList.Where((UserCharacter a) => (a.mutation_id != 0) == mutationCheck).ToList().Count.ToString();
 				headerSprite.spriteName = "cut-scene_arrow";
-				nameLabel.text = dataManager.GetGameText("mutation");
+				nameLabel.text = dataManager.GetGameText(mutationCheck ? "mutation" : "text_none");
 				break;
+			}
 			case UnitSortMode.Team:
 			{
 				int teamCheck = DivisionUnitList[index + 1][0].teamId;

@@ -150,10 +150,9 @@ public class UIUnitListCubeUsed : UIUnitList
 
         List<UserCharacter> cubeUsedCharacter = UnitListData;
 
-        // Both groups are given the same list instance, so they show the same units and the same
-        // count.
-        unitWaitList = cubeUsedCharacter;
-        unitCompleteList = cubeUsedCharacter;
+        // Units with no cube equipped wait; units with one are complete.
+        unitWaitList = cubeUsedCharacter.FindAll(a => a.skillCube == 0);
+        unitCompleteList = cubeUsedCharacter.FindAll(a => a.skillCube != 0);
 
         ui_grid_list[0].UserDataList = unitWaitList;
         ui_grid_list[1].UserDataList = unitCompleteList;
@@ -239,7 +238,7 @@ public class UIUnitListCubeUsed : UIUnitList
             UserCharacter data = (UserCharacter)grid_visible.UserDataList[item_index.index];
             unit_slot.SetUserCharacter(data);
 
-            // Only units in the first group are clickable; the second group shows the same units
+            // Only units in the first group are clickable; the second group shows its units
             // disabled.
             unit_slot.isSlotEnabled = grid_visible == ui_grid_list[0];
 

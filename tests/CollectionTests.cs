@@ -45,6 +45,14 @@ namespace Tests
                 var headers = game.Host.Find(Book).GetComponentsInChildren<UILabel>().Where(l => l.name == "label").Select(l => l.text).ToArray();
                 Assert.Equal(new[] { "R", "N" }, headers);
 
+                // By mutation: the one character with a mutation, then the other four under a header of their own.
+                game.Run("click " + Title + "ui_pattern/btn_sort", "wait 1",
+                    "click UI Root/ui_popup_unit_book_sort_root/ui_popup_unit_book_sort/group_sort/11",
+                    "click UI Root/ui_popup_unit_book_sort_root/ui_popup_unit_book_sort/btn_change", "wait 1");
+                headers = game.Host.Find(Book).GetComponentsInChildren<UILabel>().Where(l => l.name == "label" || l.name == "count" && l.transform.parent.name == "ui")
+                    .Select(l => l.text).ToArray();
+                Assert.Equal(new[] { "1", "변이", "4", "없음" }, headers);
+
                 // An unknown character takes no tap; a collected one opens its detail.
                 game.Run("click " + SlotOfCharacter(game, Book, 1005), "wait 1");
                 Assert.Null(game.Host.Find("UI Root/ui_popup_unit_detail_root"));
@@ -194,6 +202,17 @@ namespace Tests
                 string cubes = game.Host.Show(Cubes + "ui_list");
                 Assert.Contains("ui_upgrade \"+2\"", cubes);
                 Assert.DoesNotContain("ui_piece_icon", cubes);
+            }
+        }
+
+        [Fact]
+        public void TheCubeUnitListPutsTheUnitsWithACubeApartFromThoseWaitingForOne()
+        {
+            using (var game = WithBanner("cube2", "Cube_UnitSelectList", (server, me) => me.List("unit_tbl")[0]["unit_equip_cubeid"] = 101))
+            {
+                const string Groups = "UI Root/ui_unit_list_cube/ui_list/ui_scroll/";
+                Assert.Contains("count \"2\"", game.Host.Show(Groups + "ui_group1/ui_category"));
+                Assert.Contains("count \"1\"", game.Host.Show(Groups + "ui_group2/ui_category"));
             }
         }
 
