@@ -175,19 +175,19 @@ public class MVPUIManager : StateMachineBase
         // the MVP uid is not found in the team.
         dataManager.mvpUnitIndex = 3;
 
+        if (dataManager.SelectedMode == SingleModeType.OutCell)
+        {
+            currentUserCharacterList = dataManager.GetCurrentOutCellTeam().ToUserCharacterList();
+        }
+        else
+        {
+            currentUserCharacterList = dataManager.GetBattleTeam().ToUserCharacterList();
+        }
+
         //클리어 결과데이터 스테이지 랭크 초기화
         if (dataManager.LastClearResult != null)
         {
             resultMissionData.stageRank = dataManager.LastClearResult.stage_clear_rank;
-
-            if (dataManager.SelectedMode == SingleModeType.OutCell)
-            {
-                currentUserCharacterList = dataManager.GetCurrentOutCellTeam().ToUserCharacterList();
-            }
-            else
-            {
-                currentUserCharacterList = dataManager.GetBattleTeam().ToUserCharacterList();
-            }
 
             // The MVP is found by matching the clear result's mvp_unit against team uids. The
             // first match wins.
@@ -201,8 +201,6 @@ public class MVPUIManager : StateMachineBase
             }
         }
 
-        // currentUserCharacterList is only filled when LastClearResult exists. This line and the
-        // title state depend on it being set.
         UserCharacter mvpChar = currentUserCharacterList[dataManager.mvpUnitIndex];
 
         ui_textuer_character.mainTexture = ResourceHelper.LoadCharacterImage(mvpChar.resImage);
